@@ -1,0 +1,19 @@
+namespace Gallerex.GALLANO
+{
+
+/// <summary>
+/// プラットフォームを表す値のリストです。
+/// </summary>
+public enum PlatformID
+{
+	/// <summary>
+	/// Gallerex
+	/// </summary>
+	Gallerex = 1,
+	
+	/// <summary>
+	/// Facebook
+	/// </summary>
+	Facebook = 2,
+}
+}

@@ -1,0 +1,19 @@
+namespace Gallerex.GALLANO
+{
+
+/// <summary>
+/// 商品購入状態.
+/// </summary>
+public enum TransactionStatus
+{
+	/// <summary>
+	/// RESTART購入中.
+	/// </summary>
+	NONE = 0,
+
+	/// <summary>
+	///RESTART購入が完了.
+	/// </summary>
+	PURCHASED = 1,
+}
+}

@@ -1,0 +1,164 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Base for flat bonuses to attack, healing or maximum life; subclasses supply type, effect prefab
+/// and sound.
+/// </summary>
+public class DiverStatusUp_FixedValue_Base : OverDiveSkillData
+	, IOverDiveSkillForDiver
+{
+	private bool isSkillActive = false;
+	private bool once = false;
+
+	public int targetDiverIndex { get; set; }
+
+	public virtual DiverObject.STATUS_TYPE type{
+		get {return DiverObject.STATUS_TYPE.NONE;}
+	}
+	public virtual GameObject effectPrefab{ get; set; }
+	public virtual string seName{ get; set; }
+    //!< カスタムハッシュコードゲッタ
+    public override int hashCode
+    {
+        get
+        {
+            // Only prog_id, skill_rate, type and target index feed the hash; skill_parameter and
+            // skill_expand do not.
+            return (
+                prog_id.GetHashCode()
+                + skill_rate.GetHashCode()
+                + type.GetHashCode()
+                + targetDiverIndex.GetHashCode()
+            ).GetHashCode();
+        }
+    }
+
+    /// <summary>
+    /// The base clears the effect and sound; subclasses override it to supply their own.
+    /// </summary>
+    protected virtual void Load()
+    {
+		effectPrefab = null;
+		seName = string.Empty;
+    }
+
+    public override OverDiveSkillData Clone( int diverIndex )
+    {
+        Load();    //!< リソース読み込みしてみる
+        DiverStatusUp_FixedValue_Base clone = base.Clone( diverIndex ) as DiverStatusUp_FixedValue_Base;
+        clone.targetDiverIndex = diverIndex;
+        return clone;
+    }
+
+    public override void Overlap( OverDiveSkillData overlap )
+    {
+        // Only the amount is summed; chance and expand stay those of this instance.
+        skill_parameter += overlap.skill_parameter;
+    }
+
+    public override void Invoke()
+    {
+        // The chance is rolled once per instance, so a failed roll stays failed for every later
+        // call.
+        if( once )
+        {
+            return;
+        }
+        once = true;
+        int rand = Random.Range( 0, 100 );
+        if( rand < this.skill_rate )
+        {
+            isSkillActive = true;
+            DiverManager diverMgr = SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager;
+            DiverObject diver = diverMgr.Diver(this.targetDiverIndex);
+            OverDiveSkillEffectData effectData = new OverDiveSkillEffectData(
+				OverDiveSkillTiming.GameStart
+				, InvokeEffect(diver)
+				, -1 //有り得ない位大きなシーケンスナンバー = 必ず一番後
+                );
+			// ATTACK sorts at 10, HEAL at 20 and LIFE at 30; other types keep the constructor's
+			// sequence number.
+			switch(this.type)
+			{
+			case DiverObject.STATUS_TYPE.ATTACK:
+				effectData.sort = 10;
+				break;
+			case DiverObject.STATUS_TYPE.HEAL:
+				effectData.sort = 20;
+				break;
+			case DiverObject.STATUS_TYPE.LIFE:
+				// This raises the shared manager's maximum life and refills current life. For
+				// example, max 1000 with parameter 200 and expand 50 becomes 1250, and life is set
+				// to 1250.
+				diverMgr.MaxHitpoint += skill_parameter + skill_expand;
+				diverMgr.Hitpoint = diverMgr.MaxHitpoint;
+				effectData.sort = 30;
+				break;
+			}
+            SingletonMonoBehaviour<GameFieldOverDiveSkillManager>.Instance.RegisterOverDiveSkillEffect( effectData );
+			// The 1 second wait sits at sort + 1, so each effect is followed by a pause before the
+			// next sort value.
+			OverDiveSkillEffectData waitData = OverDiveSkillEffectData.Wait(OverDiveSkillTiming.GameStart,1.0f,effectData.sort + 1);
+			SingletonMonoBehaviour<GameFieldOverDiveSkillManager>.Instance.RegisterOverDiveSkillEffect( waitData );
+        }
+    }
+
+    /// <summary>
+    /// The bonus is added only to positive values after a successful roll. For example, 500 with
+    /// parameter 30 and expand 10 gives 540, while zero or a negative value is returned unchanged.
+    /// </summary>
+    public override int Invoke( int param )
+    {
+        int ret = param;
+        if( ret > 0 && isSkillActive )
+        {
+            ret = param + skill_parameter + skill_expand;
+        }
+        return ret;
+    }
+
+    //!< 説明文取得、パーセント顕示
+    public override string ToString()
+    {
+        int limitValue = 0;
+        if( this.skill_params.ContainsKey( "LIMIT" ) )
+        {
+            // A missing or unparsable LIMIT leaves limitValue at 0.
+            int.TryParse( this.skill_params[ "LIMIT" ], out limitValue );
+        }
+        int expand_value = this.skill_expand;
+        if(expand_value == 0)
+        {
+            // When no expand is set on this instance, the shown value is looked up by diver index.
+            expand_value = ODSkillExpandTool.GetExpandValueByDiverObjectIndex(targetDiverIndex,this);
+        }
+
+        DiversData.DiverData diverData = null;
+		if(SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets.ContainsKey(this.diverId))
+		{
+			diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.diverId];
+		}
+
+        // [PERCENT] is capped at 100. [LIMIT] adds LIMIT to the parameter without any expand.
+        return this.skill_description
+            .Replace( "[PERCENT]", Mathf.Min( this.skill_rate, 100 ).ToString() )
+			.Replace( "[PARAMETER]", (this.skill_parameter + expand_value).ToString())
+            .Replace("[DIVERNAME]",diverData != null ? diverData.name : SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "over_dive_skill_myself") )
+            .Replace( "[LIMIT]", ( this.skill_parameter + limitValue ).ToString() );
+    }
+
+	/// <summary>
+	/// Without an effect prefab, neither sound nor effect plays; the routine ends after one frame.
+	/// </summary>
+	private IEnumerator InvokeEffect(DiverObject diver)
+	{
+		if(null != this.effectPrefab)
+		{
+			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(this.seName);
+			GameObject iconParent = diver.GetFaceIconObject();
+			NGUITools.AddChild(iconParent,this.effectPrefab);
+		}
+		yield return null;
+	}
+}

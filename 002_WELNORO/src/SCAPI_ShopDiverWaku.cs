@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using GallerexSDK.Connect;
+
+/// <summary>
+/// Inventory space purchase, using purchase kind "/2".
+/// </summary>
+public class SCAPI_ShopDiverWaku : SCAPI_Base
+{
+	[System.Serializable]
+	public class _USER_PROFILE_DATA
+	{
+		public int user_id;
+		public string user_name;
+		public int ap;
+		public int ap_max;
+		public long ap_recovery_at;
+		public double ap_recovery_interval;
+		public int diver_inventory_max;
+	}
+
+	[System.Serializable]
+	public class USER_CURRENCY
+	{
+		public int currency_id;
+		public int currency_amount;
+		public int currency_balance;
+	}
+	
+	public class ShopDiverWaku
+	{
+		public int RESULT;
+		public _USER_PROFILE_DATA USER_PROFILE_DATA;
+		public List<USER_CURRENCY> USER_CURRENCY_LIST = new List<USER_CURRENCY>();
+		public string ACCESS_TOKEN_REGEN;
+		public long CURRENT_TIME;
+	}
+	
+	public static ShopDiverWaku Data = new ShopDiverWaku();
+	
+	public override void Open()
+	{
+		sc = SingletonMonoBehaviour<ServerClient>.Instance;
+		sc.createConnectPost_SID ("/game/shop/purchase/" + sc.SESSION_ID + "@" + sc.ACCESS_TOKEN 
+				+ "/2", null);
+	}
+	
+	public override bool Done(string res)
+	{
+		Data = JsonMapper.ToObject<ShopDiverWaku> (res);
+		
+		//現在時刻
+		UpdateTime (Data.CURRENT_TIME);
+		//アクセストークン
+		UpdateToken (Data.ACCESS_TOKEN_REGEN);
+		
+		ResultCode (Data.RESULT);
+		
+		switch (Data.RESULT) 
+		{
+			case 1:		// 成功
+				if(SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive )
+				{
+					SaveData.GameData save = SaveData.Data;
+					// The new inventory limit comes from the profile and is saved as CardMax.
+					save.CardMax = Data.USER_PROFILE_DATA.diver_inventory_max;
+					
+					foreach(SCAPI_ShopDiverWaku.USER_CURRENCY currency in Data.USER_CURRENCY_LIST )
+					{
+						switch (currency.currency_id) 
+						{
+							case 1:	// ギフトポイント
+								save.GiftPoint = currency.currency_balance;
+								break;
+							case 2:	// ボーナスポイント
+								break;
+							case 3: // 有料ポイント
+								save.BuyPoint = currency.currency_balance;
+								break;
+						}
+					}
+				}
+				return true;
+			// This code, along with -5002 and -5001, returns true, so the caller must read
+			// Data.RESULT to tell them from success.
+			case -5004:	// ドライバーインベントリ拡張スキル回数0
+				return true;
+			case -5002:	// ユーザーAP満タン
+				return true;
+			case -5001:	// 所持ポイント不足
+				return true;
+			default:	// その他失敗
+				return false;
+		}
+	}
+}
