@@ -20,6 +20,22 @@ public enum GROUP_TYPE
 	/// <summary>
 	/// 購入日から指定日数のみ購入できるグループ。
 	/// </summary>
-	PERIOD = 2
+	PERIOD = 2,
+
+	/// <summary>
+	/// DEFAULTの別名（期間指定なし）。
+	/// </summary>
+	NORMAL = DEFAULT,
+	PRODUCT_GROUP_TYPE_ZERO = DEFAULT,
+
+	/// <summary>
+	/// TARGET_TIMEの別名（期間指定ありのイベント商品）。
+	/// </summary>
+	EVENT = TARGET_TIME,
+
+	/// <summary>
+	/// PERIODの別名。
+	/// </summary>
+	PRODUCT_GROUP_TYPE_PERIOD = PERIOD
 }
 }

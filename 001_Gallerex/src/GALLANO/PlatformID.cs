@@ -15,5 +15,10 @@ public enum PlatformID
 	/// Facebook
 	/// </summary>
 	Facebook = 2,
+
+	/// <summary>
+	/// Facebookの別名
+	/// </summary>
+	FACEBOOK = Facebook,
 }
 }

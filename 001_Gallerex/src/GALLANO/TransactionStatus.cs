@@ -15,5 +15,10 @@ public enum TransactionStatus
 	///RESTART購入が完了.
 	/// </summary>
 	PURCHASED = 1,
+
+	/// <summary>
+	/// NONEの別名：購入処理中（ContinuePurchaseで再開できる）.
+	/// </summary>
+	Proceeded = NONE,
 }
 }

@@ -1,0 +1,849 @@
+// Stand-in for the Unity engine's player loop. Not a Unity API: this is the hook that the host
+// example and the tests drive. Each Step() is one frame: Start, Update, Invoke, coroutines,
+// LateUpdate, end-of-frame coroutines, deferred destroys, then a pending scene change, which hands
+// the scene name to SceneLoader (the host builds that scene's root scripts).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		internal sealed class Invocation
+		{
+			public string method;
+			public float due;
+			public float repeat;
+		}
+
+		static readonly List<GameObject> s_objects = new List<GameObject>();
+		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+		static string s_pendingScene;
+
+		/// <summary>Called with the scene name when the code changes scene, after the old scene is gone.</summary>
+		public static Action<string> SceneLoader;
+		/// <summary>Exceptions thrown by scripts during messages and coroutines (Unity logs them and goes on).</summary>
+		public static readonly List<Exception> Exceptions = new List<Exception>();
+		/// <summary>URLs the code asked the device to open.</summary>
+		public static readonly List<string> OpenedURLs = new List<string>();
+		public static bool QuitRequested;
+		public static RuntimePlatform Platform = RuntimePlatform.Android;
+		/// <summary>The game's Resources folder, where Resources.Load looks for files.</summary>
+		public static string ResourcesPath = "Resources";
+		static string s_dataPath;
+
+		public static string PersistentDataPath
+		{
+			get
+			{
+				if (s_dataPath == null)
+				{
+					s_dataPath = Path.Combine(Directory.GetCurrentDirectory(), "data");
+				}
+				Directory.CreateDirectory(s_dataPath);
+				return s_dataPath;
+			}
+			set { s_dataPath = value; }
+		}
+
+		public static string LoadedScene { get; internal set; } = "";
+
+		// ---------------------------------------------------------------- the frame loop
+
+		public static void Step()
+		{
+			WWW.WaitPending();
+			Input.BeginFrame();
+			Time.Advance();
+			int frame = Time.frameCount;
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (mb.m_awoken && !mb.m_started && mb.isActiveAndEnabled && !mb.m_destroyed)
+				{
+					mb.m_started = true;
+					Call(mb, "Start", null);
+				}
+			}
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (mb.m_started && mb.isActiveAndEnabled && !mb.m_destroyed)
+				{
+					Call(mb, "Update", null);
+				}
+			}
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				RunInvokes(mb);
+			}
+			foreach (Coroutine c in AllCoroutines())
+			{
+				if (c.m_done || c.m_wait is WaitForEndOfFrame || c.m_stepFrame == frame && !(c.m_wait is Coroutine) && !(c.m_wait is CustomYieldInstruction))
+				{
+					continue;
+				}
+				if (Ready(c))
+				{
+					Advance(c);
+				}
+			}
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (mb.m_started && mb.isActiveAndEnabled && !mb.m_destroyed)
+				{
+					Call(mb, "LateUpdate", null);
+				}
+			}
+			foreach (Coroutine c in AllCoroutines())
+			{
+				if (!c.m_done && c.m_wait is WaitForEndOfFrame)
+				{
+					Advance(c);
+				}
+			}
+			FlushDestroys();
+			if (s_pendingScene != null)
+			{
+				string scene = s_pendingScene;
+				s_pendingScene = null;
+				foreach (GameObject go in s_objects.Where(g => g.transform.parent == null && !g.m_dontDestroy).ToList())
+				{
+					DestroyNow(go);
+				}
+				LoadedScene = scene;
+				Time.timeSinceLevelLoad = 0f;
+				SceneLoader?.Invoke(scene);
+			}
+		}
+
+		public static void Run(int frames)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				Step();
+			}
+		}
+
+		/// <summary>Runs frames until the condition holds; false when it still doesn't after maxFrames.</summary>
+		public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (condition())
+				{
+					return true;
+				}
+				Step();
+			}
+			return condition();
+		}
+
+		/// <summary>Asks for a scene change at the end of this frame, as Unity does.</summary>
+		public static void LoadScene(string name)
+		{
+			s_pendingScene = name;
+		}
+
+		/// <summary>Destroys every object and clears the loop's state (between tests).</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in s_objects.ToList())
+			{
+				foreach (Component c in go.m_components)
+				{
+					c.m_destroyed = true;
+					(c as MonoBehaviour)?.m_coroutines.Clear();
+				}
+				go.m_destroyed = true;
+			}
+			s_objects.Clear();
+			s_destroyQueue.Clear();
+			s_pendingScene = null;
+			Exceptions.Clear();
+			OpenedURLs.Clear();
+			QuitRequested = false;
+			LoadedScene = "";
+			Time.Reset();
+		}
+
+		// ---------------------------------------------------------------- objects
+
+		internal static void Register(GameObject go)
+		{
+			s_objects.Add(go);
+		}
+
+		internal static IEnumerable<GameObject> LiveObjects()
+		{
+			return s_objects.Where(g => !g.m_destroyed).ToList();
+		}
+
+		static List<MonoBehaviour> Behaviours()
+		{
+			List<MonoBehaviour> list = new List<MonoBehaviour>();
+			foreach (GameObject go in s_objects.ToList())
+			{
+				foreach (Component c in go.m_components)
+				{
+					if (c is MonoBehaviour mb)
+					{
+						list.Add(mb);
+					}
+				}
+			}
+			return list;
+		}
+
+		static List<Coroutine> AllCoroutines()
+		{
+			return Behaviours().SelectMany(b => b.m_coroutines).ToList();
+		}
+
+		internal static IEnumerable<GameObject> Hierarchy(GameObject root)
+		{
+			yield return root;
+			foreach (Transform c in root.transform.m_children.ToList())
+			{
+				foreach (GameObject g in Hierarchy(c.gameObject))
+				{
+					yield return g;
+				}
+			}
+		}
+
+		internal static GameObject FindByPath(string name)
+		{
+			if (name.Contains("/"))
+			{
+				string path = name.TrimStart('/');
+				int slash = path.IndexOf('/');
+				string first = slash < 0 ? path : path.Substring(0, slash);
+				foreach (GameObject root in LiveObjects().Where(g => g.transform.parent == null && g.name == first && g.activeInHierarchy))
+				{
+					Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
+					if (t != null && t.gameObject.activeInHierarchy)
+					{
+						return t.gameObject;
+					}
+				}
+				return null;
+			}
+			return LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		}
+
+		/// <summary>Types that a placeholder hands out blank: engine and plug-in stand-ins, never the game's own classes.</summary>
+		internal static bool IsBlankable(Type type)
+		{
+			if (type.IsAbstract || type.IsInterface || type.IsGenericTypeDefinition || !typeof(Object).IsAssignableFrom(type))
+			{
+				return false;
+			}
+			string asm = type.Assembly.GetName().Name;
+			return asm == "UnityEngine" || asm == "Plugins";
+		}
+
+		/// <summary>A blank stand-in for a missing child of scene or prefab content.</summary>
+		public static GameObject CreatePlaceholder(string name, Transform parent)
+		{
+			GameObject go = new GameObject(name);
+			go.m_placeholder = true;
+			if (parent != null)
+			{
+				go.transform.m_parent = parent;
+				parent.m_children.Add(go.transform);
+			}
+			return go;
+		}
+
+		/// <summary>A root object of a scene built by the host: its missing scene content is handed out blank.</summary>
+		public static GameObject CreateSceneObject(string name)
+		{
+			return CreatePlaceholder(name, null);
+		}
+
+		internal static GameObject CreateAssetPlaceholder(string name)
+		{
+			GameObject go = new GameObject(name, true);
+			go.m_placeholder = true;
+			return go;
+		}
+
+		internal static void ComponentAdded(Component c)
+		{
+			if (c is MonoBehaviour mb)
+			{
+				FillSerializedFields(mb, c.gameObject.m_placeholder, 0);
+				if (c.gameObject.activeInHierarchy)
+				{
+					Awake(mb);
+				}
+			}
+		}
+
+		static void Awake(MonoBehaviour mb)
+		{
+			mb.m_awoken = true;
+			Call(mb, "Awake", null);
+			if (mb.enabled && mb.isActiveAndEnabled && !mb.m_destroyed)
+			{
+				Call(mb, "OnEnable", null);
+			}
+		}
+
+		internal static List<Behaviour> ActiveBehaviours(GameObject go)
+		{
+			return Hierarchy(go).SelectMany(g => g.m_components).OfType<Behaviour>().Where(b => b.isActiveAndEnabled).ToList();
+		}
+
+		internal static void ActivationChanged(GameObject go, List<Behaviour> before)
+		{
+			HashSet<Behaviour> was = new HashSet<Behaviour>(before);
+			foreach (GameObject g in Hierarchy(go).ToList())
+			{
+				foreach (Component c in g.m_components.ToList())
+				{
+					if (!(c is MonoBehaviour mb) || mb.m_destroyed)
+					{
+						continue;
+					}
+					bool active = g.activeInHierarchy;
+					if (active && !mb.m_awoken)
+					{
+						Awake(mb);
+					}
+					else if (active && mb.enabled && !was.Contains(mb))
+					{
+						Call(mb, "OnEnable", null);
+					}
+					else if (!active && was.Contains(mb))
+					{
+						Call(mb, "OnDisable", null);
+						mb.StopAllCoroutines();
+					}
+				}
+			}
+		}
+
+		internal static void EnabledChanged(Behaviour b)
+		{
+			if (b is MonoBehaviour mb && b.gameObject != null && b.gameObject.activeInHierarchy)
+			{
+				if (!mb.m_awoken)
+				{
+					Awake(mb);
+				}
+				else
+				{
+					Call(mb, b.enabled ? "OnEnable" : "OnDisable", null);
+				}
+			}
+		}
+
+		internal static void QueueDestroy(Object obj, float t)
+		{
+			s_destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+		}
+
+		static void FlushDestroys()
+		{
+			foreach (KeyValuePair<Object, float> d in s_destroyQueue.ToList())
+			{
+				if (d.Value <= Time.time)
+				{
+					s_destroyQueue.Remove(d);
+					DestroyNow(d.Key);
+				}
+			}
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (obj.m_destroyed)
+			{
+				return;
+			}
+			if (obj is GameObject go)
+			{
+				List<GameObject> all = Hierarchy(go).ToList();
+				foreach (GameObject g in all)
+				{
+					foreach (Component c in g.m_components.ToList())
+					{
+						DestroyComponent(c);
+					}
+					g.m_destroyed = true;
+					s_objects.Remove(g);
+				}
+				if (go.transform.m_parent != null)
+				{
+					go.transform.m_parent.m_children.Remove(go.transform);
+				}
+			}
+			else if (obj is Component c)
+			{
+				DestroyComponent(c);
+				c.gameObject?.m_components.Remove(c);
+			}
+			else
+			{
+				obj.m_destroyed = true;
+			}
+		}
+
+		static void DestroyComponent(Component c)
+		{
+			if (c.m_destroyed)
+			{
+				return;
+			}
+			if (c is MonoBehaviour mb)
+			{
+				if (mb.isActiveAndEnabled)
+				{
+					Call(mb, "OnDisable", null);
+				}
+				if (mb.m_awoken)
+				{
+					Call(mb, "OnDestroy", null);
+				}
+				foreach (Coroutine co in mb.m_coroutines.ToList())
+				{
+					co.Stop();
+				}
+				mb.m_invokes.Clear();
+			}
+			c.m_destroyed = true;
+		}
+
+		// ---------------------------------------------------------------- serialized fields
+
+		static bool IsSerializable(Type t)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
+			{
+				return true;
+			}
+			if (t.Assembly == typeof(Object).Assembly && t.IsValueType)
+			{
+				return true;
+			}
+			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericTypeDefinition && !typeof(IDictionary).IsAssignableFrom(t);
+		}
+
+		/// <summary>
+		/// Gives the fields that Unity would have deserialized their values: empty strings, arrays and
+		/// lists, serializable classes, and on placeholder content blank references for engine and
+		/// plug-in objects that a scene or prefab would have set.
+		/// </summary>
+		internal static void FillSerializedFields(object target, bool placeholderRefs, int depth)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					{
+						continue;
+					}
+					if (f.GetValue(target) != null)
+					{
+						continue;
+					}
+					object v = BlankValue(f.FieldType, f.Name, target as Component, placeholderRefs, depth);
+					if (v != null)
+					{
+						f.SetValue(target, v);
+					}
+				}
+			}
+		}
+
+		static object BlankValue(Type ft, string name, Component owner, bool placeholderRefs, int depth)
+		{
+			if (ft == typeof(string))
+			{
+				return "";
+			}
+			if (ft.IsArray && ft.GetArrayRank() == 1 && IsSerializable(ft.GetElementType()))
+			{
+				return Array.CreateInstance(ft.GetElementType(), 0);
+			}
+			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(ft.GetGenericArguments()[0]))
+			{
+				return Activator.CreateInstance(ft);
+			}
+			if (typeof(Object).IsAssignableFrom(ft))
+			{
+				if (!placeholderRefs || owner == null || depth > 4 || !(ft == typeof(GameObject) || ft == typeof(Transform) || IsBlankable(ft)))
+				{
+					return null;
+				}
+				if (!typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject))
+				{
+					return Activator.CreateInstance(ft, true);
+				}
+				GameObject go = CreatePlaceholder(name, owner.transform);
+				if (ft == typeof(GameObject))
+				{
+					return go;
+				}
+				return go.GetComponent(ft);
+			}
+			if (ft.IsClass && !ft.IsAbstract && IsSerializable(ft) && depth < 4 && ft.GetConstructor(Type.EmptyTypes) != null)
+			{
+				object o = Activator.CreateInstance(ft);
+				FillSerializedFields(o, false, depth + 1);
+				return o;
+			}
+			return null;
+		}
+
+		// ---------------------------------------------------------------- Instantiate
+
+		internal static Object Clone(Object original, Transform parent)
+		{
+			if (original is GameObject go)
+			{
+				return CloneObject(go, parent);
+			}
+			if (original is Component c)
+			{
+				GameObject copy = CloneObject(c.gameObject, parent);
+				int index = c.gameObject.m_components.IndexOf(c);
+				return copy.m_components[index];
+			}
+			Object o = (Object)MemberwiseCopy(original);
+			o.m_id = new Object().GetInstanceID();
+			o.m_destroyed = false;
+			return o;
+		}
+
+		static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		static object MemberwiseCopy(object o)
+		{
+			return s_memberwiseClone.Invoke(o, null);
+		}
+
+		static GameObject CloneObject(GameObject src, Transform parent)
+		{
+			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+			GameObject root = CloneNode(src, map);
+			root.name = src.name + "(Clone)";
+			foreach (Object copy in map.Values)
+			{
+				if (copy is Component comp && !(copy is Transform))
+				{
+					Remap(comp, map);
+				}
+			}
+			if (parent != null)
+			{
+				root.transform.m_parent = parent;
+				parent.m_children.Add(root.transform);
+			}
+			foreach (GameObject g in Hierarchy(root).ToList())
+			{
+				if (!g.activeInHierarchy)
+				{
+					continue;
+				}
+				foreach (MonoBehaviour mb in g.m_components.OfType<MonoBehaviour>().ToList())
+				{
+					if (!mb.m_awoken && !mb.m_destroyed)
+					{
+						Awake(mb);
+					}
+				}
+			}
+			return root;
+		}
+
+		static GameObject CloneNode(GameObject src, Dictionary<Object, Object> map)
+		{
+			GameObject go = new GameObject(src.name);
+			go.m_activeSelf = src.m_activeSelf;
+			go.m_placeholder = src.m_placeholder;
+			go.layer = src.layer;
+			go.tag = src.tag;
+			go.transform.localPosition = src.transform.localPosition;
+			go.transform.localRotation = src.transform.localRotation;
+			go.transform.localScale = src.transform.localScale;
+			map[src] = go;
+			map[src.transform] = go.transform;
+			foreach (Component c in src.m_components)
+			{
+				if (c is Transform || c.m_destroyed)
+				{
+					continue;
+				}
+				Component copy = (Component)MemberwiseCopy(c);
+				copy.m_id = new Object().GetInstanceID();
+				copy.m_gameObject = go;
+				if (copy is MonoBehaviour mb)
+				{
+					mb.m_awoken = false;
+					mb.m_started = false;
+					mb.m_coroutines = new List<Coroutine>();
+					mb.m_invokes = new List<Invocation>();
+				}
+				go.m_components.Add(copy);
+				map[c] = copy;
+			}
+			foreach (Transform child in src.transform.m_children)
+			{
+				GameObject cc = CloneNode(child.gameObject, map);
+				cc.transform.m_parent = go.transform;
+				go.transform.m_children.Add(cc.transform);
+			}
+			return go;
+		}
+
+		static void Remap(Component comp, Dictionary<Object, Object> map)
+		{
+			for (Type t = comp.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					object v = f.GetValue(comp);
+					if (v is Object o)
+					{
+						if (map.TryGetValue(o, out Object mapped))
+						{
+							f.SetValue(comp, mapped);
+						}
+					}
+					else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+					{
+						Array copy = (Array)arr.Clone();
+						for (int i = 0; i < copy.Length; i++)
+						{
+							if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object m))
+							{
+								copy.SetValue(m, i);
+							}
+						}
+						f.SetValue(comp, copy);
+					}
+					else if (v is IList list && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+					{
+						IList copy = (IList)Activator.CreateInstance(f.FieldType);
+						foreach (object e in list)
+						{
+							copy.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
+						}
+						f.SetValue(comp, copy);
+					}
+				}
+			}
+		}
+
+		// ---------------------------------------------------------------- messages
+
+		internal static MethodInfo FindMethod(Type type, string name, int argc)
+		{
+			string key = type.FullName + "." + name + "/" + argc;
+			if (s_methods.TryGetValue(key, out MethodInfo found))
+			{
+				return found;
+			}
+			for (Type t = type; t != null && found == null; t = t.BaseType)
+			{
+				MethodInfo[] ms = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
+				found = ms.FirstOrDefault(m => m.GetParameters().Length == argc) ?? ms.FirstOrDefault();
+			}
+			s_methods[key] = found;
+			return found;
+		}
+
+		/// <summary>Calls a message method if the behaviour has one; a method returning IEnumerator runs as a coroutine.</summary>
+		internal static bool Call(MonoBehaviour mb, string name, object arg, bool hasArg = false)
+		{
+			MethodInfo m = FindMethod(mb.GetType(), name, hasArg ? 1 : 0);
+			if (m == null)
+			{
+				return false;
+			}
+			try
+			{
+				object[] args = m.GetParameters().Length == 0 ? null : new object[] { ConvertArg(arg, m.GetParameters()[0].ParameterType) };
+				object result = m.Invoke(mb, args);
+				if (result is IEnumerator routine && mb.gameObject.activeInHierarchy)
+				{
+					StartCoroutine(mb, routine, name);
+				}
+			}
+			catch (TargetInvocationException e)
+			{
+				Report(e.InnerException ?? e);
+			}
+			return true;
+		}
+
+		static object ConvertArg(object arg, Type type)
+		{
+			if (arg == null)
+			{
+				return type.IsValueType ? Activator.CreateInstance(type) : null;
+			}
+			if (type.IsInstanceOfType(arg))
+			{
+				return arg;
+			}
+			return Convert.ChangeType(arg, type);
+		}
+
+		internal static void Report(Exception e)
+		{
+			Exceptions.Add(e);
+			Debug.LogException(e);
+		}
+
+		internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options, bool unused)
+		{
+			if (!go.activeInHierarchy)
+			{
+				return;
+			}
+			bool received = false;
+			foreach (MonoBehaviour mb in go.m_components.OfType<MonoBehaviour>().ToList())
+			{
+				if (!mb.m_destroyed)
+				{
+					received |= Call(mb, name, value, value != null);
+				}
+			}
+			if (!received && options == SendMessageOptions.RequireReceiver)
+			{
+				Debug.LogError("SendMessage " + name + " has no receiver!");
+			}
+		}
+
+		static void RunInvokes(MonoBehaviour mb)
+		{
+			if (mb.m_destroyed)
+			{
+				return;
+			}
+			foreach (Invocation inv in mb.m_invokes.ToList())
+			{
+				if (inv.due > Time.time || !mb.m_invokes.Contains(inv))
+				{
+					continue;
+				}
+				if (inv.repeat >= 0f)
+				{
+					inv.due += Math.Max(inv.repeat, Time.deltaTime);
+				}
+				else
+				{
+					mb.m_invokes.Remove(inv);
+				}
+				Call(mb, inv.method, null);
+			}
+		}
+
+		// ---------------------------------------------------------------- coroutines
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			if (routine == null)
+			{
+				return null;
+			}
+			if (owner.gameObject == null || !owner.gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
+			Coroutine c = new Coroutine { m_owner = owner, m_root = routine, m_methodName = methodName };
+			c.m_stack.Push(routine);
+			owner.m_coroutines.Add(c);
+			Advance(c);
+			return c;
+		}
+
+		static bool Ready(Coroutine c)
+		{
+			switch (c.m_wait)
+			{
+				case Coroutine other:
+					return other.m_done;
+				case CustomYieldInstruction cy:
+					return !cy.keepWaiting;
+				case WaitForSeconds _:
+					return Time.time >= c.m_resumeAt;
+				default:
+					return true;
+			}
+		}
+
+		static void Advance(Coroutine c)
+		{
+			c.m_wait = null;
+			c.m_stepFrame = Time.frameCount;
+			while (!c.m_done)
+			{
+				if (c.m_stack.Count == 0)
+				{
+					c.Stop();
+					return;
+				}
+				IEnumerator top = c.m_stack.Peek();
+				bool more;
+				try
+				{
+					more = top.MoveNext();
+				}
+				catch (Exception e)
+				{
+					Report(e);
+					c.Stop();
+					return;
+				}
+				if (c.m_done)
+				{
+					return;
+				}
+				if (!more)
+				{
+					c.m_stack.Pop();
+					continue;
+				}
+				object cur = top.Current;
+				switch (cur)
+				{
+					case WaitForSeconds ws:
+						c.m_wait = ws;
+						c.m_resumeAt = Time.time + ws.m_seconds;
+						return;
+					case Coroutine other:
+						if (other.m_done)
+						{
+							continue;
+						}
+						c.m_wait = other;
+						return;
+					case CustomYieldInstruction cy:
+						if (!cy.keepWaiting)
+						{
+							continue;
+						}
+						c.m_wait = cy;
+						return;
+					case IEnumerator nested:
+						c.m_stack.Push(nested);
+						continue;
+					default:
+						c.m_wait = cur as YieldInstruction;
+						return;
+				}
+			}
+		}
+	}
+}
