@@ -605,41 +605,63 @@ namespace UnityEngine
 
 		static void Remap(Component comp, Dictionary<Object, Object> map)
 		{
-			for (Type t = comp.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			RemapFields(comp, map, 0);
+		}
+
+		// Points references into the copied hierarchy at their copies, as Unity's Instantiate does,
+		// through lists, arrays and serializable classes.
+		static void RemapFields(object target, Dictionary<Object, Object> map, int depth)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					object v = f.GetValue(comp);
-					if (v is Object o)
+					object v = f.GetValue(target);
+					object mapped = RemapValue(v, map, depth);
+					if (!ReferenceEquals(mapped, v))
 					{
-						if (map.TryGetValue(o, out Object mapped))
-						{
-							f.SetValue(comp, mapped);
-						}
-					}
-					else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
-					{
-						Array copy = (Array)arr.Clone();
-						for (int i = 0; i < copy.Length; i++)
-						{
-							if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object m))
-							{
-								copy.SetValue(m, i);
-							}
-						}
-						f.SetValue(comp, copy);
-					}
-					else if (v is IList list && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-					{
-						IList copy = (IList)Activator.CreateInstance(f.FieldType);
-						foreach (object e in list)
-						{
-							copy.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
-						}
-						f.SetValue(comp, copy);
+						f.SetValue(target, mapped);
 					}
 				}
 			}
+		}
+
+		static object RemapValue(object v, Dictionary<Object, Object> map, int depth)
+		{
+			if (v is Object o)
+			{
+				return map.TryGetValue(o, out Object m) ? m : v;
+			}
+			if (depth > 3 || v == null)
+			{
+				return v;
+			}
+			if (v is Array arr && arr.Rank == 1)
+			{
+				Array copy = (Array)arr.Clone();
+				for (int i = 0; i < copy.Length; i++)
+				{
+					copy.SetValue(RemapValue(copy.GetValue(i), map, depth + 1), i);
+				}
+				return copy;
+			}
+			Type vt = v.GetType();
+			if (v is IList list && vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList copy = (IList)Activator.CreateInstance(vt);
+				foreach (object e in list)
+				{
+					copy.Add(RemapValue(e, map, depth + 1));
+				}
+				return copy;
+			}
+			if (vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) && !(v is string) && !(v is Delegate))
+			{
+				object copy = MemberwiseCopy(v);
+				RemapFields(copy, map, depth + 1);
+				return copy;
+			}
+			return v;
 		}
 
 		// ---------------------------------------------------------------- messages

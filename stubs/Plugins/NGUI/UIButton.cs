@@ -12,6 +12,7 @@ using UnityEngine;
 /// A call to make later: a C# callback, or a method (without parameters) of a target behaviour
 /// named by string.
 /// </summary>
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
