@@ -1,5 +1,4 @@
 using UnityEngine;
-using SphereHttp;
 
 /// <summary>
 /// Screen state machine for linking or unlinking the social-network account. Seq picks the screen

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SphereHttp;
 
 /// <summary>
 /// Works the same as the bind screen, but here the button labels come from the MessageData table

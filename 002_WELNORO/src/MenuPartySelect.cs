@@ -1,5 +1,4 @@
 using UnityEngine;
-using SCAPIs;
 
 public class MenuPartySelect : MonoBehaviour
 {
