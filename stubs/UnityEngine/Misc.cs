@@ -5,10 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
@@ -143,6 +141,8 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -201,6 +201,36 @@ namespace UnityEngine.Events
 			foreach (UnityAction<T0, T1> a in m_calls.ToArray())
 			{
 				a(arg0, arg1);
+			}
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1, T2> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2> call) { m_calls.Add(call); }
+		public void RemoveListener(UnityAction<T0, T1, T2> call) { m_calls.Remove(call); }
+
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+		{
+			foreach (UnityAction<T0, T1, T2> a in m_calls.ToArray())
+			{
+				a(arg0, arg1, arg2);
+			}
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2, T3> call) { m_calls.Add(call); }
+		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { m_calls.Remove(call); }
+
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+		{
+			foreach (UnityAction<T0, T1, T2, T3> a in m_calls.ToArray())
+			{
+				a(arg0, arg1, arg2, arg3);
 			}
 		}
 	}
