@@ -723,11 +723,11 @@ public class DiverProfileWindow : MonoBehaviour
 					builder.Path = builder.Path + "diver/id_" + numStr;
 
 					Menu.MenuSubRoot.ClosePopup();
-					Menu.MenuSubRoot.ForceOpenPopup((int)Menu.MenuID.WEBVIEW_POPUP, builder.Uri.AbsoluteUri, true);
+					Menu.MenuSubRoot.ForceOpenPopup(13, builder.Uri.AbsoluteUri, true);
 
 					// From the collection profile this window is destroyed once the web view
 					// opens. Closing the web view then calls callBack(0, 0) to return.
-					if (Menu.MenuSubRoot.Tab == (int) Menu.MenuID.COLLECTION_PROFILE)
+					if (Menu.MenuSubRoot.Tab == (int) SUB_MENU.DIVERSVIEW_VIEW)
 					{
 						var boxclose = Menu.MenuSubRoot.transform.Find("webview(Clone)/pos/btn_close");
 
@@ -804,7 +804,7 @@ public class DiverProfileWindow : MonoBehaviour
 		MenuPowerUpRoot.BaseDiverIndex = SaveData.DiverInventoryIDToIndex(_dProfile.diver_inventoryid);
 		MenuPowerUpRoot.BaseDiverIndexPrevMenu = _backMenuID;
 		Menu.MenuSubRoot.ClosePopup();
-		Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuID.POWER_UP, false, (int)Menu.MENU_SUB_ROOT_TAB.PROFILE, null);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_ROOT, false, 20, null);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 	}
 
@@ -813,7 +813,7 @@ public class DiverProfileWindow : MonoBehaviour
 		MenuEvolveRoot.BaseDiverIndex = SaveData.DiverInventoryIDToIndex(_dProfile.diver_inventoryid);
 		MenuEvolveRoot.BaseDiverIndexPrevMenu = _backMenuID;
 		Menu.MenuSubRoot.ClosePopup();
-		Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuID.EVOLVE, false, (int)Menu.MENU_SUB_ROOT_TAB.PROFILE, null);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EVOLVE_ROOT, false, 20, null);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 	}
 

@@ -6,9 +6,9 @@ using UnityEngine;
 /// Helpers that treat ELEMENT by its numeric order; the range checks below depend on the order of
 /// the enum members.
 /// </summary>
-public class ElementUtil
+public static class ElementUtil
 {
-	public static bool IsNormal(ELEMENT elem)
+	public static bool IsNormal(this ELEMENT elem)
 	{
 		// Normal covers WHITE through LIFE in enum order, which is narrower than the IsGem range
 		// up to LOCK.
@@ -16,19 +16,19 @@ public class ElementUtil
 		return	false;
 	}
 
-	public static bool IsGem(ELEMENT elem)
+	public static bool IsGem(this ELEMENT elem)
 	{
 		if ((ELEMENT.WHITE<=elem && elem<=ELEMENT.LOCK))	return true;
 		return	false;
 	}
 
-	public static bool IsDust(ELEMENT elem)
+	public static bool IsDust(this ELEMENT elem)
 	{
 		if (elem==ELEMENT.PURPLE)	return true;
 		return	false;
 	}
 
-	public static bool IsMulti(ELEMENT elem)
+	public static bool IsMulti(this ELEMENT elem)
 	{
 		if (elem==ELEMENT.MULTI)	return true;
 		return	false;
@@ -42,13 +42,13 @@ public class ElementUtil
 		return	false;
 	}
 
-	public static bool IsWitchBreathe(ELEMENT elem)
+	public static bool IsWitchBreathe(this ELEMENT elem)
 	{
 		if (elem==ELEMENT.ENEMY_SP)	return true;
 		return	false;
 	}
 
-	public static bool IsMeteo(ELEMENT elem)
+	public static bool IsMeteo(this ELEMENT elem)
 	{
 		if (elem==ELEMENT.E_METEO)	return	true;
 		return	false;
@@ -231,7 +231,7 @@ public class ElementUtil
 		return ELEMENT.ANY;
 	}
 
-	public static string Suffix(ELEMENT elem)
+	public static string Suffix(this ELEMENT elem)
 	{
 		switch (elem)
 		{
@@ -250,7 +250,7 @@ public class ElementUtil
 		return	Suffix(elem).ToUpper();
 	}
 
-	public static bool Contain(List<ELEMENT> elements, ELEMENT element)
+	public static bool Contain(this List<ELEMENT> elements, ELEMENT element)
 	{
 		foreach(ELEMENT elem in elements)
 		{

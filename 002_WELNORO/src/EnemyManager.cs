@@ -1312,7 +1312,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 
 		// 盾.
 		// RINGダメージには割合ダメージだとかかわらないように.
-		if( elem >= ELEMENT.MAX || elem < ELEMENT.FIRE )
+		if( elem >= ELEMENT.LIFE || elem < ELEMENT.WHITE )
 		{
 			return( point );
 		}

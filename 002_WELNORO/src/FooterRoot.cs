@@ -144,47 +144,25 @@ public class FooterRoot : MonoBehaviour {
 			}
 			else // メインサブに戻す
 			{
-				if( m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.MY_PAGE ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.ATTENDANCE ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.MISSION ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.GALLEREX_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.TOP ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.MISSION_REWARD ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.MISSION_REWARD_RESULT ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.TERM_MISSION ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.TERM_MISSION_REWARD ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.TERM_MISSION_REWARD_RESULT ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.SELECT_MISSION_REWARD ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.SELECT_TERM_MISSION_REWARD ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.LEADERBOARD ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.EVENT_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.EVENT_HOME_RANKING ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.EVENT_HOME_RESULT ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.EVENT_HOME_RANKING_LOBBY ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.EVENT_HOME_REWARD_LIST ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.GALLEREX_HOME__RANKING_POP ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.DAILY_EVENT_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.EXPLORE_EVENT_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.SHIP_EVENT_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.FISHING_EVENT_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.HUNTING_EVENT_HOME ||
-					m_MenuSubRoot.Tab == MenuSubRoot.SUB_ID.TREASUREHUNT_EVENT_HOME )
+				if( m_MenuSubRoot.Tab == (int)SUB_MENU.HOME_ROOT ||
+					m_MenuSubRoot.Tab == (int)SUB_MENU.MENU_LOGIN_BONUS ||
+					m_MenuSubRoot.Tab == (int)SUB_MENU.MENU_MISSION )
 				{
 					Menu.Instance.ChangeMenu( Menu.MENU_ID.HOME );
 				}
 			}
 			break;
 		case TAB_ID.TAB_QUEST:
-			// Tapping quest again reloads QUEST unless the EXPLORE sub screen is already showing.
+			// Tapping quest again reloads QUEST unless the map select screen is already showing.
 			if( m_RootTabID != FooterRoot.TAB_ID.TAB_QUEST 		||
-				m_MenuSubRoot.Tab != MenuSubRoot.SUB_ID.EXPLORE )
+				m_MenuSubRoot.Tab != (int)SUB_MENU.MAP_SELECT )
 			{
 				Menu.Instance.ChangeMenu( Menu.MENU_ID.QUEST );
 			}
 			break;
 		case TAB_ID.TAB_DIVER:
 			if( m_RootTabID != FooterRoot.TAB_ID.TAB_DIVER || 
-				m_MenuSubRoot.Tab != MenuSubRoot.SUB_ID.MAIN_DIVER )
+				m_MenuSubRoot.Tab != (int)SUB_MENU.PARTY_SELECT )
 			{
 				Menu.Instance.ChangeMenu( Menu.MENU_ID.DIVER );
 			}
@@ -208,11 +186,10 @@ public class FooterRoot : MonoBehaviour {
 			}
 			else
 			{
-				// Tapping shop again goes back to the SHOP sub screen unless TOP_SHOP is already
-				// showing.
-				if( m_MenuSubRoot.Tab != MenuSubRoot.SUB_ID.TOP_SHOP )
+				// Tapping shop again goes back to the shop root unless it is already showing.
+				if( m_MenuSubRoot.Tab != (int)SUB_MENU.SHOP_ROOT )
 				{
-					m_MenuSubRoot.ChangeMenu( MenuSubRoot.SUB_ID.SHOP , false , 20f );
+					m_MenuSubRoot.ChangeMenu( (int)SUB_MENU.SHOP_ROOT , false , 20 );
 				}
 			}
 			break;
@@ -226,7 +203,7 @@ public class FooterRoot : MonoBehaviour {
             }
             else
             {
-                if (m_MenuSubRoot.Tab != MenuSubRoot.SUB_ID.TOP_MENU)
+                if (m_MenuSubRoot.Tab != (int)SUB_MENU.MENU_SELECT)
                 {
                     MenuMenuSelect.InitOptions(true);
                     Menu.Instance.ChangeMenu(Menu.MENU_ID.MENU);

@@ -195,7 +195,7 @@ public class HeaderRoot : MonoBehaviour
 
 		// The header is hidden before switching to the mission reward selection screen.
 		ActiveParts( false );
-		Menu.MenuSubRoot.ChangeMenu(MenuSubRoot.SUB_ID.SELECT_MISSION_REWARD, false, 20f);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_MISSION, false, 20);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 	}
 

@@ -225,12 +225,12 @@ public class MenuDiverRoot : MonoBehaviour
         {
             case (int)ButtonENUM.back:
                 {
-                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", (int)SoundManager.Result.CANCEL);
+                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", (int)SoundManager.SE_Result.CANCEL);
                     break;
                 }
             default:
                 {
-                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", (int)SoundManager.Result.BUTTON);
+                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", (int)SoundManager.SE_Result.COMMON_OK);
                     break;
                 }
         }
@@ -240,12 +240,12 @@ public class MenuDiverRoot : MonoBehaviour
         {
             case (int)ButtonENUM.menu_party_formation:		// パーティの編集メニュー
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.DIVER_TEAM_CHANGE, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.FORMATION_ROOT, false);
                     break;
                 }
             case (int)ButtonENUM.menu_element_leader:		// リーダースキル一覧
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.ELEMENT_LEADER_SKILL_LIST, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.NONE, false);
                     // Only this entry records prevTab, so only the leader skill list knows it was
                     // opened from here.
                     Menu.MenuSubRoot.prevTab = (int)ButtonENUM.menu_element_leader;
@@ -256,38 +256,38 @@ public class MenuDiverRoot : MonoBehaviour
                     // Both power-up buttons open the same menu; bSwitchPramTab picks the starting
                     // tab, so it must be set before ChangeMenu.
                     SaveData.Data.bSwitchPramTab = false;
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.DIVER_POWERUP, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_ROOT, false);
                     break;
                 }
             case (int)ButtonENUM.menu_party_param_powerup:	// ダイバー強化パラメータ選択
                 {
                     SaveData.Data.bSwitchPramTab = true;
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.DIVER_POWERUP, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_ROOT, false);
                     break;
                 }
             case (int)ButtonENUM.menu_party_evolve:		// ダイバー進化
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.DIVER_EVOLVE, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EVOLVE_ROOT, false);
                     break;
                 }
             case (int)ButtonENUM.menu_party_diverlist:      // ダイバー図鑑
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.DIVER_LIST, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.DIVERSVIEW_ROOT, false);
                     break;
                 }
             case (int)ButtonENUM.menu_party_megami:       // 女神図鑑
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.MEGAMI_LIST, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.GODDESS_ROOT, false);
                     break;
                 }
             case (int)ButtonENUM.menu_exchange_items: // 交換所
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.MENU_EXCHANGE_ITEMS, false);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EXCHANGE_CARDS_SELECT, false);
                     break;
                 }
             case (int)ButtonENUM.back:
                 {
-                    Menu.MenuSubRoot.ChangeMenu((int)Menu.Type.MENU_ROOT, true);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, true);
                         
                     break;
                 }

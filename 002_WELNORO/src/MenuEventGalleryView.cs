@@ -133,7 +133,7 @@ public class MenuEventGalleryView : MonoBehaviour {
 
 		switch( ErrorID ) {
 		case (int)ERROR_ID.NO_DIVER:
-			Menu.MenuSubRoot.OpenPopup(Menu.INFOPOPUP_TYPE.BUTTON1_CB, null, false);
+			Menu.MenuSubRoot.OpenPopup(4, null, false);
 			obj = this.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
 			break;
 		}
@@ -424,7 +424,7 @@ public class MenuEventGalleryView : MonoBehaviour {
 
         switch (tag) {
 		case "back_to_menu":
-			Menu.MenuSubRoot.ChangeMenu(Menu.MENU.EVENT, false, 20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 			// END is handled by no case in Update, so the screen goes idle until ChangeMenu
 			// replaces it.
 			Seq = (int)G_SEQ.END;

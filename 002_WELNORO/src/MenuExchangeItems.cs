@@ -168,7 +168,7 @@ public class MenuExchangeItems : MonoBehaviour {
 
 	public void OnBackButton(int idx, int param)
 	{
-        Menu.MenuSubRoot.ChangeMenu(Menu.MENU_ROOT.MYPAGE_COUNCIL_TOP, false , Menu.MENU_TAB.MYPAGE);
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.PARTY_SELECT, false , 20);
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", (int)SoundManager.SE_Result.CANCEL);
 	}
 

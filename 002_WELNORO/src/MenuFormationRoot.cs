@@ -1657,7 +1657,7 @@ public class MenuFormationRoot : MonoBehaviour
 		}
 		else if(tag == "sort")
 		{
-			Menu.MenuSubRoot.OpenPopup((int)Menu.PopupTypes.DIVER_SORT, null);
+			Menu.MenuSubRoot.OpenPopup(1, null);
 			// The sort popup is opened without changing Seq. sortCallBack later puts Seq back to
 			// the list's idle step.
 			InitFormationSort();

@@ -83,7 +83,7 @@ public class MenuHomeRoot : MonoBehaviour
 		lbcheck = new MenuLoginBonusCheck();
 		uscheck = new MenuUserSummaryCheck(this.gameObject);
 
-		Menu.MenuSubRoot.toBackTab = (int)SUB_MENU.MENU_HOME;
+		Menu.MenuSubRoot.toBackTab = (int)SUB_MENU.HOME_ROOT;
 		// The menu stays locked until every startup check below has finished; the default case of
 		// the check sequence unlocks it.
 		Menu.Instance.IsLock = true;
@@ -569,7 +569,7 @@ public class MenuHomeRoot : MonoBehaviour
 		MenuSubRoot menuSubRoot = Menu.MenuSubRoot;
 
 		//ポップアップを開く
-		menuSubRoot.OpenPopup((int)SUB_MENU.MENU_COOPERATE_BONUS, null, false);
+		menuSubRoot.OpenPopup(4, null, false);
 
 		#region ポップアップ内容
 		GameObject popup = this.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
@@ -645,7 +645,7 @@ public class MenuHomeRoot : MonoBehaviour
 		SCAPI_Login._CURRENT_SEASON_GRADE_CHANGE_DATA	gradeChangeData = SCAPI_Login.Data.CURRENT_SEASON_GRADE_CHANGE_DATA;
 
 		//ポップアップを開く
-		Menu.MenuSubRoot.OpenPopup((int)SUB_MENU.MENU_GRADE_LEVEL_UP, null, false);
+		Menu.MenuSubRoot.OpenPopup(14, null, false);
 
 		//ポップアップ内容
 		GameObject popup = this.gameObject.transform.Find("../login_greadup(Clone)").gameObject;
@@ -812,7 +812,7 @@ public class MenuHomeRoot : MonoBehaviour
 		SCAPI_Login._CURRENT_SEASON_GRADE_CHANGE_DATA	gradeChangeData = SCAPI_Login.Data.CURRENT_SEASON_GRADE_CHANGE_DATA;
 
 		//ポップアップを開く
-		Menu.MenuSubRoot.OpenPopup((int)SUB_MENU.MENU_SEASON_CHANGE, null, false);
+		Menu.MenuSubRoot.OpenPopup(15, null, false);
 
 		//ポップアップ内容
 		GameObject popup = this.gameObject.transform.Find("../login_season_change(Clone)").gameObject;
@@ -941,7 +941,7 @@ public class MenuHomeRoot : MonoBehaviour
 	////////////////////////////////////////////////////////////////////////////////////
 	void openNoticeView()
 	{
-		Menu.MenuSubRoot.OpenPopup((int)SUB_MENU.MENU_WEBVIEW, SCAPI_Config.Data.GAME_CONFIG.webview_url_notice);
+		Menu.MenuSubRoot.OpenPopup(13, SCAPI_Config.Data.GAME_CONFIG.webview_url_notice);
 		var webview = MenuSubRoot.MPopup.Object.transform.Find("../webview(Clone)").gameObject;
 		if (webview)
 		{
@@ -986,7 +986,7 @@ public class MenuHomeRoot : MonoBehaviour
 			case 0:
 				{
 					Menu.Instance.ActiveHeader(false);
-					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_PRESENT, false, 20);
+					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.PRESENTBOX_ROOT, false, 20);
 					//プレゼントボックスを開いた時に一度だけ呼ぶ
 					SCAPI_PreloadPlacement.ShowPlacement("open_presentbox");
 				} break;
@@ -994,7 +994,7 @@ public class MenuHomeRoot : MonoBehaviour
 			case 2:
 				{
 					Menu.Instance.ActiveHeader(false);
-					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_RANKING_TIMEATTACK, false, 20);
+					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_ROOT, false, 20);
 				} break;
 			case 3:
 				{
@@ -1004,13 +1004,13 @@ public class MenuHomeRoot : MonoBehaviour
 			case 4: break;
 			case 5:
 				{
-					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SHOP, false, 20);
+					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_ROOT, false, 20);
 					Menu.Instance.bShopDCMode = true;
 				} break;
-			case 6: Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_GACHA_LIST, false, 20); break;
+			case 6: Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.GACHA_ROOT, false, 20); break;
 			case 7:
 				// The total star count is added to the reward URL as the num query value.
-				Menu.MenuSubRoot.OpenPopup((int)SUB_MENU.MENU_WEBVIEW, SCAPI_Config.Data.GAME_CONFIG.webview_url_stars_reward + "?num=" + SaveData.Data.TotalStars);
+				Menu.MenuSubRoot.OpenPopup(13, SCAPI_Config.Data.GAME_CONFIG.webview_url_stars_reward + "?num=" + SaveData.Data.TotalStars);
 				var webview = MenuSubRoot.MPopup.Object.transform.Find("../webview(Clone)").gameObject;
 				if(webview)
 				{
@@ -1023,7 +1023,7 @@ public class MenuHomeRoot : MonoBehaviour
 				if (SingletonMonoBehaviour<ServerClient>.Instance.DebugOption)
 				{
 					SingletonMonoBehaviour<RootViewController>.Instance.ChangeScene("MpDebugOption");
-					SingletonMonoBehaviour<GlobalParamObject>.Instance.toMenuScreen = (int)SUB_MENU.MENU_HOME;
+					SingletonMonoBehaviour<GlobalParamObject>.Instance.toMenuScreen = (int)SUB_MENU.HOME_ROOT;
 				}
 				break;
 			}

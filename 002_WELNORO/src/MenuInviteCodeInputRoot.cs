@@ -654,7 +654,7 @@ public class MenuInviteCodeInputRoot : MonoBehaviour
 
         switch (tag) {
             case "back_to_menu":
-                    Menu.MenuSubRoot.ChangeMenu( (int)SORA.Game.Menu.MENU_EVENT_ID.FROM_INVITE_INPUT_TO_OPTION, false);
+                    Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SELECT, false);
                     // END has no case in Update, so this component does nothing more once it
                     // leaves for the options menu.
                     Seq = (int)SEQ.END;

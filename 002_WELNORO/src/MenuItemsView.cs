@@ -605,11 +605,11 @@ public class MenuItemsView : MonoBehaviour
 		if (tag == "back_to_menu") {
 			// Returns to the special tab when that is where the player came from, and clears
 			// prevTab so the next back goes to the item list.
-			if (Menu.MenuSubRoot.prevTab == (int)Menu.Tab.SPECIAL_TAB) {
+			if (Menu.MenuSubRoot.prevTab == (int)SUB_MENU.SHOP_ROOT) {
 				Menu.MenuSubRoot.ChangeMenu(Menu.MenuSubRoot.prevTab);
 				Menu.MenuSubRoot.prevTab = 0;
 			} else {
-				Menu.MenuSubRoot.ChangeMenu((int)Menu.Tab.ITEM_LIST_TAB);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT);
 			}
 			Seq = (int)ITEM_SEQ.END;
 			SubSeq = 0;
@@ -632,7 +632,7 @@ public class MenuItemsView : MonoBehaviour
 	{
 		int idx = 0;
 		if (tag == "item_view") {
-			idx = (int)Menu.Tab.ITEM_VIEW;
+			idx = (int)SUB_MENU.MENU_ITEMSVIEW;
 		}
 		return Menu.MenuSubRoot.IsMenuTask(idx);
 	}

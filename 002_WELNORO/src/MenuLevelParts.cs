@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Menu;
+using static Menu;
 using System;
 using System.Linq;
 

@@ -148,7 +148,7 @@ public class MenuLoginBonusCheck
 		switch(Seq) {
 		case Sequence.WAIT:
 			SingletonMonoBehaviour<RootViewController>.Instance.ChangeScene("MpLogin", false);
-			globalParamObject.toMenuScreen = (int)Menu.MENU_ID.MENU_LIMITED_PACK;
+			globalParamObject.toMenuScreen = (int)SUB_MENU.HOME_ROOT;
 			Seq = Sequence.END;
 			break;
 		}

@@ -375,7 +375,7 @@ public class MenuMenuSelect : MonoBehaviour
 			}
 			else
 			{
-				Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_ID.MENU_LIMITED_PACK, true, 20);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, true, 20);
 			}
 		};
 		_btn.enableBack();

@@ -38,7 +38,7 @@ public class MenuPartySelect : MonoBehaviour
 	void Start ()
 	{
 		Seq = 0;
-		SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM( SoundManager.AudioPrefab.MENU_BGM0, SoundManager.DEFAULT_FADE_TIME );
+		SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM( 1, SoundManager.DEFAULT_FADE_TIME );
 	}
 
 
@@ -140,10 +140,10 @@ public class MenuPartySelect : MonoBehaviour
 		
 		switch( (ButtonENUM)param ) {
 		case ButtonENUM.back:
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( SoundManager.AudioPrefab.SE_ResultSE, SoundManager.AudioCue.TOUCH_MENU_004 );
+			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( "Result", (int)SoundManager.SE_Result.CANCEL );
 			break;
 		default:
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( SoundManager.AudioPrefab.SE_ResultSE, SoundManager.AudioCue.TOUCH_MENU_003 );
+			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( "Result", (int)SoundManager.SE_Result.COMMON_OK );
 			break;
 		}
 		
@@ -151,36 +151,36 @@ public class MenuPartySelect : MonoBehaviour
 		default:
 			break;
 		case ButtonENUM.menu_party_formation:
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.partyFormation );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.FORMATION_ROOT );
 			break;
 
 		case ButtonENUM.menu_party_powerup:
 			// ダイバーリミットを開く
 			SaveData.Data.bSwitchPramTab = false;
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.partyPower );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.POWERUP_ROOT );
 			break;
 
 		case ButtonENUM.menu_party_param_powerup:
 			// スキルパラメータを開く
 			SaveData.Data.bSwitchPramTab = true;
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.partyPower );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.POWERUP_ROOT );
 			break;
 
 		case ButtonENUM.menu_party_evolve:
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.partyEvolve );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.EVOLVE_ROOT );
 			break;
 		
 		case ButtonENUM.menu_party_megami:
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.partyGoddess );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.GODDESS_ROOT );
 			break;
 		
 		case ButtonENUM.menu_party_diverlist:
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.diverList );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.DIVERSVIEW_ROOT );
 			break;
 		
 		case ButtonENUM.back:
 			// Back alone passes true to ChangeMenu.
-			Menu.MenuSubRoot.ChangeMenu( (int)Menu.MenuChild.Root , true );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.HOME_ROOT , true );
 			break;
 		}
 	}

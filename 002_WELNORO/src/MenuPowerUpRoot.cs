@@ -4241,38 +4241,38 @@ public class MenuPowerUpRoot : MonoBehaviour
 
 		if (tag == "base_select")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.POWERUP_DIVER_SELECT);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_BASE_SELECT);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.BASE_SELECT;
 		}
 		else if (tag == "base_check")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.POWERUP_BASE_CHECK);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_CHECK);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.BASE_CHECK;
 			Menu.MenuSubRoot.hideItemResources ();
 		}
 		else if (tag == "base_check_param")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.POWERUP_BASE_PARAM_CHECK);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_CHECK_PARAM);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.BASE_CHECK_PARAM;
 		}
 		else if (tag == "material_select")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.POWERUP_MATERIAL_SELECT);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_MATERIAL_SELECT);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.MATERIAL_SELECT;
 		}
 		else if (tag == "back_to_party")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.EDIT_PARTY);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.PARTY_SELECT);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.END;
 		}
 		else if (tag == "go_powerup")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.POWERUP_GO_POWERUP);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_EVENT);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.GO_POWERUP;
 						
@@ -4280,7 +4280,7 @@ public class MenuPowerUpRoot : MonoBehaviour
 		}
 		else if (tag == "result")
 		{
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MenuState.POWERUP_POWERUP_RESULT);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_RESULT);
 			SubSeq = 0;
 			Seq = (int)POWERUP_SEQ.RESULT;
 		}
@@ -4308,31 +4308,31 @@ public class MenuPowerUpRoot : MonoBehaviour
 
 		if (tag == "base_select")
 		{
-			stateID = (int)Menu.MenuState.POWERUP_DIVER_SELECT;
+			stateID = (int)SUB_MENU.POWERUP_BASE_SELECT;
 		}
 		else if (tag == "base_check")
 		{
-			stateID = (int)Menu.MenuState.POWERUP_BASE_CHECK;
+			stateID = (int)SUB_MENU.POWERUP_CHECK;
 		}
 		else if (tag == "base_check_param")
 		{
-			stateID = (int)Menu.MenuState.POWERUP_BASE_PARAM_CHECK;
+			stateID = (int)SUB_MENU.POWERUP_CHECK_PARAM;
 		}
 		else if (tag == "material_select")
 		{
-			stateID = (int)Menu.MenuState.POWERUP_MATERIAL_SELECT;
+			stateID = (int)SUB_MENU.POWERUP_MATERIAL_SELECT;
 		}
 		else if (tag == "back_to_party")
 		{
-			stateID = (int)Menu.MenuState.EDIT_PARTY;
+			stateID = (int)SUB_MENU.PARTY_SELECT;
 		}
 		else if (tag == "go_powerup")
 		{
-			stateID = (int)Menu.MenuState.POWERUP_GO_POWERUP;
+			stateID = (int)SUB_MENU.POWERUP_EVENT;
 		}
 		else if (tag == "result")
 		{
-			stateID = (int)Menu.MenuState.POWERUP_POWERUP_RESULT;
+			stateID = (int)SUB_MENU.POWERUP_RESULT;
 		}
 		else if (tag == "base_sort")
         {

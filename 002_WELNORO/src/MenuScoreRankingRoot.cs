@@ -1,5 +1,5 @@
 using UnityEngine;
-using DiversData;
+using static DiversData;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1085,7 +1085,7 @@ public class MenuSpecialRoot : MonoBehaviour
 			return;
 		}
 
-		GameObject menuObj = Menu.MenuSubRoot.MenuList[(int)SUB_MENU.MENU_SPECIAL_TOP_ENTRANCE];
+		GameObject menuObj = Menu.MenuSubRoot.MenuList[(int)SUB_MENU.MENU_SPECIAL_TOP];
 
 		ButtonObject info = menuObj.transform.Find("btn_back").GetComponent<ButtonObject>();
 		if( info != null ){
@@ -1631,7 +1631,7 @@ public class MenuSpecialRoot : MonoBehaviour
 			return;
 		}
 		
-		GameObject menuObj = Menu.MenuSubRoot.MenuList[(int)SUB_MENU.MENU_SPECIAL_RECOLLECTION];
+		GameObject menuObj = Menu.MenuSubRoot.MenuList[(int)SUB_MENU.MENU_SPECIAL_LEVEL_RECOLLECTION];
 		MenuSpecialRecollection recollectionMenu = menuObj.GetComponent<MenuSpecialRecollection>();
 		if( getSpecialType() == SpecialType.CHALLENGE ){
 			MenuUtil.Active(menuObj, "challenge_bg", true);
@@ -1858,7 +1858,7 @@ public class MenuSpecialRoot : MonoBehaviour
 	 */
 	private void InitSubstoryMasterSelect(){
 		if( !isScreen(SceneTag.SUBSTORY_MASTER_SELECT) ){ return; }
-		GameObject menuObj = Menu.MenuSubRoot.MenuList[(int)SUB_MENU.MENU_SUBSTORY_MASTER];
+		GameObject menuObj = Menu.MenuSubRoot.MenuList[(int)SUB_MENU.MENU_SUBSTORY_ROOT];
 		var master = menuObj.GetComponent<MenuSubstory>();
 		var scrollObj = master.GetScrollView();
 		master.SetBackButton(callBackToSpecialTop, 0);
@@ -2232,7 +2232,7 @@ public class MenuSpecialRoot : MonoBehaviour
 		EventInfo data = list[selectStage];
 		setStageInfo( data );
 		SingletonMonoBehaviour<GlobalParamObject>.Instance.RewardTab = 2;
-		Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_POINT_REWARD, false );
+		Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_POINT_REWARD, false );
 		SetSeqence(SEQ.END, 0);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 	}
@@ -2241,10 +2241,10 @@ public class MenuSpecialRoot : MonoBehaviour
 		EventInfo data = list[selectStage];
 		setStageInfo( data );
 		if(getSpecialType() == SpecialType.CHALLENGE){
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_CHALLENGE_RANKING, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_POINT_RANKING, false );
 		}else{
 			SingletonMonoBehaviour<GlobalParamObject>.Instance.RewardTab = 1;
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_REWARD, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_POINT_RANKING, false );
 		}
 		SetSeqence(SEQ.END, 0);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
@@ -2473,7 +2473,7 @@ public class MenuSpecialRoot : MonoBehaviour
 		switch (tag) {
 		//SPECIAL TOP
 		case SceneTag.SPECIAL_TOP:
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_TOP_ENTRANCE, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_TOP, false );
 			SetSeqence(SEQ.TOP);
 			break;
 
@@ -2491,7 +2491,7 @@ public class MenuSpecialRoot : MonoBehaviour
 			SetSeqence(SEQ.TERM_LEVEL_SELECT, 1 );
 			break;
 		case SceneTag.TERM_RECOLLECTION:
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_RECOLLECTION, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_LEVEL_RECOLLECTION, false );
 			SetSeqence(SEQ.TERM_RECOLLECTION,0);
 			break;
 
@@ -2521,7 +2521,7 @@ public class MenuSpecialRoot : MonoBehaviour
 
 		//サブストーリー
 		case SceneTag.SUBSTORY_MASTER_SELECT:
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SUBSTORY_MASTER, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SUBSTORY_ROOT, false );
  			SetSeqence(SEQ.SUBSTORY_MASTER_SELECT);
 			break;
 		case SceneTag.SUBSTORY_LEVEL_SELECT:
@@ -2531,7 +2531,7 @@ public class MenuSpecialRoot : MonoBehaviour
 			SetSeqence(SEQ.SUBSTORY_LEVEL_SELECT, 1);
 			break;
 		case SceneTag.SUBSTORY_RECOLLECTION:
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_RECOLLECTION, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_LEVEL_RECOLLECTION, false );
 			SetSeqence(SEQ.SUBSTORY_RECOLLECTION,0);
 			break;
 		//チャレンジ
@@ -2546,7 +2546,7 @@ public class MenuSpecialRoot : MonoBehaviour
 			SetSeqence(SEQ.CHALLENGE_LEVEL_SELECT, 1);
 			break;
 		case SceneTag.CHALLENGE_RECOLLECTION:
-			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_RECOLLECTION, false );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_LEVEL_RECOLLECTION, false );
 			SetSeqence(SEQ.CHALLENGE_RECOLLECTION,0);
 			break;
 
@@ -2567,13 +2567,13 @@ public class MenuSpecialRoot : MonoBehaviour
 		case SceneTag.REQUEST_CHALLENGE_LEVEL_UPDATE:	SetSeqence(SEQ.SC_REQ_CHALLENGE_LEVEL_UPDATE);	break;
 
 		//FLOW
-		case SceneTag.BACK_TO_HOME:           Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_MAIN, true );	SetSeqence(SEQ.END);break;
-		case SceneTag.GO_TO_SHOP:             Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SHOP_AP, false );			SetSeqence(SEQ.END);break;
-		case SceneTag.GO_TO_POWER_UP:         Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_DIVER_POWER_UP, false );	SetSeqence(SEQ.END);break;
-		case SceneTag.GO_TO_DIVER_VIEW:       Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_DIVERS_VIEW, false );		Menu.Instance.bDiversViewSellMode = true;	SetSeqence(SEQ.END);break;
-		case SceneTag.GO_TO_BRIEFING:         Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_BRIEFING, false );			SetSeqence(SEQ.END);break;
+		case SceneTag.BACK_TO_HOME:           Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.HOME_ROOT, true );	SetSeqence(SEQ.END);break;
+		case SceneTag.GO_TO_SHOP:             Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.SHOP_ROOT, false );			SetSeqence(SEQ.END);break;
+		case SceneTag.GO_TO_POWER_UP:         Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.POWERUP_ROOT, false );	SetSeqence(SEQ.END);break;
+		case SceneTag.GO_TO_DIVER_VIEW:       Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.DIVERSVIEW_VIEW, false );		Menu.Instance.bDiversViewSellMode = true;	SetSeqence(SEQ.END);break;
+		case SceneTag.GO_TO_BRIEFING:         Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.BRIEFING_ROOT, false );			SetSeqence(SEQ.END);break;
 
-		case SceneTag.GO_TO_DREAM_MASTERS:    Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_DREAM_MASTER, false );	SetSeqence(SEQ.END);break;
+		case SceneTag.GO_TO_DREAM_MASTERS:    Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.NONE, false );	SetSeqence(SEQ.END);break;
 		}
 	}
 
@@ -2595,11 +2595,11 @@ public class MenuSpecialRoot : MonoBehaviour
 	//指定されたシーンタグのタスクが動いているか
 	private bool isScreen(SceneTag tag){
 		switch (tag) {
-		case SceneTag.SPECIAL_TOP:           return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SPECIAL_TOP_ENTRANCE);
+		case SceneTag.SPECIAL_TOP:           return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SPECIAL_TOP);
 		case SceneTag.TERM_MASTER_SELECT:    return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SPECIAL_SELECT);
 		case SceneTag.TERM_LEVEL_SELECT:     return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SPECIAL_LEVEL);
-		case SceneTag.TERM_RECOLLECTION:     return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SPECIAL_RECOLLECTION);
-		case SceneTag.SUBSTORY_MASTER_SELECT:return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SUBSTORY_MASTER);
+		case SceneTag.TERM_RECOLLECTION:     return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SPECIAL_LEVEL_RECOLLECTION);
+		case SceneTag.SUBSTORY_MASTER_SELECT:return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SUBSTORY_ROOT);
 		case SceneTag.SUBSTORY_LEVEL_SELECT:return Menu.MenuSubRoot.IsMenuTask((int)SUB_MENU.MENU_SUBSTORY_LEVEL);
 		}
 		// Tags not listed fall back to checking menu task 0.

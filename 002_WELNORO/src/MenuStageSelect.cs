@@ -926,7 +926,7 @@ public class MenuStageSelect : MonoBehaviour
                         if (pops == null || !pops.OpenToClose())
                         {
                             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
-                            Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.HOME, false);
+                            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, false);
                             bLock = true;
                             Seq = (int)MAP_SEQ.END;
                             SubSeq = 0;
@@ -1845,11 +1845,11 @@ public class MenuStageSelect : MonoBehaviour
 			setStageInfo();
             if (SaveData.Data.bTutorialEnd)
             {
-                Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.BRIEFING, false);
+                Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.BRIEFING_ROOT, false);
             }
             else
             {
-                Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.BRIEFING_TUTORIAL, false);
+                Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.BRIEFING_FRIEND_SELECT, false);
             }
             bLock = true;
 			Seq = (int)MAP_SEQ.END;
@@ -1870,28 +1870,28 @@ public class MenuStageSelect : MonoBehaviour
             Seq = (int)MAP_SEQ.POPUP_INFO;
             SubSeq = 0;
         } else if( tag == "go_to_shop" ) {
-            Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.SHOP_2, false);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_ROOT, false);
             bLock = true;
             Seq = (int)MAP_SEQ.END;
             SubSeq = 0;
         } else if( tag == "go_to_powerup" ) {
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.GROW, false);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_ROOT, false);
 			bLock = true;
 			Seq = (int)MAP_SEQ.END;
 			SubSeq = 0;
 		} else if( tag == "go_to_diverview" ) {
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.DIVER_LIST, false);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.DIVERSVIEW_VIEW, false);
             Menu.Instance.bDiversViewSellMode = true;
 			bLock = true;
 			Seq = (int)MAP_SEQ.END;
 			SubSeq = 0;
 		} else if( tag == "back_home" ) {
-            Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.HOME, false);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, false);
             bLock = true;
             Seq = (int)MAP_SEQ.END;
             SubSeq = 0;
         }else if( tag == "go_to_special" ) {
-			Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.SPECIAL_STAGE, false);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT, false);
 			bLock = true;
 			Seq = (int)MAP_SEQ.END;
 			SubSeq = 0;
@@ -1900,7 +1900,7 @@ public class MenuStageSelect : MonoBehaviour
             m_global.ClearStageInfo();
 		} else if( tag == "go_to_score_ranking" ) {
             m_global.ScoreRankingStageNo = this.stageNo;
-            Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_SUB_PAGE.SCORE_RANKING, false);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_ROOT, false);
             bLock = true;
             Seq = (int)MAP_SEQ.END;
             SubSeq = 0;

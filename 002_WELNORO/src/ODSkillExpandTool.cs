@@ -1,5 +1,5 @@
 using UnityEngine;
-using DiversData;
+using static DiversData;
 
 /// <summary>
 /// The bonus grows only with copies gained beyond the count recorded when the skill was released.

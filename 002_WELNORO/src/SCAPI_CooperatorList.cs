@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LitJson;
 using GameUtil;
-using DiversData;
+using static DiversData;
 
 public class SCAPI_CooperatorList : SCAPI_Base
 {

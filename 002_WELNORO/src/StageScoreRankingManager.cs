@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using ValraLix;
 using SCAPI;
-using SCAPI_RankingList;
+using static SCAPI_RankingList;
 using CustomLitJson;
 
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ValraLix;
-using SCAPI_FriendList;
+using static SCAPI_FriendList;
 
 /// <summary>
 /// Groups friends by the stage after their last cleared one and places a cursor with up to five

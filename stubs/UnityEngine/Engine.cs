@@ -31,6 +31,8 @@ namespace UnityEngine
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		/// <summary>URLs the code asked the device to open.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
+		/// <summary>The keyboard the code opened last (TouchScreenKeyboard.Open), for the host or a test to type into.</summary>
+		public static TouchScreenKeyboard Keyboard { get { return TouchScreenKeyboard.s_open; } }
 		public static bool QuitRequested;
 		public static RuntimePlatform Platform = RuntimePlatform.Android;
 		/// <summary>The game's Resources folder, where Resources.Load looks for files.</summary>
@@ -165,6 +167,7 @@ namespace UnityEngine
 			s_pendingScene = null;
 			Exceptions.Clear();
 			OpenedURLs.Clear();
+			TouchScreenKeyboard.s_open = null;
 			QuitRequested = false;
 			LoadedScene = "";
 			Time.Reset();

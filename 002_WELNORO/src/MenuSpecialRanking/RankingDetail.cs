@@ -629,7 +629,7 @@ namespace MenuSpecialRanking
 								yield return null;
 						}
 			
-						Menu.MenuSubRoot.ChangeMenu (SUB_MENU.DIVERS_INTENSIVE, false);
+						Menu.MenuSubRoot.ChangeMenu ((int)SUB_MENU.POWERUP_ROOT, false);
 				}
 
 				/// <summary>
@@ -645,7 +645,7 @@ namespace MenuSpecialRanking
 								yield return null;
 						}
 			
-						Menu.MenuSubRoot.ChangeMenu (SUB_MENU.DIVERS_SALE, false);
+						Menu.MenuSubRoot.ChangeMenu ((int)SUB_MENU.DIVERSVIEW_VIEW, false);
 						// Set after the menu change so the divers screen opens in sell mode.
 						Menu.Instance.bDiversViewSellMode = true;
 				}
@@ -686,7 +686,7 @@ namespace MenuSpecialRanking
 								yield return null;
 						}
 			
-						Menu.MenuSubRoot.ChangeMenu (SUB_MENU.SHOP_DC_SHOP, false);
+						Menu.MenuSubRoot.ChangeMenu ((int)SUB_MENU.SHOP_ROOT, false);
 						Menu.Instance.bShopDCMode = true;
 			
 				}

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System;
-using Menu;
+using static Menu;
 
 namespace MenuSpecialRanking
 {
@@ -127,7 +127,7 @@ namespace MenuSpecialRanking
 		{
 			// Ignored during a screen transition or when the chosen tab is already showing, so the
 			// list is not rebuilt for nothing.
-			if (MenuSubRoot.IsMoveMenu() || m_isOverall == isOverall) return;
+			if (Menu.MenuSubRoot.IsMoveMenu() || m_isOverall == isOverall) return;
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 
 			m_isOverall = isOverall;
@@ -402,7 +402,7 @@ namespace MenuSpecialRanking
 		protected virtual void SetBackButtonEvent()
 		{
 			buttonBack.callBack = (int buttonID, int _) => {
-				if (MenuSubRoot.IsMoveMenu()) return;
+				if (Menu.MenuSubRoot.IsMoveMenu()) return;
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 				// The cache stack and group data are handed back so the detail screen can be
 				// rebuilt without a new request.

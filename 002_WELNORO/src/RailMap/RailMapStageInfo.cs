@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Runtime;
 using ValraLix;
-using Menu;
+using static Menu;
 using SCAPI_KeyConfig;
 
 namespace RailMap {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Linq;
 using ValraLix;
-using Menu;
+using static Menu;
 
 namespace RailMap
 {
@@ -58,7 +58,7 @@ namespace RailMap
             // must have been called first.
             m_closeButton.callBack(0, m_closeButton.callBackParam);
             SingletonMonoBehaviour<GlobalParamObject>.Instance.SetReturnTargetQuest(stageInfo.stage_master_id, 0, StageType.Substory, TermStageType.Normal);
-            MenuSubRoot.ChangeMenu((int)Menu.Type.SUBSTORY_CHAPTER, false, FADE_TYPE_ID.NORMAL, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT, false, 20, null);
             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
         }
 
