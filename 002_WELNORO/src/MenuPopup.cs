@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CallbackProcessor;
 using UnityEngine;
-using DiveResultResponse;
 
 //-----------------------------------------
 // ポップアップウィンドウクラス

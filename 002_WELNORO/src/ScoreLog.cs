@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using TW;
 
 #if ENABLE_PUZZLE_SCORE
 public class ScoreLog

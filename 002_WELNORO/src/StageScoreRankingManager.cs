@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ValraLix;
-using SCAPI;
-using SCAPI_RankingList;
-using CustomLitJson;
+using static SCAPI_RankingList;
 
 
 /// <summary>
