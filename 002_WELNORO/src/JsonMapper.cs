@@ -43,4 +43,9 @@ public class JsonMapper{
 	{
 		return LitJson.JsonMapper.ToJson(obj);
 	}
+
+	public static void RegisterImporter<TJson, TValue>(ImporterFunc<TJson, TValue> importer)
+	{
+		LitJson.JsonMapper.RegisterImporter(importer);
+	}
 }

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MessageDataTests : GameTest
+	{
+		readonly MessageData messages;
+
+		public MessageDataTests()
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
+			messages = new GameObject("XmlLoader").AddComponent<MessageData>();
+			messages.Load("menu", "message_menu", false, "xml");
+		}
+
+		[Fact]
+		public void GetFindsAShippedMessage()
+		{
+			Assert.Equal("Rank 3", string.Format(messages.Get("menu", "rank_rank"), 3));
+		}
+
+		[Fact]
+		public void AMissingKeyOrRemovedCategoryAnswersWithTheKey()
+		{
+			Assert.Equal("no_such_key", messages.Get("menu", "no_such_key"));
+			messages.RemoveCategory("menu");
+			Assert.Equal("rank_rank", messages.Get("menu", "rank_rank"));
+		}
+	}
+}
