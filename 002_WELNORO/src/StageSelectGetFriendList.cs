@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ValraLix;
 using static SCAPI_FriendList;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 using System.Collections.Generic;
-using DebugEx;
 
 namespace WELNORO
 {
