@@ -248,7 +248,7 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 		// イベントシーンから次のシーンへ
 		if (Application.loadedLevelName == "MpEvent")
 		{
-			Application.LoadLevel(string.IsNullOrEmpty(def.scene) ? "MpMenu" : def.scene);
+			SingletonMonoBehaviour<RootViewController>.Instance.ChangeScene(string.IsNullOrEmpty(def.scene) ? "MpMenu" : def.scene);
 		}
 	}
 
