@@ -238,15 +238,20 @@ namespace UnityEngine
 			return LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 
-		/// <summary>Types that a placeholder hands out blank: engine and plug-in stand-ins, never the game's own classes.</summary>
-		internal static bool IsBlankable(Type type)
+		/// <summary>
+		/// Types that missing content hands out blank. Asked of a placeholder object, any concrete
+		/// component (the prefab or scene would have held it); for a serialized reference, only the
+		/// engine's and plug-ins' own types, since a reference to one of the game's objects names an
+		/// object of the scene that is not rebuilt.
+		/// </summary>
+		internal static bool IsBlankable(Type type, bool gameTypes = true)
 		{
 			if (type.IsAbstract || type.IsInterface || type.IsGenericTypeDefinition || !typeof(Object).IsAssignableFrom(type))
 			{
 				return false;
 			}
 			string asm = type.Assembly.GetName().Name;
-			return asm == "UnityEngine" || asm == "Plugins";
+			return gameTypes && typeof(Component).IsAssignableFrom(type) || asm == "UnityEngine" || asm == "Plugins";
 		}
 
 		/// <summary>A blank stand-in for a missing child of scene or prefab content.</summary>
@@ -481,7 +486,7 @@ namespace UnityEngine
 			}
 			if (typeof(Object).IsAssignableFrom(ft))
 			{
-				if (!placeholderRefs || owner == null || depth > 4 || !(ft == typeof(GameObject) || ft == typeof(Transform) || IsBlankable(ft)))
+				if (!placeholderRefs || owner == null || depth > 4 || !(ft == typeof(GameObject) || ft == typeof(Transform) || IsBlankable(ft, false)))
 				{
 					return null;
 				}
