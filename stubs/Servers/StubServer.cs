@@ -72,7 +72,7 @@ namespace Servers
 		}
 
 		/// <summary>
-		/// Answers one request: an object serialized as the JSON reply, or null for an unknown path (404).
+		/// Answers one request: an object serialized as the JSON reply, a byte[] sent as it is, or null for an unknown path (404).
 		/// Called under Sync, one request at a time.
 		/// </summary>
 		protected abstract object Handle(StubRequest request);
@@ -187,20 +187,32 @@ namespace Servers
 				}
 			}
 			string json;
+			byte[] raw;
 			lock (Sync)
 			{
 				// Serialized under the lock too, since a reply may enumerate the state lazily.
 				object reply = Handle(request);
-				json = reply == null ? null : JsonSerializer.Serialize(reply, JsonOptions);
+				raw = reply as byte[];
+				json = reply == null || raw != null ? null : JsonSerializer.Serialize(reply, JsonOptions);
+			}
+			if (raw != null)
+			{
+				Reply(context.Response, 200, raw, "application/octet-stream");
+				return;
 			}
 			Reply(context.Response, json == null ? 404 : 200, json ?? "{\"error\":\"not found\"}");
 		}
 
 		static void Reply(HttpListenerResponse response, int status, string json)
 		{
-			byte[] bytes = Encoding.UTF8.GetBytes(json);
+			Reply(response, status, Encoding.UTF8.GetBytes(json), "application/json; charset=utf-8");
+		}
+
+		/// <summary>Writes the body; a byte[] returned by Handle is sent as it is (application/octet-stream).</summary>
+		static void Reply(HttpListenerResponse response, int status, byte[] bytes, string contentType)
+		{
 			response.StatusCode = status;
-			response.ContentType = "application/json; charset=utf-8";
+			response.ContentType = contentType;
 			response.ContentLength64 = bytes.Length;
 			response.OutputStream.Write(bytes, 0, bytes.Length);
 			response.Close();
