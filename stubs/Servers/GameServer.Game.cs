@@ -314,7 +314,7 @@ namespace Servers
 				return Err(c, ResultError, "ERROR_MESSAGE", "unknown play");
 			}
 			JsonElement cs2;
-			if ((needChecksum || (c.HasEbp && c.Ebp.TryGetProperty("cs2", out cs2))) && !ChecksumOk(c))
+			if ((needChecksum || (c.HasEbp && c.Ebp.TryGetProperty("cs2", out cs2) && cs2.ValueKind == JsonValueKind.String)) && !ChecksumOk(c))
 			{
 				return Err(c, ResultError, "ERROR_MESSAGE", "checksum");
 			}

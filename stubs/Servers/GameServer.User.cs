@@ -375,6 +375,34 @@ namespace Servers
 			// 10 AP recovery timer reset with one AP, else a shop item id of the list.
 			Post("/game/shop/purchase/", Purchase);
 
+			// ---- point exchange ----
+			Post("/game/pointexchange/get/list/", c => Ok(c, "POINT_BALANCE", c.P.ExchangePoints, "POINT_EXCHANGE_ITEM_LIST", ExchangeList(c.P)));
+			// /game/pointexchange/purchase/{sid@tok}/{shopItemId}/{count}/{price}: spends exchange points; the goods go to the present box.
+			Post("/game/pointexchange/purchase/", c =>
+			{
+				int[] x = ExchangeItems.FirstOrDefault(e => e[0] == c.Int(0));
+				int count = c.Int(1), bought;
+				c.P.ShopBought.TryGetValue(-c.Int(0), out bought);
+				if (x == null || count < 1 || c.Int(2) != x[4] || (x[5] > 0 && bought + count > x[5]))
+				{
+					return Err(c, ResultError, "ERROR_MESSAGE", "This item cannot be exchanged.");
+				}
+				if (c.P.ExchangePoints < x[4] * count)
+				{
+					return Err(c, ResultShortOfPoints, "ERROR_MESSAGE", "Not enough points.");
+				}
+				c.P.ExchangePoints -= x[4] * count;
+				c.P.ShopBought[-x[0]] = bought + count;
+				for (int i = 0; i < count; i++)
+				{
+					AddPresent(c.P, x[1], x[2], x[3], "Point exchange");
+				}
+				return Ok(c, "POINT_EXCHANGE_ITEM_LIST_AFTER", ExchangeList(c.P), "POINT_BALANCE_AFTER", c.P.ExchangePoints,
+					"PURCHASED_ITEM", J("present_subject", "Point exchange", "present_message", "Point exchange", "present_item_category", x[1], "present_item_icon", x[2],
+						"present_item_id", x[2], "present_item_level", 1, "present_item_amount", x[3], "present_game_gem", x[1] == CatGem ? x[3] : 0,
+						"present_game_coin", x[1] == CatCoin ? x[3] : 0, "present_gacha_point", x[1] == CatGachaPoint ? x[3] : 0, "count", count));
+			});
+
 			// ---- gacha ----
 			Get("/gacha/get/list/", c => Ok(c, "GACHA_POINT_BALANCE", c.P.GachaPoints, "GACHA_TICKET_AMOUNT", 0,
 				"GACHA_NORMAL", GachaJson(c.P, Gachas[0]), "GACHA_RARE", GachaJson(c.P, Gachas[1]), "GACHA_NORMAL_EVENT", null, "GACHA_RARE_EVENT", null,
@@ -863,6 +891,21 @@ namespace Servers
 				break;
 			}
 			return Ok(c, "USER_PROFILE_DATA", UserProfileData(p), "USER_CURRENCY_LIST", Currencies(p));
+		}
+
+		List<object> ExchangeList(Player p)
+		{
+			return ExchangeItems.Select(x =>
+			{
+				int bought;
+				p.ShopBought.TryGetValue(-x[0], out bought);
+				string name = x[1] == CatDiver ? DM(x[2]).Name : x[1] == CatItem ? (string)ItemMasters.First(m => (int)m[0] == x[2])[1] : x[3] + " gems";
+				return (object)J("shop_item_id", x[0], "shop_item_name", name, "shop_item_description", name, "present_subject", "Point exchange", "present_message", "Point exchange",
+					"present_item_category", x[1], "present_item_icon", x[2], "present_item_id", x[2], "present_item_level", 1, "present_item_amount", x[3],
+					"present_game_gem", x[1] == CatGem ? x[3] : 0, "present_game_coin", 0, "present_gacha_point", 0, "shop_item_price", x[4],
+					"purchase_limit_count", x[5], "purchase_limit_multiple_count", x[5] == 0 ? 10 : x[5], "sale_flag", 0, "order_no", x[0], "event_item_price", x[4],
+					"user_purchase_count", bought, "shop_end_at", Now + Day * 30, "diver_info", DiverMasterJson(x[1] == CatDiver ? x[2] : 1));
+			}).ToList();
 		}
 
 		object GachaJson(Player p, int[] g)
