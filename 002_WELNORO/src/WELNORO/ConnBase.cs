@@ -11,7 +11,7 @@ namespace WELNORO
     /// Both need a parameterless constructor because the fields below are built with new T1() and
     /// new T2(). Requests run on coroutines, so the component must sit on an active GameObject.
     /// </summary>
-    public abstract class ConnBase<T1, T2> : MonoBehaviour where T1 : new() where T2 : new()
+    public abstract partial class ConnBase<T1, T2> : MonoBehaviour where T1 : new() where T2 : new()
     {
         [UnityEngine.HideInInspector]
         public callbackEventWithRequestData OnStart;

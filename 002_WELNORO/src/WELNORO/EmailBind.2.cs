@@ -98,8 +98,7 @@ namespace WELNORO {
 
 			// Data ----
 			baseJSON.GetField("email_id", delegate(JSONObject json_data) {
-				if (PutDataIn_ID_WithCheckDataType("email_id", json_data) == false)
-					return;
+				PutDataIn_ID_WithCheckDataType("email_id", json_data);
 			}, CannotFindDataField);
 
 			baseJSON.GetField("sign", delegate(JSONObject json_data) {
@@ -107,8 +106,7 @@ namespace WELNORO {
 			}, CannotFindDataField);
 
 			baseJSON.GetField("uid", delegate(JSONObject json_data) {
-				if (PutDataIn_ID_WithCheckDataType("uid", json_data) == false)
-					return;
+				PutDataIn_ID_WithCheckDataType("uid", json_data);
 			}, CannotFindDataField);
 		}
 

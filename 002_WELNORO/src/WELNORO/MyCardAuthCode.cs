@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Text;
 using System.CodeDom;
-using DebugEx = LanteLix.DebugEx;
 
 namespace WELNORO
 {

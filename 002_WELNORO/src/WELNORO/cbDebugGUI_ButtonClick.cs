@@ -1,0 +1,7 @@
+namespace WELNORO
+{
+	/// <summary>
+	/// Called when a DebugGUI button is clicked.
+	/// </summary>
+	public delegate void cbDebugGUI_ButtonClick();
+}
