@@ -42,7 +42,7 @@ public class DCrypt
 		byte[] plainBytes = new byte[cipherBytes.Length];
 		MemoryStream ms = new MemoryStream(cipherBytes);
 		CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
-		int length = cs.Read(plainBytes, 0, plainBytes.Length);
+		int length = cs.ReadAtLeast(plainBytes, plainBytes.Length, false);
 		return System.Text.Encoding.UTF8.GetString(plainBytes, 0, length);
 	}
 }

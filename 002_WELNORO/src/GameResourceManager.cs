@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using Gallerex.Sdk.Util;
 using UnityEngine;
 
@@ -120,5 +121,20 @@ public class GameResourceManager : UnitySingleton<GameResourceManager>
 	public T LoadAsset<T>(string name) where T : UnityEngine.Object
 	{
 		return Resources.Load(name, typeof(T)) as T;
+	}
+
+	/// <summary>
+	/// The text of a data table: the copy got with the downloaded data (encrypted, as
+	/// AssetFileManager.LoadXML reads it) when there is one, otherwise xml/NAME in Resources.
+	/// </summary>
+	public string LoadXML(string name)
+	{
+		string path = ApplicationPath.PersistentPathPreferInternal("/dldata/xml_" + name + ".dat");
+		if (File.Exists(path))
+		{
+			return DCrypt.Decrypt(File.ReadAllText(path));
+		}
+		TextAsset asset = Resources.Load("xml/" + name, typeof(TextAsset)) as TextAsset;
+		return (asset != null) ? asset.text : null;
 	}
 }

@@ -865,7 +865,7 @@ public class MenuFormationRoot : MonoBehaviour
 				if (dif_index > 0)
 				{
 					SaveData.DiverInfo info = SaveData.GetDiverInfoIndex(dif_index);
-					Diver.DiversData.DiverData data = RootController.Instance.diverData.DiverSets[info.DiverID];
+					DiversData.DiverData data = RootController.Instance.diverData.DiverSets[info.DiverID];
 					COST += data.cost;
 					HEAL += info.heal;
 					HP += info.hp;
@@ -881,7 +881,7 @@ public class MenuFormationRoot : MonoBehaviour
 			if (SaveData.GetPartySetsIndex(index, 0) > 0)
 			{
 				SaveData.DiverInfo leaderinfo = SaveData.GetDiverInfoIndex(SaveData.GetPartySetsIndex(index, 0));
-				Diver.DiversData.DiverData data = RootController.Instance.diverData.DiverSets[leaderinfo.DiverID];
+				DiversData.DiverData data = RootController.Instance.diverData.DiverSets[leaderinfo.DiverID];
 				// A skill_id_auto of 0 or less means the leader has no leader skill, so a "no
 				// skill" message is shown instead.
 				if(data.skill_id_auto > 0)
@@ -1202,7 +1202,7 @@ public class MenuFormationRoot : MonoBehaviour
 		DiverProfileWindow pw = item.GetComponent<DiverProfileWindow>();
 		
 		SaveData.DiverInfo info = SaveData.GetDiverInfoIndex(diversID[selectDiver]);
-		Diver.DiversData.DiverData data = RootController.Instance.diverData.DiverSets[info.DiverID];
+		DiversData.DiverData data = RootController.Instance.diverData.DiverSets[info.DiverID];
 		
 		DiverProfile dp = pw.makeDiverProfileWithDiverInfoData(info, data);
 		pw.callBack = selectCallbackProfile;

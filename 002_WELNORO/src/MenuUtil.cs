@@ -433,6 +433,203 @@ public class MenuUtil
 	}
 
 	//-------------------------------------------
+	// ダイバー (index は SaveData のダイバーリストのインデックス)
+
+	/// <summary>
+	/// ダイバーのマスター情報. なければ null.
+	/// </summary>
+	public static DiversData.DiverData GetDiverData(int index)
+	{
+		return diverData(SaveData.DiverIndexToDiverID(index));
+	}
+
+	private static DiversData.DiverData diverData(int diverID)
+	{
+		DiversData.DiverData data;
+		return SingletonMonoBehaviour<DiversData>.Instance.DiverSets.TryGetValue(diverID, out data) ? data : null;
+	}
+
+	/// <summary>
+	/// 強化での使い道 (DiverData.Category): 通常のダイバーはベースにも素材にもなり,
+	/// パラメータ強化素材 (grow_param) はどちらでもなく, 他の素材は素材だけ.
+	/// </summary>
+	public static bool isDiverCategory(int diverID, int category)
+	{
+		DiversData.DiverData data = diverData(diverID);
+		if (data == null)
+		{
+			return false;
+		}
+		DiversData.DiverData.Category flags = DiversData.DiverData.Category.MATERIAL;
+		if (data.category == "diver")
+		{
+			flags |= DiversData.DiverData.Category.BASE;
+		}
+		else if (data.category == "grow_param")
+		{
+			flags = 0;
+		}
+		return ((int)flags & category) != 0;
+	}
+
+	// パラメータ強化素材か
+	public static bool isParamCategory(int diverID)
+	{
+		DiversData.DiverData data = diverData(diverID);
+		return data != null && data.category == "grow_param";
+	}
+
+	// 編成に入れられるダイバーか
+	public static bool IsCategoryDiverIndex(int index)
+	{
+		return isDiverCategory(SaveData.DiverIndexToDiverID(index), (int)DiversData.DiverData.Category.BASE);
+	}
+
+	// 属性リーダーか
+	public static bool IsLeaderDiver(int index)
+	{
+		int inventoryID = SaveData.DiverIndexToInventoryID(index);
+		return inventoryID > 0 && SaveData.Data.elementLeader.Contains(inventoryID);
+	}
+
+	// 通常進化できるか
+	public static bool IsEvolve(int index)
+	{
+		DiversData.DiverData data = GetDiverData(index);
+		return data != null && data.evolve_id > 0 && data.param_promote_evolve_flag != 1;
+	}
+
+	// ジェム(パラメータ)進化できるか
+	public static bool IsGemEvolve(int index)
+	{
+		DiversData.DiverData data = GetDiverData(index);
+		return data != null && data.param_promote_evolve_flag == 1 && data.param_promote_evolve_id > 0;
+	}
+
+	// まだ強化できるか(レベル, スキルレベル, 覚醒のどれかが上限でない)
+	public static bool canPowerup(int index)
+	{
+		return !(SaveData.IsDiverLevelMax(index) && SaveData.IsSkillLevelMax(index) && SaveData.IsDiverOverlapMax(index));
+	}
+
+	// ★3 以上が含まれるか
+	public static bool CheckListInRareDiver(List<int> indexes)
+	{
+		foreach (int index in indexes)
+		{
+			DiversData.DiverData data = GetDiverData(index);
+			if (data != null && data.rarity + 1 >= 3)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// 立ち絵の位置をダイバーごとのオフセットにする. type は "home" (ホーム) か "diverget" (獲得演出).
+	/// </summary>
+	public static void DiverOffset(GameObject obj, string path, DiversData.DiverData data, string type)
+	{
+		if (data == null)
+		{
+			return;
+		}
+		if (type == "home")
+		{
+			Position(obj, path, data.offset_home_w, data.offset_home_h);
+		}
+		else if (type == "diverget")
+		{
+			Position(obj, path, 0, data.offset_diverget_h);
+		}
+	}
+
+	public static void DiverOffset(GameObject obj, string path, int diverID, string type)
+	{
+		DiverOffset(obj, path, diverData(diverID), type);
+	}
+
+	//-------------------------------------------
+	// パーティ
+
+	/// <summary>
+	/// ダイバーがパーティ party の何番目にいるか. いなければ -1.
+	/// </summary>
+	public static int CheckPartyNomber(int party, int index)
+	{
+		if (index <= 0)
+		{
+			return -1;
+		}
+		for (int slot = 0; slot < SaveData.PARTY_MEMBER_NUM; slot++)
+		{
+			if (SaveData.GetPartySetsIndex(party, slot) == index)
+			{
+				return slot;
+			}
+		}
+		return -1;
+	}
+
+	public static bool CheckParty(int party, int index)
+	{
+		return CheckPartyNomber(party, index) >= 0;
+	}
+
+	// どれかのパーティにいるか
+	public static bool CheckPartyAll(int index)
+	{
+		int party = 0;
+		int slot = 0;
+		return SaveData.CheckPartyInDiverIndex(index, ref party, ref slot);
+	}
+
+	/// <summary>
+	/// ダイバーを party の slot に入れてもコストが上限内か.
+	/// </summary>
+	public static bool CheckPartyJoin(int party, int slot, int index)
+	{
+		DiversData.DiverData data = GetDiverData(index);
+		return partyCost(party, slot, index) + ((data != null) ? data.cost : 0) <= SaveData.Data.partyCost;
+	}
+
+	/// <summary>
+	/// slot を diverID (マスター ID) のダイバーに替えてもコストが上限内か (進化後の確認).
+	/// </summary>
+	public static bool CheckPartyJoinDiverID(int party, int slot, int diverID)
+	{
+		DiversData.DiverData data = diverData(diverID);
+		return partyCost(party, slot, 0) + ((data != null) ? data.cost : 0) <= SaveData.Data.partyCost;
+	}
+
+	// slot と index のダイバーを除いたパーティのコスト
+	private static int partyCost(int party, int slot, int index)
+	{
+		int cost = 0;
+		for (int i = 0; i < SaveData.PARTY_MEMBER_NUM; i++)
+		{
+			int member = SaveData.GetPartySetsIndex(party, i);
+			if (i == slot || member <= 0 || member == index)
+			{
+				continue;
+			}
+			DiversData.DiverData data = GetDiverData(member);
+			if (data != null)
+			{
+				cost += data.cost;
+			}
+		}
+		return cost;
+	}
+
+	// 所持コイン
+	public static void LabelMoney(GameObject obj, string path)
+	{
+		LabelText(obj, path, SaveData.Data.Money.ToString(), false);
+	}
+
+	//-------------------------------------------
 	// ゲージ
 
 	public static void Gauge(GameObject obj, string path, float value)

@@ -87,6 +87,8 @@ public class SaveData
 		public int		custom_od_skill_release_count;
 		public int		scitem_id;
 		public int		scitem_sid;
+		public List<DiversData.JSON_OverDiveSkill> overDiveSkill = new List<DiversData.JSON_OverDiveSkill>();
+		public DiversData.JSON_CustomOverDiveSkill customOverDiveSkill = new DiversData.JSON_CustomOverDiveSkill();
 
 		public void Copy(DiverInfo src)
 		{
@@ -115,6 +117,8 @@ public class SaveData
 			custom_od_skill_release_count = src.custom_od_skill_release_count;
 			scitem_id = src.scitem_id;
 			scitem_sid = src.scitem_sid;
+			overDiveSkill = src.overDiveSkill;
+			customOverDiveSkill = src.customOverDiveSkill;
 		}
 	}
 
@@ -145,6 +149,8 @@ public class SaveData
 		public int		HealPromote;
 		public int		OverlapCount;
 		public int		custom_od_skill_release_count;
+		public List<DiversData.JSON_OverDiveSkill> overDiveSkill = new List<DiversData.JSON_OverDiveSkill>();
+		public DiversData.JSON_CustomOverDiveSkill customOverDiveSkill = new DiversData.JSON_CustomOverDiveSkill();
 	}
 
 	public class ItemInfo
@@ -311,7 +317,7 @@ public class SaveData
 	}
 
 	private const int PARTY_SET_NUM = 5;
-	private const int PARTY_MEMBER_NUM = 4;
+	public const int PARTY_MEMBER_NUM = 4;
 
 	private const int VOLUME_DEFAULT = 100;
 
@@ -354,7 +360,8 @@ public class SaveData
 	}
 
 	/// <summary>
-	/// Starts a new save: fresh data with the empty diver slot 0 and empty parties, written at once.
+	/// Starts a new save: fresh data with the empty diver slot 0, empty parties and the areas and
+	/// stages of the map data with the first stage open, written at once.
 	/// </summary>
 	public static void CreateSaveFile()
 	{
@@ -364,6 +371,8 @@ public class SaveData
 		{
 			Data.partySets.Add(new PartyInfo());
 		}
+		UpdateStageInfo();
+		SetStageFlag(1, FLAG.OPEN);
 		Save();
 	}
 
@@ -577,6 +586,15 @@ public class SaveData
 		return info != null && info.Level >= info.diver_max_level;
 	}
 
+	// 覚醒(重ね)が上限か
+	public static bool IsDiverOverlapMax(int index)
+	{
+		DiverInfo info = GetDiverInfoIndex(index);
+		DiversData.DiverData data;
+		return info != null && SingletonMonoBehaviour<DiversData>.Instance.DiverSets.TryGetValue(info.DiverID, out data)
+			&& info.overlap_count >= data.overlap_reinforce_limit_count;
+	}
+
 	// 上限覚醒レベルが最大か
 	public static bool IsSkillLevelMax(int index)
 	{
@@ -664,6 +682,8 @@ public class SaveData
 		info.diver_attack_promote = friend.AttackPromote;
 		info.diver_heal_promote = friend.HealPromote;
 		info.custom_od_skill_release_count = friend.custom_od_skill_release_count;
+		info.overDiveSkill = friend.overDiveSkill;
+		info.customOverDiveSkill = friend.customOverDiveSkill;
 		return info;
 	}
 
@@ -844,6 +864,40 @@ public class SaveData
 			}
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// Adds the areas and stages of the map data that the save does not have yet (none without map
+	/// data).
+	/// </summary>
+	public static void UpdateStageInfo()
+	{
+		MapData map = SingletonMonoBehaviour<MapData>.Instance;
+		if (map == null)
+		{
+			return;
+		}
+		List<MapData.Area> areas = new List<MapData.Area>(map.AreaSets.Values);
+		areas.Sort((a, b) => a.id - b.id);
+		foreach (MapData.Area area in areas)
+		{
+			AreaInfo info = Area(area.id);
+			if (info == null)
+			{
+				info = new AreaInfo();
+				info.AreaID = area.id;
+				Data.areaList.Add(info);
+			}
+			foreach (MapData.AreaStageInfo stage in area.stageList)
+			{
+				if (Stage(stage.StageNo) == null)
+				{
+					StageInfo add = new StageInfo();
+					add.StageNo = stage.StageNo;
+					info.Stage.Add(add);
+				}
+			}
+		}
 	}
 
 	public static int GetStageMax()

@@ -59,6 +59,16 @@ public class StringParser
 		return float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0f;
 	}
 
+	/// <summary>
+	/// The element named (e.g. "red"); a text that names no element gives trigger, the element of
+	/// whatever set the value off.
+	/// </summary>
+	public static ELEMENT String2Element(string str, ELEMENT trigger)
+	{
+		ELEMENT elem = ElementUtil.element(str);
+		return (elem == ELEMENT.NONE && str != "none") ? trigger : elem;
+	}
+
 	private static JsonData ToJsonData(string str)
 	{
 		if (string.IsNullOrEmpty(str))

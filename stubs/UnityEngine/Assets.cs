@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's assets: Resources.Load reads files under the game's Resources
-// folder as TextAsset; any other asset that isn't there is a blank placeholder. Not a rebuild.
+// folder as TextAsset, or a ScriptableObject from the JSON of its serialized fields; any other
+// asset that isn't there is a blank placeholder. Not a rebuild.
 using System;
 using System.IO;
 using System.Linq;
@@ -92,6 +93,12 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 	}
 
+	public interface ISerializationCallbackReceiver
+	{
+		void OnBeforeSerialize();
+		void OnAfterDeserialize();
+	}
+
 	public class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject
@@ -130,6 +137,15 @@ namespace UnityEngine
 			if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
 			{
 				return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+			}
+			if (file != null && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				// A ScriptableObject asset kept as the JSON of its serialized fields.
+				Object asset = (Object)Activator.CreateInstance(type, true);
+				JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
+				(asset as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+				asset.name = Path.GetFileNameWithoutExtension(file);
+				return asset;
 			}
 			string name = path.Split('/').Last();
 			if (type == typeof(Object) || type == typeof(GameObject))
