@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ServerDataDefine;
-using ServerDefineManager;
 
 /// <summary>
 /// Login-bonus flow driven by a per-frame state machine: Seq picks the stage, SubSeq the step

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DropdownSystem.Tab;
 
 public class SCAPI_Analystycs : SCAPI_Base
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using LitJson;
 using System;
 using System.Collections.Generic;
-using GachaFriendSelect;
 
 public class SCAPI_BannerList : SCAPI_Base
 {

@@ -4,7 +4,6 @@
 
 using System.Collections.Generic;
 using LitJson;
-using LocaleSetData;
 
 /// <summary>
 /// フレンド一括処理。

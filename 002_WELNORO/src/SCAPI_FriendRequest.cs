@@ -3,7 +3,6 @@
 // ---------------------------------------------------------------------
 
 using LitJson;
-using LocaleSetData;
 
 public class SCAPI_FriendRequest : SCAPI_Base
 {

@@ -4,7 +4,6 @@
 
 using System.Collections.Generic;
 using LitJson;
-using LocaleSetData;
 
 public class SCAPI_FriendSearch : SCAPI_Base
 {

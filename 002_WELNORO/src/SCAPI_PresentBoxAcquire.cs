@@ -28,7 +28,7 @@ public class SCAPI_PresentBoxAcquire : SCAPI_Base
         UpdateToken(Data.ACCESS_TOKEN_REGEN);
 
         ResultCode(Data.RESULT);
-        if (Data.RESULT == SCAPI.RESULT_OK)
+        if (Data.RESULT == (int)SCAPI.RESULT.OK)
         {
             if (SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive)
             {

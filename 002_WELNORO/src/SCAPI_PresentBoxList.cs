@@ -62,12 +62,12 @@ public class SCAPI_PresentBoxList : SCAPI_Base
     {
         switch (data.item_category)
         {
-            case (int)DefaultData.GetItem.jewel: return "gem";
-            case (int)DefaultData.GetItem.coin: return "coin";
-            case (int)DefaultData.GetItem.gacha: return "gacha";
-            case (int)DefaultData.GetItem.diver: return "card";
-            case (int)DefaultData.GetItem.material: return "item";
-            case (int)DefaultData.GetItem.custom: return "custom";
+            case (int)SaveData.ITEM_CATEGORY.GEM: return "gem";
+            case (int)SaveData.ITEM_CATEGORY.COIN: return "coin";
+            case (int)SaveData.ITEM_CATEGORY.GACHA_P: return "gacha";
+            case (int)SaveData.ITEM_CATEGORY.DIVER: return "card";
+            case (int)SaveData.ITEM_CATEGORY.ITEM: return "item";
+            case (int)SaveData.ITEM_CATEGORY.CARD_SELECTION: return "custom";
         }
 
         return null;
@@ -80,11 +80,11 @@ public class SCAPI_PresentBoxList : SCAPI_Base
     {
         switch (data.item_category)
         {
-            case (int)DefaultData.GetItem.jewel: return data.game_gem;
-            case (int)DefaultData.GetItem.coin: return data.game_coin;
-            case (int)DefaultData.GetItem.gacha: return data.gacha_point;
-            case (int)DefaultData.GetItem.diver: return 1;
-            case (int)DefaultData.GetItem.material: return 1;
+            case (int)SaveData.ITEM_CATEGORY.GEM: return data.game_gem;
+            case (int)SaveData.ITEM_CATEGORY.COIN: return data.game_coin;
+            case (int)SaveData.ITEM_CATEGORY.GACHA_P: return data.gacha_point;
+            case (int)SaveData.ITEM_CATEGORY.DIVER: return 1;
+            case (int)SaveData.ITEM_CATEGORY.ITEM: return 1;
         }
 
         return 0;
@@ -99,7 +99,7 @@ public class SCAPI_PresentBoxList : SCAPI_Base
         UpdateToken(Data.ACCESS_TOKEN_REGEN);
 
         ResultCode(Data.RESULT);
-        if (Data.RESULT == SCAPI.RESULT_OK)
+        if (Data.RESULT == (int)SCAPI.RESULT.OK)
         {
             // Local present data is rebuilt only while the connection is still active; otherwise
             // OK is returned with SaveData left as before.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LitJson;
-using GallerexSDK.Connect;
 
 /// <summary>
 /// Requests the score ranking list and keeps the parsed response in the static Data for other

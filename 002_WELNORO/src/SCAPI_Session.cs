@@ -1,7 +1,6 @@
 using System;
 using LitJson;
 using UnityEngine;
-using GallerexSDK.Connect;
 
 public class SCAPI_Session : SCAPI_Base
 {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Security.Cryptography;
-using CompressUtil;
 using System;
-using ServerClientAPI;
-using ServerClientAPI.ResponseData;
 using LitJson;
 
 ////////////////////////

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
-using GallerexSDK.Connect;
 
 /// <summary>
 /// Inventory space purchase, using purchase kind "/2".

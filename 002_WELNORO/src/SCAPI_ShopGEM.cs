@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
-using GallerexSDK.Connect;
 
 /// <summary>
 /// Purchase kind "/10". Unlike the other purchases, this one tolerates no error code.

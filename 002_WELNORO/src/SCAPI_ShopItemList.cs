@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
-using GallerexSDK.Connect;
 
 /// <summary>
 /// Fetches the shop catalogue and rebuilds the ServerClientDB cache from it.

@@ -1,7 +1,6 @@
 using System;
 using LitJson;
 using System.Collections.Generic;
-using GallerexSDK.Connect;
 
 /// <summary>
 /// Skill recovery purchase, using purchase kind "/5".

@@ -65,7 +65,7 @@ public class SCAPI_SpecialPointReward : SCAPI_Base
         sc.createConnectPost_SID("/game/specialstage/reward/point/" + sc.SESSION_ID + "@" + sc.ACCESS_TOKEN + "/" + sc.currentStringParam, null);
         // Marks the cached result as not successful until Done runs, so the screen refetches after
         // an unfinished request.
-        Data.RESULT = (int)RESULT_STATE.NONE;
+        Data.RESULT = (int)SCAPI.RESULT.NONE;
     }
     
     public override bool Done(string res)
@@ -81,6 +81,6 @@ public class SCAPI_SpecialPointReward : SCAPI_Base
         
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
-        return Data.RESULT == (int)RESULT_STATE.SUCCESS;
+        return Data.RESULT == (int)SCAPI.RESULT.OK;
     }
 }

@@ -107,6 +107,6 @@ public abstract class SCAPI_SpecialRankingDetail_Base : SCAPI_Base
         Data = LitJson.JsonMapper.ToObject<RankingDetail>(res);
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
-        return Data.RESULT == (int)RESULT_STATE.SUCCESS;
+        return Data.RESULT == (int)SCAPI.RESULT.OK;
     }
 }

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Security.Cryptography;
-using CompressUtil;
-using ServerClientAPI;
-using ServerClientAPI.ResponseData;
 
 /// <summary>全プレイヤで共通して取得できるデータ</summary>
 public class SCAPI_SpecialRankingDetail : SCAPI_SpecialRankingDetail_Base

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using CompressUtil;
 using System;
 using ServerClientAPI;
 using ServerClientAPI.ResponseData;

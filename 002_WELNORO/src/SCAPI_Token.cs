@@ -1,5 +1,4 @@
 using LitJson;
-using DebugEx;
 
 /// <summary>
 /// アクセストークン発行APIアクセスクラス.

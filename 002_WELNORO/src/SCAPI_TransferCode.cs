@@ -1,6 +1,4 @@
 using LitJson;
-using DebugEx;
-using mcsdk;
 
 /// <summary>
 /// 引継ぎコード発行APIアクセスクラス.

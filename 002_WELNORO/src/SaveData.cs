@@ -157,7 +157,7 @@ public class SaveData
 
 	public class PresentInfo
 	{
-		public int		ID;
+		public long		ID;
 		public int		Category;
 		public string	Type;
 		public int		Num;

@@ -85,7 +85,7 @@ public class StageScoreRankingManager {
                         break;
                     }
                     int STATUS = SCAPI_RankingList.Data.RESULT;
-                    if( STATUS != (int)ServerClient.STATUS.SUCCESS ) {
+                    if( STATUS != (int)SCAPI.RESULT.OK ) {
                         Seq ++;
                         break;
                     }

@@ -90,7 +90,7 @@ public class StageSelectGetFriendList {
                     }
                     else {
                         if( SCAPI_FriendList.Data != null &&
-                            SCAPI_FriendList.Data.RESULT == (int)ServerClient.STATUS.SUCCESS ) {
+                            SCAPI_FriendList.Data.RESULT == (int)SCAPI.RESULT.OK ) {
                             SingletonMonoBehaviour<MenuFacebookAPI>.Instance.Request( MenuFacebookAPI.SEQ.FRIEND_LIST );
                         }
                         Seq ++;

@@ -158,13 +158,21 @@ namespace Servers
 				p.LastLoginAt = Now;
 				return Ok(c, "LOGIN_COUNT", J("cons", p.LoginCons, "accu", p.LoginAccu),
 					"COOPERATE_INFO", J("cooperate_friend", 0, "cooperate_guest", 0, "cooperate_reward_point", 0),
-					"IS_SEASON_CHANGED", false, "CURRENT_SEASON_GRADE_CHANGE_DATA", null, "RANKING_STAGE_PARTICIPATE_LIST_DATA", None);
+					"IS_SEASON_CHANGED", 0, "CURRENT_SEASON_GRADE_CHANGE_DATA", null, "RANKING_STAGE_PARTICIPATE_LIST_DATA", None);
 			});
+			// consecutive days (login_type 1); the total-days list (login_type 2) gives a bonus every 10 days.
 			Get("/user/loginbonus/list/", c => Ok(c, "GAME_DATA", J("gameDataLoginBonusItem", Enumerable.Range(0, LoginBonusDays.Length).Select(i =>
 			{
 				object[] b = LoginBonus(i);
-				return J("day", i + 1, "reward_category", b[0], "reward_item_id", b[1], "reward_item_amount", b[2], "reward_item_icon", b[1]);
-			}).ToList())));
+				return J("login_type", 1, "login_day", i + 1, "reward_category", b[0], "reward_item_id", b[1], "reward_item_amount", b[2], "reward_item_icon", b[1],
+					"subject", "Day " + (i + 1), "message", "Login bonus day " + (i + 1));
+			}).Concat(new[] { J("login_type", 2, "login_day", 10, "reward_category", CatGem, "reward_item_id", 0, "reward_item_amount", 10, "reward_item_icon", 0,
+				"subject", "10 days", "message", "Total login bonus") }).ToList())));
+			// game data: the item masters and the grade seasons.
+			Get("/gamedata/item/list/", c => Ok(c, "GAME_DATA", J("gameDataItem", ItemMasters.Select(m => J("id", m[0], "item_name", m[1], "item_description", m[1] + ".",
+				"item_icon", m[0], "item_effect", m[3])).ToList())));
+			Get("/gamedata/gradeseason/list/", c => Ok(c, "GAME_DATA", J("gameDataGradeSeason", new[] { J("season_id", 1, "season_name", "Season 1",
+				"season_start_at", c.P.CreatedAt - Day, "season_end_at", Now + Day * 30, "change_base_season_id", 0) })));
 			Get("/event/mq/get/list/", c => Ok(c, "MQ_NOTICE_LISTS", None));
 
 			// ---- divers ----
@@ -343,7 +351,7 @@ namespace Servers
 					c.P.Ap = Math.Max(c.P.Ap, c.P.ApMax);
 					c.P.ApRecoveryAt = Now;
 				}
-				return Ok(c, "USER_PROFILE_DATA", UserProfileData(c.P), "ITEM_AMOUNT", it.Amount, "AP", c.P.Ap, "AP_MAX", c.P.ApMax, "AP_RECOVERY_AT", c.P.ApRecoveryAt);
+				return Ok(c, "USER_PROFILE_DATA", UserProfileData(c.P), "USER_CURRENCY_LIST", Currencies(c.P), "ITEM_AMOUNT", it.Amount, "AP", c.P.Ap, "AP_MAX", c.P.ApMax, "AP_RECOVERY_AT", c.P.ApRecoveryAt);
 			});
 
 			// ---- presents ----

@@ -20,7 +20,7 @@
 //      ebp = DCrypt.Encrypt(ebp) (the JSON body the code built, e.g. SCAPI_GameStart.EBP,
 //      SCAPI_GameResult.EBP), plus time = the time string when given. The server decrypts ebp and
 //      reads the JSON. For a week stage result (/game/weekstage/result/) the body must carry
-//      cs2 = MD5Hash(compactJSON(STAGE_SCORE.STAGE_SCORE) + time + Env_Global.md5Key, 5), MD5Hash(s, n)
+//      cs2 = MD5Hash(compactJSON(STAGE_SCORE.STAGE_SCORE) + time + Env_Global.md5Key_game_result, 5), MD5Hash(s, n)
 //      being the first n lowercase hex characters of MD5(UTF-8 s); a wrong or missing cs2 is refused
 //      with RESULT -9999. (Other results are checked the same way when they carry cs2.)
 //  - Request(SEQ, args...) -> currentStringParam: the args joined with "/", a list or array argument
@@ -38,14 +38,14 @@
 //      are in seconds. Zero-server replies carry status "ok", rid and time (seconds, int).
 //  - Unknown paths answer HTTP 404.
 //
-// Paths for SCAPI classes that are not written yet (their writers should use these):
+// Paths of the SCAPI classes written beside ServerClient:
 //  GAME_RESULT POST(EBP) /game/result/{sid@tok}/{playLogId}/{clear 0|1}/{continueCount}; the
 //  GAME_RESULT_TERM, _SUBSTORY and _RANKING results the same under /game/specialstage/result/,
 //  /game/substory/result/, /rankingstage/result/ (week: /game/weekstage/result/ as the file has it);
 //  LOGIN POST /user/login/{sid@tok}; LOGIN_BONUS_LIST GET /user/loginbonus/list/{sid@tok};
-//  MQ GET /event/mq/get/list/{sid@tok}; MISSION_LIST_NORMAL/TERM GET /user/mission/list/normal|term/{sid@tok};
-//  MISSION_ACIRE_NORMAL/TERM and MISSION_POST POST /user/mission/acquire/{sid@tok}/{kind}/{missionId};
-//  ITEM_USE POST /user/item/use/{sid@tok}/{inventoryId}/{count}[/...]; MAINTENANCE GET /maintenance/.
+//  MQ GET /event/mq/get/list/{sid@tok}; ITEM_LIST GET /gamedata/item/list/{sid@tok};
+//  GRADE_SEASON GET /gamedata/gradeseason/list/{sid@tok};
+//  ITEM_USE POST /user/item/use/{sid@tok}/{inventoryId}/{count}[/...]; MAINTENANCE GET maintenance_url/maintenance/{device}/{appVersion}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,7 +69,7 @@ namespace Servers
 		public const int ResultShortOfPoints = -5001;
 
 		const string AesKey = "AES_KEY_16_BYTES";	// DCrypt.cs
-		const string Md5Key = "YOUR_MD5_KEY";		// Env_Global.md5Key
+		const string Md5Key = "YOUR_GAME_RESULT_KEY";	// Env_Global.md5Key_game_result
 		const string PatchPath = "/patch/";
 
 		sealed class Session

@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using System.Linq;
+using Gallerex.GALLANO;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>ServerClient against the game-server stand-in, built as scene MpLogo has it.</summary>
+	public class ServerClientTests : GameTest
+	{
+		readonly GameServer server = new GameServer();
+		readonly BillingServer billing = new BillingServer();
+		readonly ServerClient client;
+
+		public ServerClientTests()
+		{
+			server.Start();
+			billing.Start();
+			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
+			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
+			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
+			string dir = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
+			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
+			new GameObject("GallerexEventManager").AddComponent<GallerexEventManager>();
+			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
+			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
+			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
+			SaveData.CreateSaveFile();
+			client.Init(true);
+		}
+
+		public override void Dispose()
+		{
+			server.Dispose();
+			billing.Dispose();
+			base.Dispose();
+		}
+
+		void Run()
+		{
+			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), string.Join(" ", Paths().Skip(Math.Max(0, Paths().Length - 4))) + " " + client.ErrorCode);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		string[] Paths()
+		{
+			return server.Requests.Select(r => r.Path).ToArray();
+		}
+
+		GameServer.Player Start()
+		{
+			client.Request(ServerClient.SEQ.MAINTENANCE);
+			client.Request(ServerClient.SEQ.VERSION_CHECK);
+			client.Request(ServerClient.SEQ.CONFIG);
+			Run();
+			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
+		}
+
+		void ClickErrorPopup()
+		{
+			client.GetComponentsInChildren<UIButton>().Single().SendMessage("OnClick");
+			Engine.Step();
+		}
+
+		[Fact]
+		public void StartMakesASessionThenATokenThenLogsInAndLoadsTheUser()
+		{
+			GameServer.Player player = Start();
+
+			string[] paths = Paths();
+			int session = Array.FindIndex(paths, p => p.StartsWith("/session/create/"));
+			Assert.True(Array.FindIndex(paths, p => p.StartsWith("/config/")) < session);
+			Assert.Equal("/accessToken/create/" + client.SESSION_ID, paths[session + 1]);
+			Assert.StartsWith("/user/login/" + client.SESSION_ID + "@" + client.ACCESS_TOKEN, paths[session + 2]);
+			Assert.Equal(client.SESSION_ID, File.ReadAllText(client.SessionDataPath).Trim());
+			Assert.Equal(1, SCAPI_Login.Data.LOGIN_COUNT.cons);
+			Assert.Equal(player.Items.Sum(x => x.Amount), SaveData.Data.itemList.Sum(x => x.ItemNum));
+			Assert.Equal(player.Presents.Count, SaveData.GetPresentInfoMax());
+			Assert.Single(client.DownloadPatchFiles);
+			Assert.False(client.IsBusyUI());
+
+			// 引継ぎのあとのように: 保存したセッションでトークンから
+			string token = client.ACCESS_TOKEN;
+			client.StartSequence();
+			Run();
+			Assert.Single(Paths(), p => p.StartsWith("/session/create/"));
+			Assert.NotEqual(token, client.ACCESS_TOKEN);
+		}
+
+		[Fact]
+		public void CallsChangeThePlayerAndTheDataTheScreensRead()
+		{
+			GameServer.Player player = Start();
+			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
+			long present = player.Presents.First(x => x.Category == GameServer.CatCoin).Id;
+			int coins = player.Coins;
+
+			SaveData.Data.UserName = "Mira";
+			client.Request(ServerClient.SEQ.USER_NAME);
+			client.currentStringParam = present.ToString();
+			client.Request(ServerClient.SEQ.PRESENTBOX_ACQUIRE);
+			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
+			client.Request(ServerClient.SEQ.SHOP_ITEM, 101);
+			client.Request(ServerClient.SEQ.FRIEND_REQUEST, other.UserId);
+			Run();
+
+			Assert.Equal("Mira", player.Name);
+			Assert.Equal(coins + 1000, player.Coins);
+			Assert.Equal(player.Presents.Count, SaveData.GetPresentInfoMax());
+			Assert.Equal(player.FreeGems, SaveData.Data.GiftPoint);
+			Assert.Equal(2, player.Items.Single(x => x.ItemId == 1).Amount);
+			Assert.Equal(1, SCAPI_FriendRequest.Data.RESULT);
+		}
+
+		[Fact]
+		public void ARefusedCallStopsTheQueueAndShowsTheCode()
+		{
+			Start();
+			server.FailNext("/user/item/list/", -9999);
+			client.Request(ServerClient.SEQ.USER_ITEM_LIST);
+			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
+			int requests = server.Requests.Count;
+
+			Assert.True(Engine.RunUntil(() => client.IsPopupShow() && !client.GetComponentsInChildren<UIButton>().Length.Equals(0), 60));
+			Assert.True(client.IsBusy());
+			Assert.Contains(client.GetComponentsInChildren<UILabel>(), l => l.text == "Server error (-9999)");
+			ClickErrorPopup();
+
+			Assert.False(client.IsBusy());
+			Assert.True(client.IsError());
+			Assert.Equal(requests + 1, server.Requests.Count);
+
+			// セッション切れはタイトルからやり直す
+			string loaded = null;
+			Engine.SceneLoader = name => loaded = name;
+			server.FailNext("/user/item/list/", GameServer.ResultBadSession);
+			client.Request(ServerClient.SEQ.USER_ITEM_LIST);
+			Assert.True(Engine.RunUntil(() => client.AppConnectError, 60));
+			ClickErrorPopup();
+			Assert.True(Engine.RunUntil(() => loaded != null, 60));
+			Assert.Equal("MpTitle", loaded);
+			Assert.False(client.AppConnectError);
+			Engine.SceneLoader = null;
+		}
+
+		[Fact]
+		public void ARegeneratedTokenIsUsedFromThenOnAndCallsMadeWhileBusyWait()
+		{
+			Start();
+			string token = client.ACCESS_TOKEN;
+			server.RegenerateTokenOnNextReply = true;
+
+			client.Request(ServerClient.SEQ.USER_ITEM_LIST);
+			Assert.True(client.IsBusy());
+			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
+			Run();
+
+			Assert.NotEqual(token, client.ACCESS_TOKEN);
+			Assert.False(client.IsError());
+			string[] paths = Paths();
+			Assert.StartsWith("/user/item/list/" + client.SESSION_ID + "@" + token, paths[paths.Length - 2]);
+			Assert.StartsWith("/user/presentbox/list/" + client.SESSION_ID + "@" + client.ACCESS_TOKEN, paths[paths.Length - 1]);
+		}
+	}
+}
