@@ -161,7 +161,7 @@ public class MenuDataTransferRoot : MonoBehaviour {
 		
 		MenuUtil.LabelText(obj,"pos/code/input_txt",ServerClient.Instance.TRANSFER_CODE, false);
 		MenuUtil.LabelText(obj,"pos/password/input_txt",ServerClient.Instance.TRANSFER_PASSWORD, false);
-		MenuUtil.LabelText(obj,"pos/validity/input_txt",ServerClient.Instance.GetTimeString(SCAPI_TransferCode_Upload.Data.TRANSFER_EXPIRE), false);
+		MenuUtil.LabelText(obj,"pos/validity/input_txt",ServerClient.Instance.GetTimeString(SCAPI_TransferCode.Data.TRANSFER_EXPIRE), false);
 		
 		MenuUtil.SetBool(obj, null, "switch", true);
 		
@@ -185,7 +185,7 @@ public class MenuDataTransferRoot : MonoBehaviour {
 						SubSeq++;
 						
 					} else {
-						switch(SCAPI_TransferCode_Upload.Data.RESULT) {
+						switch(SCAPI_TransferCode.Data.RESULT) {
 							// 成功 
 							case 1:{
 								SubSeq++;

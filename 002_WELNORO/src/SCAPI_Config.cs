@@ -68,6 +68,23 @@ public class SCAPI_Config : SCAPI_Base
 	public static Config	Data;
 
 	/// <summary>
+	/// GAME_CONFIG.serial_code_flag の値
+	/// </summary>
+	public enum CODE_FLAG
+	{
+		CODE_ON = 1,	//!< シリアルコード入力を出す
+	}
+
+	/// <summary>
+	/// GAME_CONFIG.enableGallerexConnect の値
+	/// </summary>
+	public enum GALLEREX_CONNECT
+	{
+		OFF = 0,
+		ON = 1,
+	}
+
+	/// <summary>
 	/// Rebuilds both download lists from CLIENT_PATCH_FILES and drops saved names the server no
 	/// longer lists. Data and its CLIENT_PATCH_FILES must be non-null, or the foreach throws.
 	/// </summary>

@@ -71,7 +71,6 @@ public class SCAPI_Login : SCAPI_Base
 	[System.Serializable]
 	public class _RANKING_STAGE_PARTICIPATE_LIST_DATA
 	{
-		public int					ranking_master_id;
 		public int					ranking_number;
 		public string				stage_name;
 		public string				banner_url;

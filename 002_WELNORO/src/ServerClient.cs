@@ -562,7 +562,6 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	{
 		RequestBackground(SEQ.ITEM_LIST);
 		RequestBackground(SEQ.GRADE_SEASON);
-		RequestBackground(SEQ.SHOP_ITEM_LIST);
 		RequestBackground(SEQ.MQ);
 	}
 
@@ -782,11 +781,11 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	private void ServerError(RequestData failed)
 	{
 		bError = true;
-		requests.Clear();
 		if (failed.background)
 		{
 			return;
 		}
+		requests.Clear();
 		// 起動のつなぎこみかセッション切れならタイトルからやり直す
 		bool backToTitle = ConnectSequence.Contains(failed.seq) || ErrorCode == RESULT_SESSION_NOT_FOUND;
 		if (backToTitle)

@@ -550,7 +550,7 @@ public class Title : MonoBehaviour
 				server.TRANSFER_PASSWORD = ServerClient.RequestString (input_pass.InputString);
 				SingletonMonoBehaviour<ServerClient>.Instance.Request (ServerClient.SEQ.USER_TRANSFER);
 				// WAIT_NET polls until the server is idle and then reads
-				// SCAPI_Transfer_Download.Data.RESULT.
+				// SCAPI_Transfer.Data.RESULT.
 				seq = SEQ.WAIT_NET;
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK ();
                 break;//OK
@@ -796,7 +796,7 @@ public class Title : MonoBehaviour
 						this.showTransferCodePopup(this.transferIssuePopup);
 					};
 					api.OnError = () => {
-						this.ShowErrorPopup(SCAPI_TransferCode_Upload.Data.RESULT);
+						this.ShowErrorPopup(SCAPI_TransferCode.Data.RESULT);
 					};
 				};
 			}
@@ -847,7 +847,7 @@ public class Title : MonoBehaviour
 		}
 		MenuUtil.LabelText(obj, "pos/code/input_txt", SingletonMonoBehaviour<ServerClient>.Instance.TRANSFER_CODE, false);
 		MenuUtil.LabelText(obj, "pos/password/input_txt", SingletonMonoBehaviour<ServerClient>.Instance.TRANSFER_PASSWORD, false);
-		MenuUtil.LabelText(obj, "pos/validity/input_txt", SingletonMonoBehaviour<ServerClient>.Instance.GetTimeString(SCAPI_TransferCode_Upload.Data.TRANSFER_EXPIRE), false);
+		MenuUtil.LabelText(obj, "pos/validity/input_txt", SingletonMonoBehaviour<ServerClient>.Instance.GetTimeString(SCAPI_TransferCode.Data.TRANSFER_EXPIRE), false);
 		MenuUtil.SetBool(obj, null, "switch", true);
 	}
 
@@ -1127,7 +1127,7 @@ public class Title : MonoBehaviour
 				// A RESULT of 1 means the transfer worked. The title scene is reloaded with
 				// FirstConnected false and the static transfer flag set, so Start runs the full
 				// sequence and asks for the new user's profile.
-				if (SCAPI_Transfer_Download.Data.RESULT == 1) {
+				if (SCAPI_Transfer.Data.RESULT == 1) {
 					seq = SEQ.SHOW;
 					SingletonMonoBehaviour<ServerClient>.Instance.FirstConnected = false;
 					Title.backTitleFromeTransfer = true;
@@ -1140,7 +1140,7 @@ public class Title : MonoBehaviour
 					MenuUtil.SetLayer (this.errorPopup, this.errorPopupRc.layer);
 					MenuUtil.LabelText (this.errorPopup, "pos/btn_ok/ok_txt", SingletonMonoBehaviour<MessageData>.Instance.Get ("menu", "title_ok_btn"), false);
 					MenuUtil.LabelText (this.errorPopup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get ("menu", "title_error_title"), false);
-					switch (SCAPI_Transfer_Download.Data.RESULT) {
+					switch (SCAPI_Transfer.Data.RESULT) {
 					// Unknown result codes fall through to the same message as -1301.
 					default:
 					case -1301:
