@@ -228,7 +228,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 
 		{ SEQ.SPECIAL_RANKING_DETAIL,				"SCAPI_SpecialRankingStageDetail" },
 		{ SEQ.SPECIAL_RANKING_GROUP_DETAIL,			"SCAPI_SpecialRankingGroupStageDetail" },
-		{ SEQ.SPECIAL_RANKING_HIGHSCORE,			"SCAPI_SpecialRankingHighScore" },
+		{ SEQ.SPECIAL_RANKING_HIGHSCORE,			"SCAPI_DreamMasterSearch" },
 		{ SEQ.SPECIAL_RANKING_REWARD,				"SCAPI_SpecialRankingStageReward" },
 		{ SEQ.SPECIAL_RANKING_SCORE_LOG,			"SCAPI_SpecialRankingScoreLog" },
 		{ SEQ.SPECIAL_PAST_RANKING_LIST,			"SCAPI_SpecialPastRankingStageList" },
@@ -328,7 +328,6 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	/// <summary>
 	/// サーバと通信して遊ぶか (false ならローカルデータで動かす)
 	/// </summary>
-	[SerializeField]
 	public bool ConnectActive = true;
 
 	//----------------------------------------------------------------
@@ -624,7 +623,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	}
 
 	/// <summary>
-	/// 画面を止める通信 (バックグラウンド以外) 中か、ポップアップが出ている
+	/// 画面を止める通信 (バックグラウンド以外) 中か、通信中・エラーのポップアップが出ている
 	/// </summary>
 	public bool IsBusyUI()
 	{
@@ -676,6 +675,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 				Debug.LogError("ServerClient: no API for " + current.seq);
 				current = null;
 				bError = true;
+				HideConnectIfIdle();
 				return;
 			}
 			OpenCurrent();
@@ -738,6 +738,12 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{
 			ServerError(finished);
 		}
+		HideConnectIfIdle();
+	}
+
+	// 自動で出した通信中ポップアップは通信がなくなったら消す
+	private void HideConnectIfIdle()
+	{
 		if (!IsBusy() && bPopupConnectAutoHide)
 		{
 			PopupConnectHide();
@@ -751,7 +757,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 			currentStringParam = current.param;
 		}
 		currentDictionaryParam = current.dictionary;
-		if (bPopupConnectEnable && !current.background && connectPopup == null)
+		if (bPopupConnectEnable && connectPopup == null)
 		{
 			PopupConnectShow(true);
 		}
@@ -767,6 +773,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{
 			current = null;
 			bError = true;
+			HideConnectIfIdle();
 			return;
 		}
 		MessageData message = SingletonMonoBehaviour<MessageData>.Instance;
