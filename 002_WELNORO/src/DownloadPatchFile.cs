@@ -1,9 +1,9 @@
 /// <summary>
-/// A patch file to download: its URL and the name it is recorded under once unpacked.
+/// ダウンロードするパッチファイル (CONFIG の CLIENT_PATCH_FILES から作る)
 /// </summary>
 public class DownloadPatchFile
 {
-	public string	url;
-	public string	name;
-	public bool		tutorialFlag;						// チュートリアル前に必要
+	public string	url;					//!< ダウンロード元
+	public string	name;					//!< 保存名 (URLの上二階層)
+	public bool		tutorialFlag = false;	//!< チュートリアル中に必要
 }

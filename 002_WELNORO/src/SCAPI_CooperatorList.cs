@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LitJson;
-using GameUtil;
 using static DiversData;
 
 public class SCAPI_CooperatorList : SCAPI_Base
