@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EvtaFen;
-using GallerexSDK;
-using MiniJSON;
 
 /// <summary>
 /// Title

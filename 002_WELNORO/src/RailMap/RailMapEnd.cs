@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValraLix;
 
 namespace RailMap {
 	/// <summary>
