@@ -246,7 +246,7 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
     /// </summary>
     private void CreateWitchBreathe(CreateWitchBreatheParam param)
     {
-        var atk = SingletonMonoBehaviour<GameSystem>.Instance.enemy_atk_manager.eatkLists[(int)ENEMY_ATTACK_TYPE.ENEMY_ATTACK_16] as EnemyAttackWitchBreathe;
+        var atk = SingletonMonoBehaviour<GameSystem>.Instance.enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.WITCHBREATHE] as EnemyAttackWitchBreathe;
         var block = getBlock(param.Px, param.Py);
         // The cell is cleared to an idle empty block only when it does not already hold a burning
         // block.

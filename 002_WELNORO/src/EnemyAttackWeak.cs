@@ -2,10 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using XUI;
-using transform_util;
-using Gsc.App;
-using Gsc.Purchase;
 
 // ボス虚弱攻撃
 public class EnemyAttackWeak : EnemyAttack

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using XUI;
-using transform_util;
-using Gsc.App;
-using Gsc.Purchase;
 
 public class EnemyAttackWitchBreathe : EnemyAttack , ITurnQuick
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MathUtil;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -1116,7 +1115,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 	private IEnumerator EnemyDead(EnemyObject enemy, int target_index)
 	{
 		// オートマタのようなカウンター持ちボスが居たとき.
-		EnemyAttackCounterAttack eaCounterAttack = SingletonMonoBehaviour<GameSystem>.Instance.enemy_atk_manager.eatkLists[ (int)EnemyAttact_ID.COUNTER_ATTACK ] as EnemyAttackCounterAttack;
+		EnemyAttackCounterAttack eaCounterAttack = SingletonMonoBehaviour<GameSystem>.Instance.enemy_atk_manager.eatkLists[ (int)EnemyAttackManager.ATTACK_TYPE.COUNTER_ATTACK ] as EnemyAttackCounterAttack;
 		// When any counter-attack entry is active, death handling waits 5 seconds so the counter
 		// can play first.
 		if (0 < eaCounterAttack.counterList.Count) {
