@@ -469,7 +469,7 @@ public class PlayData
         {
             // Each attack list is copied item by item through the copy constructors, so later
             // changes to live attacks do not alter the saved snapshot.
-            EnemyAttackBlockBomb eaTemp = (EnemyAttackBlockBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.BOMB];
+            EnemyAttackBlockBomb eaTemp = (EnemyAttackBlockBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.BOMB];
             RESUME_INFO.EA_BOMB_INFO = new System.Collections.Generic.List<EnemyAttackBlockBomb.bombInfo>();
             foreach (EnemyAttackBlockBomb.bombInfo item in eaTemp.bombList)
             {
@@ -478,7 +478,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackBlockBigBomb eaTemp = (EnemyAttackBlockBigBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.BIGBOMB];
+            EnemyAttackBlockBigBomb eaTemp = (EnemyAttackBlockBigBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.BIGBOMB];
             RESUME_INFO.EA_BBOMB_INFO = new System.Collections.Generic.List<EnemyAttackBlockBomb.bombInfo>();
             foreach (EnemyAttackBlockBomb.bombInfo item in eaTemp.bombList)
             {
@@ -487,7 +487,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackWitchBreathe eaTemp = (EnemyAttackWitchBreathe)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.WB];
+            EnemyAttackWitchBreathe eaTemp = (EnemyAttackWitchBreathe)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.WITCHBREATHE];
             RESUME_INFO.EA_FBOMB_INFO = new System.Collections.Generic.List<EnemyAttackWitchBreathe.WitchBreatheItemObject>();
             foreach (EnemyAttackWitchBreathe.WitchBreatheItemObject item in eaTemp.wbList)
             {
@@ -496,7 +496,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackCharm eaTemp = (EnemyAttackCharm)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.CHARM];
+            EnemyAttackCharm eaTemp = (EnemyAttackCharm)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.CHARM];
             RESUME_INFO.EA_CHARM_INFO = new System.Collections.Generic.List<EnemyAttackDiverStatusChange.BadStatusInfo>();
             foreach (EnemyAttackDiverStatusChange.BadStatusInfo item in eaTemp.badStatusList)
             {
@@ -505,7 +505,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackHypnosis eaTemp = (EnemyAttackHypnosis)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.HYPNOSIS];
+            EnemyAttackHypnosis eaTemp = (EnemyAttackHypnosis)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.HYPNOSIS];
             RESUME_INFO.EA_HYPNOSIS_INFO = new System.Collections.Generic.List<EnemyAttackDiverStatusChange.BadStatusInfo>();
             foreach (EnemyAttackDiverStatusChange.BadStatusInfo item in eaTemp.badStatusList)
             {
@@ -514,7 +514,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackHeavy eaTemp = (EnemyAttackHeavy)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.HEAVY];
+            EnemyAttackHeavy eaTemp = (EnemyAttackHeavy)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.HEAVY];
             RESUME_INFO.EA_HEAVY_INFO = new System.Collections.Generic.List<EnemyAttackHeavy.HeavyObject>();
             foreach (EnemyAttackHeavy.HeavyObject item in eaTemp.heavyList)
             {
@@ -523,7 +523,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackWeak eaTemp = (EnemyAttackWeak)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.WEAK];
+            EnemyAttackWeak eaTemp = (EnemyAttackWeak)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.WEAK];
             RESUME_INFO.EA_WEAK_INFO = new System.Collections.Generic.List<EnemyAttackWeak.weakInfo>();
             foreach (EnemyAttackWeak.weakInfo item in eaTemp.weakList)
             {
@@ -532,7 +532,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackVoid eaTemp = (EnemyAttackVoid)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.VOID];
+            EnemyAttackVoid eaTemp = (EnemyAttackVoid)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.VOID];
             RESUME_INFO.EA_VOID_INFO = new System.Collections.Generic.List<EnemyAttackVoid.voidInfo>();
             foreach (EnemyAttackVoid.voidInfo item in eaTemp.voidList)
             {
@@ -541,7 +541,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackPoison eaTemp = (EnemyAttackPoison)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.POISON];
+            EnemyAttackPoison eaTemp = (EnemyAttackPoison)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.POISON];
             RESUME_INFO.EA_POISON_INFO = new System.Collections.Generic.List< EnemyAttackPoison.poisonInfo>();
             foreach (EnemyAttackPoison.poisonInfo item in eaTemp.poisonList)
             {
@@ -550,7 +550,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackMovingBomb eaTemp = (EnemyAttackMovingBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.MBOMB];
+            EnemyAttackMovingBomb eaTemp = (EnemyAttackMovingBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.MOVING_BOMB];
             RESUME_INFO.EA_MBOMB_INFO = new System.Collections.Generic.List<EnemyAttackMovingBomb.BombInfo>();
             foreach (EnemyAttackMovingBomb.BombInfo item in eaTemp.bombList)
             {
@@ -559,7 +559,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackMeteo eaTemp = (EnemyAttackMeteo)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.METEO];
+            EnemyAttackMeteo eaTemp = (EnemyAttackMeteo)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.METEO];
             RESUME_INFO.EA_METEO_INFO = new System.Collections.Generic.List<EnemyAttackMeteo.MeteoItemObject>();
             foreach (EnemyAttackMeteo.MeteoItemObject item in eaTemp.meteoList)
             {
@@ -568,7 +568,7 @@ public class PlayData
         }
 
         {
-            EnemyAttackCounterAttack eaTemp = (EnemyAttackCounterAttack)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.C_ATTACK];
+            EnemyAttackCounterAttack eaTemp = (EnemyAttackCounterAttack)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.COUNTER_ATTACK];
             RESUME_INFO.EA_COUNTER_ATTACK_INFO = new System.Collections.Generic.List<EnemyAttackCounterAttack.CounterAttackInfo>();
             foreach(EnemyAttackCounterAttack.CounterAttackInfo item in eaTemp.counterList)
             {
@@ -582,7 +582,7 @@ public class PlayData
         // from an earlier write, or 0, stays in RESUME_INFO.
         if (diver_manager.IsCondition(DiverManager.PlayerCondition.SealGoddess))
         {
-            EnemyAttackSealGoddess eaTemp = (EnemyAttackSealGoddess)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.SGODDESS];
+            EnemyAttackSealGoddess eaTemp = (EnemyAttackSealGoddess)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.SEAL_GODDESS];
             RESUME_INFO.SealTurn = eaTemp.SealTurn;
         }
 
@@ -911,15 +911,15 @@ public class PlayData
                 {
                     if (block.hit_count > 0)
                     {
-                        enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.LOCK].Restore(block, col, row);
+                        enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.LOCK].Restore(block, col, row);
                     }
                     else if (block.Test(BlockObject.BLOCK_STATUS.BLOCK_GUARD))
                     {
-                        enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.GUARD].Restore(block, col, row);
+                        enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.GUARD].Restore(block, col, row);
                     }
                     else if (block.Test(BlockObject.BLOCK_STATUS.BLOCK_POWER_UP)) // パワーアップ.                        
                     {
-                        enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.SPECIAL].Restore(block, col, row);
+                        enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.SPECIAL].Restore(block, col, row);
                     }
                 }
             }
@@ -929,77 +929,77 @@ public class PlayData
         // Saved lists are assigned directly, not copied.
         if( null!= RESUME_INFO.EA_BOMB_INFO)
         {
-            EnemyAttackBlockBomb eaTemp = (EnemyAttackBlockBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.BOMB];
+            EnemyAttackBlockBomb eaTemp = (EnemyAttackBlockBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.BOMB];
             eaTemp.bombList = RESUME_INFO.EA_BOMB_INFO;
         }
 
         if (null != RESUME_INFO.EA_BBOMB_INFO)
         {
-            EnemyAttackBlockBigBomb eaTemp = (EnemyAttackBlockBigBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.BIGBOMB];
+            EnemyAttackBlockBigBomb eaTemp = (EnemyAttackBlockBigBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.BIGBOMB];
             eaTemp.bombList = RESUME_INFO.EA_BBOMB_INFO;
         }
 
         if (null != RESUME_INFO.EA_FBOMB_INFO)
         {
-            EnemyAttackWitchBreathe eaTemp = (EnemyAttackWitchBreathe)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.WB];
+            EnemyAttackWitchBreathe eaTemp = (EnemyAttackWitchBreathe)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.WITCHBREATHE];
             eaTemp.wbList = RESUME_INFO.EA_FBOMB_INFO;
         }
 
         if (null != RESUME_INFO.EA_CHARM_INFO)
         {
-            EnemyAttackCharm eaTemp = (EnemyAttackCharm)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.CHARM];
+            EnemyAttackCharm eaTemp = (EnemyAttackCharm)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.CHARM];
             eaTemp.badStatusList = RESUME_INFO.EA_CHARM_INFO;
         }
 
         if (null != RESUME_INFO.EA_HYPNOSIS_INFO)
         {
-            EnemyAttackHypnosis eaTemp = (EnemyAttackHypnosis)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.HYPNOSIS];
+            EnemyAttackHypnosis eaTemp = (EnemyAttackHypnosis)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.HYPNOSIS];
             eaTemp.badStatusList = RESUME_INFO.EA_HYPNOSIS_INFO;
         }
 
         if (null != RESUME_INFO.EA_HEAVY_INFO)
         {
-            EnemyAttackHeavy eaTemp = (EnemyAttackHeavy)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.HEAVY];
+            EnemyAttackHeavy eaTemp = (EnemyAttackHeavy)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.HEAVY];
             eaTemp.heavyList = RESUME_INFO.EA_HEAVY_INFO;
         }
 
         if (null != RESUME_INFO.EA_WEAK_INFO)
         {
-            EnemyAttackWeak eaTemp = (EnemyAttackWeak)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.WEAK];
+            EnemyAttackWeak eaTemp = (EnemyAttackWeak)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.WEAK];
             eaTemp.weakList = RESUME_INFO.EA_WEAK_INFO;
         }
 
         if (null != RESUME_INFO.EA_VOID_INFO)
         {
-            EnemyAttackVoid eaTemp = (EnemyAttackVoid)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.VOID];
+            EnemyAttackVoid eaTemp = (EnemyAttackVoid)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.VOID];
             eaTemp.voidList = RESUME_INFO.EA_VOID_INFO;
         }
 
         if (null != RESUME_INFO.EA_POISON_INFO)
         {
-            EnemyAttackPoison eaTemp = (EnemyAttackPoison)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.POISON];
+            EnemyAttackPoison eaTemp = (EnemyAttackPoison)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.POISON];
             eaTemp.poisonList = RESUME_INFO.EA_POISON_INFO;
         }
 
         if (null != RESUME_INFO.EA_MBOMB_INFO)
         {
-            EnemyAttackMovingBomb eaTemp = (EnemyAttackMovingBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.MBOMB];
+            EnemyAttackMovingBomb eaTemp = (EnemyAttackMovingBomb)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.MOVING_BOMB];
             eaTemp.bombList = RESUME_INFO.EA_MBOMB_INFO;
         }
 
         if (null != RESUME_INFO.EA_METEO_INFO)
         {
-            EnemyAttackMeteo eaTemp = (EnemyAttackMeteo)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.METEO];
+            EnemyAttackMeteo eaTemp = (EnemyAttackMeteo)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.METEO];
             eaTemp.meteoList = RESUME_INFO.EA_METEO_INFO;
         }
 
         if(null != RESUME_INFO.EA_COUNTER_ATTACK_INFO)
         {
-            EnemyAttackCounterAttack eaTemp = (EnemyAttackCounterAttack)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.C_ATTACK];
+            EnemyAttackCounterAttack eaTemp = (EnemyAttackCounterAttack)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.COUNTER_ATTACK];
             eaTemp.counterList = RESUME_INFO.EA_COUNTER_ATTACK_INFO;
         }
 
-        EnemyAttackSealGoddess eaSG = (EnemyAttackSealGoddess)enemy_atk_manager.eatkLists[(int)EnemyAttackBase.TYPE.SGODDESS];
+        EnemyAttackSealGoddess eaSG = (EnemyAttackSealGoddess)enemy_atk_manager.eatkLists[(int)EnemyAttackManager.ATTACK_TYPE.SEAL_GODDESS];
         // Applied unconditionally; a save that never hit the seal condition carries 0 or the last
         // captured value.
         eaSG.SealTurn = RESUME_INFO.SealTurn;

@@ -92,6 +92,19 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 	}
 
+	/// <summary>Geometry data only: vertices and triangle indices; nothing is drawn.</summary>
+	public class Mesh : Object
+	{
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public int[] triangles { get; set; } = new int[0];
+
+		public void Clear()
+		{
+			vertices = new Vector3[0];
+			triangles = new int[0];
+		}
+	}
+
 	public class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject

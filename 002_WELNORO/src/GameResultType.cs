@@ -1,0 +1,7 @@
+/// <summary>
+/// サーバーの RESULT の値.
+/// </summary>
+public enum GameResultType
+{
+	SUCCESS = 1,
+}
