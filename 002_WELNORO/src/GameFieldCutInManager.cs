@@ -25,6 +25,14 @@ public class GameFieldCutInManager : SingletonMonoBehaviour<GameFieldCutInManage
 	}
 
 	/// <summary>
+	/// コンボボーナスのカットイン. comboValue はダメージ倍率.
+	/// </summary>
+	public void StartComboCutIn(float comboValue)
+	{
+		cutIn.StartComboCutIn(comboValue);
+	}
+
+	/// <summary>
 	/// ODスキル名のカットイン.
 	/// </summary>
 	public void StartOverDiveSkillCutIn(string skillName)
