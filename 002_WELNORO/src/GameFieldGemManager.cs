@@ -1312,7 +1312,7 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 					// The label shows the damage multiplier. For example, a specialPow of 2 with a
 					// combo rate of 0.5 reads "2.0".
 					float num2 = 1 + blockObject.specialPow * SingletonMonoBehaviour<RootController>.Instance.gameSystemData.AttackData.dmgRateCombo;
-					MenuUtil.LabelText(blockObject.combo_number, "combo_num", num2.ToString("f1"), imm: false);
+					MenuUtil.LabelText(blockObject.combo_number, "combo_num", num2.ToString("f1"), false);
 					blockObject.combo_number.transform.localPosition = instance.getLocalPosition(blockObject.GetX(), blockObject.GetY()) + blockObject.GetOffset();
 				}
 			}
@@ -1355,7 +1355,7 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 				{
 					for (int num4 = 0; num4 < 7; num4++)
 					{
-						if (blockObject2.getElement().Equal(fieldBlocks[num4, num3].getElement()) || fieldBlocks[num4, num3].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
+						if (ElementUtil.Equal(blockObject2.getElement(), fieldBlocks[num4, num3].getElement()) || fieldBlocks[num4, num3].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
 						{
 							fieldBlocks[num4, num3].Clear(BlockObject.FIELD_STATUS.MARKED);
 						}

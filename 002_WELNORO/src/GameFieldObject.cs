@@ -489,10 +489,10 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 
 		switch (system.SpecialStageType)
 		{
-			case (int)SPECIAL_STAGE_TYPE.SUBSTORY:
+			case (int)StageType.Substory:
 				break;
 
-			case (int)SPECIAL_STAGE_TYPE.RANKING:
+			case (int)StageType.Ranking:
 				switch ((RankingType)system.SpecialRankingType)
 				{
 					case RankingType.EIGHTEEN:
@@ -547,9 +547,9 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 		}
 		GameObject.Find("stageNum_mat").GetComponent<UIWidget>().color = color.Value;
 
-		if (system.SpecialStageType != (int)SPECIAL_STAGE_TYPE.NORMAL)
+		if (system.SpecialStageType != (int)StageType.Normal)
 		{
-			if (system.SpecialStageType == (int)SPECIAL_STAGE_TYPE.SUBSTORY)
+			if (system.SpecialStageType == (int)StageType.Substory)
 			{
 				SingletonMonoBehaviour<RootController>.Instance.mapData.LoadFromNameSubstory("substory_stage_" + system.EventStageName);
 			}
@@ -644,11 +644,11 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 			}
 		}
 
-		if (system.SpecialStageType != (int)SPECIAL_STAGE_TYPE.NORMAL)
+		if (system.SpecialStageType != (int)StageType.Normal)
 		{
 			system.dropBoxsImage.Clear();
 
-			if (system.SpecialStageType == (int)SPECIAL_STAGE_TYPE.RANKING)
+			if (system.SpecialStageType == (int)StageType.Ranking)
 			{
 				if (SCAPI_GameStartRanking.Data.TREASURE_BOX1_DROP == true)
 				{
@@ -747,7 +747,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 
 		goddessManager.SetupVoice();
 
-		if (system.SpecialStageType != (int)SPECIAL_STAGE_TYPE.NORMAL)
+		if (system.SpecialStageType != (int)StageType.Normal)
 		{
 			if (system.EventClearCount <= 0)
 			{
@@ -863,7 +863,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 		}
 		SingletonMonoBehaviour<GameSystem>.Instance.playScore.InitScore();
 		SCAPI_GameStart._CLIENT_COEFFICIENT client_coefficient = (
-				system.SpecialStageType == (int)SPECIAL_STAGE_TYPE.RANKING ?
+				system.SpecialStageType == (int)StageType.Ranking ?
 						SCAPI_GameStartRanking.Data.CLIENT_COEFFICIENT
 						: SCAPI_GameStart.Data.CLIENT_COEFFICIENT);
 		SingletonMonoBehaviour<GameFieldPuzzleScoreManager>.Instance.Initialize(client_coefficient);
@@ -3916,7 +3916,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 	{
 		// Resume data is saved unless this is a ranking stage with no turns left. TURN_OVER_CHECK
 		// also sets savePlayData to false, so quitting then deletes the resume data.
-		if (RestTurn() > 0 || SingletonMonoBehaviour<GlobalParamObject>.Instance.SpecialStageType != (int)SPECIAL_STAGE_TYPE.RANKING)
+		if (RestTurn() > 0 || SingletonMonoBehaviour<GlobalParamObject>.Instance.SpecialStageType != (int)StageType.Ranking)
 		{
 			SingletonMonoBehaviour<GameSystem>.Instance.playData.WriteData();
 			SingletonMonoBehaviour<GameSystem>.Instance.playData.Suspend();
@@ -4613,7 +4613,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 		}
 	}
 
-	public void SetEvent(callbackEvent cbe, int param, int delayCount, bool seqStop)
+	public void SetEvent(callbackEvent cbe, int param, int delayCount, bool seqStop = true)
 	{
 		// A delay of zero or less runs the callback at once, so a null callback must never be
 		// passed with a zero delay; seqStop has no effect then.
