@@ -1,7 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using Gallerex.Coffee.Tween;
-using Gallerex.Coffee.Tween.Easing;
 
 /// <summary>
 /// Score rule for 18-combo play. Whether it aggregates depends only on b18, and it adds a bonus to
