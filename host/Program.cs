@@ -18,7 +18,7 @@ using UnityEngine;
 static class Program
 {
 	// The host's only knowledge of the game: each scene's root objects and the scripts on them.
-	// "Object/Child" puts the scripts on a child of the object.
+	// "Object/Child" (or a deeper path) puts the scripts on a child of the object.
 	static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
 		{ "MpLogo", new[]
@@ -41,7 +41,48 @@ static class Program
 		{ "MpLogin", new[] { new[] { "LoginBonusRoot", "LoginBonusRoot" } } },
 		{ "MpEvent", new[] { new[] { "MenuEvent", "MenuEvent" } } },
 		{ "MpMenu", new[] { new[] { "MenuSystem", "MenuSystem" }, new[] { "Menu", "Menu" } } },
-		{ "MpStage", new[] { new[] { "GameSystem", "GameSystem" }, new[] { "GameFieldObject", "GameFieldObject" } } },
+		{ "MpStage", new[]
+			{
+				new[] { "GameSystem", "GameSystem" },
+				new[] { "GameFieldObject", "GameFieldObject" },
+				new[] { "GameFieldObject/GameFieldManagers", "GameFieldParam", "GameFieldGemManager", "GameFieldInputManager", "GameFieldEffectManager",
+					"GameFieldTreasureManager", "GameFieldGoddessManager", "GameFieldBackgroundManager", "GameFieldCutInManager", "GameFieldDiverManager",
+					"GameFieldStageGimmickManager", "GameFieldUIManager", "GameFieldDebugManager", "GameFieldOverDiveSkillManager", "GameFieldPuzzleScoreManager" },
+				new[] { "GameFieldObject/EnemyManager", "EnemyManager" },
+				new[] { "GameFieldObject/EnemyAttackManager", "EnemyAttackManager" },
+				new[] { "MenuSystem", "MenuSystem" },
+				new[] { "GameFieldObject/BgGrid", "BgGrid" },
+				new[] { "GameFieldObject/BgMask", "BgMask" },
+				new[] { "GameFieldObject/BgBloom", "BgBloom" },
+				new[] { "GameFieldObject/BgRange", "BgRange" },
+				new[] { "GameFieldObject/CameraCalc" },
+				new[] { "GameFieldObject/NGUICamera" },
+				new[] { "GameFieldObject/RootGameObject" },
+				new[] { "GameFieldObject/Panel_Top" },
+				new[] { "GameFieldObject/Panel_TopBottom" },
+				new[] { "GameFieldObject/Panel_Center_Center" },
+				new[] { "GameFieldObject/Panel_BottomLeft" },
+				new[] { "GameFieldObject/Panel_Bottom" },
+				new[] { "GameFieldObject/PanelGemTop" },
+				new[] { "GameFieldObject/PanelGemBottom" },
+				new[] { "GameFieldObject/Anchor_Top" },
+				new[] { "GameFieldObject/Anchor_Center" },
+				new[] { "GameFieldObject/Anchor_Bottom" },
+				new[] { "GameFieldObject/GemLine/Mask" },
+				new[] { "GameFieldObject/battle_txt_root" },
+				new[] { "GameFieldObject/battle_num" },
+				new[] { "GameFieldObject/diagram" },
+				new[] { "GameFieldObject/count_connect" },
+				new[] { "GameFieldObject/stageNum_mat" },
+				new[] { "GameFieldObject/Effect_shuffle" },
+				new[] { "GameFieldObject/FirstMask" },
+			}.Concat(Enumerable.Range(1, 18).SelectMany(i => new[]
+			{
+				// the link gauge: 18 slots of two widgets each
+				new[] { string.Format("GameFieldObject/BG_Flame_Gauge/{0:D2}/0", i) },
+				new[] { string.Format("GameFieldObject/BG_Flame_Gauge/{0:D2}/1", i) },
+			})).ToArray()
+		},
 		{ "MpResult", new[] { new[] { "ResultRoot", "ResultRoot" } } },
 		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption" } } },
 	};
@@ -138,6 +179,7 @@ static class Program
 			return;
 		}
 		Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
+		List<Component> added = new List<Component>();
 		foreach (string[] root in roots)
 		{
 			string[] path = root[0].Split('/');
@@ -150,7 +192,7 @@ static class Program
 			}
 			if (path.Length > 1)
 			{
-				go = go.transform.Find(path[1]).gameObject;
+				go = go.transform.Find(string.Join("/", path.Skip(1))).gameObject;
 			}
 			foreach (string typeName in root.Skip(1))
 			{
@@ -160,12 +202,40 @@ static class Program
 					Console.WriteLine("[scene] script not in the build: " + typeName);
 					continue;
 				}
-				go.AddComponent(t);
+				added.Add(go.AddComponent(t));
 			}
 		}
+		LinkSceneReferences(added);
 		foreach (GameObject go in built.Values)
 		{
 			go.SetActive(true);
+		}
+	}
+
+	/// <summary>
+	/// A scene links its own objects: a serialized reference to one of the game's components that is
+	/// still empty is set to the scene's component of that type.
+	/// </summary>
+	static void LinkSceneReferences(List<Component> added)
+	{
+		foreach (Component c in added)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (f.FieldType.Assembly != Game || !typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(c) != null
+						|| !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					{
+						continue;
+					}
+					Component target = added.FirstOrDefault(a => f.FieldType.IsInstanceOfType(a));
+					if (target != null)
+					{
+						f.SetValue(c, target);
+					}
+				}
+			}
 		}
 	}
 
