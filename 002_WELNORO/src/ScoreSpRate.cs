@@ -1,0 +1,11 @@
+/// <summary>
+/// スキル:スコアアップ
+/// スコアに rate を掛ける
+/// </summary>
+public class ScoreSpRate : LeaderSkill
+{
+	public float ScoreRate()
+	{
+		return skillData.rate;
+	}
+}
