@@ -1,0 +1,221 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// 女神のスキル
+/// 18コンボで呼んだ女神が場にいる間の効果 (攻撃の倍率), 発動のタイミング, 声, 中断データを持つ.
+/// スキルの種類ごとの振る舞い (ダメージカット等) は ToBehave で取り出す.
+/// </summary>
+public class GoddessSkill
+{
+	// 女神スキルの種類
+	public enum SKILL
+	{
+		NONE,			// 女神の加護 (攻撃の倍率のみ)
+		DAMAGE_CUT,		// ダメージカット
+	}
+
+	public SKILL Skill { get; private set; }
+
+	// 女神を呼べる (女神を設定している)
+	public bool SkillActive { get; private set; }
+
+	// このターンにスキルを発動した
+	public bool skillActivateOneTurn;
+
+	private int goddessID;
+	private bool skillStarted;
+	private bool skillOneShot;
+	private List<int> targetIndex = new List<int>();
+
+	// 種類ごとの振る舞い (無ければ null)
+	private object behave;
+
+	public static GoddessSkill Create()
+	{
+		GoddessSkill skill = new GoddessSkill();
+		skill.goddessID = SaveData.Data.setGoddess;
+		skill.SkillActive = (skill.goddessID != 0);
+		skill.Skill = SKILL.NONE;
+		return skill;
+	}
+
+	private GoddessesData.GoddessData data
+	{
+		get
+		{
+			Dictionary<int, GoddessesData.GoddessData> sets = SingletonMonoBehaviour<RootController>.Instance.goddessData.GoddessDataSets;
+			return sets.ContainsKey(goddessID) ? sets[goddessID] : null;
+		}
+	}
+
+	public T ToBehave<T>() where T : class
+	{
+		return behave as T;
+	}
+
+	//--------------------
+	// 効果
+	//--------------------
+	// 女神が場にいる間の攻撃の倍率
+	public float GetRate()
+	{
+		GameFieldGoddessManager manager = SingletonMonoBehaviour<GameFieldGoddessManager>.Instance;
+		if (!manager.InGameGoddess())
+		{
+			return 1.0f;
+		}
+		return manager.GetEighteenPowerUpDamage(10000) / 10000f;
+	}
+
+	// 女神の攻撃の属性と攻撃力 (女神の加護は攻撃しない)
+	public ELEMENT GetAttackElement()
+	{
+		return ELEMENT.NONE;
+	}
+
+	public int GetAttackPoint()
+	{
+		return 0;
+	}
+
+	//--------------------
+	// 発動の状態
+	//--------------------
+	public bool IsSkillStarted()
+	{
+		return skillStarted;
+	}
+
+	public void SetSkillStart(bool start)
+	{
+		skillStarted = start;
+		if (!start)
+		{
+			targetIndex.Clear();
+		}
+	}
+
+	// 1度だけ発動するスキル
+	public bool IsSkillOneShot()
+	{
+		return skillOneShot;
+	}
+
+	// ダイバーの攻撃の後 / 敵の攻撃の後に発動するスキル
+	public bool IsSkillDiverAfter()
+	{
+		return false;
+	}
+
+	public bool IsSkillEnemyAfter()
+	{
+		return false;
+	}
+
+	// ダイバーの状態を変えるスキル
+	public bool IsSkillDiverStatus()
+	{
+		return false;
+	}
+
+	// 生きている敵がいる時だけ発動する
+	public bool IsCheckEnemyAlive()
+	{
+		return SingletonMonoBehaviour<GameSystem>.Instance.enemy_manager.GetEnemyAliveList().Count > 0;
+	}
+
+	// 狙っていた敵が倒れた
+	public void EnemyDead(int index)
+	{
+		targetIndex.Remove(index);
+	}
+
+	// 女神が帰った
+	public void InActivate()
+	{
+		skillStarted = false;
+		skillActivateOneTurn = false;
+		targetIndex.Clear();
+	}
+
+	// カットイン
+	public void CutIn_Attack()
+	{
+		GoddessesData.GoddessData d = data;
+		prd_Skill_CutIn cutin = Object.FindObjectOfType<prd_Skill_CutIn>();
+		if (cutin != null && d != null)
+		{
+			Texture face = Resources.Load(string.Format("goddess_{0:D4}", d.image_id)) as Texture;
+			cutin.StartGoddessSkillCutIn(face, d.god_name);
+		}
+	}
+
+	public void ActivateDiverAfter()
+	{
+		skillStarted = true;
+	}
+
+	public void ActivateEnemyAfter()
+	{
+		skillStarted = true;
+	}
+
+	public void NotCutinTurnActivate()
+	{
+	}
+
+	//--------------------
+	// 声
+	//--------------------
+	public void SetupVoice()
+	{
+		GoddessesData.GoddessData d = data;
+		if (d == null)
+		{
+			return;
+		}
+		SoundManager sound = SingletonMonoBehaviour<SoundManager>.Instance;
+		sound.LoadVoice(goddessID, "voice_18", d.voice_18);
+		sound.LoadVoice(goddessID, "voice_18_extend", d.voice_18_extend);
+		sound.LoadVoice(goddessID, "voice_18_battle", d.voice_18_battle);
+		sound.LoadVoice(goddessID, "voice_18_bye", d.voice_18_bye);
+	}
+
+	public void PlayVoiceStart()
+	{
+		SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(goddessID, "voice_18");
+	}
+
+	public void PlayVoiceExtend()
+	{
+		SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(goddessID, "voice_18_extend");
+	}
+
+	public void PlayVoiceBattle()
+	{
+		SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(goddessID, "voice_18_battle");
+	}
+
+	public void PlayVoiceBye()
+	{
+		SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(goddessID, "voice_18_bye");
+	}
+
+	//--------------------
+	// 中断と再開
+	//--------------------
+	public void Write(PlayData._GODDESS_INFO info)
+	{
+		info.skillStarted = skillStarted;
+		info.skillOneShot = skillOneShot;
+		info.targetIndex = new List<int>(targetIndex);
+	}
+
+	public void Restore(PlayData._GODDESS_INFO info)
+	{
+		skillStarted = info.skillStarted;
+		skillOneShot = info.skillOneShot;
+		targetIndex = (info.targetIndex != null) ? new List<int>(info.targetIndex) : new List<int>();
+	}
+}
