@@ -424,7 +424,7 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		blockObject.ReleaseBindObject();
 	}
 
-	public void SetPositionBlockObject(int x, int y, Vector2 distance, bool bSetField)
+	public void SetPositionBlockObject(int x, int y, Vector2 distance, bool bSetField = false)
 	{
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
 		Vector2 vector = new Vector2(instance.offset_x + x * instance.bwidth + distance.x, instance.offset_y + y * instance.bheight + distance.y);
