@@ -40,7 +40,7 @@ public class result_score_detail : MonoBehaviour
 		}
 
 		once = true;
-		MPopup.CreatePopup(gameObject, MenuPopup.POPUP_ID.PopupSpecialStageScoreDetail);
+		MPopup.CreatePopup(gameObject, 17);	// パズルスコア詳細
 		var popup = MPopup.Object.GetComponent<PuzzleScoreDetailPopup>();
 
 		var score = GlobalParamObject.Instance.PuzzleScore;
