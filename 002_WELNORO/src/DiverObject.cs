@@ -68,7 +68,7 @@ public class DiverObject
 
 	// オーバーダイブスキル
 	public List<DiversData.JSON_OverDiveSkill> OverdiveSkill { get; private set; }
-	public DiversData.JSON_OverDiveSkill CustomOverdiveSkill { get; private set; }
+	public DiversData.JSON_CustomOverDiveSkill CustomOverdiveSkill { get; private set; }
 
 	// 宝石から溜めた攻撃 (主属性・副属性) と, マルチ宝石のコンボ分
 	public int ChargePoint;
@@ -123,9 +123,9 @@ public class DiverObject
 		ChargeNumber = chargeNumber;
 		ChargeNumberSub = chargeNumberSub;
 
-		DiversData.DiverData data = SingletonMonoBehaviour<RootController>.Instance.diversData.DiverSets[DiverID];
+		DiversData.DiverData data = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[DiverID];
 		Element = ElementUtil.Element(data.attribution);
-		ElementSub = (data.attribution_sub > 0) ? ElementUtil.Element(data.attribution_sub) : ELEMENT.NONE;
+		ElementSub = (data.attribution_sub >= 0) ? ElementUtil.Element(data.attribution_sub) : ELEMENT.NONE;
 		DiverType = StringParser.String2DiverType(data.type_name, DIVER_TYPE.BALANCE);
 		baseImageID = data.image_id;
 
@@ -255,7 +255,7 @@ public class DiverObject
 	// 虚弱: 指定したダイバーの姿と能力になる
 	public void SetStatusWeak(int imageID, int diverID)
 	{
-		DiversData.DiverData data = SingletonMonoBehaviour<RootController>.Instance.diversData.DiverSets[diverID];
+		DiversData.DiverData data = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverID];
 		Hitpoint = data.base_life;
 		AttackPower = data.base_attack;
 		Healpoint = data.base_heal;

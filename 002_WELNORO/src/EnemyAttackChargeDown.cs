@@ -149,7 +149,7 @@ public class EnemyAttackChargeDown : EnemyAttack
 			DiverObject diver = diver_manager.Diver (idx);
 			
 			// 見ないダイバーだったら戻る.
-			if (diver.Status != ActionState.STATE.NORMAL)
+			if (diver.Status != DiverObject.STATUS.NORMAL)
 			{
 				// 通常状態ではないから対象外.
 				continue;

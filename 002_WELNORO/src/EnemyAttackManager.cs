@@ -380,7 +380,7 @@ public class EnemyAttackManager
 			for (int y = 0; y < 9; y++)
 			{
 				BlockObject block = gem.fieldBlocks[x, y];
-				if (block == null)
+				if (block == null || block.gem_effect == null)
 				{
 					continue;
 				}
@@ -390,7 +390,7 @@ public class EnemyAttackManager
 					if (effect != null && !boundEffects.ContainsKey(effect))
 					{
 						boundEffects.Add(effect, effect.transform.parent);
-						effect.transform.parent = block.transform;
+						effect.transform.parent = block.gem_effect.transform;
 					}
 				}
 			}

@@ -902,7 +902,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 
 		for( int i=actionCheckAtkIndex; i<enemy_list.Count; i++ )
 		{
-			if( enemy_list[i].SetActionInfo( true ) )
+			if( enemy_list[i].SetActionInfo( true, false ) )
 			{
 				actionAtkIndex = i;
 				actionCheckAtkIndex = i+1;

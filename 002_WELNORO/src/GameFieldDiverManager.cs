@@ -58,7 +58,7 @@ public class GameFieldDiverManager : GameFieldManager<GameFieldDiverManager>
 			infos.Add(SaveData.GetFriendInfoToDiverInfo(friend));
 		}
 
-		Dictionary<int, DiversData.DiverData> sets = SingletonMonoBehaviour<RootController>.Instance.diversData.DiverSets;
+		Dictionary<int, DiversData.DiverData> sets = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets;
 		for (int i = 0; i < infos.Count; i++)
 		{
 			DiverObject.TYPE type = DiverObject.TYPE.MEMBER;

@@ -1,4 +1,3 @@
-using GallerexSDK;
 using System;
 using System.Collections;
 using System.Collections.Generic;

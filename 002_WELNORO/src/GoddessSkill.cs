@@ -176,9 +176,10 @@ public class GoddessSkill
 			return;
 		}
 		SoundManager sound = SingletonMonoBehaviour<SoundManager>.Instance;
-		sound.LoadVoice(goddessID, "voice_18", d.voice_18);
+		// 呼び出し・戦闘の声は3つのうちから1つ
+		sound.LoadVoice(goddessID, "voice_18", d.voice_18[Random.Range(0, d.voice_18.Length)]);
 		sound.LoadVoice(goddessID, "voice_18_extend", d.voice_18_extend);
-		sound.LoadVoice(goddessID, "voice_18_battle", d.voice_18_battle);
+		sound.LoadVoice(goddessID, "voice_18_battle", d.voice_18_battle[Random.Range(0, d.voice_18_battle.Length)]);
 		sound.LoadVoice(goddessID, "voice_18_bye", d.voice_18_bye);
 	}
 

@@ -352,7 +352,7 @@ public class PlayScore {
                 else
                 {
                     // Smaller gains clear the ghost label text.
-                    MenuUtil.LabelText(add_rc, "add_value/add_value_ghost");
+                    MenuUtil.LabelText(add_rc, "add_value/add_value_ghost", string.Empty);
                 }
             }
 

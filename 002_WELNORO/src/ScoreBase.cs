@@ -100,7 +100,7 @@ public class ScoreBase
 				continue;
 			}
 			DiversData.DiverData data;
-			if (SingletonMonoBehaviour<RootController>.Instance.diversData.DiverSets.TryGetValue(diver.DiverID, out data))
+			if (SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets.TryGetValue(diver.DiverID, out data))
 			{
 				rarity += data.rarity;
 			}

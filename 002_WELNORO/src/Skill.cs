@@ -70,7 +70,7 @@ public class Skill
 		skill.SkillGaugeMax = Mathf.Max(1, skill.data.cost - (Mathf.Max(skillLevel, 1) - 1));
 		skill.SkillGauge = 0;
 		skill.skillElement = string.IsNullOrEmpty(skill.data.rm_color) ? diver.Element : ElementUtil.element(skill.data.rm_color);
-		skill.createCutin(skillID, SingletonMonoBehaviour<RootController>.Instance.diversData.DiverSets[diver.DiverID].image_id, skill.ElementID);
+		skill.createCutin(skillID, SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diver.DiverID].image_id, skill.ElementID);
 		return skill;
 	}
 

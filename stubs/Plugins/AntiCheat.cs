@@ -141,6 +141,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		{
 			return value.ToString();
 		}
+
+		public string ToString(string format)
+		{
+			return value.ToString(format);
+		}
 	}
 
 	[Serializable]
