@@ -6,7 +6,7 @@ using UnityEngine;
  * 攻撃ID (ATTACK_TYPE) ごとに EnemyAttack を1つずつ eatkLists に持ち,
  * 敵の行動・フィールドの進行を各攻撃へ振り分ける.
  */
-public class EnemyAttackManager
+public class EnemyAttackManager : MonoBehaviour
 {
 	// 攻撃ID. eatkLists の添字で, オーバーダイブスキルの防御対象の指定にも使う.
 	public enum ATTACK_TYPE

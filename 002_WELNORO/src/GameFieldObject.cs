@@ -1219,7 +1219,7 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 	{
 		int counter_enemy_index	= enemy_manager.GetTargetEnemyEstimate(elem, dmg);
 
-		enemy_manager.SetHitDamageStart(counter_enemy_index, dmg, EnemyManager.DamageInfo.EFFECT_KIND.NORMAL, elem);
+		enemy_manager.SetHitDamageStart(counter_enemy_index, dmg, EnemyManager.DamageInfo.EFFECT_KIND.NORMAL, elem, ATTACK_TYPE.SKILL);
 		CreateEffectToEnemy(3, -1, counter_enemy_index, dmg, GameFieldEffectManager.EFFECT_ID.PTCL_A, ELEMENT.WHITE);
 		//サウンド再生主
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("dvrskl_counter");
