@@ -86,7 +86,7 @@ public class HeaderRoot : MonoBehaviour
 			// Times are in milliseconds and converted to seconds. Remaining time is the interval
 			// minus the time since the last recovery, clamped to 0..interval. For example, an
 			// interval of 300000 with 120000 elapsed shows 180.
-			int apTime = (int)Mathf.Clamp( ( data.ap_recovery_interval / 1000.0f ) - ( (data.playTimeNow - data.ap_recovery_at) / 1000.0f ) , 0 , data.ap_recovery_interval / 1000.0f );
+			int apTime = (int)Mathf.Clamp( ( (float)data.ap_recovery_interval / 1000.0f ) - ( (data.playTimeNow - data.ap_recovery_at) / 1000.0f ) , 0 , (float)data.ap_recovery_interval / 1000.0f );
 
 			apTimeLabel.text = MenuSystem.TimeToString( apTime );
 		}

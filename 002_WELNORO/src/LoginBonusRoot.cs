@@ -1126,7 +1126,7 @@ public class LoginBonusRoot : MonoBehaviour {
 			}
 						
 			// The menu scene is told to open on the news page.
-			SingletonMonoBehaviour<GlobalParamObject>.Instance.toMenuScreen = MenuScreen.TOP_NEWS;
+			SingletonMonoBehaviour<GlobalParamObject>.Instance.toMenuScreen = (int)SUB_MENU.HOME_ROOT;
 			SingletonMonoBehaviour<RootViewController>.Instance.ChangeScene("MpMenu", false);
 			// END has no Update case, so nothing more runs while the scene loads.
 			Seq = LB_SEQ.END;

@@ -261,6 +261,9 @@ public class MenuFaceIcon : MonoBehaviour
 	/*---------------------------------------------------------------*/
 	//  static
 	/*---------------------------------------------------------------*/
+	// 副属性なしの値 (ダイバーデータの attribution_sub)
+	public const int ATTRIBUTE_SUB_INVALID_VALUE = -1;
+
 	public static string GetFaceIconRareSuffix(int rare)
 	{
 		// Checks from highest down, so rarity 5 or more is ur, 3-4 sr, 2 re, and 0-1 or a negative

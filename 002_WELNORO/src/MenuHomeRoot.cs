@@ -524,7 +524,7 @@ public class MenuHomeRoot : MonoBehaviour
 		Menu.Instance.CreateExclamation(go.transform.Find("buttons/btn_special/badge_pos").gameObject);
 		MenuUtil.Active(go, "buttons/btn_special/badge_pos", false);
 
-		Menu.Instance.CreateBadge(go.transform.Find("buttons/btn_present/badge_pos").gameObject, (int)BADGE_TYPE.PRESENT);
+		Menu.Instance.CreateBadge(go.transform.Find("buttons/btn_present/badge_pos").gameObject, SaveData.Data.PresentListCount);
 		// SetWait moves SubSeq on to 3 only after 40 wait frames, so the back key is not handled
 		// until then.
 		SetWait(Seq, 40);

@@ -116,7 +116,7 @@ public class MenuLoginBonusCheck
 			// The popup is opened only when none is open; otherwise this step retries on the next
 			// frame.
 			if(!Menu.MenuSubRoot.IsPopupActive()) {
-				Menu.MenuSubRoot.OpenPopup(PopupParts.PopupType.POP_1BTN, null, false);
+				Menu.MenuSubRoot.OpenPopup(4, null, false);	// 4: 1ボタンポップアップ
                 GameObject work = GameObject.Find("menu_sub_root/common_popup_1btn(Clone)").gameObject;
 				ButtonObject _btn = work.transform.Find ("pos/btn_ok").GetComponent<ButtonObject>();
 				if(_btn != null) {

@@ -361,6 +361,46 @@ public class MenuUtil
 		Texture(obj, path, string.IsNullOrEmpty(name) ? null : Resources.Load<Texture>(name));
 	}
 
+	/// <summary>
+	/// テクスチャを読み込みが済んでから貼る (GameResourceManager 経由). folder はその下から探す.
+	/// ext はファイルの拡張子で, Resources からの読み込みでは名前に含めない.
+	/// </summary>
+	public static void TextureASync(GameObject obj, string path, string name, string folder = null, string ext = null)
+	{
+		string file = string.IsNullOrEmpty(folder) ? name : folder + "/" + name;
+		GameResourceManager manager = Gallerex.Sdk.Util.UnitySingleton<GameResourceManager>.Instance;
+		manager.LoadTexture(file, delegate { Texture(obj, path, manager.Texture(file)); });
+	}
+
+	/// <summary>
+	/// お知らせが前回見た時より後に更新されたか. bDayChange の時は日付が変わってから見ていない時も真.
+	/// </summary>
+	public static bool IsUpdateNoticeTime(bool bDayChange)
+	{
+		if (SCAPI_SummaryInfomation.Data == null)
+		{
+			return false;
+		}
+		long viewed = long.Parse(PlayerPrefs.GetString(NoticeViewTimeKey, "0"));
+		if (SCAPI_SummaryInfomation.Data.NOTICE_UPDATE_TIME > viewed)
+		{
+			return true;
+		}
+		ServerClient server = SingletonMonoBehaviour<ServerClient>.Instance;
+		return bDayChange && server.GetDateTime(server.ServerTime).Date != server.GetDateTime(viewed).Date;
+	}
+
+	/// <summary>
+	/// お知らせを見た時刻 (サーバ時刻) を記録する.
+	/// </summary>
+	public static void UpdateNoticeTime()
+	{
+		PlayerPrefs.SetString(NoticeViewTimeKey, SingletonMonoBehaviour<ServerClient>.Instance.ServerTime.ToString());
+		PlayerPrefs.Save();
+	}
+
+	private const string NoticeViewTimeKey = "NoticeViewTime";
+
 	public static void WidgetSize(GameObject obj, string path, int width, int height)
 	{
 		UIWidget widget = Get<UIWidget>(obj, path);

@@ -364,6 +364,14 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		}
 	}
 
+	/// <summary>
+	/// 音量の既定値 (0〜1). SaveData の音量 100% がこの値にあたる.
+	/// </summary>
+	public float GetVolumeDefault(SaveData.VOLUME_ID id)
+	{
+		return 1.0f;
+	}
+
 	public void PlaySE_ButtonSysOK()
 	{
 		PlaySE("Result", (int)SE_Result.COMMON_OK);

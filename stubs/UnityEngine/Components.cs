@@ -59,6 +59,7 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { m_parameters[name] = value; }
 		public void SetInteger(string name, int value) { m_parameters[name] = value; }
+		public void SetInteger(int id, int value) { m_parameters["#" + id] = value; }
 		public void SetFloat(string name, float value) { m_parameters[name] = value; }
 		public void SetTrigger(string name) { m_parameters[name] = true; }
 		public void ResetTrigger(string name) { m_parameters.Remove(name); }
