@@ -98,6 +98,10 @@ public class SCAPI_GallerexBankCheck : SCAPI_Base
 	/// </summary>
 	public override bool Done (string res)
 	{
+		// Waits for one of the purchase events before the handlers are detached.
+		if (Status == (int)STATUS.NONE)
+			return false;
+
 		registDelegate (false);
 		return true;
 	}

@@ -54,6 +54,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		GALLEREX_CONNECT_TRANSFER,
 		GALLEREX_BANK_INFO,
 		GALLEREX_BANK_CHECK,
+		CURRENCY_HISTORY_CHECK,
 		CURRENCY_HISTORY_UPDATE,
 
 		// ミッション
@@ -180,6 +181,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.GALLEREX_CONNECT_TRANSFER,			"SCAPI_GallerexConnectTransfer" },
 		{ SEQ.GALLEREX_BANK_INFO,					"SCAPI_GallerexBankInfo" },
 		{ SEQ.GALLEREX_BANK_CHECK,					"SCAPI_GallerexBankCheck" },
+		{ SEQ.CURRENCY_HISTORY_CHECK,				"SCAPI_CurrencyHistoryCheck" },
 		{ SEQ.CURRENCY_HISTORY_UPDATE,				"SCAPI_CurrencyHistoryUpdate" },
 
 		{ SEQ.MISSION_LIST_NORMAL,					"SCAPI_MissionList_Normal" },
@@ -552,6 +554,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		Request(SEQ.GODDESS_LIST);
 		Request(SEQ.USER_ITEM_LIST);
 		Request(SEQ.PRESENTBOX_LIST);
+		Request(SEQ.CURRENCY_HISTORY_CHECK);
 	}
 
 	/// <summary>

@@ -95,6 +95,7 @@ namespace Gallerex.Impl
 						Product product = new Product();
 						product.Serial = serial;
 						product.ProductID = (string)market["market_product_id"];
+						product.Price = (long)market["price"];
 						// Assumes the details array has at least two entries, free first and paid
 						// second; a shorter array throws.
 						product.Free = (long)((IDictionary)((IList)market["currency_product_details"])[0])["currency_amount"];

@@ -6,7 +6,7 @@ using Gallerex.GALLANO;
 namespace Gallerex.Impl
 {
 	/// <summary>
-	/// SDKのHTTP通信。runnerのコルーチンでWWWを待ち、結果をOnDone / OnFail / OnDisposedで返す。
+	/// SDKのHTTP通信（GET、FormがあればPOST）。runnerのコルーチンでWWWを待ち、結果をOnDone / OnFail / OnDisposedで返す。
 	/// </summary>
 	public class NetworkClient
 	{
@@ -29,6 +29,11 @@ namespace Gallerex.Impl
 		/// タイムアウト秒数。0以下ならタイムアウトしない。
 		/// </summary>
 		public float Timeout;
+
+		/// <summary>
+		/// 送信フォーム。nullならGET、あればPOST。
+		/// </summary>
+		public WWWForm Form;
 
 		private MonoBehaviour runner;
 		private string url;
@@ -57,9 +62,9 @@ namespace Gallerex.Impl
 		{
 			if (debugMode)
 			{
-				Debug.Log("[NetworkClient] GET " + url);
+				Debug.Log("[NetworkClient] " + (Form == null ? "GET " : "POST ") + url);
 			}
-			WWW www = new WWW(url);
+			WWW www = Form == null ? new WWW(url) : new WWW(url, Form);
 			float limit = Time.realtimeSinceStartup + Timeout;
 			while (!www.isDone)
 			{
