@@ -218,9 +218,9 @@ namespace Gallerex.GALLANO
 		}
 
 		/// <summary>
-		/// 通信。応答があればdone(本文)、通信失敗・タイムアウトはfailed(failCode)
+		/// SDKの通信（AuthからもBank.Requestで使う）。応答があればdone(本文)、通信失敗・タイムアウトはfailed(failCode)
 		/// </summary>
-		static void Request(string URL, WWWForm form, long failCode, Action<string> done, Action<long> failed)
+		internal static void Request(string URL, WWWForm form, long failCode, Action<string> done, Action<long> failed)
 		{
 			Logger.Log(URL);
 			NetworkClient networkClient = new NetworkClient(Version.gallerexEventManager, URL);
