@@ -4,6 +4,7 @@ using Gallerex.Sdk.Util;
 using Gallerex.Sdk.Manager;
 using Gallerex.Coffee.Model;
 using EvtaFen;
+using ClientTranslate = EvtaFen.ClientTranslate;
 
 public class MenuFaceIcon : MonoBehaviour
 {

@@ -7,6 +7,7 @@ using Gallerex.GALLANO;
 using Facebook.Unity;
 using facebook;
 using EvtaFen;
+using ClientTranslate = EvtaFen.ClientTranslate;
 
 /// <summary>
 /// Singleton component that runs one queued social request at a time, advancing it a little each
@@ -373,7 +374,7 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 			SubSeq++;
 
 			// Authenticate Facebook.
-			Auth.Authenticate(PlatformID.Facebook, AccessToken.CurrentAccessToken.TokenString,
+			Auth.Authenticate(Gallerex.GALLANO.PlatformID.Facebook, AccessToken.CurrentAccessToken.TokenString,
 				delegate (string result) {
 					SubSeq++;
 				}, delegate (long errorCode) {

@@ -113,7 +113,7 @@ public class MenuMenuSelect : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(_url)) return;
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
-		Menu.MenuSubRoot.OpenPopup(oldWebview ? PopupParts.PopupType.OLD_WEBVIEW : PopupParts.PopupType.WEBVIEW, _url, true);
+		Menu.MenuSubRoot.OpenPopup(oldWebview ? 12 : 13, _url, true);	// 12: WEBVIEW, 13: uniWebView
 	}
 
 	private static void OpenBrowser(string _url)
@@ -296,7 +296,7 @@ public class MenuMenuSelect : MonoBehaviour
 		}
 
 		// If no popup could be opened the result is dropped without any message.
-		PopupParts parts = Menu.MenuSubRoot.OpenPopup(PopupParts.PopupType.POP_1BTN, null, false);
+		PopupParts parts = Menu.MenuSubRoot.OpenPopup(4, null, false);	// 4: 1ボタンポップアップ
 
 		if (parts == null)
 		{

@@ -701,6 +701,34 @@ public class SaveData
 		return slot >= 0 && slot < partys.Length ? partys[slot] : 0;
 	}
 
+	/// <summary>
+	/// 全パーティの編成をサーバに送る. パーティごとに "番号/インベントリID,..." (空きは 0) を並べる.
+	/// リーダーのいないパーティは送らない.
+	/// </summary>
+	public static void RequestPartyAllUpdate()
+	{
+		List<object> param = new List<object>();
+		for (int party = 0; party < Data.partySets.Count; party++)
+		{
+			if (Data.partySets[party] == null || GetPartySetsIndex(party, 0) <= 0)
+			{
+				continue;
+			}
+			List<int> ids = new List<int>();
+			foreach (int index in Data.partySets[party].partys)
+			{
+				DiverInfo info = index > 0 ? GetDiverInfoIndex(index) : null;
+				ids.Add(info != null ? info.InventoryDID : 0);
+			}
+			param.Add(party);
+			param.Add(ids);
+		}
+		if (param.Count > 0)
+		{
+			SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.PARTY_ALL_UPDATE, param.ToArray());
+		}
+	}
+
 	public static void SetPartySetsIndex(int party, int slot, int index)
 	{
 		while (Data.partySets.Count <= party)

@@ -78,6 +78,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		GODDESS_LIST,
 		GODDESS_SET,
 		PARTY_LIST,
+		PARTY_ALL_UPDATE,
 
 		// ゲーム
 		GAME_START,
@@ -203,6 +204,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.GODDESS_LIST,							"SCAPI_GoddessList" },
 		{ SEQ.GODDESS_SET,							"SCAPI_GoddessSet" },
 		{ SEQ.PARTY_LIST,							"SCAPI_PartyList" },
+		{ SEQ.PARTY_ALL_UPDATE,						"SCAPI_PartyAllUpdate" },
 
 		{ SEQ.GAME_START,							"SCAPI_GameStart" },
 		{ SEQ.GAME_RESULT,							"SCAPI_GameResult" },

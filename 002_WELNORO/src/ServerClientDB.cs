@@ -87,6 +87,28 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 	/// <summary>
 	/// データの読み込み時、前のユーザーや前回のテーブルを捨てて受け取り直せる状態にする
 	/// </summary>
+	/// <summary>
+	/// ダイバー情報のうちマスタから決まる項目 (最大レベル, 強化上限, 能力値, オーバーダイブスキル) を
+	/// DiverID のマスタで埋める. 能力値はマスタの基本値に強化値を足したもの.
+	/// </summary>
+	public void GetDiverInfo(SaveData.DiverInfo info)
+	{
+		DiversData.DiverData data;
+		if (!SingletonMonoBehaviour<DiversData>.Instance.DiverSets.TryGetValue(info.DiverID, out data))
+		{
+			return;
+		}
+		info.diver_max_level = data.max_level;
+		info.diver_max_level_over_limit = data.max_level_over_limit;
+		info.param_promote_limit_count = data.param_promote_limit_count;
+		info.custom_od_skill_release_count = data.custom_od_skill_release_count;
+		info.hp = data.base_life + info.diver_life_promote;
+		info.atk = data.base_attack + info.diver_attack_promote;
+		info.heal = data.base_heal + info.diver_heal_promote;
+		info.overDiveSkill = new List<DiversData.JSON_OverDiveSkill>(data.overdiveSkill);
+		info.customOverDiveSkill = data.customOverdiveSkill;
+	}
+
 	public void LoadLocalData()
 	{
 		ItemInfoTable.Clear();
