@@ -32,15 +32,26 @@ static class Program
 				new[] { "WebFileManager", "WebFileManager" },
 				new[] { "AssetFileManager", "AssetFileManager" },
 				new[] { "WELNORO.ObjectManager", "WELNORO.ObjectManager" },
+				new[] { "AppsFlyerScript", "AppsFlyerScript" },
+				new[] { "PartyTrackScript", "PartyTrackScript" },
+				new[] { "MenuFacebookAPI", "MenuFacebookAPI" },
 				new[] { "RootController/XmlLoader", "MapData", "DiversData", "SkillsData", "GoddessesData", "EnemiesData", "AttacksData", "GameSystemData", "MessageData", "GemStatusData" },
 				new[] { "RootController", "RootController" },
 				new[] { "Logo", "Logo" },
 			}
 		},
-		{ "MpTitle", new[] { new[] { "Title", "Title" } } },
+		{ "MpTitle", new[] { new[] { "MenuSystem", "MenuSystem" }, new[] { "Title", "Title" } } },
 		{ "MpLogin", new[] { new[] { "LoginBonusRoot", "LoginBonusRoot" } } },
 		{ "MpEvent", new[] { new[] { "MenuEvent", "MenuEvent" } } },
-		{ "MpMenu", new[] { new[] { "MenuSystem", "MenuSystem" }, new[] { "Menu", "Menu" } } },
+		{ "MpMenu", new[]
+			{
+				new[] { "MenuSystem", "MenuSystem" },
+				new[] { "Menu", "Menu" },
+				new[] { "Menu/menu_sub_root", "MenuSubRoot" },
+				new[] { "Menu/header_root", "HeaderRoot" },
+				new[] { "Menu/footer_root", "FooterRoot" },
+			}
+		},
 		{ "MpStage", new[]
 			{
 				new[] { "GameSystem", "GameSystem" },
@@ -102,6 +113,11 @@ static class Program
 			billing.Start();
 			account.Start();
 			game.Start();
+			string patch = Path.Combine(repo, "tools", "PatchBuilder", "bin", "patch", "patch_001.zip");
+			if (File.Exists(patch))
+			{
+				game.PatchZip = File.ReadAllBytes(patch);
+			}
 			Env_Product.base_url = Env_Product.maintenance_url = Env_Product.zero_url = game.BaseUrl;
 			Env_Staging.base_url = Env_Staging.maintenance_url = Env_Staging.zero_url = game.BaseUrl;
 			Env_SandBox.base_url = Env_SandBox.maintenance_url = Env_SandBox.zero_url = game.BaseUrl;

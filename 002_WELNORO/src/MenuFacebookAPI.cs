@@ -8,6 +8,7 @@ using Facebook.Unity;
 using facebook;
 using EvtaFen;
 using ClientTranslate = EvtaFen.ClientTranslate;
+using PlatformID = Gallerex.GALLANO.PlatformID;
 
 /// <summary>
 /// Singleton component that runs one queued social request at a time, advancing it a little each
@@ -374,7 +375,7 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 			SubSeq++;
 
 			// Authenticate Facebook.
-			Auth.Authenticate(Gallerex.GALLANO.PlatformID.Facebook, AccessToken.CurrentAccessToken.TokenString,
+			Auth.Authenticate(PlatformID.Facebook, AccessToken.CurrentAccessToken.TokenString,
 				delegate (string result) {
 					SubSeq++;
 				}, delegate (long errorCode) {

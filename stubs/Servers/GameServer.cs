@@ -127,13 +127,15 @@ namespace Servers
 		readonly Dictionary<string, Player> m_gallerexLinks = new Dictionary<string, Player>();
 		readonly Dictionary<string, int> m_failNext = new Dictionary<string, int>();
 		readonly Random m_random = new Random(18);
-		readonly byte[] m_patchZip;
+		/// <summary>The patch zip CONFIG names: the shipped patch (tools/PatchBuilder) when the host or a test
+		/// hands it over, otherwise two small text files.</summary>
+		public byte[] PatchZip;
 		long m_timeShift;
 		int m_nextUserId = 100001, m_nextId = 1;
 
 		public GameServer(int port = 0) : base(port)
 		{
-			m_patchZip = BuildPatchZip();
+			PatchZip = BuildPatchZip();
 			AddRoutes();
 			m_routes.Sort((a, b) => b.Prefix.Length.CompareTo(a.Prefix.Length));
 			SeedOthers();
@@ -198,7 +200,7 @@ namespace Servers
 			string path = r.Path, method = r.Method;
 			if (path.StartsWith(PatchPath) && path.EndsWith(".zip"))
 			{
-				return m_patchZip;
+				return PatchZip;
 			}
 			if (path == "/enc" && method == "POST")
 			{
