@@ -2137,7 +2137,7 @@ public class GachaRoot : MonoBehaviour
 		}
 		// This only switches between premium and normal; the ticket tab is never chosen here.
 		this.curTab = (this.curTab == this.tabRare ? this.tabNormal : this.tabRare);
-		this._gachaHeader.changeTab((this.curTab == this.tabRare ? GachaHeader.Tabs.Premium : GachaHeader.Tabs.Normal));
+		this._gachaHeader.changeTab((this.curTab == this.tabRare ? Tabs.Premium : Tabs.Normal));
 	}
 
 	public void setTicketTabBadge(bool flag)
