@@ -527,9 +527,9 @@ public class MenuDCShopRoot : MonoBehaviour
 			
 			List<Product> plist = new List<Product>();
 			
-			plist.AddRange(products.Where(x=>x.Group.TypeCode == GROUP_TYPE.EVENT));
-			plist.AddRange(products.Where(x=>x.Group.TypeCode == GROUP_TYPE.PERIOD).OrderBy(x=>x.Price));
-			plist.AddRange(products.Where(x=>x.Group.TypeCode == GROUP_TYPE.NORMAL).OrderBy(x=>x.Price));
+			plist.AddRange(products.Where(x=>x.Group?.TypeCode == GROUP_TYPE.EVENT));
+			plist.AddRange(products.Where(x=>x.Group?.TypeCode == GROUP_TYPE.PERIOD).OrderBy(x=>x.Price));
+			plist.AddRange(products.Where(x=>x.Group == null || x.Group.TypeCode == GROUP_TYPE.NORMAL).OrderBy(x=>x.Price));
 
 			foreach(var product in plist) {
 
