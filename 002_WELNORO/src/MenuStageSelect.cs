@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Gallerex.Sdk.Manager;
-using Gallerex.Sdk.Exception;
 using System.Linq;
 
 public class MenuStageSelect : MonoBehaviour

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Gallerex.Coffee.Tween;
-using Gallerex.Coffee.Tween.Easing;
 
 /// <summary>
 /// Static helper that builds the popup listing a special ranking stage's entry conditions. It also

@@ -3,7 +3,7 @@ using System;
 using System.Runtime;
 using ValraLix;
 using static Menu;
-using SCAPI_KeyConfig;
+using Category = SaveData.ITEM_CATEGORY;
 
 namespace RailMap {
     /// <summary>
@@ -209,7 +209,7 @@ namespace RailMap {
 				case (int)Category.GEM:
 					SetItemIcon (m_itemHelpers [index], category);
 					break;
-				case (int)Category.UNIT:
+				case (int)Category.DIVER:
 					m_itemHelpers[index].gameObject.SetActive(false );
 					SetItemDiver (index, SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverId]);
 					break;                
