@@ -1722,7 +1722,7 @@ public class MenuStageSelect : MonoBehaviour
                 }
                 else
                 {
-                    m_global.SpecialStageType = (int)GlobalParamObject.SpecialStageType.NONE;
+                    m_global.SpecialStageType = (int)StageType.Normal;
                     // If the non-forced dive event does not start, a clear event is requested and
                     // the MpEvent scene is loaded instead.
                     if (!eventManager.Start("dive", stageNo, 0, 0, false))
@@ -1822,7 +1822,7 @@ public class MenuStageSelect : MonoBehaviour
 		m_global.stageNo = stageNo;
 		m_global.stage_scroll_pos = (int)m_scrollTransform.localPosition.y - startScrollPos;
 		m_global.stageInfo = SingletonMonoBehaviour<RootController>.Instance.mapData.AreaStageInfoSets[stageNo];
-		m_global.SpecialStageType = (int)GlobalParamObject.SpecialStageType.NONE;
+		m_global.SpecialStageType = (int)StageType.Normal;
 		m_global.GameCleard = false;
 		m_global.GameContinueEnable = true;
 	}

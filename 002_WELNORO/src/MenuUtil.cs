@@ -145,7 +145,7 @@ public class MenuUtil
 	//-------------------------------------------
 	// オブジェクト
 
-	public static void Active(GameObject obj, string path, bool active)
+	public static void Active(GameObject obj, string path, bool active = true)
 	{
 		GameObject go = Find(obj, path);
 		if (go != null)

@@ -112,11 +112,11 @@ public class PointRankingReward : MonoBehaviour
             _backButtonObj.callBack = delegate(int i, int j)
             {
                 if(SingletonMonoBehaviour<GlobalParamObject>.Instance.TermStageType == TermStageType.Challenge)
-                    Menu.MenuSubRoot.ChangeMenu((int)MenuScript.MENU.CHALLENGE_TOP, false, (int)MenuScript.SE_ID.OK);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_CHALLENGE_LIST, false);
                 else if(curTab == TABS.REWARD)
-                    Menu.MenuSubRoot.ChangeMenu((int)MenuScript.MENU.EVENT_TOP, false, (int)MenuScript.SE_ID.OK);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT, false);
                 else
-                    Menu.MenuSubRoot.ChangeMenu((int)MenuScript.MENU.SPECIAL_MISSION, false, (int)MenuScript.SE_ID.OK);
+                    Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT, false);
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
             };
             _backButtonObj.enableBack();
