@@ -41,7 +41,7 @@ public class FacebookScene : MonoBehaviour {
 		Version.CheckUpdate(
 			 (result) =>
 			{
-				var url = GALLANO.Version.GetMarketURL();
+				var url = Version.GetMarketURL();
 				// 0 is up to date and 1 is an optional update; both continue. Only 2 forces the
 				// store page open.
 				switch( result )

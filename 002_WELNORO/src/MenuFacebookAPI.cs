@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -6,7 +5,7 @@ using LitJson;
 using Gallerex.GALLANO;
 using Facebook.Unity;
 using facebook;
-using EvtaFen;
+using ClientTranslate = EvtaFen.ClientTranslate;
 
 /// <summary>
 /// Singleton component that runs one queued social request at a time, advancing it a little each

@@ -199,7 +199,7 @@ public class MenuFacebookBindViewRoot : MonoBehaviour {
 		} else {
 			SingletonMonoBehaviour<ServerClient>.Instance.PopupConnectShow(false);
 		}
-		fbApi.Request(MenuFacebookAPI.FB_REQUEST.LOGIN);
+		fbApi.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
 		++SubSeq;
 	}
 
@@ -210,15 +210,15 @@ public class MenuFacebookBindViewRoot : MonoBehaviour {
 			// it is treated as a cancel and returns to the select screen quietly.
 			if(fbApi.IsLogin() == false) {
 				// かならずLOGIN -> not LOGIN となるためエラー
-				if(fbApi.IsError(MenuFacebookAPI.FB_REQUEST.LOGIN)) {
+				if(fbApi.IsError((int)MenuFacebookAPI.FB_SEQ.LOGIN)) {
 					// エラー処理
-					switch(fbApi.GetErrorID(MenuFacebookAPI.FB_REQUEST.LOGIN)) {
+					switch(fbApi.GetErrorID((int)MenuFacebookAPI.FB_SEQ.LOGIN)) {
 					// Only these login error ids show the API's own message; any other id shows
 					// the generic network text.
 					case 2:
 					case 3:
 					case 4:
-						callErrorPopup((int)FB_ERROR_ID.SET_MESSAGE, (int)FB_SEQ.SELECT, 1, fbApi.GetErrorMessage(MenuFacebookAPI.FB_REQUEST.LOGIN));
+						callErrorPopup((int)FB_ERROR_ID.SET_MESSAGE, (int)FB_SEQ.SELECT, 1, fbApi.GetErrorMessage((int)MenuFacebookAPI.FB_SEQ.LOGIN));
 						break;
 
 					default:
@@ -239,7 +239,7 @@ public class MenuFacebookBindViewRoot : MonoBehaviour {
 				}
 			} else {
 				//フレンドリスト、レアイテム情報の取得
-				fbApi.Request(MenuFacebookAPI.FB_REQUEST.GETGAMEPLAY_FRIEND);
+				fbApi.Request((int)MenuFacebookAPI.FB_SEQ.FRIEND_LIST);
 				++SubSeq;
 			}
 		}
@@ -259,7 +259,7 @@ public class MenuFacebookBindViewRoot : MonoBehaviour {
 		{
 			// A friend-list failure shows a popup and returns to SELECT step 1, although the login
 			// itself has already succeeded.
-			if(fbApi.IsError(MenuFacebookAPI.FB_REQUEST.GETGAMEPLAY_FRIEND))
+			if(fbApi.IsError((int)MenuFacebookAPI.FB_SEQ.FRIEND_LIST))
 			{
 				// エラー処理
 				callErrorPopup((int)FB_ERROR_ID.NETWORK_ERROR, (int)FB_SEQ.SELECT, 1, null);
@@ -324,7 +324,7 @@ public class MenuFacebookBindViewRoot : MonoBehaviour {
 
 	void InitFacebookLogout()
 	{
-		fbApi.Request(MenuFacebookAPI.FB_REQUEST.LOGOUT);
+		fbApi.Request((int)MenuFacebookAPI.FB_SEQ.LOGOUT);
 		++SubSeq;
 	}
 

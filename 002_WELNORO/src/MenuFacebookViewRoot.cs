@@ -194,7 +194,7 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 		} else {
 			SingletonMonoBehaviour<ServerClient>.Instance.PopupConnectShow(false);
 		}
-		fbApi.Request(MenuFacebookAPI.FB_REQUEST.LOGIN);
+		fbApi.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
 		++SubSeq;
 	}
 
@@ -205,15 +205,15 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 			// quietly, as for a cancel.
 			if(fbApi.IsLogin() == false) {
 				// かならずLOGIN -> not LOGIN となるためエラー
-				if(fbApi.IsError(MenuFacebookAPI.FB_REQUEST.LOGIN)) {
+				if(fbApi.IsError((int)MenuFacebookAPI.FB_SEQ.LOGIN)) {
 					// エラー処理
-					switch(fbApi.GetErrorID(MenuFacebookAPI.FB_REQUEST.LOGIN)) {
+					switch(fbApi.GetErrorID((int)MenuFacebookAPI.FB_SEQ.LOGIN)) {
 					// These ids show the API's message text; every other id shows the generic
 					// network-error text.
 					case 2:
 					case 3:
 					case 4:
-						callErrorPopup((int)FB_ERROR_ID.SET_MESSAGE, (int)FB_SEQ.SELECT, 1, fbApi.GetErrorMessage(MenuFacebookAPI.FB_REQUEST.LOGIN));
+						callErrorPopup((int)FB_ERROR_ID.SET_MESSAGE, (int)FB_SEQ.SELECT, 1, fbApi.GetErrorMessage((int)MenuFacebookAPI.FB_SEQ.LOGIN));
 						break;
 
 					default:
@@ -234,7 +234,7 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 				}
 			} else {
 			  //フレンドリスト、レアイテム情報の取得
-			  fbApi.Request(MenuFacebookAPI.FB_REQUEST.GETGAMEPLAY_FRIEND);
+			  fbApi.Request((int)MenuFacebookAPI.FB_SEQ.FRIEND_LIST);
 			  ++SubSeq;
 
 			}
@@ -255,7 +255,7 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 		{
 			// A friend-list error sends the player back to SELECT with a popup, even though the
 			// login has already gone through.
-			if(fbApi.IsError(MenuFacebookAPI.FB_REQUEST.GETGAMEPLAY_FRIEND))
+			if(fbApi.IsError((int)MenuFacebookAPI.FB_SEQ.FRIEND_LIST))
 			{
 				// エラー処理
 				callErrorPopup((int)FB_ERROR_ID.NETWORK_ERROR, (int)FB_SEQ.SELECT, 1, null);
@@ -320,7 +320,7 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 
 	void InitFacebookLogout()
 	{
-		fbApi.Request(MenuFacebookAPI.FB_REQUEST.LOGOUT);
+		fbApi.Request((int)MenuFacebookAPI.FB_SEQ.LOGOUT);
 		++SubSeq;
 	}
 

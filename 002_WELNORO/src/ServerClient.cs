@@ -135,6 +135,10 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		FRIEND_LIST,
 		FRIEND_SEARCH,
 		FRIEND_REQUEST,
+		FRIEND_ACCEPT,
+		FRIEND_DECLINE,
+		FRIEND_BULK_ACCEPT_DECLINE,
+		FRIEND_DELETE,
 		PROFIE_SEARCH,
 		FRIEND_INVITE_URL,
 		FRIEND_INVITE_RESULT_NOTIFICATION,
@@ -253,6 +257,10 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.FRIEND_LIST,							"SCAPI_FriendList" },
 		{ SEQ.FRIEND_SEARCH,						"SCAPI_FriendSearch" },
 		{ SEQ.FRIEND_REQUEST,						"SCAPI_FriendRequest" },
+		{ SEQ.FRIEND_ACCEPT,						"SCAPI_FriendAccept" },
+		{ SEQ.FRIEND_DECLINE,						"SCAPI_FriendDecline" },
+		{ SEQ.FRIEND_BULK_ACCEPT_DECLINE,			"SCAPI_FriendBulkAcceptDecline" },
+		{ SEQ.FRIEND_DELETE,						"SCAPI_FriendDelete" },
 		{ SEQ.PROFIE_SEARCH,						"SCAPI_ProfileSearch" },
 		{ SEQ.FRIEND_INVITE_URL,					"SCAPI_FriendInviteUrl" },
 		{ SEQ.FRIEND_INVITE_RESULT_NOTIFICATION,	"SCAPI_FriendInviteResultNotification" },
@@ -1056,10 +1064,14 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	}
 
 	/// <summary>
-	/// ユーザー名に使えるか (制御文字・絵文字など表示できない文字がない)
+	/// ユーザー名に使えるか (空白だけでなく、制御文字・絵文字など表示できない文字がない)
 	/// </summary>
 	public static bool EnableUserName(string name)
 	{
+		if (name == null || name.Trim().Length == 0)
+		{
+			return false;
+		}
 		foreach (char c in name)
 		{
 			if (char.IsControl(c) || char.IsSurrogate(c) || c == '\uFFFD')
