@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -6,9 +5,7 @@ using LitJson;
 using Gallerex.GALLANO;
 using Facebook.Unity;
 using facebook;
-using EvtaFen;
 using ClientTranslate = EvtaFen.ClientTranslate;
-using PlatformID = Gallerex.GALLANO.PlatformID;
 
 /// <summary>
 /// Singleton component that runs one queued social request at a time, advancing it a little each
