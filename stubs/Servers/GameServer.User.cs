@@ -657,14 +657,28 @@ namespace Servers
 			});
 
 			// ---- missions ----
-			Get("/user/mission/list/normal/", c => Ok(c, "USER_MISSION_LIST", Missions(c.P).Where(x => !c.P.MissionsReceived.Contains(x.Id)).Select(MissionJson).ToList(),
-				"RECEIVED_USER_MISSION_LIST", Missions(c.P).Where(x => c.P.MissionsReceived.Contains(x.Id)).Select(MissionJson).ToList()));
+			Get("/user/mission/list/normal/", c => Ok(c, "USER_MISSION_LIST", Missions(c.P).Where(x => !c.P.MissionsReceived.Contains(x.Id)).Select(x => MissionJson(c.P, x)).ToList(),
+				"RECEIVED_USER_MISSION_LIST", Missions(c.P).Where(x => c.P.MissionsReceived.Contains(x.Id)).Select(x => MissionJson(c.P, x)).ToList()));
 			Get("/user/mission/list/term/", c => Ok(c, "USER_TERM_MISSION_LIST", None, "RECEIVED_USER_TERM_MISSION_LIST", None));
-			// /user/mission/acquire/{sid@tok}/{kind}/{missionId}: a done mission's reward into the present box, once.
-			Post("/user/mission/acquire/", c =>
+			// /user/mission/acquire/normal/{sid@tok}/{missionId}: a done mission's reward into the present box, once.
+			Post("/user/mission/acquire/normal/", c =>
+			{
+				Mission m = Missions(c.P).FirstOrDefault(x => x.Id == c.Int(0));
+				if (m == null || !m.Done || c.P.MissionsReceived.Contains(m.Id))
+				{
+					return Err(c, ResultError);
+				}
+				c.P.MissionsReceived.Add(m.Id);
+				AddPresent(c.P, CatGem, 0, m.Gems, m.Title);
+				return Ok(c);
+			});
+			// /user/mission/acquire/term/{sid@tok}/{day}/{missionId}: no term missions run here.
+			Post("/user/mission/acquire/term/", c => Err(c, ResultError));
+			// /user/mission/post/{sid@tok}/{kind}/{missionId}: a browse mission is done by opening its page; its reward goes to the present box.
+			Post("/user/mission/post/", c =>
 			{
 				Mission m = Missions(c.P).FirstOrDefault(x => x.Id == c.Int(1));
-				if (m == null || !m.Done || c.P.MissionsReceived.Contains(m.Id))
+				if (m == null || m.Url == null || c.P.MissionsReceived.Contains(m.Id))
 				{
 					return Err(c, ResultError);
 				}
@@ -1010,26 +1024,34 @@ namespace Servers
 
 		sealed class Mission
 		{
-			public int Id, Gems;
-			public string Title;
+			public int Id, Kind, Stage, Gems;
+			public string Title, Url;
 			public bool Done;
 		}
+
+		// Mission kinds as MissionInfo.Kind numbers them (1 stage cleared); 10 a rank reached, 11 a page opened.
+		const int KindStageCleared = 1, KindRank = 10, KindBrowse = 11;
 
 		/// <summary>The normal missions and whether the account has done them.</summary>
 		List<Mission> Missions(Player p)
 		{
 			return new List<Mission>
 			{
-				new Mission { Id = 1, Title = "Clear stage 1", Gems = 5, Done = p.StageClear >= 1 },
-				new Mission { Id = 2, Title = "Clear stage 3", Gems = 10, Done = p.StageClear >= 3 },
-				new Mission { Id = 3, Title = "Reach rank 5", Gems = 10, Done = p.Rank >= 5 },
+				new Mission { Id = 1, Kind = KindStageCleared, Stage = 1, Title = "Clear stage 1", Gems = 5, Done = p.StageClear >= 1 },
+				new Mission { Id = 2, Kind = KindStageCleared, Stage = 3, Title = "Clear stage 3", Gems = 10, Done = p.StageClear >= 3 },
+				new Mission { Id = 3, Kind = KindRank, Title = "Reach rank 5", Gems = 10, Done = p.Rank >= 5 },
+				new Mission { Id = 4, Kind = KindBrowse, Title = "Visit the official site", Gems = 3, Url = BaseUrl + "/web/official_site" },
 			};
 		}
 
-		static object MissionJson(Mission m)
+		/// <summary>A MissionInfo: status 0 not done, 1 done, 2 reward received; rewardList as MissionReward.</summary>
+		static object MissionJson(Player p, Mission m)
 		{
-			return J("mission_id", m.Id, "mission_kind", 1, "title", m.Title, "target", 1, "progress", m.Done ? 1 : 0, "status", m.Done ? 1 : 0,
-				"reward_category", CatGem, "reward_item_id", 0, "reward_amount", m.Gems);
+			int status = p.MissionsReceived.Contains(m.Id) ? 2 : m.Done ? 1 : 0;
+			return J("missionId", m.Id, "missionDay", 0, "missionType", 0, "missionKind", m.Kind, "missionParam1", m.Stage, "stageIdType", 0,
+				"missionTitle", m.Title, "rewardTitle", m.Gems + " gems", "browseUrl", m.Url ?? "", "status", status,
+				"progress", J("comp", m.Done || status == 2 ? 1 : 0, "total", m.Stage > 0 ? 1 : 0), "endTime", 0,
+				"rewardList", new[] { J("reward_category", CatGem, "reward_item_icon", 1, "reward_item_id", 0, "reward_item_level", 0, "reward_item_amount", m.Gems) });
 		}
 	}
 }

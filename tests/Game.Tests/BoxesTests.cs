@@ -1,0 +1,220 @@
+using System;
+using System.IO;
+using System.Linq;
+using Gallerex.GALLANO;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Present box, missions, point exchange, the Menu tab, campaign codes, data transfer and account link against the game-server stand-in.</summary>
+	public class BoxesTests : GameTest
+	{
+		readonly GameServer server = new GameServer();
+		readonly BillingServer billing = new BillingServer();
+		readonly ServerClient client;
+
+		public BoxesTests()
+		{
+			server.Start();
+			billing.Start();
+			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
+			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
+			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
+			string dir = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
+			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
+			new GameObject("GallerexEventManager").AddComponent<GallerexEventManager>();
+			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
+			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
+			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
+			SaveData.CreateSaveFile();
+			client.Init(true);
+		}
+
+		public override void Dispose()
+		{
+			server.Dispose();
+			billing.Dispose();
+			base.Dispose();
+		}
+
+		void Run()
+		{
+			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), client.ErrorCode.ToString());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		GameServer.Player Start()
+		{
+			client.Request(ServerClient.SEQ.MAINTENANCE);
+			client.Request(ServerClient.SEQ.VERSION_CHECK);
+			client.Request(ServerClient.SEQ.CONFIG);
+			Run();
+			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
+		}
+
+		/// <summary>Another device: its own data folder (device id, session file, prefs) and a new account made at start.</summary>
+		GameServer.Player StartOnNewDevice()
+		{
+			Engine.PersistentDataPath = Path.Combine(DataPath, "device2");
+			Directory.CreateDirectory(Engine.PersistentDataPath);
+			client.DeleteSessionFile();
+			client.StartSequence();
+			Run();
+			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
+		}
+
+		/// <summary>Title after a transfer: MpTitle again with FirstConnected off runs the sequence on the saved session.</summary>
+		void RestartFromTitle()
+		{
+			client.FirstConnected = false;
+			client.StartSequence();
+			Run();
+		}
+
+		void SetUrlScheme(string query)
+		{
+			PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, query);
+			UrlSchemeManager manager = UnityEngine.Object.FindObjectOfType<UrlSchemeManager>();
+			if (manager == null)
+			{
+				Engine.CreateSceneObject("UrlSchemeManager").AddComponent<UrlSchemeManager>();
+			}
+			else
+			{
+				manager.SendMessage("OnApplicationPause", false);
+			}
+			Engine.Step();
+		}
+
+		[Fact]
+		public void ATransferCodeIssuedOnOnePlayerMovesThatPlayerToANewDevice()
+		{
+			GameServer.Player player = Start();
+			client.TRANSFER_PASSWORD = "pass1234";
+			client.Request(ServerClient.SEQ.USER_TRANSFER_PASSWORD);
+			Run();
+			string code = client.TRANSFER_CODE;
+			Assert.Equal(player.TransferCode, code);
+
+			GameServer.Player fresh = StartOnNewDevice();
+			Assert.NotEqual(player.UserId, fresh.UserId);
+
+			// タイトルの引継ぎ: 違う暗証番号は断られ、正しければ移る
+			client.TRANSFER_CODE = code;
+			client.TRANSFER_PASSWORD = ServerClient.RequestString("wrong");
+			client.Request(ServerClient.SEQ.USER_TRANSFER);
+			Run();
+			Assert.Equal(-1304, SCAPI_Transfer.Data.RESULT);
+
+			client.TRANSFER_PASSWORD = ServerClient.RequestString("pass1234");
+			client.Request(ServerClient.SEQ.USER_TRANSFER);
+			Run();
+			Assert.Equal(1, SCAPI_Transfer.Data.RESULT);
+			Assert.Equal(client.SESSION_ID, File.ReadAllText(client.SessionDataPath).Trim());
+
+			RestartFromTitle();
+			Assert.Equal(player.UserId, SCAPI_UserProfile.Data.USER_PROFILE.user_id);
+			Assert.Equal(player.InviteCode, SaveData.Data.INVITE_CODE);
+		}
+
+		[Fact]
+		public void AnAccountLinkedByUrlSchemeIsTakenOverByTheTransferLink()
+		{
+			GameServer.Player player = Start();
+			SetUrlScheme("mp=response_param:link-7f3a&action=");
+			client.Request(ServerClient.SEQ.GALLEREX_CONNECT_REGISTER, UrlSchemeManager.CheckGallerexConnectMappingParam());
+			Run();
+			Assert.Equal(1, SCAPI_GallerexConnectRegister.Data.RESULT);
+			Assert.Equal(string.Empty, UrlSchemeManager.CheckGallerexConnectMappingParam());
+
+			GameServer.Player fresh = StartOnNewDevice();
+			SetUrlScheme("tr=response_param:link-7f3a");
+			client.Request(ServerClient.SEQ.GALLEREX_CONNECT_TRANSFER, UrlSchemeManager.CheckGallerexConnectTransferParam());
+			Run();
+			Assert.Equal(1, SCAPI_GallerexConnectTransfer.Data.RESULT);
+			Assert.Equal(player.UserId, SCAPI_GallerexConnectTransfer.Data.USER_ID);
+			Assert.NotEqual(fresh.UserId, SCAPI_GallerexConnectTransfer.Data.USER_ID);
+			Assert.Equal(client.SESSION_ID, File.ReadAllText(client.SessionDataPath).Trim());
+		}
+
+		[Fact]
+		public void AcquiringAllPresentsMovesThemIntoTheItemsAndDivers()
+		{
+			GameServer.Player player = Start();
+			int divers = player.Divers.Count;
+			int items = SaveData.Data.itemList.Sum(x => x.ItemNum);
+			int diverPresents = player.Presents.Count(x => x.Category == GameServer.CatDiver);
+			int itemPresents = player.Presents.Where(x => x.Category == GameServer.CatItem).Sum(x => x.Amount);
+			Assert.True(diverPresents > 0 && itemPresents > 0);
+
+			// MenuPresentBoxRoot の全受取と、そのあとに取り直すもの
+			client.Request(ServerClient.SEQ.PRESENTBOX_ACQUIRE_ALL);
+			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
+			client.Request(ServerClient.SEQ.DIVER_LIST);
+			client.Request(ServerClient.SEQ.DIVER_HISTORY);
+			client.Request(ServerClient.SEQ.USER_ITEM_LIST);
+			Run();
+
+			Assert.Equal(0, SaveData.GetPresentInfoMax());
+			Assert.Equal(divers + diverPresents, player.Divers.Count);
+			Assert.Equal(items + itemPresents, SaveData.Data.itemList.Sum(x => x.ItemNum));
+		}
+
+		[Fact]
+		public void AMissionRewardIsClaimedOnce()
+		{
+			GameServer.Player player = Start();
+			player.StageClear = 1;
+			client.Request(ServerClient.SEQ.MISSION_LIST_NORMAL);
+			client.Request(ServerClient.SEQ.USER_SUMMARY_INFOMATION);
+			Run();
+			MissionInfo mission = SCAPI_MissionList_Normal.Data.USER_MISSION_LIST.Single(x => x.status == MissionInfo.Status.Cleared);
+			Assert.Equal(MissionInfo.Kind.StageCleared, mission.missionKind);
+			Assert.Equal(GameServer.CatGem, (int)mission.rewardList[0].reward_category);
+			Assert.True(SCAPI_MissionList_Normal.IsShowBadge());
+			int presents = player.Presents.Count;
+
+			client.Request(ServerClient.SEQ.MISSION_ACIRE_NORMAL, mission.missionId);
+			client.Request(ServerClient.SEQ.MISSION_LIST_NORMAL);
+			client.Request(ServerClient.SEQ.USER_SUMMARY_INFOMATION);
+			Run();
+			Assert.Equal(presents + 1, player.Presents.Count);
+			Assert.Contains(SCAPI_MissionList_Normal.Data.RECEIVED_USER_MISSION_LIST, x => x.missionId == mission.missionId && x.status == MissionInfo.Status.Recieved);
+			Assert.False(SCAPI_MissionList_Normal.IsShowBadge());
+
+			client.Request(ServerClient.SEQ.MISSION_ACIRE_NORMAL, mission.missionId);
+			Assert.True(Engine.RunUntil(() => client.IsError(), 600));
+			Assert.Equal(presents + 1, player.Presents.Count);
+		}
+
+		[Fact]
+		public void ASerialCodeFromTheUrlSchemeIsRedeemedOnceAndRefusedTheSecondTime()
+		{
+			GameServer.Player player = Start();
+			int presents = player.Presents.Count;
+
+			SetUrlScheme("si=1&sc=serial0002");
+			UrlSchemeManager.CheckSerialCode();
+			Run();
+			Assert.Equal(1, SCAPI_EventRegist.Data.RESULT);
+			Assert.Equal(presents + 1, player.Presents.Count);
+
+			// 一度読んだコードは残らない
+			UrlSchemeManager.CheckSerialCode();
+			Assert.False(client.IsBusy());
+
+			SetUrlScheme("sc=SERIAL0002&si=1");
+			UrlSchemeManager.CheckSerialCode();
+			Run();
+			Assert.Equal(-7003, SCAPI_EventRegist.Data.RESULT);
+			Assert.Equal(presents + 1, player.Presents.Count);
+		}
+	}
+}
