@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 
-using GallerexSDK;
 using Beltelio.Lobi.SDK;
 
 /// <summary>
@@ -87,7 +86,7 @@ public class MenuMission : MonoBehaviour
 		{
 			if (MenuSubRoot.MPopup.Object) return;
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
-			Menu.MenuSubRoot.ChangeMenu(MenuList.MENU_ID.HOME, true);				// メニューのshowをクリアする場合は、trueを引数に入れてください
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, true);				// メニューのshowをクリアする場合は、trueを引数に入れてください
 		};
 		buttonBack.enableBack();
 
@@ -199,10 +198,10 @@ public class MenuMission : MonoBehaviour
 				callback = () => { MoveStage(missionInfo.stageIdType, missionInfo.missionParam1); };
 				break;
 			case MissionInfo.Kind.MastersStageCleared:
-				callback = () => { Menu.MenuSubRoot.ChangeMenu(MenuList.MENU_ID.CHALLENGE_STAGE, false, 20, null); };
+				callback = () => { Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_CHALLENGE_LIST, false, 20, null); };
 				break;
 			case MissionInfo.Kind.ChallengersStageCleared:
-				callback = () => { Menu.MenuSubRoot.ChangeMenu(MenuList.MENU_ID.CHALLENGE_STAGE, false, 20, null); };
+				callback = () => { Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_CHALLENGE_LIST, false, 20, null); };
 				break;
 		}
 		popup.AddConfirmButtonCallback(callback);
@@ -227,7 +226,7 @@ public class MenuMission : MonoBehaviour
 				StartCoroutine(ChangeSceneWeekStage(stageID / 10));
 				break;
 			case MissionInfo.StageType.DreamMasters:
-				Menu.MenuSubRoot.ChangeMenu(MenuList.MENU_ID.CHALLENGE_STAGE, false, 20, null);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_CHALLENGE_LIST, false, 20, null);
 				break;
 		}
 	}
@@ -328,7 +327,7 @@ public class MenuMission : MonoBehaviour
 
 		if (!isSuccessLevelRequest()) { yield break; }
 
-		Menu.MenuSubRoot.ChangeMenu(MenuList.MENU_ID.SPECIAL_MENU, false, 0, null);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT, false, 0, null);
 		// ChangeMenu builds the special menu asynchronously, so the root is polled until it
 		// exists.
 		yield return new WaitForEndOfFrame();

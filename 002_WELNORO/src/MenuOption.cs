@@ -50,7 +50,7 @@ public class MenuOption : MonoBehaviour {
 		
 		// MenuSystem fills the slider array, flick object and flick button from the "pos" child.
 		// The flick callback is set only when none is present, so an existing handler is kept.
-		SingletonMonoBehaviour<MenuSystem>.Instance.InitOptionButton(out this.slider, out this.optionFlickObj, out this.flick, base.gameObject, "pos");
+		SingletonMonoBehaviour<MenuSystem>.Instance.InitOptionButton(ref this.slider, ref this.optionFlickObj, ref this.flick, base.gameObject, "pos");
 		if (this.flick != null && this.flick.callBack == null) {
 			this.flick.callBack = new FlickButtonObject.callbackButton(this.selectCallbackFlick);
 		}

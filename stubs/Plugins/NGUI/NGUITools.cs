@@ -10,7 +10,7 @@ public static class NGUITools
 	/// Instantiates prefab under parent (a new empty child when prefab is null) with a zero local
 	/// position, no rotation, unit scale and the parent's layer.
 	/// </summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	public static GameObject AddChild(this GameObject parent, GameObject prefab)
 	{
 		GameObject go = prefab != null ? (GameObject)Object.Instantiate(prefab) : new GameObject();
 		if (parent != null)
