@@ -44,10 +44,10 @@ static class Program
 		{ "MpStage", new[]
 			{
 				new[] { "GameSystem", "GameSystem" },
-				new[] { "GameFieldObject", "GameFieldObject" },
-				new[] { "GameFieldObject/GameFieldManagers", "GameFieldParam", "GameFieldGemManager", "GameFieldInputManager", "GameFieldEffectManager",
+				new[] { "GameFieldManagers", "GameFieldParam", "GameFieldGemManager", "GameFieldInputManager", "GameFieldEffectManager",
 					"GameFieldTreasureManager", "GameFieldGoddessManager", "GameFieldBackgroundManager", "GameFieldCutInManager", "GameFieldDiverManager",
 					"GameFieldStageGimmickManager", "GameFieldUIManager", "GameFieldDebugManager", "GameFieldOverDiveSkillManager", "GameFieldPuzzleScoreManager" },
+				new[] { "GameFieldObject", "GameFieldObject" },
 				new[] { "GameFieldObject/EnemyManager", "EnemyManager" },
 				new[] { "GameFieldObject/EnemyAttackManager", "EnemyAttackManager" },
 				new[] { "MenuSystem", "MenuSystem" },
@@ -76,6 +76,11 @@ static class Program
 				new[] { "GameFieldObject/stageNum_mat" },
 				new[] { "GameFieldObject/Effect_shuffle" },
 				new[] { "GameFieldObject/FirstMask" },
+				new[] { "GameFieldObject/puzzle_score_root", "PuzzleScoreRoot" },
+				new[] { "GameFieldObject/score_root" },
+				new[] { "GameFieldObject/score_value" },
+				new[] { "GameFieldObject/Enemy_Connecters" },
+				new[] { "GameFieldObject/Boss_Connecters/Boss_Connect_11/boss_atk_11" },
 			}.Concat(Enumerable.Range(1, 18).SelectMany(i => new[]
 			{
 				// the link gauge: 18 slots of two widgets each

@@ -18,7 +18,6 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 		BuyDrop,	//!< 宝石が足りないのでショップへ
 	}
 
-	const int c_continueCost = 1;		//!< コンティニューに使う宝石の数
 	const float c_loseUIWait = 1.0f;	//!< 全滅表示からコンティニュー確認までの秒数
 
 	[SerializeField] private GameObject btn_pause;	//!< ポーズボタン
@@ -91,24 +90,27 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 
 	/// <summary>
 	/// コンティニュー確認. はいの時は方法を selectedMode に入れてから yes を呼ぶ.
-	/// チケットがあればチケット, 無ければ宝石, 宝石も足りなければショップ.
+	/// チケットがあればチケット, 無ければ宝石（ステージのコンティニュー価格）, 宝石も足りなければショップ.
 	/// </summary>
 	public void OpenPopupContinue(System.Action yes, System.Action no)
 	{
 		SaveData.ItemInfo ticket = SaveData.FindItem((int)ShopItemID.CONTINUE_TICKET);
 		int ticketNum = ticket != null ? ticket.ItemNum : 0;
 		int dcNum = SaveData.GetDCNum();
+		MapData.StageInfo stage = SingletonMonoBehaviour<GlobalParamObject>.Instance.stageInfo.info;
+		int cost = stage != null ? stage.continue_cost : 1;
 
 		GameObject obj = OpenPopup("INGame/popup_continue", "game", "continue_title", "continue_txt");
 		MenuUtil.LabelText(obj, "pos/ticket_num", ticketNum.ToString());
 		MenuUtil.LabelText(obj, "pos/dc_num", dcNum.ToString());
+		MenuUtil.LabelText(obj, "pos/cost_num", cost.ToString());
 		SetButton(obj, "pos/btn_yes", () =>
 		{
 			if (ticketNum > 0)
 			{
 				selectedMode = ContinueMode.UseItem;
 			}
-			else if (dcNum >= c_continueCost)
+			else if (dcNum >= cost)
 			{
 				selectedMode = ContinueMode.UseDrop;
 			}

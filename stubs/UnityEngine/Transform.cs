@@ -176,6 +176,11 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
+			// A child asked of missing content by number is a blank placeholder, as one asked by name.
+			while (index >= m_children.Count && m_gameObject.m_placeholder)
+			{
+				Engine.CreatePlaceholder(m_gameObject.name + "_" + m_children.Count, this);
+			}
 			return m_children[index];
 		}
 
