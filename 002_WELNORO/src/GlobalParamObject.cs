@@ -245,4 +245,13 @@ public class GlobalParamObject : SingletonMonoBehaviour<GlobalParamObject>
 		// GameCleard is set to true here even though no round has been played in this call.
 		GameCleard				= true;
 	}
+
+	/// <summary>
+	/// スペシャルステージの種類 (SpecialStageType の値). 難しい特別ステージはこの版のステージの種類
+	/// (StageType) には無い.
+	/// </summary>
+	public static class SPEICAL_STAGE_TYPE
+	{
+		public const int HARD = (int)StageType.Substory + 1;
+	}
 }

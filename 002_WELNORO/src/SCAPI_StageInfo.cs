@@ -254,4 +254,23 @@ public class SCAPI_StageInfo : SCAPI_Base
 		{
 		}
 	}
+
+	/// <summary>
+	/// 特別ステージの情報の定数.
+	/// </summary>
+	public class DATA
+	{
+		public class _SPECIAL_BOSS_INFO
+		{
+			/// <summary>
+			/// 特別ボスステージの種類. GlobalParamObject.SpecialStageType と同じ番号で, スコアを競うのは
+			/// ランキングステージ. タイムを競うステージはこの版のステージの種類 (StageType) には無い.
+			/// </summary>
+			public enum SSTYPE
+			{
+				SCORE = (int)StageType.Ranking,
+				TIME = (int)StageType.Substory + 1,
+			}
+		}
+	}
 }
