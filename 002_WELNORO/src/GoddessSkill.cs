@@ -102,15 +102,16 @@ public class GoddessSkill
 		return skillOneShot;
 	}
 
-	// ダイバーの攻撃の後 / 敵の攻撃の後に発動するスキル
+	// ダイバーの攻撃の後 / 敵の攻撃の後に発動するスキル (女神の残りターンもここで減る).
+	// ダメージカットは敵の攻撃の後, ほかはダイバーの攻撃の後.
 	public bool IsSkillDiverAfter()
 	{
-		return false;
+		return Skill != SKILL.DAMAGE_CUT;
 	}
 
 	public bool IsSkillEnemyAfter()
 	{
-		return false;
+		return Skill == SKILL.DAMAGE_CUT;
 	}
 
 	// ダイバーの状態を変えるスキル
