@@ -7,6 +7,8 @@ using Gallerex.GALLANO;
 using Facebook.Unity;
 using facebook;
 using EvtaFen;
+using ClientTranslate = EvtaFen.ClientTranslate;
+using PlatformID = Gallerex.GALLANO.PlatformID;
 
 /// <summary>
 /// Singleton component that runs one queued social request at a time, advancing it a little each
