@@ -74,6 +74,7 @@ public class DiversData : SingletonMonoBehaviour<DiversData>
 		public string	category = "diver";					// diver / grow_exp / grow_skill / grow_evolve / grow_param
 		public int		category_id;
 		public int		sell_flag;
+		public int		sell_get_coin;						// 売った時のコイン (レベル 1 あたり)
 		public int		exchange_point;
 		public int		evolve_id;
 		public int		evolve_cost;

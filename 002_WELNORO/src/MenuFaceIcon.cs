@@ -1,8 +1,6 @@
 using UnityEngine;
-using Gallerex.Coffee.Serialization;
 using Gallerex.Sdk.Util;
 using Gallerex.Sdk.Manager;
-using Gallerex.Coffee.Model;
 using EvtaFen;
 using ClientTranslate = EvtaFen.ClientTranslate;
 

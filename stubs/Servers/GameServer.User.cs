@@ -189,7 +189,8 @@ namespace Servers
 				Diver d = AddDiver(c.P, c.Int(0), c.Args.Length > 1 ? c.Int(1) : 1);
 				return Ok(c, "ADDED_DIVER_DATA", J("diver_inventory_id", d.Id));
 			});
-			// /user/diver/sell/{sid@tok}/{inventoryIds}[/{customSkillIds}]: refuses divers in a party or leader slot.
+			// /user/diver/sell/{sid@tok}/{inventoryIds}[/{customSkillIds}]: refuses divers in a party or leader slot; a diver gives
+			// SellCoin a level and 10 exchange points a rarity step (the exchange_point of the client's diver data).
 			Post("/user/diver/sell/", c =>
 			{
 				List<Diver> divers = c.Ints(0).Select(id => c.P.Divers.FirstOrDefault(x => x.Id == id)).ToList();
@@ -201,6 +202,7 @@ namespace Servers
 				foreach (Diver d in divers)
 				{
 					c.P.Coins += DM(d.MasterId).SellCoin * d.Level;
+					c.P.ExchangePoints += 10 * (DM(d.MasterId).Rarity + 1);
 					c.P.Divers.Remove(d);
 				}
 				foreach (CustomSkill s in skills)
