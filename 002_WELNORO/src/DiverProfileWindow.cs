@@ -744,9 +744,9 @@ public class DiverProfileWindow : MonoBehaviour
 
 					switch(Menu.MenuSubRoot.Tab)
 					{
-						case (int) Menu.MenuID.DIVER_PROFILE:
-						case (int) Menu.MenuID.PARTY_EDIT_POPUP_PROFILE:
-						case (int) Menu.MenuID.PARTY_EDIT_POPUP_PROFILE_CHANGE:
+						case (int) SUB_MENU.EVOLVE_DETAIL:
+						case (int) SUB_MENU.FORMATION_CHECK:
+						case (int) SUB_MENU.FORMATION_DIVER_SELECT:
 							closePopup();
 							break;
 					}

@@ -57,7 +57,7 @@ public class MenuDiverRoot : MonoBehaviour
         Seq = 0;
 
         // メニューBGM
-        SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM((int)DefaultData.BGM_ID.BGM, 30);
+        SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM((int)CRIWAREWork.BGM_ID.BGM, 30);
 
         // The resource bar is placed at this height for this menu.
         Menu.MenuSubRoot.showItemResources(-420.0f);

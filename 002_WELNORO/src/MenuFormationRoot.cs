@@ -182,7 +182,7 @@ public class MenuFormationRoot : MonoBehaviour
 			{
 				MenuUtil.TextureASync(btnnode.gameObject, "goddess_img", "chF_80" + SaveData.Data.setGoddess.ToString("D2") + "_mcb", "megami", ".png");
 				UISprite sprite = buttonnode.GetComponent<UISprite>();
-				sprite.spriteName = "megami_button_" + DiverSelect.PATHS[(int)GameFieldObject.GetNowSetGoddessElement()];
+				sprite.spriteName = "megami_button_" + ElementUtil.Suffix(GameFieldObject.GetNowSetGoddessElement());
 			}
 		}
 	}
@@ -583,7 +583,7 @@ public class MenuFormationRoot : MonoBehaviour
 			}
 			MenuUtil.TextureASync(btnnode.gameObject, "goddess_img", "chF_80" + SaveData.Data.setGoddess.ToString("D2") + "_mcb", "megami", ".png");
 			UISprite sprite = buttonnode.GetComponent<UISprite>();
-			sprite.spriteName = "megami_button_" + DiverSelect.PATHS[(int)GameFieldObject.GetNowSetGoddessElement()];
+			sprite.spriteName = "megami_button_" + ElementUtil.Suffix(GameFieldObject.GetNowSetGoddessElement());
 		}
 		
 		// パーティページ作成
@@ -886,7 +886,7 @@ public class MenuFormationRoot : MonoBehaviour
 				// skill" message is shown instead.
 				if(data.skill_id_auto > 0)
 				{
-					Diver.SkillsData.LeaderSkillData skilldata = RootController.Instance.skillData.LeaderSkillSets[data.skill_id_auto];
+					SkillsData.LeaderSkillData skilldata = RootController.Instance.skillData.LeaderSkillSets[data.skill_id_auto];
 					MenuUtil.LabelText(item, "skill_info/skill_base_learder/skill_info", skilldata.info_text);
 					MenuUtil.LabelText(item, "skill_info/skill_base_learder/skill_name", skilldata.name);
 				} else {
@@ -1677,15 +1677,15 @@ public class MenuFormationRoot : MonoBehaviour
 		int screenID = 0;
 		if(tag == "back_to_party_select")
 		{	// パーティ選択へ帰る (FOEマルチ / ワールドマルチ)
-			screenID = (int)ePageType.PartySelect;
+			screenID = (int)SUB_MENU.PARTY_SELECT;
 		}
 		else if(tag == "diver_select")
 		{
-			screenID = (int)ePageType.DiverList;
+			screenID = (int)SUB_MENU.FORMATION_DIVER_SELECT;
 		}
 		else if(tag == "formation_check")
 		{
-			screenID = (int)ePageType.PartyEdit;
+			screenID = (int)SUB_MENU.FORMATION_CHECK;
 		}
 		else if(tag == "sort")
 		{
