@@ -230,7 +230,7 @@ public class SimpleItemForMenu : MonoBehaviour
 
 
 	// みんなの引力用
-	public void initItemWithRewardInfo( MenuFriendRoot.RewardItem info )
+	public void initItemWithRewardInfo( MenuInviteCodeInputRoot.RewardItem info )
 	{
 		switch( (ITEM_CATRGOTY)info.item_category )
 		{
