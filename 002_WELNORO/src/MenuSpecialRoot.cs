@@ -2572,7 +2572,7 @@ public class MenuSpecialRoot : MonoBehaviour
 		case SceneTag.GO_TO_DIVER_VIEW:       Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.DIVERSVIEW_VIEW, false );		Menu.Instance.bDiversViewSellMode = true;	SetSeqence(SEQ.END);break;
 		case SceneTag.GO_TO_BRIEFING:         Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.BRIEFING_ROOT, false );			SetSeqence(SEQ.END);break;
 
-		case SceneTag.GO_TO_DREAM_MASTERS:    Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.NONE, false );	SetSeqence(SEQ.END);break;
+		case SceneTag.GO_TO_DREAM_MASTERS:    Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SPECIAL_RANKING_ROOT, false );	SetSeqence(SEQ.END);break;
 		}
 	}
 

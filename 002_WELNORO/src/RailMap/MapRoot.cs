@@ -3,17 +3,14 @@ using UnityEngine;
 namespace RailMap
 {
 	/// <summary>
-	/// Root of one area's map prefab: its size, its background textures (one, or two halves for the
-	/// last area) with their unlock overlays, the goddess anchor and the stage markers in stage
-	/// order.
+	/// Root of one area's map prefab. The area's size comes from its widget; its children are
+	/// found by name: the stage markers "pos_01", "pos_02", ... in stage order, the goddess anchor
+	/// "pos_witch", the backgrounds "bg_01" (and "bg_02" for the second half of the last area) with
+	/// their unlock overlays "bg_01_unlock", ...
 	/// </summary>
 	public class MapRoot : MonoBehaviour
 	{
 		[SerializeField] UIWidget m_area;
-		[SerializeField] UITexture[] m_backgrounds;
-		[SerializeField] UITexture[] m_backgroundUnlocks;
-		[SerializeField] GameObject m_goddess;
-		[SerializeField] GameObject[] m_stagePositions;
 
 		float m_scale = 1.0f;
 
@@ -38,20 +35,21 @@ namespace RailMap
 
 		public GameObject GetGoddess()
 		{
-			return m_goddess;
+			return transform.Find("pos_witch").gameObject;
 		}
 
 		/// <summary>
-		/// The marker of the index-th stage of the area, or null past the last marker.
+		/// The marker of the index-th stage of the area (from 0), or null where the area has none.
 		/// </summary>
 		public GameObject GetObjects(int index)
 		{
-			return (index >= 0 && index < m_stagePositions.Length) ? m_stagePositions[index] : null;
+			Transform pos = transform.Find(string.Format("pos_{0:D2}", index + 1));
+			return (pos != null) ? pos.gameObject : null;
 		}
 
 		public UITexture GetBackgroundTexture(int index)
 		{
-			return m_backgrounds[index];
+			return transform.Find(string.Format("bg_{0:D2}", index + 1)).GetComponent<UITexture>();
 		}
 
 		/// <summary>
@@ -59,7 +57,8 @@ namespace RailMap
 		/// </summary>
 		public UITexture GetBackgroundUnlockTexture(int index)
 		{
-			return (m_backgroundUnlocks != null && index < m_backgroundUnlocks.Length) ? m_backgroundUnlocks[index] : null;
+			Transform bg = transform.Find(string.Format("bg_{0:D2}_unlock", index + 1));
+			return (bg != null) ? bg.GetComponent<UITexture>() : null;
 		}
 	}
 }
