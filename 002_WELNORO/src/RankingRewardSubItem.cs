@@ -17,9 +17,7 @@ public class RankingRewardSubItem : MonoBehaviour
     {
         var spriteName = SaveData.GetIconSpriteName(list.reward_item_icon);
 
-        // reward_category is compared against MENU_REWARD_CATEGORY here, while the point reward
-        // uses MISSON_REWARD_CATEGORY.
-        if (list.reward_category == (int)MENU_REWARD_CATEGORY.MISSION_DIVER)
+        if (list.reward_category == (int)MISSON_REWARD_CATEGORY.MISSION_DIVER)
         {
             // The indexer throws if reward_item_id has no DiverSets entry.
             var diver = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[list.reward_item_id];
@@ -36,7 +34,7 @@ public class RankingRewardSubItem : MonoBehaviour
             
             Desc.text = list.subject;
         }
-        else if (list.reward_category == (int)MENU_REWARD_CATEGORY.MISSION_DIVER_CS)
+        else if (list.reward_category == (int)MISSON_REWARD_CATEGORY.MISSION_DIVER_CS)
         {
             var simpleObj = NGUITools.AddChild(Icon, _prefabFaceIconSimple);
             if (simpleObj != null)
