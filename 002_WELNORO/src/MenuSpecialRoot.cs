@@ -1125,7 +1125,7 @@ public class MenuSpecialRoot : MonoBehaviour
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 				info.callBackParam = 0;
 				info.callBack = (_, __) => {
-					Menu.MenuSubRoot.OpenPopup((int)UIConst.POPUP_MODE.WEBVIEW, SCAPI_Config.Data.GAME_CONFIG.webview_url_event_schedule, true);
+					Menu.MenuSubRoot.OpenPopup(12, SCAPI_Config.Data.GAME_CONFIG.webview_url_event_schedule, true);	// 12: WEBVIEW
 				};
 			}
 		}else{
@@ -2351,7 +2351,7 @@ public class MenuSpecialRoot : MonoBehaviour
 		var list = GetEventList();
 		EventInfo data = list[selectStage];
 		if ( 0 < data.master.banner_info_enable && !string.IsNullOrEmpty(data.master.banner_info_link_url) ){
-			Menu.MenuSubRoot.OpenPopup( (int)UIConst.POPUP_MODE.WEBVIEW,data.master.banner_info_link_url, true );
+			Menu.MenuSubRoot.OpenPopup( 12,data.master.banner_info_link_url, true );	// 12: WEBVIEW
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 		}
 	}

@@ -363,7 +363,7 @@ public class MenuStageSelect : MonoBehaviour
     public void OnClickButtonCrown()
     {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
-        Menu.MenuSubRoot.OpenPopup((int)POPUP_TYPE.WEBVIEW, SCAPI_Config.Data.GAME_CONFIG.webview_url_stars_reward + "?num=" + SaveData.Data.TotalStars, true);
+        Menu.MenuSubRoot.OpenPopup(12, SCAPI_Config.Data.GAME_CONFIG.webview_url_stars_reward + "?num=" + SaveData.Data.TotalStars, true);	// 12: WEBVIEW
         GameObject obj = MenuSubRoot.MPopup.Object.transform.Find("../webview(Clone)").gameObject;
         if (obj)
         {
@@ -1269,7 +1269,7 @@ public class MenuStageSelect : MonoBehaviour
         this.actionButton3 = null;
         switch (_id) {
 			case ((int)POPUP_ID.NETWORK_ERROR): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 4 );	// 4: 1ボタンポップアップ
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1285,7 +1285,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.AP_EMPTY): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.TWO_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 5 );	// 5: ２ボタンポップアップ
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_2btn(Clone)" ).gameObject;
 				ButtonObject noBtn = pop.transform.Find( "pos/btn_no" ).GetComponent<ButtonObject>();
 				if( noBtn != null ) {
@@ -1336,7 +1336,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.CARD_OVER): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.THREE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 6 );	// 6: ３ボタンポップアップ
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_3btn(Clone)" ).gameObject;
 				ButtonObject closebtn = pop.transform.Find( "pos/btn_close" ).GetComponent<ButtonObject>();
 				if( closebtn != null ) {
@@ -1384,7 +1384,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.COST_APMAX_OVER): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 4 );	// 4: 1ボタンポップアップ
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1400,7 +1400,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.CARD_FRAME_BUY): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.TWO_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 5 );	// 5: ２ボタンポップアップ
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_2btn(Clone)" ).gameObject;
 				ButtonObject noBtn = pop.transform.Find( "pos/btn_no" ).GetComponent<ButtonObject>();
 				if( noBtn != null ) {
@@ -1440,7 +1440,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.CARD_FRAME_BUY_OK): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.SMALL_ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 9 );	// 9: 1ボタンポップアップ小
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn_small(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1485,7 +1485,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.CARD_FRAME_BUY_OVER): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.SMALL_ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 9 );	// 9: 1ボタンポップアップ小
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn_small(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1500,7 +1500,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.AP_HEAL_OK): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.SMALL_ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 9 );	// 9: 1ボタンポップアップ小
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn_small(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1543,7 +1543,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.SEL_FRIEND_REQUEST): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.TWO_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 5 );	// 5: ２ボタンポップアップ
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_2btn(Clone)" ).gameObject;
 				ButtonObject noBtn = pop.transform.Find( "pos/btn_no" ).GetComponent<ButtonObject>();
 				if( noBtn != null ) {
@@ -1565,7 +1565,7 @@ public class MenuStageSelect : MonoBehaviour
                 break;
 			}
 			case ((int)POPUP_ID.REGISTED_FRIEND): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.SMALL_ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 9 );	// 9: 1ボタンポップアップ小
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn_small(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1580,7 +1580,7 @@ public class MenuStageSelect : MonoBehaviour
 				break;
 			}
 			case ((int)POPUP_ID.SEND_FRIEND_REQUEST): {
-				Menu.MenuSubRoot.OpenPopup( (int)POPUP_TYPE.SMALL_ONE_BUTTON );
+				Menu.MenuSubRoot.OpenPopup( 9 );	// 9: 1ボタンポップアップ小
 				GameObject pop = base.gameObject.transform.Find( "../common_popup_1btn_small(Clone)" ).gameObject;
 				ButtonObject okbtn = pop.transform.Find( "pos/btn_ok" ).GetComponent<ButtonObject>();
 				if( okbtn != null ) {
@@ -1972,7 +1972,7 @@ public class MenuStageSelect : MonoBehaviour
 
     void selectPartyInfo(int idx, int param) {
         GameObject scrollSide = GameObject.Find( "menu_sub_root/scroll_side" );
-        if( MenuSubRoot.MPopup.CreatePopup( scrollSide, (int)POPUP_TYPE.DIVER_PROFILE ) ) {
+        if( MenuSubRoot.MPopup.CreatePopup( scrollSide, 3 ) ) {	// 3: ダイバープロフィール
 			DiverProfileWindow popup = MenuSubRoot.MPopup.Object.GetComponent<DiverProfileWindow>();
 			// param is the slot index into friendPartySets set by partyInfo.
 			SaveData.DiverInfo diverInfo = SaveData.friendPartySets[param];

@@ -92,7 +92,7 @@ namespace MenuSpecialRanking {
 			// screen.
 			if (myData.RANKING_STAGE_PAST_MASTERS_LIST_DATA.Count <= 0)
 			{
-				if (menuPopup.CreatePopup(this.gameObject, MenuPopup.TYPE.CLOSE, false, null))
+				if (menuPopup.CreatePopup(this.gameObject, 9, false, null))	// 9: 1ボタンポップアップ小
 				{
 					// Finds the popup by its instantiated clone name under this object, so the
 					// name must match the popup prefab's name.

@@ -596,7 +596,7 @@ namespace MenuSpecialRanking
 				{
 						// CreatePopup returns false when no popup could be made, and then nothing
 						// is set up.
-						if (this.menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.CLOSE, false, null)) {
+						if (this.menuPopup.CreatePopup (this.gameObject, 9, false, null)) {	// 9: 1ボタンポップアップ小
 							SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 
 								MessageData message = SingletonMonoBehaviour<MessageData>.Instance;
@@ -660,7 +660,7 @@ namespace MenuSpecialRanking
 								yield return null;
 						}
 
-						menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.CLOSE);
+						menuPopup.CreatePopup (this.gameObject, 9);	// 9: 1ボタンポップアップ小
 			
 						GameObject commonPopup = this.gameObject.transform.Find ("common_popup_1btn_small(Clone)").gameObject;
 			
@@ -723,7 +723,7 @@ namespace MenuSpecialRanking
 								yield return 0;
 						}
 			
-						menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.CLOSE);
+						menuPopup.CreatePopup (this.gameObject, 9);	// 9: 1ボタンポップアップ小
 			
 						GameObject commonPopup = this.gameObject.transform.Find ("common_popup_1btn_small(Clone)").gameObject;
 			
@@ -769,7 +769,7 @@ namespace MenuSpecialRanking
 								yield return null;
 						}
 			
-						menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.NO_YES);
+						menuPopup.CreatePopup (this.gameObject, 5);	// 5: ２ボタンポップアップ
 			
 						GameObject commonPopup = this.gameObject.transform.Find ("common_popup_2btn(Clone)").gameObject;
 			
@@ -812,7 +812,7 @@ namespace MenuSpecialRanking
 				private void ShowPopupCardOver ()
 				{
 						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK ();
-						menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.CANCEL_MENU);
+						menuPopup.CreatePopup (this.gameObject, 6);	// 6: ３ボタンポップアップ
 			
 						GameObject commonPopup = this.gameObject.transform.Find ("common_popup_3btn(Clone)").gameObject;
 			
@@ -869,7 +869,7 @@ namespace MenuSpecialRanking
 				/// </summary>
 				private void ShowPopupOverAP ()
 				{
-						if (menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.OK_MENU)) {
+						if (menuPopup.CreatePopup (this.gameObject, 4)) {	// 4: 1ボタンポップアップ
 								SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 
 								GameObject commonPopup = this.gameObject.transform.Find ("common_popup_1btn(Clone)").gameObject;
@@ -893,7 +893,7 @@ namespace MenuSpecialRanking
 				/// </summary>
 				private void ShowPopupAP ()
 				{
-						if (menuPopup.CreatePopup (this.gameObject, (int)MenuPopup.TYPE.NO_YES)) {
+						if (menuPopup.CreatePopup (this.gameObject, 5)) {	// 5: ２ボタンポップアップ
 								SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 								MessageData message = SingletonMonoBehaviour<MessageData>.Instance;
 				
