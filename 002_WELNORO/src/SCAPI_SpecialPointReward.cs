@@ -43,7 +43,7 @@ public class SCAPI_SpecialPointReward : SCAPI_Base
         public string reward_description2;
         public bool complete_flag;
         public _ITEM_INFO item_info;
-        public SCAPI_SpecialRankingStageDetail.RewardDiverInfo diver_info;
+        public ServerClientAPI.ResponseData.RewardDiver diver_info;
     }
 
     [System.Serializable]
