@@ -9,5 +9,5 @@ public class MissionReward
 	public int reward_item_id;
 	public int reward_item_level;
 	public int reward_item_amount;
-	public SCAPI_SpecialRankingStageDetail.RewardDiverInfo diver_info;		// ダイバーのとき
+	public ServerClientAPI.ResponseData.RewardDiver diver_info;		// ダイバーのとき
 }

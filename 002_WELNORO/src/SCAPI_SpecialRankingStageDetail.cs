@@ -338,28 +338,6 @@ public class SCAPI_SpecialRankingStageDetail : SCAPI_Base
 
 		public string name;
 
-		public int diver_skill_level;
-
-		public int diver_overdive;
-
-		public int diver_param_promote_atk;
-
-		public int diver_param_promote_life;
-
-		public int diver_param_promote_heal;
-
-		public int base_life;
-
-		public int base_attack;
-
-		public int base_heal;
-
-		public int custom_od_skill_release_count;
-
-		public List<DiversData.JSON_OverDiveSkill> overdiveSkill = new List<DiversData.JSON_OverDiveSkill>();
-
-		public DiversData.JSON_CustomOverDiveSkill customOverdiveSkill = new DiversData.JSON_CustomOverDiveSkill();
-
 		public RewardDiverInfo()
 		{
 		}
