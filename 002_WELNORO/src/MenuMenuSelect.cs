@@ -366,8 +366,8 @@ public class MenuMenuSelect : MonoBehaviour
 		_btn.callBack = (i, p) => 
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
-			// Back goes up one level while submenus remain; at the top it leaves for the limited
-			// pack screen.
+			// Back goes up one level while submenus remain; at the top it goes back to the
+			// home screen.
 			if (0 < stackOption.Count)
 			{
 				currentOption = stackOption.Pop();
