@@ -128,7 +128,7 @@ namespace Game.Tests
 		public void AnAccountLinkedByUrlSchemeIsTakenOverByTheTransferLink()
 		{
 			GameServer.Player player = Start();
-			SetUrlScheme("mp=response_param:link-7f3a&action=");
+			SetUrlScheme("mp=response_param:link-7f3a");
 			client.Request(ServerClient.SEQ.GALLEREX_CONNECT_REGISTER, UrlSchemeManager.CheckGallerexConnectMappingParam());
 			Run();
 			Assert.Equal(1, SCAPI_GallerexConnectRegister.Data.RESULT);
