@@ -352,7 +352,7 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 		if(null != Menu.MenuSubRoot)
 		{
 			//ポップアップ表示
-			Menu.MenuSubRoot.OpenPopup (MenuMenuSubRoot.POPUP_NUMBER.FB_USER_BIND, null);
+			Menu.MenuSubRoot.OpenPopup (4, null);	// 4: 1ボタンポップアップ
 
 			//表示したポップアップのゲームオブジェクト取得
 			ErrorPopupObj = this.gameObject.transform.Find ("../common_popup_1btn(Clone)").gameObject;

@@ -521,7 +521,7 @@ public class MenuInviteCodeInputRoot : MonoBehaviour
     }
 
     private void InitErrorPopup() {
-        Menu.MenuSubRoot.OpenPopup((int)Mastersystem.Popup.PopupType.COMMON_POPUP_1BTN);
+        Menu.MenuSubRoot.OpenPopup(4);	// 4: 1ボタンポップアップ
         // Finds the popup by its instance name under the parent, so it relies on OpenPopup
         // creating "common_popup_1btn(Clone)" as a sibling of this object.
         GameObject popup = this.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
