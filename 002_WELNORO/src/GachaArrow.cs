@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public class GachaArrow : MonoBehaviour
 {
-	[SerializeField] GameObject left;
-	[SerializeField] GameObject right;
+	[SerializeField] public GameObject left;
+	[SerializeField] public GameObject right;
 	[SerializeField] UILabel lblPage;
 
 	int maxPage;

@@ -91,7 +91,7 @@ public class StageSelectGetFriendList {
                     else {
                         if( SCAPI_FriendList.Data != null &&
                             SCAPI_FriendList.Data.RESULT == (int)SCAPI.RESULT.OK ) {
-                            SingletonMonoBehaviour<MenuFacebookAPI>.Instance.Request( MenuFacebookAPI.SEQ.FRIEND_LIST );
+                            SingletonMonoBehaviour<MenuFacebookAPI>.Instance.Request( (int)MenuFacebookAPI.FB_SEQ.FRIEND_LIST );
                         }
                         Seq ++;
                     }
