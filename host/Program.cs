@@ -36,6 +36,7 @@ static class Program
 				new[] { "PartyTrackScript", "PartyTrackScript" },
 				new[] { "MenuFacebookAPI", "MenuFacebookAPI" },
 				new[] { "RootController/XmlLoader", "MapData", "DiversData", "SkillsData", "GoddessesData", "EnemiesData", "AttacksData", "GameSystemData", "MessageData", "GemStatusData" },
+				new[] { "RootController/MenuDiverInventory", "MenuDiverInventory" },
 				new[] { "RootController", "RootController" },
 				new[] { "Logo", "Logo" },
 			}
@@ -48,6 +49,7 @@ static class Program
 				new[] { "MenuSystem", "MenuSystem" },
 				new[] { "Menu", "Menu" },
 				new[] { "Menu/menu_sub_root", "MenuSubRoot" },
+				new[] { "Menu/menu_sub_root/scroll_side", "DiverProfileScroller" },
 				new[] { "Menu/header_root", "HeaderRoot" },
 				new[] { "Menu/footer_root", "FooterRoot" },
 			}
