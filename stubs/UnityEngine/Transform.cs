@@ -147,6 +147,16 @@ namespace UnityEngine
 			Transform t = this;
 			foreach (string part in path.Split('/'))
 			{
+				// ".." is the parent, as Unity's Find takes it (the game finds sibling popups so).
+				if (part == "..")
+				{
+					t = t.m_parent;
+					if (t == null)
+					{
+						return null;
+					}
+					continue;
+				}
 				Transform next = null;
 				foreach (Transform c in t.m_children)
 				{

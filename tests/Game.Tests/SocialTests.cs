@@ -59,6 +59,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnotherPlayersProfileIsReadThroughTheSearch()
+		{
+			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
+			client.Request(ServerClient.SEQ.PROFIE_SEARCH, other.UserId);
+			Run(() => !client.IsBusy());
+			SCAPI_ProfileSearch._USER_DATA user = SCAPI_ProfileSearch.Data.USER_DATA;
+			Assert.Equal("Cyan", user.user_name);
+			Assert.Equal(other.Rank, user.rank);
+			Assert.Equal(9, SCAPI_ProfileSearch.Data.USER_PARTY_DATA.diver3.diver_id);
+			Assert.True(SCAPI_ProfileSearch.Data.IS_FRIEND_POSSIBLE);
+
+			// 既にフレンドの相手には申請ボタンを出さない
+			client.Request(ServerClient.SEQ.PROFIE_SEARCH, server.Players.Single(x => x.Name == "Brio").UserId);
+			Run(() => !client.IsBusy());
+			Assert.False(SCAPI_ProfileSearch.Data.IS_FRIEND_POSSIBLE);
+		}
+
+		[Fact]
 		public void FacebookLinksOnlyWhenLoggedInAndUnlinksOnLogout()
 		{
 			MenuFacebookAPI fb = Engine.CreateSceneObject("MenuFacebookAPI").AddComponent<MenuFacebookAPI>();
