@@ -315,6 +315,20 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 	/// データの読み込み時、前のユーザーや前回のテーブルを捨てて受け取り直せる状態にする
 	/// </summary>
 	/// <summary>
+	/// 持っている全ダイバーの, マスタから決まる項目を埋め直す (マスタを読み直した時).
+	/// </summary>
+	public void GetDiverInfo()
+	{
+		foreach (SaveData.DiverInfo info in SaveData.Data.diverList)
+		{
+			if (info.DiverID > 0)
+			{
+				GetDiverInfo(info);
+			}
+		}
+	}
+
+	/// <summary>
 	/// ダイバー情報のうちマスタから決まる項目 (最大レベル, 強化上限, 能力値, オーバーダイブスキル) を
 	/// DiverID のマスタで埋める. 能力値はマスタの基本値に強化値を足したもの.
 	/// </summary>
