@@ -700,7 +700,7 @@ public class GachaRoot : MonoBehaviour
 				if (SCAPI_Analystycs.enable)
 				{
 					MetapsAnalyticsScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)gachaRoot_ButtonInfo.gacha_type).ToString(), this.getDiverList.Count);
-					AppsFlyerScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)gachaRoot_ButtonInfo.gacha_type).ToString(), (float)this.getDiverList.Count);
+					AppsFlyerScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)gachaRoot_ButtonInfo.gacha_type).ToString(), this.getDiverList.Count);
 				}
 				if (gachaRoot_ButtonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID)
 				{

@@ -287,6 +287,8 @@ public class SaveData
 
 		// アイテム
 		public List<ItemInfo> itemList = new List<ItemInfo>();
+		public List<ExchangeItemInfo> ExchangeItemList = new List<ExchangeItemInfo>();	// 交換所の品目
+		public MenuMission.MissionMode missionMode;	// ミッション画面で最後に選んだ種類
 		public int		PresentListCount;
 
 		// チュートリアル・イベント

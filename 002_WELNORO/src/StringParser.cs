@@ -69,6 +69,37 @@ public class StringParser
 		return (elem == ELEMENT.NONE && str != "none") ? trigger : elem;
 	}
 
+	/// <summary>
+	/// A diver type name ("balance", "attack", "heal", "guard"); "self" gives the type of the
+	/// skill's own diver, and any other text NONE.
+	/// </summary>
+	public static DiverObject.DIVER_TYPE String2DiverType(string str, DiverObject.DIVER_TYPE self)
+	{
+		switch (str)
+		{
+		case "self":	return self;
+		case "balance":	return DiverObject.DIVER_TYPE.BALANCE;
+		case "attack":	return DiverObject.DIVER_TYPE.ATTACK;
+		case "heal":	return DiverObject.DIVER_TYPE.HEAL;
+		case "guard":	return DiverObject.DIVER_TYPE.GUARD;
+		}
+		return DiverObject.DIVER_TYPE.NONE;
+	}
+
+	/// <summary>
+	/// A status name ("life", "attack", "heal"); any other text gives NONE.
+	/// </summary>
+	public static DiverObject.STATUS_TYPE String2StatusType(string str)
+	{
+		switch (str)
+		{
+		case "life":	return DiverObject.STATUS_TYPE.LIFE;
+		case "attack":	return DiverObject.STATUS_TYPE.ATTACK;
+		case "heal":	return DiverObject.STATUS_TYPE.HEAL;
+		}
+		return DiverObject.STATUS_TYPE.NONE;
+	}
+
 	private static JsonData ToJsonData(string str)
 	{
 		if (string.IsNullOrEmpty(str))

@@ -16,8 +16,10 @@ namespace Game.Tests
 		{
 			Engine.Reset();
 			Engine.PersistentDataPath = DataPath;
-			Debug.unityLogger.logEnabled = false;
+			Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("GAME_TEST_LOG") != null;
 			WWW.HostMap.Clear();
+			// Scene MpLogo's parameter holder, kept through every scene.
+			Engine.CreateSceneObject("GlobalParamObject").AddComponent<GlobalParamObject>();
 		}
 
 		public virtual void Dispose()
