@@ -78,6 +78,19 @@ namespace Game.Tests
 			Run();
 		}
 
+		/// <summary>RootController with the master data that the diver list reads.</summary>
+		static void Master()
+		{
+			GameObject root = new GameObject("RootController");
+			GameObject xml = new GameObject("XmlLoader");
+			xml.transform.SetParent(root.transform);
+			xml.AddComponent<MessageData>();
+			xml.AddComponent<DiversData>().Load();
+			xml.AddComponent<SkillsData>().Load();
+			xml.AddComponent<GoddessesData>().Load();
+			root.AddComponent<RootController>();
+		}
+
 		void SetUrlScheme(string query)
 		{
 			PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, query);
@@ -147,8 +160,11 @@ namespace Game.Tests
 		[Fact]
 		public void AcquiringAllPresentsMovesThemIntoTheItemsAndDivers()
 		{
+			Master();
 			GameServer.Player player = Start();
-			int divers = player.Divers.Count;
+			client.Request(ServerClient.SEQ.DIVER_LIST);
+			Run();
+			int divers = SaveData.Data.diverList.Count(x => x.DiverID > 0);
 			int items = SaveData.Data.itemList.Sum(x => x.ItemNum);
 			int diverPresents = player.Presents.Count(x => x.Category == GameServer.CatDiver);
 			int itemPresents = player.Presents.Where(x => x.Category == GameServer.CatItem).Sum(x => x.Amount);
@@ -163,7 +179,7 @@ namespace Game.Tests
 			Run();
 
 			Assert.Equal(0, SaveData.GetPresentInfoMax());
-			Assert.Equal(divers + diverPresents, player.Divers.Count);
+			Assert.Equal(divers + diverPresents, SaveData.Data.diverList.Count(x => x.DiverID > 0));
 			Assert.Equal(items + itemPresents, SaveData.Data.itemList.Sum(x => x.ItemNum));
 		}
 
