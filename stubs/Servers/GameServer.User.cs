@@ -917,6 +917,7 @@ namespace Servers
 			return Ok(c, "USER_PROFILE_DATA", UserProfileData(p), "USER_CURRENCY_LIST", Currencies(p));
 		}
 
+		/// <summary>The exchange offers; user_purchase_count is what the account may still buy of a limited offer (the client reads it as the stock left).</summary>
 		List<object> ExchangeList(Player p)
 		{
 			return ExchangeItems.Select(x =>
@@ -928,7 +929,7 @@ namespace Servers
 					"present_item_category", x[1], "present_item_icon", x[2], "present_item_id", x[2], "present_item_level", 1, "present_item_amount", x[3],
 					"present_game_gem", x[1] == CatGem ? x[3] : 0, "present_game_coin", 0, "present_gacha_point", 0, "shop_item_price", x[4],
 					"purchase_limit_count", x[5], "purchase_limit_multiple_count", x[5] == 0 ? 10 : x[5], "sale_flag", 0, "order_no", x[0], "event_item_price", x[4],
-					"user_purchase_count", bought, "shop_end_at", Now + Day * 30, "diver_info", DiverMasterJson(x[1] == CatDiver ? x[2] : 1));
+					"user_purchase_count", x[5] > 0 ? x[5] - bought : 0, "shop_end_at", Now + Day * 30, "diver_info", DiverMasterJson(x[1] == CatDiver ? x[2] : 1));
 			}).ToList();
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Gallerex.GALLANO;
 using Servers;
 using UnityEngine;
@@ -47,7 +48,7 @@ namespace Game.Tests
 		void Run()
 		{
 			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), client.ErrorCode.ToString());
-			Assert.Empty(Engine.Exceptions);
+			Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 		}
 
 		GameServer.Player Start()
@@ -208,6 +209,72 @@ namespace Game.Tests
 			client.Request(ServerClient.SEQ.MISSION_ACIRE_NORMAL, mission.missionId);
 			Assert.True(Engine.RunUntil(() => client.IsError(), 600));
 			Assert.Equal(presents + 1, player.Presents.Count);
+		}
+
+		/// <summary>PopupExchange's count after pressing plus until it stops, for an offer of the list.</summary>
+		static string ExchangeCount(ExchangeItemInfo info)
+		{
+			// 品目アイコンのプレハブ (ボタン付き)
+			GameObject icon = Engine.CreateSceneObject("SimpleItemForMenu");
+			icon.SetActive(false);
+			icon.AddComponent<SimpleItemForMenu>().m_button = icon.AddComponent<ButtonObject>();
+			icon.SetActive(true);
+			PopupExchange popup = Engine.CreateSceneObject("exchange_popup").AddComponent<PopupExchange>();
+			typeof(PopupExchange).GetField("_simpleIconObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, icon);
+			popup.initData(info);
+			for (int i = 0; i < 12; i++)
+			{
+				popup.onButtonPlus();
+			}
+			return popup.transform.Find("_lblCount").GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void AnExchangeBeyondThePointsIsCappedByThePopupAndBoughtAtThatCount()
+		{
+			Master();
+			GameServer.Player player = Start();
+			player.ExchangePoints = 250;
+			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_LIST);
+			Run();
+			ExchangeItemInfo gems = SaveData.Data.ExchangeItemList.Single(x => x.itemID == 3);
+			ExchangeItemInfo diver = SaveData.Data.ExchangeItemList.Single(x => x.itemID == 1);
+
+			// 250 ポイントで 50 ポイントの品は 5 個まで、残り 1 つの品は 1 個まで
+			Assert.Equal("5個", ExchangeCount(gems));
+			Assert.Equal("1個", ExchangeCount(diver));
+
+			int presents = player.Presents.Count;
+			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_PURCHASE, string.Format("{0}/{1}/{2}", gems.itemID, 5, gems.sale));
+			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_LIST);
+			Run();
+			Assert.Equal(0, SaveData.Data.ExChangePoint);
+			Assert.Equal(presents + 5, player.Presents.Count);
+		}
+
+		[Fact]
+		public void AnOptionChangedOnTheOptionScreenIsKeptInTheSaveData()
+		{
+			Engine.CreateSceneObject("SoundManager").AddComponent<SoundManager>();
+			Engine.CreateSceneObject("MenuSystem").AddComponent<MenuSystem>();
+			Engine.CreateSceneObject("GameSystem").AddComponent<GameSystem>();
+			GameObject screen = Engine.CreateSceneObject("option_root");
+			MenuOption option = screen.AddComponent<MenuOption>();
+			Engine.Step();
+			bool hidden = SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB);
+
+			// ATB 表示スイッチのタップと BGM のスライダー
+			option.OnButtonATB();
+			screen.transform.Find("pos/music/volume_slider/Slider").GetComponent<UISlider>().value = 0.25f;
+			Engine.Step();
+			SaveData.Save();
+			SaveData.Data = new SaveData.GameData();
+			SaveData.Load();
+
+			Assert.Equal(!hidden, SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB));
+			int full = (int)(SingletonMonoBehaviour<SoundManager>.Instance.GetVolumeDefault(SaveData.VOLUME_ID.VOLUME_BGM) * 2.0f * 100.0f);
+			Assert.Equal(full / 4, SaveData.GetVolume(SaveData.VOLUME_ID.VOLUME_BGM));
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]
