@@ -70,7 +70,8 @@ public class StringParser
 	}
 
 	/// <summary>
-	/// A diver type name ("balance", "attack", "heal", "guard"); "self" gives the type of the
+	/// A diver type name ("balance", "attack", "heal", "guard", or the diver table's "Balance",
+	/// "Fighter", "Healer", "Guardian"); "self" gives the type of the
 	/// skill's own diver, and any other text NONE.
 	/// </summary>
 	public static DiverObject.DIVER_TYPE String2DiverType(string str, DiverObject.DIVER_TYPE self)
@@ -78,9 +79,13 @@ public class StringParser
 		switch (str)
 		{
 		case "self":	return self;
+		case "Balance":
 		case "balance":	return DiverObject.DIVER_TYPE.BALANCE;
+		case "Fighter":
 		case "attack":	return DiverObject.DIVER_TYPE.ATTACK;
+		case "Healer":
 		case "heal":	return DiverObject.DIVER_TYPE.HEAL;
+		case "Guardian":
 		case "guard":	return DiverObject.DIVER_TYPE.GUARD;
 		}
 		return DiverObject.DIVER_TYPE.NONE;

@@ -1,0 +1,97 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Job 15: the gem field. Links traced by touch on scene MpStage.</summary>
+	public class BattleFieldTests : GameTest
+	{
+		[Fact]
+		public void ALinkOfThreeClearsTheGemsAndTheDiverOfThatElementHitsAnEnemyByElement()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				battle.Start(1);
+				DiverObject diver = Enumerable.Range(0, battle.Divers.GetDiverNum()).Select(i => battle.Divers.Diver(i)).First(d => battle.FindChain(d.Element) != null);
+				(int x, int y)[] chain = battle.FindChain(diver.Element);
+				int[] uids = chain.Select(c => battle.Gems.fieldBlocks[c.x, c.y].uid).ToArray();
+				int[] hp = battle.Enemies.enemy_list.Select(e => e.Hitpoint).ToArray();
+
+				battle.Link(chain);
+				battle.WaitInput();
+
+				// The linked gems are gone; new ones fell in.
+				Assert.All(chain, c => Assert.DoesNotContain(battle.Gems.fieldBlocks[c.x, c.y].uid, uids));
+				// One enemy took the diver's charge for three gems (+10% a gem after the first), by the
+				// element rule: double against the element it beats, half against the one beating it.
+				int hit = Enumerable.Range(0, hp.Length).Single(i => battle.Enemies.enemy_list[i].Hitpoint < hp[i]);
+				EnemyObject enemy = battle.Enemies.enemy_list[hit];
+				int charge = (int)(diver.AttackPower * (1 + 0.1f * 2) * RateUpSkill.AtkRate(diver.Element, diver.DiverType));
+				float rate = new[] { 1f, 2f, 0.5f, 2f }[new[] { 0, 1, -1, 2 }.ToList().IndexOf(ElementUtil.Match(diver.Element, enemy.Element))];
+				Assert.Equal((int)(charge * rate), hp[hit] - enemy.Hitpoint);
+				Assert.Equal(1, battle.Enemies.EnemyTotalTurn);
+			}
+		}
+
+		[Fact]
+		public void ALinkOfTwoIsThrownAwayAndTheTurnDoesNotPass()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				battle.Start(1);
+				(int x, int y)[] pair = battle.FindChain(ELEMENT.NONE, 2);
+				int[] uids = pair.Select(c => battle.Gems.fieldBlocks[c.x, c.y].uid).ToArray();
+
+				battle.Link(pair);
+				Engine.Run(30);
+
+				Assert.Equal(GameFieldObject.GAME_STATUS.INPUT, battle.Field.GameStatus);
+				Assert.Empty(battle.Field.selList);
+				Assert.Equal(uids, pair.Select(c => battle.Gems.fieldBlocks[c.x, c.y].uid));
+				Assert.Equal(0, battle.Enemies.EnemyTotalTurn);
+				Assert.All(pair, c => Assert.False(battle.Gems.fieldBlocks[c.x, c.y].Test(BlockObject.BLOCK_STATUS.BLOCK_CONNECT)));
+			}
+		}
+	
+		[Fact]
+		public void ALinkOfEightLeavesAMultiGemThatLinksAnyColourAndHitsEveryEnemy()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				battle.Start(1);
+				(int x, int y)[] snake = Enumerable.Range(0, 7).Select(x => (x, 0)).Concat(new[] { (6, 1) }).ToArray();
+				foreach ((int x, int y) c in snake)
+				{
+					battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.GREEN);
+				}
+				battle.Link(snake);
+				battle.WaitInput();
+				Assert.Single(battle.Multi());
+
+				// The multi gem joins a pair of any colour beside it; the attack then hits them all.
+				(int x, int y) multi = battle.Multi().Single();
+				(int x, int y)[] pair = Neighbours(multi).Where(c => battle.Gems.fieldBlocks[c.x, c.y].IsNormal()).Take(2).ToArray();
+				foreach ((int x, int y) c in pair)
+				{
+					battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.BLUE);
+				}
+				foreach (EnemyObject enemy in battle.Enemies.enemy_list)
+				{
+					enemy.Hitpoint = enemy.MaxHitpoint;
+				}
+				battle.Link(pair[0], multi, pair[1]);
+				battle.WaitInput();
+
+				Assert.Empty(battle.Multi());
+				Assert.All(battle.Enemies.enemy_list, e => Assert.True(e.Hitpoint < e.MaxHitpoint));
+			}
+		}
+
+		static (int x, int y)[] Neighbours((int x, int y) c)
+		{
+			return Enumerable.Range(-1, 3).SelectMany(dy => Enumerable.Range(-1, 3).Select(dx => (c.x + dx, c.y + dy)))
+				.Where(n => n != c && 0 <= n.Item1 && n.Item1 < 7 && 0 <= n.Item2 && n.Item2 < 8).ToArray();
+		}
+	}
+}
