@@ -362,11 +362,29 @@ public class MenuUtil
 	}
 
 	/// <summary>
-	/// テクスチャを読み込みが済んでから貼る (GameResourceManager 経由). folder はその下から探す.
+	/// テクスチャを読み込みが済んでから貼る. ダウンロードしたアセットバンドル (name_android.unity3d,
+	/// AssetFileManager.Texture と同じ名前) があれば AssetFileManager の読み込み待ち (loadFileList) に積み,
+	/// なければ GameResourceManager 経由で Resources から読む. folder はその下から探す.
 	/// ext はファイルの拡張子で, Resources からの読み込みでは名前に含めない.
 	/// </summary>
 	public static void TextureASync(GameObject obj, string path, string name, string folder = null, string ext = null)
 	{
+		AssetFileManager assets = SingletonMonoBehaviour<AssetFileManager>.Instance;
+		if (assets != null && assets.UseAssetBundle)
+		{
+			string bundle = AssetFileManager.GetStoragePath() + "/" + name + "_android.unity3d";
+			if (System.IO.File.Exists(bundle))
+			{
+				AssetFileManager.FileInfo info = new AssetFileManager.FileInfo();
+				info.type = "texture";
+				info.url = bundle;
+				info.name = name;
+				info.replaceTag = path;
+				info.replaceObject = obj;
+				assets.loadFileList.Add(info);
+				return;
+			}
+		}
 		string file = string.IsNullOrEmpty(folder) ? name : folder + "/" + name;
 		GameResourceManager manager = Gallerex.Sdk.Util.UnitySingleton<GameResourceManager>.Instance;
 		manager.LoadTexture(file, delegate { Texture(obj, path, manager.Texture(file)); });

@@ -33,6 +33,8 @@ namespace Game.Tests
 			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
 			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
 			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
+			// Scene MpLogo's controller: the diver list reads it.
+			Engine.CreateSceneObject("RootController").AddComponent<RootController>();
 			SaveData.CreateSaveFile();
 			client.Init(true);
 		}
