@@ -1,7 +1,7 @@
 // Stands in for the Facebook SDK for Unity (namespace Facebook.Unity): FB, AccessToken, the result
 // types, HttpMethod, OGActionType and FacebookDelegate<T>. A plain stand-in, not the real SDK: the
 // sign-in service is not rebuilt. Nobody is logged in; a login answers "not logged in" with an error
-// saying Facebook is not available, unless a test's own call to FB.TestLogIn has logged a user in.
+// saying Facebook is not available, unless a test's own call to FB.TestLogIn has armed the next login.
 // Graph API calls answer with an error unless a test has set the answer with FB.TestSetApiResult.
 // App requests (the friend dialog) answer as cancelled.
 using System;
@@ -105,14 +105,16 @@ namespace Facebook.Unity
 			get { return AccessToken.CurrentAccessToken != null; }
 		}
 
+		static AccessToken testLogin;
+
 		/// <summary>
-		/// For tests: logs userId in with token, as a completed Facebook login would, so that the
-		/// next LogInWithReadPermissions succeeds and AccessToken.CurrentAccessToken is set.
+		/// For tests: the user the next LogInWithReadPermissions logs in, as a completed Facebook
+		/// login would (AccessToken.CurrentAccessToken is set then).
 		/// </summary>
 		public static void TestLogIn(string userId, string token)
 		{
 			IsInitialized = true;
-			AccessToken.CurrentAccessToken = new AccessToken(token, userId);
+			testLogin = new AccessToken(token, userId);
 		}
 
 		/// <summary>
@@ -144,6 +146,11 @@ namespace Facebook.Unity
 		{
 			Calls.Add("LogInWithReadPermissions(" + (permissions == null ? "" : string.Join(",", permissions)) + ")");
 			Result result;
+			if (!IsLoggedIn && testLogin != null)
+			{
+				AccessToken.CurrentAccessToken = testLogin;
+				testLogin = null;
+			}
 			if (IsLoggedIn)
 			{
 				AccessToken token = AccessToken.CurrentAccessToken;

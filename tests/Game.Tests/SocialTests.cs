@@ -235,6 +235,8 @@ namespace Game.Tests
 
 			// テスト自身のログインのあと, その Facebook ID でつなぐ
 			FB.TestLogIn("fb1001", "token1001");
+			fb.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
+			Run(() => !fb.IsBusy());
 			Assert.True(fb.IsLogin());
 			client.FACEBOOK_ID = fb.GetMyUserID();
 			client.Request(ServerClient.SEQ.FACEBOOK_LOGIN);
