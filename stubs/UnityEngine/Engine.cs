@@ -218,16 +218,21 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// GameObject.Find: a name, or a path whose first part is any object ("A/B") or a root
+		/// object ("/A/B"); active objects only.
+		/// </summary>
 		internal static GameObject FindByPath(string name)
 		{
 			if (name.Contains("/"))
 			{
+				bool rooted = name.StartsWith("/");
 				string path = name.TrimStart('/');
 				int slash = path.IndexOf('/');
 				string first = slash < 0 ? path : path.Substring(0, slash);
-				foreach (GameObject root in LiveObjects().Where(g => g.transform.parent == null && g.name == first && g.activeInHierarchy))
+				foreach (GameObject start in LiveObjects().Where(g => g.name == first && g.activeInHierarchy && (!rooted || g.transform.parent == null)))
 				{
-					Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
+					Transform t = slash < 0 ? start.transform : start.transform.Find(path.Substring(slash + 1));
 					if (t != null && t.gameObject.activeInHierarchy)
 					{
 						return t.gameObject;
