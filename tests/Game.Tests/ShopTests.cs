@@ -126,16 +126,17 @@ namespace Game.Tests
 		public void AGachaOverItsDailyLimitIsAnsweredWithoutAnError()
 		{
 			Start();
-			client.Request(ServerClient.SEQ.GACHA, GachaRootTutorialId, 1);
-			client.Request(ServerClient.SEQ.GACHA, GachaRootTutorialId, 1);
+			client.Request(ServerClient.SEQ.GACHA_LIST);
+			Run();
+			int limited = SCAPI_GachaList.Data.GACHA_LIST.Single(x => x.gacha_play_limit_count == 1).id;
+			client.Request(ServerClient.SEQ.GACHA, limited, 1);
+			client.Request(ServerClient.SEQ.GACHA, limited, 1);
 			Run();
 
 			// GachaRoot はこの答えでリスト更新のポップアップを出す
 			Assert.Equal(-4103, SCAPI_Gacha.Data.RESULT);
 			Assert.False(client.IsError());
 		}
-
-		const int GachaRootTutorialId = 4001;
 
 		[Fact]
 		public void StaminaIsBoughtWithGemsOnlyWhenItIsNotFull()
