@@ -68,7 +68,9 @@ public class EnemyAttackDiverStatusChange : EnemyAttack
 	 */
 	public EnemyAttackDiverStatusChange() : base()
 	{
-		
+		// setEffect の探す 01_Smork, 02_Hart を持つ魅了のエフェクト (派生クラスは自分のものに置き換える)
+		pfEffectGen = Resources.Load("INGame/FX_DM_Charm") as GameObject;
+		pfEffect = Resources.Load("INGame/FX_Status_Charm_01") as GameObject;
 	}
 	
 	/**

@@ -35,6 +35,7 @@ public class EnemyAttackManager : MonoBehaviour
 		SEAL_GODDESS,		// 女神封印
 		LOCK,				// ロック (敵ターン終了ごとに EndField)
 		BREAK,				// 破壊
+		STATUS_CHANGE,		// 状態異常 (魅了・催眠の元. 守るのは GuardEnemyAttack_StatusBase)
 		COUNTER_ATTACK = 30,	// 反撃 (ビーム)
 	}
 
@@ -65,6 +66,7 @@ public class EnemyAttackManager : MonoBehaviour
 		{ "seal_goddess",	ATTACK_TYPE.SEAL_GODDESS },
 		{ "lock",			ATTACK_TYPE.LOCK },
 		{ "break",			ATTACK_TYPE.BREAK },
+		{ "status_change",	ATTACK_TYPE.STATUS_CHANGE },
 		{ "counter_attack",	ATTACK_TYPE.COUNTER_ATTACK },
 	};
 
@@ -129,6 +131,7 @@ public class EnemyAttackManager : MonoBehaviour
 			case ATTACK_TYPE.VOID:			return new EnemyAttackVoid();
 			case ATTACK_TYPE.SEAL_GODDESS:	return new EnemyAttackSealGoddess();
 			case ATTACK_TYPE.LOCK:			return new EnemyAttackBlockLock();
+			case ATTACK_TYPE.STATUS_CHANGE:	return new EnemyAttackDiverStatusChange();
 			case ATTACK_TYPE.COUNTER_ATTACK:	return new EnemyAttackCounterAttack();
 		}
 		// 専用の処理を持たない攻撃 (空きIDを含む)

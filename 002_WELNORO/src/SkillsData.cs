@@ -53,6 +53,17 @@ public class SkillsData : MonoBehaviour
         profileMaster_Skill = GameResourceManager.Instance.LoadAsset<ProfileMaster_Skill>(typeof(ProfileMaster_Skill).Name);
         profileMaster_LeaderSkill = GameResourceManager.Instance.LoadAsset<ProfileMaster_LeaderSkill>(typeof(ProfileMaster_LeaderSkill).Name);
         profileMaster_ODSkill = GameResourceManager.Instance.LoadAsset<ProfileMaster_OverDiveSkill>(typeof(ProfileMaster_OverDiveSkill).Name);
+
+        // スキルの表 (GAME_DATA の形): オーバーダイブスキルは説明文のパラメータを読むのでプロフィールの後
+        LoadDiverSkillDataJson( (Resources.Load("json/skill_diver") as TextAsset).text );
+        LoadLeaderSkillDataJson( (Resources.Load("json/skill_leader") as TextAsset).text );
+        var od_skills = new Dictionary<int, OverDiveSkillData>();
+        foreach ( LitJson.JsonData d in LitJson.JsonMapper.ToObject( (Resources.Load("json/skill_overdive") as TextAsset).text )["GAME_DATA"]["gameDataOverDiveSkill"] )
+        {
+            var od_skill = JsonUtility.FromJson<OverDiveSkillData>( d.ToJson() ).Cast();
+            od_skills.Add( od_skill.id, od_skill );
+        }
+        RootController.Instance.overDiveSkillDictionary = od_skills;
     }
 
     public class LeaderSkillData
