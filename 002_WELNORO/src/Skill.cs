@@ -46,6 +46,7 @@ public class Skill
 	private int attackCount;
 	private ELEMENT skillElement = ELEMENT.NONE;
 	private Texture cutinTexture;
+	private bool cutinLoaded;
 
 	public Skill()
 	{
@@ -79,12 +80,18 @@ public class Skill
 	//--------------------
 	public bool IsLoadTexture
 	{
-		get { return cutinTexture != null; }
+		get { return cutinLoaded; }
 	}
 
+	// カットインの絵を読み込む (読み終わるまで発動を待つ)
 	protected void createCutin(int skillID, int imageID, int elementID)
 	{
-		cutinTexture = Resources.Load(string.Format("chC_{0:D4}", imageID)) as Texture;
+		string name = string.Format("chC_{0:D4}", imageID);
+		GameResourceManager.Instance.LoadTexture(name, () =>
+		{
+			cutinTexture = GameResourceManager.Instance.Texture(name);
+			cutinLoaded = true;
+		});
 	}
 
 	protected void startCutin()
