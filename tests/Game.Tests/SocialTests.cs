@@ -60,9 +60,11 @@ namespace Game.Tests
 			xml.transform.SetParent(root.transform);
 			xml.AddComponent<MessageData>();
 			xml.AddComponent<DiversData>().Load();
-			xml.AddComponent<SkillsData>().Load();
+			SkillsData skills = xml.AddComponent<SkillsData>();
 			xml.AddComponent<GoddessesData>().Load();
 			root.AddComponent<RootController>();
+			// The skill tables load under RootController (the over-dive skills read their profiles through it).
+			skills.Load();
 		}
 
 		/// <summary>
