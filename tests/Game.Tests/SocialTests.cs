@@ -60,9 +60,11 @@ namespace Game.Tests
 			xml.transform.SetParent(root.transform);
 			xml.AddComponent<MessageData>();
 			xml.AddComponent<DiversData>().Load();
-			xml.AddComponent<SkillsData>().Load();
+			SkillsData skills = xml.AddComponent<SkillsData>();
 			xml.AddComponent<GoddessesData>().Load();
 			root.AddComponent<RootController>();
+			// The skill tables load under RootController (the over-dive skills read their profiles through it).
+			skills.Load();
 		}
 
 		/// <summary>
@@ -235,6 +237,8 @@ namespace Game.Tests
 
 			// テスト自身のログインのあと, その Facebook ID でつなぐ
 			FB.TestLogIn("fb1001", "token1001");
+			fb.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
+			Run(() => !fb.IsBusy());
 			Assert.True(fb.IsLogin());
 			client.FACEBOOK_ID = fb.GetMyUserID();
 			client.Request(ServerClient.SEQ.FACEBOOK_LOGIN);
