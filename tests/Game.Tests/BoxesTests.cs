@@ -81,17 +81,13 @@ namespace Game.Tests
 			Run();
 		}
 
-		/// <summary>RootController with the master data that the diver list reads.</summary>
+		/// <summary>The master data that the diver list and the item icons read, loaded on RootController's data components.</summary>
 		static void Master()
 		{
-			GameObject root = new GameObject("RootController");
-			GameObject xml = new GameObject("XmlLoader");
-			xml.transform.SetParent(root.transform);
-			xml.AddComponent<MessageData>();
-			xml.AddComponent<DiversData>().Load();
-			xml.AddComponent<SkillsData>().Load();
-			xml.AddComponent<GoddessesData>().Load();
-			root.AddComponent<RootController>();
+			RootController root = SingletonMonoBehaviour<RootController>.Instance;
+			root.diverData.Load();
+			root.skillData.Load();
+			root.goddessData.Load();
 		}
 
 		void SetUrlScheme(string query)
