@@ -340,9 +340,9 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	public bool ReleasedVersion;
 
 	/// <summary>
-	/// サーバと通信して遊ぶか (false ならローカルデータで動かす)
+	/// サーバと通信しているか (Init まで false: RootController はその間にローカルデータを読み込む)
 	/// </summary>
-	public bool ConnectActive = true;
+	public bool ConnectActive;
 
 	//----------------------------------------------------------------
 	// セッション・ユーザー入力
@@ -487,6 +487,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		ProductionEnvironment = gallerexEnvType == Gallerex.GALLANO.ENV_TYPE.PRODUCTION;
 		sdkPlatform = Application.platform;
 		marketType = sdkPlatform == RuntimePlatform.IPhonePlayer ? Gallerex.GALLANO.MARKET_TYPE.APP_STORE : Gallerex.GALLANO.MARKET_TYPE.GOOGLE_PLAY;
+		ConnectActive = true;
 
 		if (!env_only)
 		{
@@ -559,6 +560,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	public void UserSequence()
 	{
 		Request(SEQ.USER_PROFILE);
+		Request(SEQ.PLAYER_INFO);
 		Request(SEQ.STAGE_INFO);
 		Request(SEQ.DIVER_LIST);
 		Request(SEQ.DIVER_HISTORY);
@@ -567,6 +569,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		Request(SEQ.USER_ITEM_LIST);
 		Request(SEQ.PRESENTBOX_LIST);
 		Request(SEQ.CURRENCY_HISTORY_CHECK);
+		Request(SEQ.USER_SUMMARY_INFOMATION);
 	}
 
 	/// <summary>

@@ -22,17 +22,8 @@ namespace Game.Tests
 			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
 			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
 			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
-			new GameObject("GallerexEventManager").AddComponent<GallerexEventManager>();
-			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
-			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
-			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
+			Scene("MpLogo", "Logo");
+			client = SingletonMonoBehaviour<ServerClient>.Instance;
 			SaveData.CreateSaveFile();
 			client.Init(true);
 		}

@@ -16,10 +16,21 @@ namespace Game.Tests
 		{
 			Engine.Reset();
 			Engine.PersistentDataPath = DataPath;
+			Engine.ResourcesPath = Path.Combine(Scenes.Repo, "002_WELNORO", "Resources");
 			Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("GAME_TEST_LOG") != null;
 			WWW.HostMap.Clear();
 			// Scene MpLogo's parameter holder, kept through every scene.
 			Engine.CreateSceneObject("GlobalParamObject").AddComponent<GlobalParamObject>();
+		}
+
+		/// <summary>
+		/// Builds the scene from its root scripts as the host does (Scenes), without the scripts
+		/// named (a part the test drives itself); the scenes the code changes to are built the same way.
+		/// </summary>
+		protected void Scene(string name, params string[] without)
+		{
+			Engine.SceneLoader = scene => Scenes.Build(scene);
+			Scenes.Build(name, without);
 		}
 
 		public virtual void Dispose()

@@ -1,0 +1,282 @@
+// Does Unity's part of building a scene: the table of each scene's root scripts, the builder that
+// makes them in the order Unity wakes them, and the player's taps on the scene's content. The host
+// and the tests build scenes through it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Scenes
+{
+	// The host's only knowledge of the game: each scene's root objects and the scripts on them.
+	// "Object/Child" (or a deeper path) puts the scripts on a child of the object.
+	public static readonly Dictionary<string, string[][]> Roots = new Dictionary<string, string[][]>
+	{
+		{ "MpLogo", new[]
+			{
+				new[] { "ServerClient", "ServerClient", "ServerClientDB" },
+				new[] { "GlobalParamObject", "GlobalParamObject" },
+				new[] { "SoundManager", "SoundManager" },
+				new[] { "RootViewController", "RootViewController" },
+				new[] { "TimeScaleController", "TimeScaleController" },
+				new[] { "EventManager", "EventManager" },
+				new[] { "WebFileManager", "WebFileManager" },
+				new[] { "AssetFileManager", "AssetFileManager", "UnZipThreadManager" },
+				new[] { "WELNORO.ObjectManager", "WELNORO.ObjectManager" },
+				new[] { "AppsFlyerScript", "AppsFlyerScript" },
+				new[] { "PartyTrackScript", "PartyTrackScript" },
+				new[] { "MenuFacebookAPI", "MenuFacebookAPI" },
+				new[] { "RootController/XmlLoader", "MapData", "DiversData", "SkillsData", "GoddessesData", "EnemiesData", "AttacksData", "GameSystemData", "MessageData", "GemStatusData" },
+				new[] { "RootController/MenuDiverInventory", "MenuDiverInventory" },
+				new[] { "RootController", "RootController" },
+				new[] { "GameSystem", "GameSystem" },
+				new[] { "Logo", "Logo" },
+			}
+		},
+		{ "MpTitle", new[] { new[] { "MenuSystem", "MenuSystem" }, new[] { "Title", "Title" }, new[] { "Title/facebookToggle", "UICompositeToggle" } } },
+		{ "MpLogin", new[] { new[] { "login_sub_root", "LoginBonusRoot" }, new[] { "login_sub_root/menu_bg" } } },
+		{ "MpEvent", new[] { new[] { "MenuEvent", "MenuEvent" } } },
+		{ "MpMenu", new[]
+			{
+				new[] { "MenuSystem", "MenuSystem" },
+				new[] { "Menu", "Menu" },
+				new[] { "Menu/menu_sub_root", "MenuSubRoot" },
+				new[] { "Menu/menu_sub_root/scroll_side", "DiverProfileScroller" },
+				new[] { "Menu/header_root", "HeaderRoot" },
+				new[] { "Menu/footer_root", "FooterRoot" },
+				new[] { "Menu/footer_root/tab_home", "FooterParts" },
+				new[] { "Menu/footer_root/tab_quest", "FooterParts" },
+				new[] { "Menu/footer_root/tab_diver", "FooterParts" },
+				new[] { "Menu/footer_root/tab_gacha", "FooterParts" },
+				new[] { "Menu/footer_root/tab_friend", "FooterParts" },
+				new[] { "Menu/footer_root/tab_shop", "FooterParts" },
+				new[] { "Menu/footer_root/tab_menu", "FooterParts" },
+			}
+		},
+		{ "MpStage", new[]
+			{
+				new[] { "GameSystem", "GameSystem" },
+				new[] { "GameFieldManagers", "GameFieldParam", "GameFieldGemManager", "GameFieldInputManager", "GameFieldEffectManager",
+					"GameFieldTreasureManager", "GameFieldGoddessManager", "GameFieldBackgroundManager", "GameFieldCutInManager", "GameFieldDiverManager",
+					"GameFieldStageGimmickManager", "GameFieldUIManager", "GameFieldDebugManager", "GameFieldOverDiveSkillManager", "GameFieldPuzzleScoreManager" },
+				new[] { "GameFieldObject", "GameFieldObject" },
+				new[] { "GameFieldObject/EnemyManager", "EnemyManager" },
+				new[] { "GameFieldObject/EnemyAttackManager", "EnemyAttackManager" },
+				new[] { "MenuSystem", "MenuSystem" },
+				new[] { "GameFieldObject/BgGrid", "BgGrid" },
+				new[] { "GameFieldObject/BgMask", "BgMask" },
+				new[] { "GameFieldObject/BgBloom", "BgBloom" },
+				new[] { "GameFieldObject/BgRange", "BgRange" },
+				new[] { "GameFieldObject/CameraCalc" },
+				new[] { "GameFieldObject/NGUICamera" },
+				new[] { "GameFieldObject/RootGameObject" },
+				new[] { "GameFieldObject/Panel_Top" },
+				new[] { "GameFieldObject/Panel_TopBottom" },
+				new[] { "GameFieldObject/Panel_Center_Center" },
+				new[] { "GameFieldObject/Panel_BottomLeft" },
+				new[] { "GameFieldObject/Panel_Bottom" },
+				new[] { "GameFieldObject/PanelGemTop" },
+				new[] { "GameFieldObject/PanelGemBottom" },
+				new[] { "GameFieldObject/Anchor_Top" },
+				new[] { "GameFieldObject/Anchor_Center" },
+				new[] { "GameFieldObject/Anchor_Bottom" },
+				new[] { "GameFieldObject/GemLine/Mask" },
+				new[] { "GameFieldObject/battle_txt_root" },
+				new[] { "GameFieldObject/battle_num" },
+				new[] { "GameFieldObject/diagram" },
+				new[] { "GameFieldObject/count_connect" },
+				new[] { "GameFieldObject/stageNum_mat" },
+				new[] { "GameFieldObject/Effect_shuffle" },
+				new[] { "GameFieldObject/FirstMask" },
+				new[] { "GameFieldObject/puzzle_score_root", "PuzzleScoreRoot" },
+				new[] { "GameFieldObject/score_root" },
+				new[] { "GameFieldObject/score_value" },
+				new[] { "GameFieldObject/Enemy_Connecters" },
+				new[] { "GameFieldObject/Boss_Connecters/Boss_Connect_11/boss_atk_11" },
+			}.Concat(Enumerable.Range(1, 18).SelectMany(i => new[]
+			{
+				// the link gauge: 18 slots of two widgets each
+				new[] { string.Format("GameFieldObject/BG_Flame_Gauge/{0:D2}/0", i) },
+				new[] { string.Format("GameFieldObject/BG_Flame_Gauge/{0:D2}/1", i) },
+			})).ToArray()
+		},
+		{ "MpResult", new[] { new[] { "ResultRoot", "ResultRoot" } } },
+		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption" } } },
+	};
+
+	static readonly System.Reflection.Assembly Game = typeof(ButtonObject).Assembly;
+
+	/// <summary>The repository folder (the one holding Assembly-CSharp.csproj).</summary>
+	public static string Repo
+	{
+		get
+		{
+			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+			{
+				if (File.Exists(Path.Combine(d.FullName, "Assembly-CSharp.csproj")))
+				{
+					return d.FullName;
+				}
+			}
+			return Directory.GetCurrentDirectory();
+		}
+	}
+
+	/// <summary>
+	/// Builds the scene's root objects inactive, then wakes them in the table's order. The scripts
+	/// named in without are left out (a test that drives a part itself).
+	/// </summary>
+	public static void Build(string scene, params string[] without)
+	{
+		Console.WriteLine("[scene] " + scene);
+		string[][] roots;
+		if (!Roots.TryGetValue(scene, out roots))
+		{
+			Console.WriteLine("[scene] no root scripts known for " + scene);
+			return;
+		}
+		Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
+		List<Component> added = new List<Component>();
+		foreach (string[] root in roots)
+		{
+			string[] path = root[0].Split('/');
+			GameObject go;
+			if (!built.TryGetValue(path[0], out go))
+			{
+				go = Engine.CreateSceneObject(path[0]);
+				go.SetActive(false);
+				built[path[0]] = go;
+			}
+			if (path.Length > 1)
+			{
+				go = go.transform.Find(string.Join("/", path.Skip(1))).gameObject;
+			}
+			foreach (string typeName in root.Skip(1).Except(without))
+			{
+				Type t = Game.GetType(typeName);
+				if (t == null)
+				{
+					Console.WriteLine("[scene] script not in the build: " + typeName);
+					continue;
+				}
+				added.Add(go.AddComponent(t));
+			}
+		}
+		LinkSceneReferences(added);
+		foreach (GameObject go in built.Values)
+		{
+			go.SetActive(true);
+		}
+	}
+
+	/// <summary>
+	/// A scene links its own objects: a serialized reference to one of the game's components that is
+	/// still empty is set to the scene's component of that type; the empty entries of a serialized
+	/// array of them, to the scene's components of that type in the table's order.
+	/// </summary>
+	static void LinkSceneReferences(List<Component> added)
+	{
+		foreach (Component c in added)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					{
+						continue;
+					}
+					Type e = f.FieldType.GetElementType();
+					if (f.FieldType.IsArray && e.Assembly == Game && typeof(Component).IsAssignableFrom(e) && f.GetValue(c) != null)
+					{
+						Array array = (Array)f.GetValue(c);
+						Component[] found = added.Where(a => e.IsInstanceOfType(a)).ToArray();
+						for (int i = 0; i < array.Length && i < found.Length; i++)
+						{
+							if (array.GetValue(i) == null)
+							{
+								array.SetValue(found[i], i);
+							}
+						}
+						continue;
+					}
+					if (f.FieldType.Assembly != Game || !typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(c) != null)
+					{
+						continue;
+					}
+					Component target = added.FirstOrDefault(a => f.FieldType.IsInstanceOfType(a));
+					if (target != null)
+					{
+						f.SetValue(c, target);
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// A tap on the active object of that name: NGUI's OnClick. A button of content that isn't
+	/// written has no UIButton; its asset binds the UIButton's onClick to the ButtonObject's
+	/// onButton, so the tap makes that call. False when there is no such object.
+	/// </summary>
+	public static bool Tap(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			return false;
+		}
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		if (go.GetComponents<UIButton>().Length == 0)
+		{
+			foreach (ButtonObject b in go.GetComponents<ButtonObject>())
+			{
+				new EventDelegate(b, "onButton").Execute();
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// A tap on a button of scene content that isn't written, whose UIButton's onClick calls a
+	/// public method of one of the scene's scripts ("FooterRoot.OnClickTabQuest"): NGUI's
+	/// EventDelegate makes that call on the active script. False when there is no such script.
+	/// </summary>
+	public static bool Call(string scriptDotMethod)
+	{
+		int dot = scriptDotMethod.LastIndexOf('.');
+		Type t = dot > 0 ? Game.GetType(scriptDotMethod.Substring(0, dot)) : null;
+		MonoBehaviour target = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as MonoBehaviour;
+		if (target == null)
+		{
+			return false;
+		}
+		return new EventDelegate(target, scriptDotMethod.Substring(dot + 1)).Execute();
+	}
+
+	/// <summary>Prints the scene and its active objects with their scripts and label texts.</summary>
+	public static void Print()
+	{
+		Console.WriteLine("[scene] " + Application.loadedLevelName);
+		foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct())
+		{
+			Print(root.transform, 1);
+		}
+	}
+
+	static void Print(Transform t, int depth)
+	{
+		if (!t.gameObject.activeSelf)
+		{
+			return;
+		}
+		UILabel label = t.GetComponents<UILabel>().FirstOrDefault();
+		string scripts = string.Join(",", t.GetComponents<MonoBehaviour>().Select(m => m.GetType().Name));
+		Console.WriteLine(new string(' ', depth * 2) + t.name + (scripts.Length > 0 ? " [" + scripts + "]" : "") + (label != null ? " \"" + label.text + "\"" : ""));
+		foreach (Transform c in t)
+		{
+			Print(c, depth + 1);
+		}
+	}
+}

@@ -1,0 +1,67 @@
+// The three server stand-ins started on free ports of 127.0.0.1, with the host names the code's
+// settings name (the Env_* base URLs, the SDK hosts) sent to them. The host and the tests start the
+// game against them.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json;
+using EvtaFen.ClientSettings;
+using Servers;
+using UnityEngine;
+
+public sealed class StandIns : IDisposable
+{
+	public readonly BillingServer Billing = new BillingServer();
+	public readonly AccountServer Account = new AccountServer();
+	public readonly GameServer Game = new GameServer();
+
+	public StandIns()
+	{
+		Billing.Start();
+		Account.Start();
+		Game.Start();
+		string patch = Path.Combine(Scenes.Repo, "tools", "PatchBuilder", "bin", "patch", "patch_001.zip");
+		if (File.Exists(patch))
+		{
+			Game.PatchZip = File.ReadAllBytes(patch);
+		}
+		foreach (string url in new[] { Env_Product.base_url, Env_Product.maintenance_url, Env_Product.zero_url, Env_Staging.base_url,
+			Env_Staging.maintenance_url, Env_Staging.zero_url, Env_SandBox.base_url, Env_SandBox.maintenance_url, Env_SandBox.zero_url })
+		{
+			WWW.HostMap[new Uri(url).Host] = "127.0.0.1:" + Game.Port;
+		}
+		WWW.HostMap["api.example"] = WWW.HostMap["sandbox-api.example"] = "127.0.0.1:" + Billing.Port;
+		WWW.HostMap[AccountServer.HostName] = "127.0.0.1:" + Account.Port;
+	}
+
+	/// <summary>
+	/// The account of this device on the game server as an earlier install left it, past the
+	/// tutorial stages and the tutorial gacha: a returning player on a new install. Made through the
+	/// server's own session path with the device's id.
+	/// </summary>
+	public GameServer.Player ReturningPlayer()
+	{
+		using (HttpClient http = new HttpClient())
+		{
+			// /session/create/{device}/{lang}/{market}/{uuid}/{push}
+			string reply = http.PostAsync(Game.BaseUrl + "/session/create/1/ja/2/" + SystemInfo.deviceUniqueIdentifier + "/0", new StringContent("dummy=0")).Result.Content.ReadAsStringAsync().Result;
+			int userId = JsonDocument.Parse(reply).RootElement.GetProperty("SESSION_DATA").GetProperty("user_id").GetInt32();
+			GameServer.Player p = Game.PlayerOf(userId);
+			p.Name = "Diver";
+			p.TutorialFlag = 1;
+			p.StageClear = 3;
+			for (int s = 1; s <= p.StageClear; s++)
+			{
+				p.Stages[s] = new GameServer.StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = 1000 * s };
+			}
+			return p;
+		}
+	}
+
+	public void Dispose()
+	{
+		Game.Dispose();
+		Account.Dispose();
+		Billing.Dispose();
+	}
+}
