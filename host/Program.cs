@@ -5,6 +5,7 @@
 //   tap NAME       sends NGUI's OnClick to the active object of that name
 //   call SCRIPT.METHOD   a button of scene content that isn't written, bound to that public method
 //   wait N         runs N frames
+//   type TEXT      types into the keyboard the code opened and closes it
 //   press X Y / move X Y / release   touch input, read through UnityEngine.Input
 //   scene          prints the scene and its objects with their label texts
 //   quit
@@ -56,6 +57,18 @@ static class Program
 						if (w.Length < 2 || !Scenes.Call(w[1]))
 						{
 							Console.WriteLine("no active script for " + (w.Length > 1 ? w[1] : ""));
+						}
+						Engine.Step();
+						break;
+					case "type":
+						if (Engine.Keyboard == null || !Engine.Keyboard.active)
+						{
+							Console.WriteLine("no keyboard open");
+						}
+						else
+						{
+							Engine.Keyboard.text = string.Join(" ", w.Skip(1));
+							Engine.Keyboard.active = false;
 						}
 						Engine.Step();
 						break;

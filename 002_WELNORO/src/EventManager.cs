@@ -8,6 +8,8 @@ using UnityEngine;
 /// "wave_start", ...) and id, and is a list of steps read from the event list file:
 ///   message step: shows a text (category "default" of MessageData) and waits for a touch;
 ///   select step:  waits for the touch of one index (a button, an icon, an enemy);
+///   window step:  opens a window (a prefab, e.g. the first naming) and waits for its EventObject
+///                 to report that it is done;
 ///   end step:     waits for the game to report End(kind).
 /// While a message shows, the event is active and buttons wait; during the other steps the
 /// player plays on. Events of a tutorial battle (game="1") keep the battle in event mode until
@@ -18,6 +20,7 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 	private class Step
 	{
 		public string	msg;
+		public string	window;
 		public int		select = NO_SELECT;
 		public int		end = NO_END;
 		public bool		tap;
@@ -102,6 +105,7 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 			{
 				Step step = new Step();
 				step.msg = s.GetAttribute("msg");
+				step.window = s.GetAttribute("window");
 				if (s.HasAttribute("select"))
 				{
 					step.select = int.Parse(s.GetAttribute("select"));
@@ -200,6 +204,12 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 			return;
 		}
 		canTapTutorialButtons = step.tap;
+		if (!string.IsNullOrEmpty(step.window))
+		{
+			ShowWindow(false);
+			OpenStepWindow(step.window);
+			return;
+		}
 		if (string.IsNullOrEmpty(step.msg))
 		{
 			ShowWindow(false);
@@ -211,6 +221,17 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 			messageLabel.text = string.Format(text, param1, param2);
 		}
 		ShowWindow(true);
+	}
+
+	// ステップの画面を開き, その EventObject が終わりを知らせたら閉じて次へ
+	private void OpenStepWindow(string prefab)
+	{
+		GameObject obj = NGUITools.AddChild(GameObject.Find("Panel_Center_Center"), Resources.Load(prefab) as GameObject);
+		obj.GetComponent<EventObject>().callBack = param =>
+		{
+			MenuUtil.DestroyObject(obj, 10);
+			Next();
+		};
 	}
 
 	private void ShowWindow(bool show)

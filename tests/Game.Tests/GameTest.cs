@@ -29,8 +29,9 @@ namespace Game.Tests
 		/// </summary>
 		protected void Scene(string name, params string[] without)
 		{
-			Engine.SceneLoader = scene => Scenes.Build(scene);
-			Scenes.Build(name, without);
+			Engine.SceneLoader = scene => Scenes.Build(scene, scene == name ? without : new string[0]);
+			Engine.LoadScene(name);
+			Engine.Step();
 		}
 
 		public virtual void Dispose()
