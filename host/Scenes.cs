@@ -27,6 +27,7 @@ public static class Scenes
 				new[] { "AppsFlyerScript", "AppsFlyerScript" },
 				new[] { "PartyTrackScript", "PartyTrackScript" },
 				new[] { "MenuFacebookAPI", "MenuFacebookAPI" },
+				new[] { "ForceUpdateCheck", "ForceUpdateCheck" },
 				new[] { "RootController/XmlLoader", "MapData", "DiversData", "SkillsData", "GoddessesData", "EnemiesData", "AttacksData", "GameSystemData", "MessageData", "GemStatusData" },
 				new[] { "RootController/MenuDiverInventory", "MenuDiverInventory" },
 				new[] { "RootController", "RootController" },

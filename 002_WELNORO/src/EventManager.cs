@@ -227,9 +227,11 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 	private void OpenStepWindow(string prefab)
 	{
 		GameObject obj = NGUITools.AddChild(GameObject.Find("Panel_Center_Center"), Resources.Load(prefab) as GameObject);
-		obj.GetComponent<EventObject>().callBack = param =>
+		EventObject ev = obj.GetComponent<EventObject>();
+		ev.callBack = param =>
 		{
-			MenuUtil.DestroyObject(obj, 10);
+			ev.callBack = null;
+			Destroy(obj);
 			Next();
 		};
 	}

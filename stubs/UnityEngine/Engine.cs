@@ -144,6 +144,21 @@ namespace UnityEngine
 			return condition();
 		}
 
+		/// <summary>
+		/// The app goes to the background (true) or comes back (false): OnApplicationPause to every
+		/// active behaviour, as Unity sends it (a coroutine when the method returns one).
+		/// </summary>
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (mb.isActiveAndEnabled && !mb.m_destroyed)
+				{
+					Call(mb, "OnApplicationPause", paused, true);
+				}
+			}
+		}
+
 		/// <summary>Asks for a scene change at the end of this frame, as Unity does.</summary>
 		public static void LoadScene(string name)
 		{
@@ -225,7 +240,8 @@ namespace UnityEngine
 				string path = name.TrimStart('/');
 				int slash = path.IndexOf('/');
 				string first = slash < 0 ? path : path.Substring(0, slash);
-				foreach (GameObject root in LiveObjects().Where(g => g.transform.parent == null && g.name == first && g.activeInHierarchy))
+				// A leading '/' names a root object; otherwise the path may start at any object, as in Unity.
+				foreach (GameObject root in LiveObjects().Where(g => (g.transform.parent == null || !name.StartsWith("/")) && g.name == first && g.activeInHierarchy))
 				{
 					Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
 					if (t != null && t.gameObject.activeInHierarchy)

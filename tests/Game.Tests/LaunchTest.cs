@@ -67,7 +67,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => GameObject.Find("login_popup(Clone)") != null, 600));
 			Tap("btn_ok");
 			RunTo("MpMenu", 600);
-			Assert.True(Engine.RunUntil(() => !Client.IsBusy() && !Menu.MenuSubRoot.IsMoveMenu(), 600));
+			Assert.True(Engine.RunUntil(() => Menu.MenuSubRoot.Tab == (int)SUB_MENU.HOME_ROOT && !Menu.MenuSubRoot.IsMoveMenu() && !Client.IsBusy(), 600));
 		}
 
 		protected static void Tap(string name)
