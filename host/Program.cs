@@ -1,7 +1,9 @@
 // The start: does what Unity does when the game is launched. It starts the three server stand-ins
-// on 127.0.0.1 and points the code's settings at them, builds each scene's root scripts when the
-// code changes scene, runs the player loop (30 frames a second of game time), and takes what a
-// player does as commands on standard input, one a line:
+// on 127.0.0.1 and sends the host names of the code's settings to them, builds each scene's root
+// scripts when the code changes scene, runs the player loop (30 frames a second of game time), and
+// takes what a player does as commands on standard input, one a line. Arguments: the data folder
+// (a new empty one when none is given); --returning: the device's account exists on the game server, past
+// the tutorial; --game-version-min V: the account service's minimum game version.
 //   tap NAME       sends NGUI's OnClick to the active object of that name
 //   call SCRIPT.METHOD   a button of scene content that isn't written, bound to that public method
 //   wait N         runs N frames
@@ -19,14 +21,21 @@ static class Program
 	static int Main(string[] args)
 	{
 		Engine.ResourcesPath = Path.Combine(Scenes.Repo, "002_WELNORO", "Resources");
-		string[] folder = args.Where(a => !a.StartsWith("--")).ToArray();
-		Engine.PersistentDataPath = folder.Length > 0 ? Path.GetFullPath(folder[0]) : Path.Combine(Directory.GetCurrentDirectory(), "data");
+		// [DATA_FOLDER] [--returning] [--game-version-min VERSION]
+		int min = Array.IndexOf(args, "--game-version-min");
+		string[] folder = args.Where((a, i) => !a.StartsWith("--") && (min < 0 || i != min + 1)).ToArray();
+		// The stand-ins start empty, so without a folder the device starts empty too: a new install.
+		Engine.PersistentDataPath = folder.Length > 0 ? Path.GetFullPath(folder[0]) : Path.Combine(Path.GetTempPath(), "game-host", Guid.NewGuid().ToString("N"));
 
 		using (StandIns servers = new StandIns())
 		{
 			if (args.Contains("--returning"))
 			{
 				servers.ReturningPlayer();
+			}
+			if (min >= 0)
+			{
+				servers.Account.GameVersionMin = args[min + 1];
 			}
 			Engine.SceneLoader = scene => Scenes.Build(scene);
 			Engine.LoadScene("MpLogo");

@@ -396,6 +396,11 @@ namespace UnityEngine
 			}
 			if (obj is GameObject go)
 			{
+				// Out of its parent first: a destroyed transform no longer equals itself to the list.
+				if (go.transform.m_parent != null)
+				{
+					go.transform.m_parent.m_children.Remove(go.transform);
+				}
 				List<GameObject> all = Hierarchy(go).ToList();
 				foreach (GameObject g in all)
 				{
@@ -405,10 +410,6 @@ namespace UnityEngine
 					}
 					g.m_destroyed = true;
 					s_objects.Remove(g);
-				}
-				if (go.transform.m_parent != null)
-				{
-					go.transform.m_parent.m_children.Remove(go.transform);
 				}
 			}
 			else if (obj is Component c)
