@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Servers;
 using UnityEngine;
@@ -11,7 +10,7 @@ namespace Game.Tests
 	/// <summary>
 	/// A battle as the game reaches it: the objects that scene MpLogo keeps alive, a player signed in
 	/// to the game-server stand-in, the stage chosen and started (GAME_START), then scene MpStage
-	/// built from the same root objects as the host's table. Touches go through UnityEngine.Input at
+	/// built from the host's scene table (Scenes). Touches go through UnityEngine.Input at
 	/// the screen positions of the gem cells.
 	/// </summary>
 	public sealed class BattleFixture : IDisposable
@@ -19,85 +18,15 @@ namespace Game.Tests
 		public readonly GameServer Server = new GameServer();
 		public readonly ServerClient Client;
 
-		// The roots of the scenes the battle passes through, as in host/Program.cs.
-		static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
-		{
-			{ "MpStage", new[]
-				{
-					new[] { "GameSystem", "GameSystem" },
-					new[] { "GameFieldManagers", "GameFieldParam", "GameFieldGemManager", "GameFieldInputManager", "GameFieldEffectManager",
-						"GameFieldTreasureManager", "GameFieldGoddessManager", "GameFieldBackgroundManager", "GameFieldCutInManager", "GameFieldDiverManager",
-						"GameFieldStageGimmickManager", "GameFieldUIManager", "GameFieldDebugManager", "GameFieldOverDiveSkillManager", "GameFieldPuzzleScoreManager" },
-					new[] { "GameFieldObject", "GameFieldObject" },
-					new[] { "GameFieldObject/EnemyManager", "EnemyManager" },
-					new[] { "GameFieldObject/EnemyAttackManager", "EnemyAttackManager" },
-					new[] { "MenuSystem", "MenuSystem" },
-					new[] { "GameFieldObject/BgGrid", "BgGrid" },
-					new[] { "GameFieldObject/BgMask", "BgMask" },
-					new[] { "GameFieldObject/BgBloom", "BgBloom" },
-					new[] { "GameFieldObject/BgRange", "BgRange" },
-					new[] { "GameFieldObject/CameraCalc" },
-					new[] { "GameFieldObject/NGUICamera" },
-					new[] { "GameFieldObject/RootGameObject" },
-					new[] { "GameFieldObject/Panel_Top" },
-					new[] { "GameFieldObject/Panel_TopBottom" },
-					new[] { "GameFieldObject/Panel_Center_Center" },
-					new[] { "GameFieldObject/Panel_BottomLeft" },
-					new[] { "GameFieldObject/Panel_Bottom" },
-					new[] { "GameFieldObject/PanelGemTop" },
-					new[] { "GameFieldObject/PanelGemBottom" },
-					new[] { "GameFieldObject/Anchor_Top" },
-					new[] { "GameFieldObject/Anchor_Center" },
-					new[] { "GameFieldObject/Anchor_Bottom" },
-					new[] { "GameFieldObject/GemLine/Mask" },
-					new[] { "GameFieldObject/battle_txt_root" },
-					new[] { "GameFieldObject/battle_num" },
-					new[] { "GameFieldObject/diagram" },
-					new[] { "GameFieldObject/count_connect" },
-					new[] { "GameFieldObject/stageNum_mat" },
-					new[] { "GameFieldObject/Effect_shuffle" },
-					new[] { "GameFieldObject/FirstMask" },
-					new[] { "GameFieldObject/puzzle_score_root", "PuzzleScoreRoot" },
-					new[] { "GameFieldObject/score_root" },
-					new[] { "GameFieldObject/score_value" },
-					new[] { "GameFieldObject/Enemy_Connecters" },
-					new[] { "GameFieldObject/Boss_Connecters/Boss_Connect_11/boss_atk_11" },
-				}.Concat(Enumerable.Range(1, 18).SelectMany(i => new[]
-				{
-					new[] { string.Format("GameFieldObject/BG_Flame_Gauge/{0:D2}/0", i) },
-					new[] { string.Format("GameFieldObject/BG_Flame_Gauge/{0:D2}/1", i) },
-				})).ToArray()
-			},
-			{ "MpResult", new[] { new[] { "ResultRoot", "ResultRoot" } } },
-			{ "MpMenu", new string[0][] },
-		};
-
 		public BattleFixture()
 		{
 			Server.Start();
 			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + Server.Port;
 			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + Server.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.SceneLoader = Build;
+			Engine.SceneLoader = scene => Scenes.Build(scene);
 
-			// What scene MpLogo leaves alive for the rest of the game.
-			Build(new[]
-			{
-				new[] { "ServerClient", "ServerClient", "ServerClientDB" },
-				new[] { "GlobalParamObject", "GlobalParamObject" },
-				new[] { "SoundManager", "SoundManager" },
-				new[] { "RootViewController", "RootViewController" },
-				new[] { "TimeScaleController", "TimeScaleController" },
-				new[] { "EventManager", "EventManager" },
-				new[] { "GallerexEventManager", "GallerexEventManager" },
-				new[] { "RootController/XmlLoader", "MapData", "DiversData", "SkillsData", "GoddessesData", "EnemiesData", "AttacksData", "GameSystemData", "MessageData", "GemStatusData" },
-				new[] { "RootController", "RootController" },
-			});
+			// What scene MpLogo leaves alive for the rest of the game; the test signs in itself.
+			Scenes.Build("MpLogo", "Logo");
 			Client = SingletonMonoBehaviour<ServerClient>.Instance;
 			SaveData.CreateSaveFile();
 			Client.Init(true);
@@ -206,9 +135,7 @@ namespace Game.Tests
 		/// </summary>
 		public static void Tap(string name)
 		{
-			GameObject go = GameObject.Find(name);
-			Assert.True(go != null, "no " + name);
-			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Assert.True(Scenes.Tap(name), "no " + name);
 			Engine.Step();
 		}
 
@@ -309,67 +236,6 @@ namespace Game.Tests
 		{
 			Engine.SceneLoader = null;
 			Server.Dispose();
-		}
-
-		void Build(string scene)
-		{
-			string[][] roots;
-			if (Scenes.TryGetValue(scene, out roots))
-			{
-				Build(roots);
-			}
-		}
-
-		/// <summary>
-		/// Builds root objects inactive, links the empty references between their scripts and wakes
-		/// them in order, as the host does.
-		/// </summary>
-		static void Build(string[][] roots)
-		{
-			System.Reflection.Assembly game = typeof(GameFieldObject).Assembly;
-			Dictionary<string, GameObject> built = new Dictionary<string, GameObject>();
-			List<Component> added = new List<Component>();
-			foreach (string[] root in roots)
-			{
-				string[] path = root[0].Split('/');
-				GameObject go;
-				if (!built.TryGetValue(path[0], out go))
-				{
-					go = Engine.CreateSceneObject(path[0]);
-					go.SetActive(false);
-					built[path[0]] = go;
-				}
-				if (path.Length > 1)
-				{
-					go = go.transform.Find(string.Join("/", path.Skip(1))).gameObject;
-				}
-				foreach (string typeName in root.Skip(1))
-				{
-					added.Add(go.AddComponent(game.GetType(typeName) ?? game.GetTypes().First(t => t.Name == typeName)));
-				}
-			}
-			foreach (Component c in added)
-			{
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-					{
-						if (f.FieldType.Assembly == game && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null
-							&& (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
-						{
-							Component target = added.FirstOrDefault(a => f.FieldType.IsInstanceOfType(a));
-							if (target != null)
-							{
-								f.SetValue(c, target);
-							}
-						}
-					}
-				}
-			}
-			foreach (GameObject go in built.Values)
-			{
-				go.SetActive(true);
-			}
 		}
 	}
 }
