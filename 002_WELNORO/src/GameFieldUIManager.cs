@@ -41,7 +41,7 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupPause(System.Action giveUp, System.Action resume, System.Action odSkill)
 	{
-		GameObject obj = OpenPopup("INGame/popup_pause", "game", "pause_title", "pause_txt");
+		GameObject obj = OpenPopup("INGame/popup_pause", null);
 		SetButton(obj, "pos/btn_giveup", () =>
 		{
 			OpenPopupGiveUp(giveUp, resume);
@@ -100,7 +100,7 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 		MapData.StageInfo stage = SingletonMonoBehaviour<GlobalParamObject>.Instance.stageInfo.info;
 		int cost = stage != null ? stage.continue_cost : 1;
 
-		GameObject obj = OpenPopup("INGame/popup_continue", "game", "continue_title", "continue_txt");
+		GameObject obj = OpenPopup("INGame/popup_continue", null);
 		MenuUtil.LabelText(obj, "pos/ticket_num", ticketNum.ToString());
 		MenuUtil.LabelText(obj, "pos/dc_num", dcNum.ToString());
 		MenuUtil.LabelText(obj, "pos/cost_num", cost.ToString());
@@ -128,15 +128,14 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupContinueConfirm(System.Action yes, System.Action no)
 	{
-		string key = selectedMode == ContinueMode.UseItem ? "continue_confirm_ticket" : "continue_confirm_dc";
-		GameObject obj = OpenPopup("menu/menu_common/common_popup_2btn", "game", "continue_title", key);
+		GameObject obj = OpenPopup("menu/menu_common/common_popup_2btn", "gf_continue_yn_info");
 		SetButton(obj, "pos/btn_yes", yes);
 		SetButton(obj, "pos/btn_no", no);
 	}
 
 	public void OpenPopupGiveUp(System.Action yes, System.Action no)
 	{
-		GameObject obj = OpenPopup("menu/menu_common/common_popup_2btn", "game", "giveup_title", "giveup_txt");
+		GameObject obj = OpenPopup("menu/menu_common/common_popup_2btn", "pause_yn");
 		SetButton(obj, "pos/btn_yes", yes);
 		SetButton(obj, "pos/btn_no", no);
 	}
@@ -146,7 +145,7 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupDisableContinue(System.Action ok)
 	{
-		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", "game", "continue_title", "continue_disable_txt");
+		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", null);
 		SetButton(obj, "pos/btn_ok", ok);
 	}
 
@@ -155,7 +154,7 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupTurnOver(System.Action ok)
 	{
-		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", "game", "turn_over_title", "turn_over_txt");
+		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", null);
 		SetButton(obj, "pos/btn_ok", ok);
 	}
 
@@ -164,22 +163,25 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupGameOver(System.Action movie, System.Action close)
 	{
-		GameObject obj = OpenPopup("INGame/popup_gameover", "game", "gameover_title", "gameover_txt");
+		GameObject obj = OpenPopup("INGame/popup_gameover", null);
 		EventDelegate.Set(obj.transform.Find("pos/btn_movie").GetComponent<UIButton>().onClick, delegate { movie(); });
 		SetButton(obj, "pos/btn_ok", close);
 	}
 
 	/// <summary>
-	/// 開いているポップアップを閉じて, 新しいポップアップを開く.
+	/// 開いているポップアップを閉じて, 新しいポップアップを開く. textKey があればメニューの文言を本文にする
+	/// (無ければプレハブの文言のまま).
 	/// </summary>
-	GameObject OpenPopup(string prefabName, string category, string titleKey, string textKey)
+	GameObject OpenPopup(string prefabName, string textKey)
 	{
 		ClosePopup();
 		GameObject prefab = Resources.Load(prefabName) as GameObject;
 		popup = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_Center_Center, prefab);
 		MenuUtil.SetLayer(popup, prefab.layer);
-		MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get(category, titleKey), false);
-		MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get(category, textKey), false);
+		if (textKey != null)
+		{
+			MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", textKey), false);
+		}
 		MenuUtil.SetTrigger(popup, null, "start");
 		return popup;
 	}
