@@ -16,6 +16,7 @@ namespace Game.Tests
 	public class DiverMenuTests : GameTest
 	{
 		readonly GameServer server = new GameServer();
+		readonly BillingServer billing = new BillingServer();
 		readonly ServerClient client;
 		readonly ServerClientDB db;
 		readonly MenuDiverInventory inventory;
@@ -26,24 +27,12 @@ namespace Game.Tests
 			server.Start();
 			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
 			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
-			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
-			db = Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
-			GameObject root = new GameObject("RootController");
-			GameObject loader = new GameObject("XmlLoader");
-			loader.transform.SetParent(root.transform);
-			loader.AddComponent<MessageData>();
-			loader.AddComponent<DiversData>().Load();
-			root.AddComponent<RootController>();
-			GameObject diverInventory = new GameObject("MenuDiverInventory");
-			diverInventory.transform.SetParent(root.transform);
-			inventory = diverInventory.AddComponent<MenuDiverInventory>();
+			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
+			billing.Start();
+			Scene("MpLogo", "Logo");
+			client = SingletonMonoBehaviour<ServerClient>.Instance;
+			db = SingletonMonoBehaviour<ServerClientDB>.Instance;
+			inventory = UnityEngine.Object.FindObjectOfType<MenuDiverInventory>();
 			SaveData.CreateSaveFile();
 			client.Init(true);
 
@@ -59,6 +48,7 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			server.Dispose();
+			billing.Dispose();
 			base.Dispose();
 		}
 
