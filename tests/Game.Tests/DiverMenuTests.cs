@@ -16,6 +16,7 @@ namespace Game.Tests
 	public class DiverMenuTests : GameTest
 	{
 		readonly GameServer server = new GameServer();
+		readonly BillingServer billing = new BillingServer();
 		readonly ServerClient client;
 		readonly ServerClientDB db;
 		readonly MenuDiverInventory inventory;
@@ -26,6 +27,8 @@ namespace Game.Tests
 			server.Start();
 			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
 			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
+			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
+			billing.Start();
 			Scene("MpLogo", "Logo");
 			client = SingletonMonoBehaviour<ServerClient>.Instance;
 			db = SingletonMonoBehaviour<ServerClientDB>.Instance;
@@ -45,6 +48,7 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			server.Dispose();
+			billing.Dispose();
 			base.Dispose();
 		}
 
