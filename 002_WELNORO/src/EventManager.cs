@@ -20,7 +20,7 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 	private class Step
 	{
 		public string	msg;
-		public string	window;
+		public string	windowPrefab;
 		public int		select = NO_SELECT;
 		public int		end = NO_END;
 		public bool		tap;
@@ -105,7 +105,7 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 			{
 				Step step = new Step();
 				step.msg = s.GetAttribute("msg");
-				step.window = s.GetAttribute("window");
+				step.windowPrefab = s.GetAttribute("window");
 				if (s.HasAttribute("select"))
 				{
 					step.select = int.Parse(s.GetAttribute("select"));
@@ -204,10 +204,10 @@ public class EventManager : SingletonMonoBehaviour<EventManager>
 			return;
 		}
 		canTapTutorialButtons = step.tap;
-		if (!string.IsNullOrEmpty(step.window))
+		if (!string.IsNullOrEmpty(step.windowPrefab))
 		{
 			ShowWindow(false);
-			OpenStepWindow(step.window);
+			OpenStepWindow(step.windowPrefab);
 			return;
 		}
 		if (string.IsNullOrEmpty(step.msg))

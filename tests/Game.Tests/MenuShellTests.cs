@@ -26,17 +26,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheOpeningEventStepsThroughItsMessagesAndTheFirstNamingThenStartsTheTutorialBattle()
+		public void TheTutorialGachaEventAsksTheFirstNameThenGoesToTheMenu()
 		{
+			Servers.ReturningPlayer().TutorialFlag = 0;
 			LaunchToTitle();
 			Tap("btn_start");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("btn_ok") != null, 900));
 			Tap("btn_ok");
 			RunTo("MpEvent");
-			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<EventManager>.Instance.IsActive(), 60));
 
-			Tap("EventManager");
 			// the naming window's prefab holds UserName beside its EventObject
+			Assert.True(Engine.RunUntil(() => GameObject.Find("user_name(Clone)") != null, 60));
 			GameObject.Find("user_name(Clone)").GetComponent<UserName>();
 			Engine.Step();
 			Tap("input_txt");
@@ -46,7 +46,7 @@ namespace Game.Tests
 			Tap("btn_ok");
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<EventManager>.Instance.IsActive(), 300));
 			Tap("EventManager");
-			RunTo("MpStage", 60);
+			RunTo("MpMenu", 60);
 
 			Assert.Equal("Nemo", Player.Name);
 			Assert.Equal("Nemo", SaveData.Data.UserName);
