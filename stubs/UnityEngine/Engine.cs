@@ -144,6 +144,21 @@ namespace UnityEngine
 			return condition();
 		}
 
+		/// <summary>
+		/// The app goes to the background (true) or comes back (false): OnApplicationPause to every
+		/// active behaviour, as Unity sends it (a coroutine when the method returns one).
+		/// </summary>
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (mb.isActiveAndEnabled && !mb.m_destroyed)
+				{
+					Call(mb, "OnApplicationPause", paused, true);
+				}
+			}
+		}
+
 		/// <summary>Asks for a scene change at the end of this frame, as Unity does.</summary>
 		public static void LoadScene(string name)
 		{
@@ -381,6 +396,11 @@ namespace UnityEngine
 			}
 			if (obj is GameObject go)
 			{
+				// Out of its parent first: a destroyed transform no longer equals itself to the list.
+				if (go.transform.m_parent != null)
+				{
+					go.transform.m_parent.m_children.Remove(go.transform);
+				}
 				List<GameObject> all = Hierarchy(go).ToList();
 				foreach (GameObject g in all)
 				{
@@ -390,10 +410,6 @@ namespace UnityEngine
 					}
 					g.m_destroyed = true;
 					s_objects.Remove(g);
-				}
-				if (go.transform.m_parent != null)
-				{
-					go.transform.m_parent.m_children.Remove(go.transform);
 				}
 			}
 			else if (obj is Component c)
