@@ -70,15 +70,6 @@ namespace Game.Tests
 			Run();
 		}
 
-		/// <summary>The master data that the diver list and the item icons read, loaded on RootController's data components.</summary>
-		static void Master()
-		{
-			RootController root = SingletonMonoBehaviour<RootController>.Instance;
-			root.diverData.Load();
-			root.skillData.Load();
-			root.goddessData.Load();
-		}
-
 		void SetUrlScheme(string query)
 		{
 			PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, query);
@@ -148,7 +139,6 @@ namespace Game.Tests
 		[Fact]
 		public void AcquiringAllPresentsMovesThemIntoTheItemsAndDivers()
 		{
-			Master();
 			GameServer.Player player = Start();
 			client.Request(ServerClient.SEQ.DIVER_LIST);
 			Run();
@@ -219,7 +209,6 @@ namespace Game.Tests
 		[Fact]
 		public void AnExchangeBeyondThePointsIsCappedByThePopupAndBoughtAtThatCount()
 		{
-			Master();
 			GameServer.Player player = Start();
 			player.ExchangePoints = 250;
 			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_LIST);
