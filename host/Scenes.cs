@@ -30,7 +30,7 @@ public static class Scenes
 				new[] { "ForceUpdateCheck", "ForceUpdateCheck" },
 				new[] { "RootController/XmlLoader", "MapData", "DiversData", "SkillsData", "GoddessesData", "EnemiesData", "AttacksData", "GameSystemData", "MessageData", "GemStatusData" },
 				new[] { "RootController/MenuDiverInventory", "MenuDiverInventory" },
-				new[] { "RootController", "RootController" },
+				new[] { "RootController", "RootController", "UrlSchemeManager" },
 				new[] { "GameSystem", "GameSystem" },
 				new[] { "Logo", "Logo" },
 			}

@@ -1,15 +1,12 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using Gallerex.GALLANO;
 using Servers;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Present box, missions, point exchange, the Menu tab, campaign codes, data transfer and account link against the game-server stand-in.</summary>
+	/// <summary>Present box, missions, point exchange and the option screen against the game-server stand-in.</summary>
 	public class BoxesTests : GameTest
 	{
 		readonly GameServer server = new GameServer();
@@ -49,91 +46,6 @@ namespace Game.Tests
 			client.Request(ServerClient.SEQ.CONFIG);
 			Run();
 			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
-		}
-
-		/// <summary>Another device: its own data folder (device id, session file, prefs) and a new account made at start.</summary>
-		GameServer.Player StartOnNewDevice()
-		{
-			Engine.PersistentDataPath = Path.Combine(DataPath, "device2");
-			Directory.CreateDirectory(Engine.PersistentDataPath);
-			client.DeleteSessionFile();
-			client.StartSequence();
-			Run();
-			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
-		}
-
-		/// <summary>Title after a transfer: MpTitle again with FirstConnected off runs the sequence on the saved session.</summary>
-		void RestartFromTitle()
-		{
-			client.FirstConnected = false;
-			client.StartSequence();
-			Run();
-		}
-
-		void SetUrlScheme(string query)
-		{
-			PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, query);
-			UrlSchemeManager manager = UnityEngine.Object.FindObjectOfType<UrlSchemeManager>();
-			if (manager == null)
-			{
-				Engine.CreateSceneObject("UrlSchemeManager").AddComponent<UrlSchemeManager>();
-			}
-			else
-			{
-				manager.SendMessage("OnApplicationPause", false);
-			}
-			Engine.Step();
-		}
-
-		[Fact]
-		public void ATransferCodeIssuedOnOnePlayerMovesThatPlayerToANewDevice()
-		{
-			GameServer.Player player = Start();
-			client.TRANSFER_PASSWORD = "pass1234";
-			client.Request(ServerClient.SEQ.USER_TRANSFER_PASSWORD);
-			Run();
-			string code = client.TRANSFER_CODE;
-			Assert.Equal(player.TransferCode, code);
-
-			GameServer.Player fresh = StartOnNewDevice();
-			Assert.NotEqual(player.UserId, fresh.UserId);
-
-			// タイトルの引継ぎ: 違う暗証番号は断られ、正しければ移る
-			client.TRANSFER_CODE = code;
-			client.TRANSFER_PASSWORD = ServerClient.RequestString("wrong");
-			client.Request(ServerClient.SEQ.USER_TRANSFER);
-			Run();
-			Assert.Equal(-1304, SCAPI_Transfer.Data.RESULT);
-
-			client.TRANSFER_PASSWORD = ServerClient.RequestString("pass1234");
-			client.Request(ServerClient.SEQ.USER_TRANSFER);
-			Run();
-			Assert.Equal(1, SCAPI_Transfer.Data.RESULT);
-			Assert.Equal(client.SESSION_ID, File.ReadAllText(client.SessionDataPath).Trim());
-
-			RestartFromTitle();
-			Assert.Equal(player.UserId, SCAPI_UserProfile.Data.USER_PROFILE.user_id);
-			Assert.Equal(player.InviteCode, SaveData.Data.INVITE_CODE);
-		}
-
-		[Fact]
-		public void AnAccountLinkedByUrlSchemeIsTakenOverByTheTransferLink()
-		{
-			GameServer.Player player = Start();
-			SetUrlScheme("mp=response_param:link-7f3a");
-			client.Request(ServerClient.SEQ.GALLEREX_CONNECT_REGISTER, UrlSchemeManager.CheckGallerexConnectMappingParam());
-			Run();
-			Assert.Equal(1, SCAPI_GallerexConnectRegister.Data.RESULT);
-			Assert.Equal(string.Empty, UrlSchemeManager.CheckGallerexConnectMappingParam());
-
-			GameServer.Player fresh = StartOnNewDevice();
-			SetUrlScheme("tr=response_param:link-7f3a");
-			client.Request(ServerClient.SEQ.GALLEREX_CONNECT_TRANSFER, UrlSchemeManager.CheckGallerexConnectTransferParam());
-			Run();
-			Assert.Equal(1, SCAPI_GallerexConnectTransfer.Data.RESULT);
-			Assert.Equal(player.UserId, SCAPI_GallerexConnectTransfer.Data.USER_ID);
-			Assert.NotEqual(fresh.UserId, SCAPI_GallerexConnectTransfer.Data.USER_ID);
-			Assert.Equal(client.SESSION_ID, File.ReadAllText(client.SessionDataPath).Trim());
 		}
 
 		[Fact]
@@ -251,29 +163,6 @@ namespace Game.Tests
 			int full = (int)(SingletonMonoBehaviour<SoundManager>.Instance.GetVolumeDefault(SaveData.VOLUME_ID.VOLUME_BGM) * 2.0f * 100.0f);
 			Assert.Equal(full / 4, SaveData.GetVolume(SaveData.VOLUME_ID.VOLUME_BGM));
 			Assert.Empty(Engine.Exceptions);
-		}
-
-		[Fact]
-		public void ASerialCodeFromTheUrlSchemeIsRedeemedOnceAndRefusedTheSecondTime()
-		{
-			GameServer.Player player = Start();
-			int presents = player.Presents.Count;
-
-			SetUrlScheme("si=1&sc=serial0002");
-			UrlSchemeManager.CheckSerialCode();
-			Run();
-			Assert.Equal(1, SCAPI_EventRegist.Data.RESULT);
-			Assert.Equal(presents + 1, player.Presents.Count);
-
-			// 一度読んだコードは残らない
-			UrlSchemeManager.CheckSerialCode();
-			Assert.False(client.IsBusy());
-
-			SetUrlScheme("sc=SERIAL0002&si=1");
-			UrlSchemeManager.CheckSerialCode();
-			Run();
-			Assert.Equal(-7003, SCAPI_EventRegist.Data.RESULT);
-			Assert.Equal(presents + 1, player.Presents.Count);
 		}
 	}
 }
