@@ -309,6 +309,12 @@ namespace Servers
 		object Result(Call c, int kind, bool needChecksum)
 		{
 			PlayLog log = m_plays.FirstOrDefault(x => x.Id == c.Long(0) && x.Player == c.P && x.Kind == kind);
+			if (log == null && c.Long(0) == 0 && kind == KindMain)
+			{
+				// The tutorial battle is played without a GAME_START (play log id 0) on stage 1's map.
+				log = new PlayLog { Kind = kind, StageId = 1, Player = c.P };
+				c.P.Stages[1] = Rec(c.P, 1);
+			}
 			if (log == null || log.Finished)
 			{
 				return Err(c, ResultError, "ERROR_MESSAGE", "unknown play");
