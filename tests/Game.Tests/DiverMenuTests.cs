@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Servers;
 using UnityEngine;
@@ -13,49 +11,19 @@ namespace Game.Tests
 	/// run on them: power-up estimate, evolve, party formation with the list's sort and filter,
 	/// selling from the diver box.
 	/// </summary>
-	public class DiverMenuTests : GameTest
+	public class DiverMenuTests : ServerTest
 	{
-		readonly GameServer server = new GameServer();
-		readonly BillingServer billing = new BillingServer();
-		readonly ServerClient client;
 		readonly ServerClientDB db;
 		readonly MenuDiverInventory inventory;
 		readonly GameServer.Player player;
 
 		public DiverMenuTests()
 		{
-			server.Start();
-			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			billing.Start();
-			Scene("MpLogo", "Logo");
-			client = SingletonMonoBehaviour<ServerClient>.Instance;
 			db = SingletonMonoBehaviour<ServerClientDB>.Instance;
 			inventory = UnityEngine.Object.FindObjectOfType<MenuDiverInventory>();
-			SaveData.CreateSaveFile();
-			client.Init(true);
-
-			client.Request(ServerClient.SEQ.MAINTENANCE);
-			client.Request(ServerClient.SEQ.VERSION_CHECK);
-			client.Request(ServerClient.SEQ.CONFIG);
-			Run();
+			player = Login();
 			client.Request(ServerClient.SEQ.PLAYER_INFO);
 			Run();
-			player = server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
-		}
-
-		public override void Dispose()
-		{
-			server.Dispose();
-			billing.Dispose();
-			base.Dispose();
-		}
-
-		void Run()
-		{
-			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), client.ErrorCode.ToString());
-			Assert.Empty(Engine.Exceptions);
 		}
 
 		/// <summary>Adds divers through the debug call and reloads the list; gives their list indexes.</summary>

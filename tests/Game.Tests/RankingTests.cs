@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using Gallerex.GALLANO;
 using Servers;
 using UnityEngine;
 using Xunit;
@@ -9,51 +6,13 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Score ranking, event quests and ranking stages against the game-server stand-in.</summary>
-	public class RankingTests : GameTest
+	public class RankingTests : ServerTest
 	{
-		readonly GameServer server = new GameServer();
-		readonly BillingServer billing = new BillingServer();
-		readonly ServerClient client;
 		readonly GameServer.Player player;
 
 		public RankingTests()
 		{
-			server.Start();
-			billing.Start();
-			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
-			new GameObject("GallerexEventManager").AddComponent<GallerexEventManager>();
-			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
-			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
-			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
-			SaveData.CreateSaveFile();
-			client.Init(true);
-			client.Request(ServerClient.SEQ.MAINTENANCE);
-			client.Request(ServerClient.SEQ.VERSION_CHECK);
-			client.Request(ServerClient.SEQ.CONFIG);
-			Run();
-			player = server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
-		}
-
-		public override void Dispose()
-		{
-			server.Dispose();
-			billing.Dispose();
-			base.Dispose();
-		}
-
-		void Run()
-		{
-			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), client.ErrorCode.ToString());
-			Assert.Empty(Engine.Exceptions);
+			player = Login();
 		}
 
 		[Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Gallerex.GALLANO;
 using Servers;
 using UnityEngine;
 using Xunit;
@@ -9,59 +8,11 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>ServerClient against the game-server stand-in, built as scene MpLogo has it.</summary>
-	public class ServerClientTests : GameTest
+	public class ServerClientTests : ServerTest
 	{
-		readonly GameServer server = new GameServer();
-		readonly BillingServer billing = new BillingServer();
-		readonly ServerClient client;
-
-		public ServerClientTests()
-		{
-			server.Start();
-			billing.Start();
-			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
-			new GameObject("GallerexEventManager").AddComponent<GallerexEventManager>();
-			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
-			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
-			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
-			SaveData.CreateSaveFile();
-			client.Init(true);
-		}
-
-		public override void Dispose()
-		{
-			server.Dispose();
-			billing.Dispose();
-			base.Dispose();
-		}
-
-		void Run()
-		{
-			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), string.Join(" ", Paths().Skip(Math.Max(0, Paths().Length - 4))) + " " + client.ErrorCode);
-			Assert.Empty(Engine.Exceptions);
-		}
-
 		string[] Paths()
 		{
 			return server.Requests.Select(r => r.Path).ToArray();
-		}
-
-		GameServer.Player Start()
-		{
-			client.Request(ServerClient.SEQ.MAINTENANCE);
-			client.Request(ServerClient.SEQ.VERSION_CHECK);
-			client.Request(ServerClient.SEQ.CONFIG);
-			Run();
-			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
 		}
 
 		void ClickErrorPopup()
@@ -73,7 +24,7 @@ namespace Game.Tests
 		[Fact]
 		public void StartMakesASessionThenATokenThenLogsInAndLoadsTheUser()
 		{
-			GameServer.Player player = Start();
+			GameServer.Player player = Login();
 
 			string[] paths = Paths();
 			int session = Array.FindIndex(paths, p => p.StartsWith("/session/create/"));
@@ -98,7 +49,7 @@ namespace Game.Tests
 		[Fact]
 		public void CallsChangeThePlayerAndTheDataTheScreensRead()
 		{
-			GameServer.Player player = Start();
+			GameServer.Player player = Login();
 			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
 			long present = player.Presents.First(x => x.Category == GameServer.CatCoin).Id;
 			int coins = player.Coins;
@@ -123,7 +74,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARefusedCallStopsTheQueueAndShowsTheCode()
 		{
-			Start();
+			Login();
 			server.FailNext("/user/item/list/", -9999);
 			client.Request(ServerClient.SEQ.USER_ITEM_LIST);
 			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
@@ -154,7 +105,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARegeneratedTokenIsUsedFromThenOnAndCallsMadeWhileBusyWait()
 		{
-			Start();
+			Login();
 			string token = client.ACCESS_TOKEN;
 			server.RegenerateTokenOnNextReply = true;
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using EvtaFen.ClientSettings;
 using Gallerex.GALLANO;
@@ -13,36 +11,13 @@ namespace Game.Tests
 	/// Gacha, item shop and premium currency: the calls the gacha and shop screens make against the game-server stand-in,
 	/// and the DC shop's premium currency (GallerexBridge and the SDK's Bank) against the billing stand-in.
 	/// </summary>
-	public class ShopTests : GameTest
+	public class ShopTests : ServerTest
 	{
-		readonly GameServer server = new GameServer();
-		readonly BillingServer billing = new BillingServer();
-		readonly ServerClient client;
 		long purchaseError;
 		string purchased;
 
 		public ShopTests()
 		{
-			server.Start();
-			billing.Start();
-			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
-			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
-			Engine.CreateSceneObject("SoundManager").AddComponent<SoundManager>();
-			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
-			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
-			SaveData.CreateSaveFile();
-			client.Init(true);
-			// RootController が起動時に作るもの (SDK のイベント受け口も)
-			GallerexBridge bridge = GallerexBridge.Instance;
 			GallerexEventManager.purchaseSuccessEvent = id => purchased = id;
 			GallerexEventManager.purchaseErrorEvent = e => purchaseError = e;
 			GallerexEventManager.purchaseCancelEvent = null;
@@ -52,25 +27,14 @@ namespace Game.Tests
 		{
 			GallerexEventManager.purchaseSuccessEvent = null;
 			GallerexEventManager.purchaseErrorEvent = null;
-			server.Dispose();
-			billing.Dispose();
 			base.Dispose();
-		}
-
-		void Run()
-		{
-			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), client.ErrorCode + " " + string.Join("\n", Engine.Exceptions));
-			Assert.Empty(Engine.Exceptions);
 		}
 
 		GameServer.Player Start()
 		{
-			client.Request(ServerClient.SEQ.MAINTENANCE);
-			client.Request(ServerClient.SEQ.VERSION_CHECK);
-			client.Request(ServerClient.SEQ.CONFIG);
-			Run();
+			GameServer.Player player = Login();
 			Settings.Initialize(client.MPZ_GALLEREX_GAME_ID, client.GALLEREX_USER_ID_PREFIX + SaveData.Data.USER_ID, client.sdkPlatform, client.gallerexEnvType);
-			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
+			return player;
 		}
 
 		Product Product(string name)

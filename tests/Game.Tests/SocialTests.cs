@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Facebook.Unity;
-using Gallerex.GALLANO;
 using Servers;
 using UnityEngine;
 using Xunit;
@@ -10,61 +8,19 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Friends, profiles, invite codes, user name and Facebook against the game-server stand-in.</summary>
-	public class SocialTests : GameTest
+	public class SocialTests : ServerTest
 	{
-		readonly GameServer server = new GameServer();
-		readonly BillingServer billing = new BillingServer();
-		readonly ServerClient client;
 		readonly GameServer.Player player;
 
 		public SocialTests()
 		{
-			server.Start();
-			billing.Start();
-			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
-			Engine.CreateSceneObject("XmlLoader").AddComponent<MessageData>().Load("menu", "message_menu", false, "xml");
-			new GameObject("GallerexEventManager").AddComponent<GallerexEventManager>();
-			Engine.CreateSceneObject("RootViewController").AddComponent<RootViewController>();
-			client = Engine.CreateSceneObject("ServerClient").AddComponent<ServerClient>();
-			Engine.CreateSceneObject("ServerClientDB").AddComponent<ServerClientDB>();
-			SaveData.CreateSaveFile();
-			client.Init(true);
-			client.Request(ServerClient.SEQ.MAINTENANCE);
-			client.Request(ServerClient.SEQ.VERSION_CHECK);
-			client.Request(ServerClient.SEQ.CONFIG);
-			Run(() => !client.IsBusy());
-			player = server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
+			player = Login();
 		}
 
 		public override void Dispose()
 		{
 			FB.LogOut();
-			server.Dispose();
-			billing.Dispose();
 			base.Dispose();
-		}
-
-		/// <summary>RootController with the master data that the friend sort reads.</summary>
-		static void Master()
-		{
-			GameObject root = new GameObject("RootController");
-			GameObject xml = new GameObject("XmlLoader");
-			xml.transform.SetParent(root.transform);
-			xml.AddComponent<MessageData>();
-			xml.AddComponent<DiversData>().Load();
-			SkillsData skills = xml.AddComponent<SkillsData>();
-			xml.AddComponent<GoddessesData>().Load();
-			root.AddComponent<RootController>();
-			// The skill tables load under RootController (the over-dive skills read their profiles through it).
-			skills.Load();
 		}
 
 		/// <summary>
@@ -73,7 +29,6 @@ namespace Game.Tests
 		/// </summary>
 		MenuSubRoot Menu()
 		{
-			Engine.CreateSceneObject("SoundManager").AddComponent<SoundManager>();
 			SingletonMonoBehaviour<GlobalParamObject>.Instance.toMenuScreen = -1;
 			MenuSubRoot sub = Engine.CreateSceneObject("menu_sub_root").AddComponent<MenuSubRoot>();
 			global::Menu.MenuSubRoot = sub;
@@ -118,25 +73,18 @@ namespace Game.Tests
 			}
 		}
 
-		void Run(Func<bool> done)
-		{
-			Assert.True(Engine.RunUntil(done, 600), string.Join(" ", server.Requests.Select(r => r.Path).Reverse().Take(3)) + " " + client.ErrorCode);
-			Assert.Empty(Engine.Exceptions);
-		}
-
 		[Fact]
 		public void AnAcceptedRequestJoinsTheFriendListInTheChosenOrder()
 		{
-			Master();
 			client.Request(ServerClient.SEQ.FRIEND_LIST);
-			Run(() => !client.IsBusy());
+			Run();
 			Assert.Equal(new[] { "Aster" }, SaveData.Data.noticeList.Select(x => x.UserName));
 			Assert.Equal(new[] { "Brio" }, SaveData.Data.friendList.Select(x => x.UserName));
 
 			// 承認して一覧を取り直すと, 申請は消えてフレンドに入る
 			client.Request(ServerClient.SEQ.FRIEND_ACCEPT, SaveData.Data.noticeList[0].FriendListID);
 			client.Request(ServerClient.SEQ.FRIEND_LIST);
-			Run(() => !client.IsBusy());
+			Run();
 			Assert.Empty(SaveData.Data.noticeList);
 			Assert.Equal(new[] { "Aster", "Brio" }, SaveData.Data.friendList.Select(x => x.UserName));
 
@@ -152,7 +100,7 @@ namespace Game.Tests
 		{
 			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
 			client.Request(ServerClient.SEQ.PROFIE_SEARCH, other.UserId);
-			Run(() => !client.IsBusy());
+			Run();
 			SCAPI_ProfileSearch._USER_DATA user = SCAPI_ProfileSearch.Data.USER_DATA;
 			Assert.Equal("Cyan", user.user_name);
 			Assert.Equal(other.Rank, user.rank);
@@ -161,14 +109,13 @@ namespace Game.Tests
 
 			// 既にフレンドの相手には申請ボタンを出さない
 			client.Request(ServerClient.SEQ.PROFIE_SEARCH, server.Players.Single(x => x.Name == "Brio").UserId);
-			Run(() => !client.IsBusy());
+			Run();
 			Assert.False(SCAPI_ProfileSearch.Data.IS_FRIEND_POSSIBLE);
 		}
 
 		[Fact]
 		public void AnInviteCodeIsTakenOnceAndRefusedTheSecondTime()
 		{
-			Engine.CreateSceneObject("WebFileManager").AddComponent<WebFileManager>();
 			MenuSubRoot sub = Menu();
 			GameObject screen = Open(sub, (int)SUB_MENU.MENU_INVITECODEINPUT, "menu/menu_option/option_invite_select");
 			screen.AddComponent<MenuInviteCodeInputRoot>();
@@ -224,7 +171,7 @@ namespace Game.Tests
 		[Fact]
 		public void FacebookLinksOnlyWhenLoggedInAndUnlinksOnLogout()
 		{
-			MenuFacebookAPI fb = Engine.CreateSceneObject("MenuFacebookAPI").AddComponent<MenuFacebookAPI>();
+			MenuFacebookAPI fb = SingletonMonoBehaviour<MenuFacebookAPI>.Instance;
 			FB.Init();
 
 			// 誰もログインしていない: ログインは断られ, アカウントはつながらない
@@ -242,7 +189,7 @@ namespace Game.Tests
 			Assert.True(fb.IsLogin());
 			client.FACEBOOK_ID = fb.GetMyUserID();
 			client.Request(ServerClient.SEQ.FACEBOOK_LOGIN);
-			Run(() => !client.IsBusy());
+			Run();
 			Assert.Equal("fb1001", player.FacebookId);
 
 			// ログアウトは Facebook から抜けてサーバのつながりも外す
