@@ -7,53 +7,12 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Present box, missions, point exchange and the option screen against the game-server stand-in.</summary>
-	public class BoxesTests : GameTest
+	public class BoxesTests : ServerTest
 	{
-		readonly GameServer server = new GameServer();
-		readonly BillingServer billing = new BillingServer();
-		readonly ServerClient client;
-
-		public BoxesTests()
-		{
-			server.Start();
-			billing.Start();
-			WWW.HostMap["g18-api.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["g18-zero.backend.example"] = "127.0.0.1:" + server.Port;
-			WWW.HostMap["api.example"] = "127.0.0.1:" + billing.Port;
-			Scene("MpLogo", "Logo");
-			client = SingletonMonoBehaviour<ServerClient>.Instance;
-			SaveData.CreateSaveFile();
-			client.Init(true);
-		}
-
-		public override void Dispose()
-		{
-			server.Dispose();
-			billing.Dispose();
-			base.Dispose();
-		}
-
-		void Run()
-		{
-			Assert.True(Engine.RunUntil(() => !client.IsBusy(), 600), client.ErrorCode.ToString());
-			Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
-		}
-
-		GameServer.Player Start()
-		{
-			client.Request(ServerClient.SEQ.MAINTENANCE);
-			client.Request(ServerClient.SEQ.VERSION_CHECK);
-			client.Request(ServerClient.SEQ.CONFIG);
-			Run();
-			return server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
-		}
-
 		[Fact]
 		public void AcquiringAllPresentsMovesThemIntoTheItemsAndDivers()
 		{
-			GameServer.Player player = Start();
-			client.Request(ServerClient.SEQ.DIVER_LIST);
-			Run();
+			GameServer.Player player = Login();
 			int divers = SaveData.Data.diverList.Count(x => x.DiverID > 0);
 			int items = SaveData.Data.itemList.Sum(x => x.ItemNum);
 			int diverPresents = player.Presents.Count(x => x.Category == GameServer.CatDiver);
@@ -76,7 +35,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMissionRewardIsClaimedOnce()
 		{
-			GameServer.Player player = Start();
+			GameServer.Player player = Login();
 			player.StageClear = 1;
 			client.Request(ServerClient.SEQ.MISSION_LIST_NORMAL);
 			client.Request(ServerClient.SEQ.USER_SUMMARY_INFOMATION);
@@ -121,7 +80,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnExchangeBeyondThePointsIsCappedByThePopupAndBoughtAtThatCount()
 		{
-			GameServer.Player player = Start();
+			GameServer.Player player = Login();
 			player.ExchangePoints = 250;
 			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_LIST);
 			Run();
