@@ -102,9 +102,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnOptionChangedOnTheOptionScreenIsKeptInTheSaveData()
 		{
-			Engine.CreateSceneObject("SoundManager").AddComponent<SoundManager>();
 			Engine.CreateSceneObject("MenuSystem").AddComponent<MenuSystem>();
-			Engine.CreateSceneObject("GameSystem").AddComponent<GameSystem>();
 			GameObject screen = Engine.CreateSceneObject("option_root");
 			MenuOption option = screen.AddComponent<MenuOption>();
 			Engine.Step();
