@@ -1,34 +1,12 @@
-using LitJson;
-
 /// <summary>
 /// 期間限定・デイリーミッションの報酬受取APIアクセスクラス. 引数は日とミッションID。
-/// 報酬はプレゼントボックスに入る
+/// 返信と報酬の扱いは通常ミッションと同じ (プレゼントボックスに入る)
 /// </summary>
-public class SCAPI_MissionAcquire_Term : SCAPI_Base
+public class SCAPI_MissionAcquire_Term : SCAPI_MissionAcquire_Normal
 {
-	[System.Serializable]
-	public class BaseResult
-	{
-		public int		RESULT;
-		public string	ACCESS_TOKEN_REGEN;
-		public long		CURRENT_TIME;
-	}
-
-	public static BaseResult Data;
-
 	public override void Open()
 	{
 		sc = SingletonMonoBehaviour<ServerClient>.Instance;
 		sc.createConnectPost_SID("/user/mission/acquire/term/" + sc.SESSION_ID + "@" + sc.ACCESS_TOKEN + "/" + sc.currentStringParam, null);
-	}
-
-	public override bool Done(string res)
-	{
-		Data = JsonMapper.ToObject<BaseResult>(res);
-		UpdateTime(Data.CURRENT_TIME);
-		UpdateToken(Data.ACCESS_TOKEN_REGEN);
-		ResultCode(Data.RESULT);
-
-		return Data.RESULT == (int)SCAPI.RESULT.OK;
 	}
 }
