@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,21 +8,14 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The master data components on RootController's XmlLoader child, loaded the way
-	/// RootController.Load and Init load them (RootController itself waits for ServerClient).
+	/// RootController.Load and Init load them.
 	/// </summary>
 	public class MasterDataTests : GameTest
 	{
-		readonly string root;
 		readonly GameObject loader;
 
 		public MasterDataTests()
 		{
-			root = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(root, "002_WELNORO", "Resources")))
-			{
-				root = Path.GetDirectoryName(root);
-			}
-			Engine.ResourcesPath = Path.Combine(root, "002_WELNORO", "Resources");
 			loader = new GameObject("XmlLoader");
 			loader.transform.SetParent(new GameObject("RootController").transform);
 			loader.AddComponent<MapData>();
@@ -111,7 +103,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThePatchZipUnpacksIntoTheDownloadFolderAndItsTablesAreReadFirst()
 		{
-			byte[] zip = File.ReadAllBytes(Path.Combine(root, "tools", "PatchBuilder", "bin", "patch", "patch_001.zip"));
+			byte[] zip = File.ReadAllBytes(Path.Combine(Scenes.Repo, "tools", "PatchBuilder", "bin", "patch", "patch_001.zip"));
 			string dldata = ApplicationPath.PersistentPathPreferInternal("/dldata");
 			bool? error = null;
 			UnZipThreadManager unzip = new GameObject("AssetFileManager").AddComponent<UnZipThreadManager>();

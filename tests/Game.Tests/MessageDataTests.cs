@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,12 +9,6 @@ namespace Game.Tests
 
 		public MessageDataTests()
 		{
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "002_WELNORO", "Resources")))
-			{
-				dir = Path.GetDirectoryName(dir);
-			}
-			Engine.ResourcesPath = Path.Combine(dir, "002_WELNORO", "Resources");
 			messages = new GameObject("XmlLoader").AddComponent<MessageData>();
 			messages.Load("menu", "message_menu", false, "xml");
 		}
