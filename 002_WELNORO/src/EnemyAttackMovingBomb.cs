@@ -7,32 +7,15 @@ using UnityEngine;
 /// </summary>
 public class EnemyAttackMovingBomb : EnemyAttack
 {
-	public class BombInfo
+	// 爆弾情報は置く爆弾と同じもの (中断データにも保存する)
+	public class BombInfo : EnemyAttackBlockBomb.bombInfo
 	{
-		public int uid = -1;
-		public int Count;
-		public int power;
-		public ELEMENT element = ELEMENT.NONE;
-		public GameObject effect;
-
 		public BombInfo()
 		{
 		}
 
-		public BombInfo(BombInfo info)
+		public BombInfo(BombInfo info) : base(info)
 		{
-			uid = info.uid;
-			Count = info.Count;
-			power = info.power;
-			element = info.element;
-		}
-
-		public void updateNumber()
-		{
-			if (effect != null)
-			{
-				MenuUtil.LabelText(effect, "bomb_count/label", Mathf.Max(Count, 0).ToString(), false);
-			}
 		}
 	}
 
