@@ -9,6 +9,8 @@
 //   wait N         runs N frames
 //   type TEXT      types into the keyboard the code opened and closes it
 //   press X Y / move X Y / release   touch input, read through UnityEngine.Input
+//   link QUERY     a link of the game's URL scheme (from the page in the web view, or from
+//                  outside): the device keeps its query and brings the app back to the front
 //   scene          prints the scene and its objects with their label texts
 //   quit
 using System;
@@ -38,6 +40,7 @@ static class Program
 				servers.Account.GameVersionMin = args[min + 1];
 			}
 			Engine.SceneLoader = scene => Scenes.Build(scene);
+			Engine.PrefabLoader = Scenes.Dress;
 			Engine.LoadScene("MpLogo");
 			Engine.Step();
 
@@ -91,6 +94,10 @@ static class Program
 						break;
 					case "release":
 						Input.Release();
+						Engine.Step();
+						break;
+					case "link":
+						Scenes.Link(w.Length > 1 ? w[1] : "");
 						Engine.Step();
 						break;
 					case "scene":

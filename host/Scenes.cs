@@ -106,7 +106,180 @@ public static class Scenes
 		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption" } } },
 	};
 
+	// The root scripts of each prefab that the code loads by name (its Resources path): what the
+	// code asks of the prefab's root, else the script whose name and comments say it is that
+	// screen's. A prefab named with no script is content that its owner finds by path and drives.
+	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
+	// code moves the one and reads the other).
+	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+	{
+		// MenuSubRoot's screens
+		{ "menu/menu_map/StageSelectRoot", new[] { "MenuStageSelect", "scroll=m_scrollView" } },
+		{ "menu_diver_root", new[] { "MenuDiverRoot" } },
+		{ "menu_powerup_root", new[] { "MenuPowerUpRoot" } },
+		{ "diver_select", new[] { "MenuDiverSelect" } },
+		{ "powerup_check", new string[0] },
+		{ "powerup_material_select", new string[0] },
+		{ "powerup_event", new string[0] },
+		{ "powerup_result", new string[0] },
+		{ "powerup_check_param", new string[0] },
+		{ "menu_formation_root", new[] { "MenuFormationRoot" } },
+		{ "formation_party_check", new string[0] },
+		{ "leader_select", new string[0] },
+		{ "menu_evolve_root", new[] { "MenuEvolveRoot" } },
+		{ "evolve_check", new string[0] },
+		{ "evolve_detail", new string[0] },
+		{ "evolve_event", new string[0] },
+		{ "evolve_result", new string[0] },
+		{ "menu_gacha_root", new[] { "GachaRoot" } },
+		{ "menu_gacha_select2", new string[0] },
+		{ "gacha_standby_action", new string[0] },
+		{ "gacha_in_root", new string[0] },
+		{ "gacha_result_root", new string[0] },
+		{ "menu_goddess_root", new string[0] },
+		{ "megami_select", new string[0] },
+		{ "megami_detail", new[] { "GoddessDetail" } },
+		{ "menu_briefing_root", new[] { "DiverSelect" } },
+		{ "briefing_friend_select", new string[0] },
+		{ "briefing_party_check", new string[0] },
+		{ "menu_diversview_root", new[] { "MenuDiversViewRoot" } },
+		{ "diverlist", new string[0] },
+		{ "menu/menu_friend/friend_header", new[] { "MenuFriendRoot" } },
+		{ "menu/menu_friend/friend_window_list", new string[0] },
+		{ "menu/menu_friend/friend_window_notice", new string[0] },
+		{ "menu/menu_friend/friend_window_invite", new string[0] },
+		{ "menu/menu_friend/friend_window_list_fb_invite", new string[0] },
+		{ "menu/menu_friend/friend_window_list_fb_prefer", new string[0] },
+		{ "menu_shop_root", new[] { "MenuShopRoot" } },
+		{ "menu_shop_select", new string[0] },
+		{ "menu_dc_shop_root", new[] { "MenuDCShopRoot" } },
+		{ "menu/menu_home/home_root", new[] { "MenuHomeRoot" } },
+		{ "menu/menu_presentbox/menu_presentbox", new[] { "MenuPresentBoxRoot" } },
+		{ "menu/menu_option/menu_option_select", new[] { "MenuMenuSelect" } },
+		{ "menu/menu_option/option_itemlist_select", new[] { "MenuItemsView" } },
+		{ "menu/menu_option/option_gallery", new[] { "MenuGalleryView" } },
+		{ "menu/menu_option/option_gallery_event", new[] { "MenuEventGalleryView" } },
+		{ "menu/menu_option/option_facebook", new[] { "MenuFacebookViewRoot" } },
+		{ "menu/menu_option/option_campaign_select", new[] { "MenuCampaignRoot" } },
+		{ "menu/menu_option/option_username_change", new[] { "MenuUserNameChangeRoot" } },
+		{ "menu/menu_option/option_invite_select", new[] { "MenuInviteCodeInputRoot" } },
+		{ "menu/menu_option/option_transfer", new[] { "MenuDataTransferRoot" } },
+		{ "menu/menu_option/option_option", new[] { "MenuOption" } },
+		{ "menu/menu_special/menu_special_root", new[] { "MenuSpecialRoot" } },
+		{ "menu/menu_special/special_root", new string[0] },
+		{ "menu/menu_special/special_level_root", new[] { "MenuLevelParts" } },
+		{ "menu/menu_special_ranking/ranking_root", new string[0] },
+		{ "menu/menu_special_ranking/ranking_detail", new[] { "MenuSpecialRanking.RankingDetail" } },
+		{ "menu/menu_special_ranking/ranking_reward", new[] { "MenuSpecialRanking.RankingReward" } },
+		{ "menu/menu_special_ranking/past_ranking", new[] { "MenuSpecialRanking.PastRanking" } },
+		{ "menu/menu_national/menu_score_ranking_root", new[] { "MenuScoreRankingRoot" } },
+		{ "menu/menu_national/national_stage_select", new string[0] },
+		{ "menu/menu_national/national_stage_select_pastranking", new string[0] },
+		{ "menu/menu_national/national_header", new string[0] },
+		{ "menu/menu_national/national_header_pastranking", new string[0] },
+		{ "menu/menu_national/national_window", new string[0] },
+		{ "menu/menu_national/national_window_pastranking", new string[0] },
+		{ "menu/menu_national/national_reward", new string[0] },
+		{ "menu/menu_special/special_level_recollection_root", new[] { "MenuSpecialRecollection" } },
+		{ "menu/menu_special_ranking/ranking_recollection", new[] { "MenuSpecialRanking.RankingRecollection" } },
+		{ "menu/menu_option/menu_login_bonus", new[] { "MenuLoginBonusConfrimation" } },
+		{ "menu_exchange_items", new[] { "MenuExchangeItems" } },
+		{ "menu_mission", new[] { "MenuMission" } },
+		{ "menu/menu_special/menu_special_top", new[] { "MenuSpecialTop" } },
+		{ "menu/menu_special/substory/substory_root", new[] { "MenuSubstory" } },
+		{ "menu/menu_special/substory/substory_level_root", new[] { "MenuLevelParts" } },
+		{ "ranking_base", new[] { "PointRankingReward" } },
+		{ "reward_base", new[] { "PointRankingReward" } },
+		{ "menu/menu_special/special_challenge_root", new[] { "MenuChallengeRoot" } },
+		// MenuPopup's popups
+		{ "normal_check_popup", new string[0] },
+		{ "popup_diver_sort", new[] { "MenuDiverSort" } },
+		{ "diver_profile_window", new[] { "DiverProfileWindow" } },
+		{ "menu/menu_login_bonus/login_greadup", new string[0] },
+		{ "menu/menu_login_bonus/login_season_change", new[] { "LoginSeasonChangePopup" } },
+		{ "mission_detail", new[] { "PopupMissionDetail" } },
+		{ "menu/menu_common/common_popup_1btn", new[] { "PopupParts" } },
+		{ "menu/menu_common/common_popup_2btn", new[] { "PopupParts" } },
+		{ "menu/menu_common/common_popup_3btn", new[] { "PopupParts" } },
+		{ "player_info_root", new[] { "PopUserInfo" } },
+		{ "friend_sort_popup", new[] { "MenuFriendSort" } },
+		{ "menu/menu_common/common_popup_1btn_small", new[] { "PopupParts" } },
+		{ "menu/menu_common/common_popup_2btn_small", new[] { "PopupParts" } },
+		{ "menu/menu_common/common_popup_1btn_variable", new[] { "PopupParts" } },
+		{ "menu/menu_common/puzzle_score_detail_popup", new[] { "PuzzleScoreDetailPopup" } },
+		{ "menu/menu_common/get_over_dive_skill_popup", new[] { "GetOverDiveSkillPopup" } },
+		{ "menu/menu_common/webview", new[] { "WebViewController" } },
+		// ResultRoot's panels
+		{ "result/result_bg", new string[0] },
+		{ "result/result_title", new string[0] },
+		{ "result/result_report", new string[0] },
+		{ "result/result_diver_lv", new string[0] },
+		{ "result/result_friend_demand", new string[0] },
+		{ "result/result_megami", new string[0] },
+		{ "result/result_gift", new string[0] },
+		{ "result/result_get_diver_root", new string[0] },
+		{ "result/result_complete", new string[0] },
+		{ "result/result_score_ranking", new string[0] },
+		{ "result_ranking_reward", new[] { "ResultRankingReward" } },
+		{ "result/result_score", new[] { "result_score_detail" } },
+		{ "result/result_luck_gift", new string[0] },
+		// parts that their owners fill
+		{ "menu/menu_event/user_name", new[] { "UserName", "EventObject" } },
+		{ "menu/menu_map/map_area_01", new[] { "RailMap.MapRoot" } },
+		{ "menu/menu_map/map_area_02", new[] { "RailMap.MapRoot" } },
+		{ "map_root/map_root_end", new[] { "RailMap.RailMapEnd" } },
+		{ "menu/menu_diver/diver_info", new[] { "MenuDiverInfo" } },
+		{ "menu/menu_common/faceicon_for_list_simple", new[] { "FaceIconSimpleObject" } },
+		{ "ElementObject", new[] { "ElementObject" } },
+		{ "SimpleItemForMenu", new[] { "SimpleItemForMenu" } },
+	};
+
 	static readonly System.Reflection.Assembly Game = typeof(ButtonObject).Assembly;
+
+	/// <summary>Engine.PrefabLoader: puts the prefab's root scripts (Prefabs) on its blank stand-in.</summary>
+	public static bool Dress(string path, GameObject prefab)
+	{
+		string[] scripts;
+		if (!Prefabs.TryGetValue(path, out scripts))
+		{
+			return false;
+		}
+		foreach (string typeName in scripts.Where(n => !n.Contains('=')))
+		{
+			Type t = Game.GetType(typeName);
+			if (t == null)
+			{
+				Console.WriteLine("[prefab] script not in the build: " + typeName);
+				continue;
+			}
+			prefab.AddComponent(t);
+		}
+		foreach (string[] alias in scripts.Where(n => n.Contains('=')).Select(n => n.Split('=')))
+		{
+			MonoBehaviour ownerA, ownerB;
+			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA), b = SerializedField(prefab, alias[1], out ownerB);
+			object value = b.GetValue(ownerB);
+			GameObject target = value as GameObject ?? ((Component)value).gameObject;
+			UnityEngine.Object old = (UnityEngine.Object)a.GetValue(ownerA);
+			a.SetValue(ownerA, a.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(a.FieldType));
+			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
+		}
+		return true;
+	}
+
+	static System.Reflection.FieldInfo SerializedField(GameObject prefab, string name, out MonoBehaviour owner)
+	{
+		foreach (MonoBehaviour m in prefab.GetComponents<MonoBehaviour>())
+		{
+			System.Reflection.FieldInfo f = m.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			if (f != null)
+			{
+				owner = m;
+				return f;
+			}
+		}
+		throw new ArgumentException("no serialized field " + name + " on " + prefab.name);
+	}
 
 	/// <summary>The repository folder (the one holding Assembly-CSharp.csproj).</summary>
 	public static string Repo
@@ -256,6 +429,17 @@ public static class Scenes
 		return new EventDelegate(target, scriptDotMethod.Substring(dot + 1)).Execute();
 	}
 
+	/// <summary>
+	/// A link of the game's URL scheme (from the page in the web view, or from outside): the device
+	/// keeps its query for the app and brings the app back to the front.
+	/// </summary>
+	public static void Link(string query)
+	{
+		PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, query);
+		Engine.ApplicationPause(true);
+		Engine.ApplicationPause(false);
+	}
+
 	/// <summary>Prints the scene and its active objects with their scripts and label texts.</summary>
 	public static void Print()
 	{
@@ -268,7 +452,7 @@ public static class Scenes
 
 	static void Print(Transform t, int depth)
 	{
-		if (!t.gameObject.activeSelf)
+		if (!t.gameObject.activeSelf && Environment.GetEnvironmentVariable("SCENE_ALL") == null)
 		{
 			return;
 		}

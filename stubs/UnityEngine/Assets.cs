@@ -163,11 +163,11 @@ namespace UnityEngine
 			string name = path.Split('/').Last();
 			if (type == typeof(Object) || type == typeof(GameObject))
 			{
-				return Engine.CreateAssetPlaceholder(name);
+				return Engine.CreateAssetPlaceholder(name, path);
 			}
 			if (typeof(Component).IsAssignableFrom(type) && Engine.IsBlankable(type))
 			{
-				return Engine.CreateAssetPlaceholder(name).GetComponent(type);
+				return Engine.CreateAssetPlaceholder(name, path).GetComponent(type);
 			}
 			if (!type.IsAbstract && typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(TextAsset))
 			{

@@ -27,6 +27,12 @@ namespace UnityEngine
 
 		/// <summary>Called with the scene name when the code changes scene, after the old scene is gone.</summary>
 		public static Action<string> SceneLoader;
+		/// <summary>
+		/// Called with the path and the blank object that stands for a prefab that isn't there: the
+		/// host puts on it the root scripts that the prefab holds, and answers whether it knows them
+		/// (then the root hands out no other script of the game).
+		/// </summary>
+		public static Func<string, GameObject, bool> PrefabLoader;
 		/// <summary>Exceptions thrown by scripts during messages and coroutines (Unity logs them and goes on).</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		/// <summary>URLs the code asked the device to open.</summary>
@@ -277,10 +283,11 @@ namespace UnityEngine
 		/// <summary>A blank stand-in for a missing child of scene or prefab content.</summary>
 		public static GameObject CreatePlaceholder(string name, Transform parent)
 		{
-			GameObject go = new GameObject(name);
+			GameObject go = new GameObject(name, parent != null && parent.m_gameObject.m_asset);
 			go.m_placeholder = true;
 			if (parent != null)
 			{
+				go.m_prefab = parent.m_gameObject.m_prefab;
 				go.transform.m_parent = parent;
 				parent.m_children.Add(go.transform);
 			}
@@ -293,11 +300,93 @@ namespace UnityEngine
 			return CreatePlaceholder(name, null);
 		}
 
-		internal static GameObject CreateAssetPlaceholder(string name)
+		internal static GameObject CreateAssetPlaceholder(string name, string path = null)
 		{
 			GameObject go = new GameObject(name, true);
 			go.m_placeholder = true;
+			if (path != null && PrefabLoader != null)
+			{
+				go.m_prefab = true;
+				s_dressing++;
+				go.m_dressed = PrefabLoader(path, go);
+				s_dressing--;
+				foreach (MonoBehaviour mb in go.m_components.OfType<MonoBehaviour>().ToList())
+				{
+					LinkPrefabReferences(mb);
+				}
+			}
 			return go;
+		}
+
+		static int s_dressing;
+		static int s_linkDepth;
+
+		/// <summary>A type of which a scene holds one: a SingletonMonoBehaviour, or one with a static Instance of its own type.</summary>
+		static bool IsSingleton(Type type)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				if (t.IsGenericType && t.GetGenericTypeDefinition().Name.StartsWith("SingletonMonoBehaviour"))
+				{
+					return true;
+				}
+			}
+			MemberInfo instance = type.GetMember("Instance", BindingFlags.Public | BindingFlags.Static).FirstOrDefault();
+			return (instance as FieldInfo)?.FieldType == type || (instance as PropertyInfo)?.PropertyType == type;
+		}
+
+		/// <summary>
+		/// On a prefab's stand-in, a serialized reference to one of the game's components that the
+		/// prefab would have set: the prefab root's component of that type, else the scene's where
+		/// the type is a singleton, else a blank one on a placeholder child.
+		/// </summary>
+		static void LinkPrefabReferences(MonoBehaviour mb)
+		{
+			GameObject root = mb.gameObject;
+			while (root.transform.m_parent != null && root.transform.m_parent.m_gameObject.m_prefab)
+			{
+				root = root.transform.m_parent.m_gameObject;
+			}
+			for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					{
+						continue;
+					}
+					// the entries of an array that the script sized are set one by one
+					if (f.FieldType.IsArray && f.GetValue(mb) is Array array && IsGameComponent(f.FieldType.GetElementType()))
+					{
+						for (int i = 0; i < array.Length; i++)
+						{
+							array.SetValue(array.GetValue(i) ?? PrefabReference(root, mb, f.FieldType.GetElementType(), f.Name + i), i);
+						}
+					}
+					else if (IsGameComponent(f.FieldType) && f.GetValue(mb) == null)
+					{
+						f.SetValue(mb, PrefabReference(root, mb, f.FieldType, f.Name));
+					}
+				}
+			}
+		}
+
+		static bool IsGameComponent(Type type)
+		{
+			return IsBlankable(type) && !IsBlankable(type, false);
+		}
+
+		static Component PrefabReference(GameObject root, MonoBehaviour owner, Type type, string name)
+		{
+			Component found = root.m_components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_destroyed)
+				?? (IsSingleton(type) ? Object.FindObjectOfType(type) as Component : null);
+			if (found == null && s_linkDepth < 3)
+			{
+				s_linkDepth++;
+				found = CreatePlaceholder(name, owner.transform).AddComponent(type);
+				s_linkDepth--;
+			}
+			return found;
 		}
 
 		internal static void ComponentAdded(Component c)
@@ -305,6 +394,10 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				FillSerializedFields(mb, c.gameObject.m_placeholder, 0);
+				if (c.gameObject.m_prefab && s_dressing == 0)
+				{
+					LinkPrefabReferences(mb);
+				}
 				if (c.gameObject.activeInHierarchy)
 				{
 					Awake(mb);
@@ -597,6 +690,8 @@ namespace UnityEngine
 			GameObject go = new GameObject(src.name);
 			go.m_activeSelf = src.m_activeSelf;
 			go.m_placeholder = src.m_placeholder;
+			go.m_prefab = src.m_prefab;
+			go.m_dressed = src.m_dressed;
 			go.layer = src.layer;
 			go.tag = src.tag;
 			go.transform.localPosition = src.transform.localPosition;

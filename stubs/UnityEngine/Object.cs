@@ -192,6 +192,11 @@ namespace UnityEngine
 		// engine or plug-in component on it hands a blank one instead of null.
 		internal bool m_placeholder;
 		internal bool m_asset;
+		// Content of a prefab that the host put scripts on: its blank components get the game's
+		// references that the prefab would have set.
+		internal bool m_prefab;
+		// The root of such a prefab: it holds the scripts the host named, and no other of the game.
+		internal bool m_dressed;
 		internal Transform m_transform;
 
 		public int layer { get; set; }
@@ -310,7 +315,7 @@ namespace UnityEngine
 					return c;
 				}
 			}
-			if (m_placeholder && Engine.IsBlankable(type))
+			if (m_placeholder && Engine.IsBlankable(type, !m_dressed))
 			{
 				return AddComponent(type);
 			}
@@ -353,7 +358,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			if (m_placeholder && Engine.IsBlankable(typeof(T)))
+			if (m_placeholder && Engine.IsBlankable(typeof(T), !m_dressed))
 			{
 				return (T)(object)AddComponent(typeof(T));
 			}

@@ -19,6 +19,9 @@ namespace Game.Tests
 			Engine.ResourcesPath = Path.Combine(Scenes.Repo, "002_WELNORO", "Resources");
 			Debug.unityLogger.logEnabled = Environment.GetEnvironmentVariable("GAME_TEST_LOG") != null;
 			WWW.HostMap.Clear();
+			// a new process: no URL-scheme link seen yet
+			typeof(UrlSchemeManager).GetField("lastScheme", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
+			Engine.PrefabLoader = Scenes.Dress;
 			// Scene MpLogo's parameter holder, kept through every scene.
 			Engine.CreateSceneObject("GlobalParamObject").AddComponent<GlobalParamObject>();
 		}

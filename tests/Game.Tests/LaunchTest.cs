@@ -60,14 +60,23 @@ namespace Game.Tests
 			RunTo("MpLogin");
 		}
 
-		/// <summary>Through the login bonus's popups to the menu.</summary>
-		protected void LaunchToMenu()
+		/// <summary>
+		/// Through the login bonus's popups to the menu, where the home opens the notices on the
+		/// first visit; their page's close link closes them unless the test keeps them.
+		/// </summary>
+		protected void LaunchToMenu(bool keepNotices = false)
 		{
 			LaunchToLoginBonus();
 			Assert.True(Engine.RunUntil(() => GameObject.Find("login_popup(Clone)") != null, 600));
 			Tap("btn_ok");
 			RunTo("MpMenu", 600);
 			Assert.True(Engine.RunUntil(() => Menu.MenuSubRoot.Tab == (int)SUB_MENU.HOME_ROOT && !Menu.MenuSubRoot.IsMoveMenu() && !Client.IsBusy(), 600));
+			if (!keepNotices)
+			{
+				Assert.True(Engine.RunUntil(() => GameObject.Find("webview(Clone)") != null && !MenuSubRoot.MPopup.IsMove(), 600));
+				Scenes.Link("action=-1");
+				Assert.True(Engine.RunUntil(() => !Menu.MenuSubRoot.IsPopupActive() && !Object.FindObjectOfType<HeaderRoot>().IsLock, 300));
+			}
 		}
 
 		protected static void Tap(string name)

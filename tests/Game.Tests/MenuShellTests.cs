@@ -61,13 +61,10 @@ namespace Game.Tests
 			Assert.Equal(1, SaveData.Data.LoginBonusCount);
 			Assert.Contains(Enumerable.Range(0, SaveData.GetPresentInfoMax()), i => SaveData.GetPresentInfo(i).Subject == "Login bonus day 1");
 
+			// the next screen that the player opens checks the day
 			AwayAndBack(TimeSpan.FromDays(1));
-			MenuLoginBonusCheck check = new MenuLoginBonusCheck();
-			Assert.True(Engine.RunUntil(() =>
-			{
-				check.Update();
-				return GameObject.Find("common_popup_1btn(Clone)") != null;
-			}, 300));
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabQuest"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("common_popup_1btn(Clone)") != null, 300));
 			Tap("btn_ok");
 			RunTo("MpLogin", 60);
 
@@ -107,19 +104,12 @@ namespace Game.Tests
 		public void TheHomeLocksTheMenuWhileItAsksForTheSummaryMissionsAndNoticesThenOpensTheNotices()
 		{
 			Servers.ReturningPlayer();
-			LaunchToMenu();
 			int requests = Servers.Game.Requests.Count;
+			LaunchToMenu(keepNotices: true);
 
-			// the home prefab: its script, linked to the typewriter of its speech label
-			MenuHomeRoot home = GameObject.Find("home_root(Clone)").GetComponent<MenuHomeRoot>();
-			typeof(MenuHomeRoot).GetField("messageLabel", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(home, home.transform.Find("chara/message/label").GetComponent<TypewriterEffectEx>());
-			HeaderRoot header = UnityEngine.Object.FindObjectOfType<HeaderRoot>();
-			Engine.Step();
-			Assert.True(header.IsLock);
 			// its checks run one after the other up to the notices, which open on the first visit
 			Assert.True(Engine.RunUntil(() => GameObject.Find("webview(Clone)") != null, 600));
-			Assert.True(header.IsLock);
+			Assert.True(UnityEngine.Object.FindObjectOfType<HeaderRoot>().IsLock);
 
 			string[] paths = Servers.Game.Requests.Skip(requests).Select(r => r.Path).ToArray();
 			Assert.Contains(paths, p => p.StartsWith("/user/profile/summaryInfo/"));

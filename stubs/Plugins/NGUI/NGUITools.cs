@@ -90,15 +90,8 @@ public static class NGUITools
 		{
 			return null;
 		}
-		for (Transform t = go.transform; t != null; t = t.parent)
-		{
-			T comp = t.GetComponent<T>();
-			if (comp != null)
-			{
-				return comp;
-			}
-		}
-		return null;
+		// the components there are, not blank ones that a placeholder would hand out
+		return go.GetComponentInParent<T>();
 	}
 
 	/// <summary>

@@ -25,11 +25,12 @@ public class UIWidget : UIRect
 	[SerializeField]
 	protected Pivot mPivot = Pivot.Center;
 
+	// A blank widget stands for art of a size that isn't here: the game's screen (640x1136).
 	[SerializeField]
-	protected int mWidth = 100;
+	protected int mWidth = 640;
 
 	[SerializeField]
-	protected int mHeight = 100;
+	protected int mHeight = 1136;
 
 	[SerializeField]
 	protected int mDepth = 0;
