@@ -16,7 +16,7 @@ namespace Game.Tests
 		[Fact]
 		public void GetFindsAShippedMessage()
 		{
-			Assert.Equal("Rank 3", string.Format(messages.Get("menu", "rank_rank"), 3));
+			Assert.Equal("第 3 名", string.Format(messages.Get("menu", "rank_rank"), 3));
 		}
 
 		[Fact]

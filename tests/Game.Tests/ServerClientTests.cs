@@ -82,7 +82,7 @@ namespace Game.Tests
 
 			Assert.True(Engine.RunUntil(() => client.IsPopupShow() && !client.GetComponentsInChildren<UIButton>().Length.Equals(0), 60));
 			Assert.True(client.IsBusy());
-			Assert.Contains(client.GetComponentsInChildren<UILabel>(), l => l.text == "Server error (-9999)");
+			Assert.Contains(client.GetComponentsInChildren<UILabel>(), l => l.text == "伺服器錯誤（-9999）");
 			ClickErrorPopup();
 
 			Assert.False(client.IsBusy());

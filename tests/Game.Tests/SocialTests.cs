@@ -132,7 +132,7 @@ namespace Game.Tests
 				Tap(entry.gameObject, "btn_ok");
 				GameObject popup = null;
 				Run(() => (popup = GameObject.Find("common_popup_1btn(Clone)")) != null && !client.IsBusy());
-				Assert.Equal(i == 0 ? "The invite code has been registered." : "You have already registered an invite code.",
+				Assert.Equal(i == 0 ? "邀請碼已登錄。" : "您已經登錄過邀請碼。",
 					popup.transform.Find("pos/txt").GetComponent<UILabel>().text);
 				Engine.Run(25);
 				Tap(popup, "pos/btn_ok");
@@ -165,7 +165,7 @@ namespace Game.Tests
 			GameObject popup = null;
 			Run(() => (popup = GameObject.Find("common_popup_1btn(Clone)")) != null && !client.IsBusy());
 			Assert.Equal("Rin", player.Name);
-			Assert.Equal("Your name has been changed.", popup.transform.Find("pos/txt").GetComponent<UILabel>().text);
+			Assert.Equal("您的名稱已變更。", popup.transform.Find("pos/txt").GetComponent<UILabel>().text);
 		}
 
 		[Fact]
@@ -178,7 +178,7 @@ namespace Game.Tests
 			fb.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
 			Run(() => !fb.IsBusy());
 			Assert.True(fb.IsError((int)MenuFacebookAPI.FB_SEQ.LOGIN));
-			Assert.Equal("Could not connect to Facebook.", fb.GetErrorMessage((int)MenuFacebookAPI.FB_SEQ.LOGIN));
+			Assert.Equal("無法連線至臉書。", fb.GetErrorMessage((int)MenuFacebookAPI.FB_SEQ.LOGIN));
 			Assert.DoesNotContain(server.Requests, r => r.Path.StartsWith("/user/facebook/"));
 			Assert.Null(player.FacebookId);
 
