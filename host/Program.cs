@@ -2,8 +2,9 @@
 // on 127.0.0.1 and sends the host names of the code's settings to them, builds each scene's root
 // scripts when the code changes scene, runs the player loop (30 frames a second of game time), and
 // takes what a player does as commands on standard input, one a line. Arguments: the data folder
-// (a new empty one when none is given); --returning: the device's account exists on the game server, past
-// the tutorial; --game-version-min V: the account service's minimum game version.
+// (a new empty one when none is given; the stand-ins keep their state in it too); --returning: the
+// device's account exists on the game server, past the tutorial; --game-version-min V: the account
+// service's minimum game version.
 //   tap NAME       sends NGUI's OnClick to the active object of that name
 //   call SCRIPT.METHOD   a button of scene content that isn't written, bound to that public method
 //   wait N         runs N frames
@@ -24,10 +25,11 @@ static class Program
 		// [DATA_FOLDER] [--returning] [--game-version-min VERSION]
 		int min = Array.IndexOf(args, "--game-version-min");
 		string[] folder = args.Where((a, i) => !a.StartsWith("--") && (min < 0 || i != min + 1)).ToArray();
-		// The stand-ins start empty, so without a folder the device starts empty too: a new install.
+		// Without a folder the device and the stand-ins start empty: a new install. With one, the
+		// stand-ins read their state back from it beside the device's files.
 		Engine.PersistentDataPath = folder.Length > 0 ? Path.GetFullPath(folder[0]) : Path.Combine(Path.GetTempPath(), "game-host", Guid.NewGuid().ToString("N"));
 
-		using (StandIns servers = new StandIns())
+		using (StandIns servers = new StandIns(folder.Length > 0 ? Engine.PersistentDataPath : null))
 		{
 			if (args.Contains("--returning"))
 			{

@@ -1,6 +1,7 @@
 // The three server stand-ins started on free ports of 127.0.0.1, with the host names the code's
 // settings name (the Env_* base URLs, the SDK hosts) sent to them. The host and the tests start the
-// game against them.
+// game against them. Given a data folder, each keeps its state in a file there (read at the start,
+// written at Dispose); else they start empty.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -15,8 +16,14 @@ public sealed class StandIns : IDisposable
 	public readonly AccountServer Account = new AccountServer();
 	public readonly GameServer Game = new GameServer();
 
-	public StandIns()
+	public StandIns(string folder = null)
 	{
+		if (folder != null)
+		{
+			Billing.StateFile = Path.Combine(folder, "BillingServer.json");
+			Account.StateFile = Path.Combine(folder, "AccountServer.json");
+			Game.StateFile = Path.Combine(folder, "GameServer.json");
+		}
 		Billing.Start();
 		Account.Start();
 		Game.Start();

@@ -1,6 +1,6 @@
 // Plain stand-in (not a rebuild) for the account service that the WELNORO requests call at
 // https://sdk.provider.example/app/...; listens on 127.0.0.1 (the engine stand-in maps the host
-// name here). Payments are never completed.
+// name here). Its accounts stay in its state file when given one. Payments are never completed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,6 +36,13 @@ namespace Servers
 			new[] { "com.example.app.gem_330", "gem_330", "150", "330" },
 			new[] { "com.example.app.gem_700", "gem_700", "300", "700" },
 		};
+
+		// The state file's content.
+		sealed class Saved
+		{
+			public List<Account> Accounts;
+			public long NextId;
+		}
 
 		readonly List<Account> m_accounts = new List<Account>();
 		long m_nextId = 100001;
@@ -259,6 +266,19 @@ namespace Servers
 				return Reply(1, "");
 			}
 			return null;
+		}
+
+		protected override object SavedState()
+		{
+			return new Saved { Accounts = m_accounts, NextId = m_nextId };
+		}
+
+		protected override void Restore(string json)
+		{
+			Saved saved = Read<Saved>(json);
+			m_accounts.Clear();
+			m_accounts.AddRange(saved.Accounts);
+			m_nextId = saved.NextId;
 		}
 
 		Account NewAccount()

@@ -1,6 +1,7 @@
 // Plain stand-in (not a rebuild) for the billing and version service that 001_Gallerex calls
 // through the Gallerex.GALLANO.ENV URL templates; listens on 127.0.0.1. It answers unpaid: a
-// purchase completes only after a test's own MarkPaid call.
+// purchase completes only after a test's own MarkPaid call. Its users, transactions and balances
+// stay in its state file when given one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +46,14 @@ namespace Servers
 			new Item { Id = 4, Name = "dc_first", Price = 120, Free = 100, Charge = 100, GroupId = 1 },
 		};
 
+		// The state file's content.
+		sealed class Saved
+		{
+			public Dictionary<string, long[]> Balances;
+			public List<Transaction> Transactions;
+			public List<CUser> CUsers;
+		}
+
 		readonly Dictionary<string, long[]> m_balances = new Dictionary<string, long[]>();
 		readonly List<Transaction> m_transactions = new List<Transaction>();
 		readonly List<CUser> m_cusers = new List<CUser>();
@@ -87,6 +96,25 @@ namespace Servers
 				balance[t.MarketId == 1 ? 2 : 3] += item.Charge;
 				return true;
 			}
+		}
+
+		protected override object SavedState()
+		{
+			return new Saved { Balances = m_balances, Transactions = m_transactions, CUsers = m_cusers };
+		}
+
+		protected override void Restore(string json)
+		{
+			Saved saved = Read<Saved>(json);
+			m_balances.Clear();
+			foreach (KeyValuePair<string, long[]> b in saved.Balances)
+			{
+				m_balances[b.Key] = b.Value;
+			}
+			m_transactions.Clear();
+			m_transactions.AddRange(saved.Transactions);
+			m_cusers.Clear();
+			m_cusers.AddRange(saved.CUsers);
 		}
 
 		protected override object Handle(StubRequest request)

@@ -1,4 +1,5 @@
-// The game-server stand-in's state (accounts) and master data, and the JSON shapes many replies share.
+// The game-server stand-in's state (accounts; what its state file keeps) and master data, and the JSON
+// shapes many replies share.
 // Master ids are small so the game's shipped master data can match them: stages 1..6 (area 1: 1-3,
 // area 2: 4-6), special stages 101/102 (term), 111 (key-locked), 121 (challenge), 201/202 (week),
 // 301/302 (substory), 401/402 (ranking); diver master ids 1..10; item ids 1..5; goddess ids 1..2.
@@ -53,8 +54,8 @@ namespace Servers
 			public long LastLoginDay = -1;
 			public readonly List<Diver> Divers = new List<Diver>();
 			/// <summary>Five parties of four slots each, holding inventory ids (0 = empty).</summary>
-			public readonly int[][] Parties = Enumerable.Range(0, 5).Select(_ => new int[4]).ToArray();
-			public readonly int[] Leaders = new int[5];
+			public int[][] Parties = Enumerable.Range(0, 5).Select(_ => new int[4]).ToArray();
+			public int[] Leaders = new int[5];
 			public readonly List<Item> Items = new List<Item>();
 			public readonly List<CustomSkill> CustomSkills = new List<CustomSkill>();
 			public readonly List<Present> Presents = new List<Present>();
@@ -167,6 +168,58 @@ namespace Servers
 			public long CreatedAt;
 		}
 		readonly List<FriendLink> m_links = new List<FriendLink>();
+
+		// The state file's content: the accounts (the seeded players too), the sessions (a device keeps its
+		// session id), devices and Gallerex keys bound to them by user id, the friend links, the serial codes
+		// used and the next ids. Access tokens and plays are not kept.
+		sealed class Saved
+		{
+			public List<Player> Players;
+			public Dictionary<string, int> Sessions, Devices, GallerexLinks;
+			public List<FriendLink> Links;
+			public HashSet<string> SerialsUsed;
+			public int NextUserId, NextId;
+		}
+
+		protected override object SavedState()
+		{
+			return new Saved
+			{
+				Players = m_players,
+				Sessions = m_sessions.ToDictionary(x => x.Key, x => x.Value.Player.UserId),
+				Devices = m_devices.ToDictionary(x => x.Key, x => x.Value.UserId),
+				GallerexLinks = m_gallerexLinks.ToDictionary(x => x.Key, x => x.Value.UserId),
+				Links = m_links,
+				SerialsUsed = m_serialsUsed,
+				NextUserId = m_nextUserId,
+				NextId = m_nextId,
+			};
+		}
+
+		protected override void Restore(string json)
+		{
+			Saved saved = Read<Saved>(json);
+			m_players.Clear();
+			m_players.AddRange(saved.Players);
+			Func<int, Player> of = id => m_players.First(x => x.UserId == id);
+			foreach (KeyValuePair<string, int> x in saved.Sessions)
+			{
+				m_sessions[x.Key] = new Session { Id = x.Key, Player = of(x.Value) };
+			}
+			foreach (KeyValuePair<string, int> x in saved.Devices)
+			{
+				m_devices[x.Key] = of(x.Value);
+			}
+			foreach (KeyValuePair<string, int> x in saved.GallerexLinks)
+			{
+				m_gallerexLinks[x.Key] = of(x.Value);
+			}
+			m_links.Clear();
+			m_links.AddRange(saved.Links);
+			m_serialsUsed.UnionWith(saved.SerialsUsed);
+			m_nextUserId = saved.NextUserId;
+			m_nextId = saved.NextId;
+		}
 
 		static DiverMaster DM(int id)
 		{

@@ -1,8 +1,8 @@
 // Plain stand-in (not a rebuild) for the game's API server: the SCAPI_* paths, the maintenance URL and
-// the "zero" invite server (/invite/apps/...). It keeps a small in-memory state per instance and
-// answers each path the code calls with the fields the code reads, computed from the request and
-// that state. Listens on 127.0.0.1; the host-name map sends the Env_* base_url, maintenance_url and
-// zero_url host names here, so one server answers all three.
+// the "zero" invite server (/invite/apps/...). It keeps a small in-memory state per instance (in its
+// state file when given one) and answers each path the code calls with the fields the code reads,
+// computed from the request and that state. Listens on 127.0.0.1; the host-name map sends the Env_*
+// base_url, maintenance_url and zero_url host names here, so one server answers all three.
 //
 // WIRE FORMAT (what ServerClient sends; fixed):
 //  - Base URLs: Env_*.base_url (game API), maintenance_url and zero_url all point at this server.

@@ -1,5 +1,6 @@
 // Shared base of the server stand-ins (plain stand-ins, not rebuilds of any server): a small HTTP
-// listener on 127.0.0.1 that hands each request to the subclass and answers with its JSON.
+// listener on 127.0.0.1 that hands each request to the subclass and answers with its JSON, and
+// keeps the subclass's state in a JSON file when it is given one (read at Start, written at Stop).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -9,6 +10,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading;
 using System.Web;
 
@@ -38,6 +40,13 @@ namespace Servers
 	{
 		const int LogLimit = 500;
 		static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+		// The state file: public fields too, and a read-only collection field filled in place.
+		static readonly JsonSerializerOptions StateOptions = new JsonSerializerOptions
+		{
+			Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+			IncludeFields = true,
+			PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate,
+		};
 
 		readonly int m_wantedPort;
 		readonly List<StubRequest> m_log = new List<StubRequest>();
@@ -58,6 +67,12 @@ namespace Servers
 
 		public int Port { get; private set; }
 
+		/// <summary>
+		/// The file the server keeps its state in: read at Start when it exists, written at Stop. Null
+		/// (the default): the server starts empty and forgets its state.
+		/// </summary>
+		public string StateFile { get; set; }
+
 		public string BaseUrl
 		{
 			get { return "http://127.0.0.1:" + Port; }
@@ -77,11 +92,30 @@ namespace Servers
 		/// </summary>
 		protected abstract object Handle(StubRequest request);
 
+		/// <summary>The state the file keeps, as one object that JSON writes (public fields included).</summary>
+		protected abstract object SavedState();
+
+		/// <summary>Takes back the state of the file (the JSON that SavedState wrote); called under Sync.</summary>
+		protected abstract void Restore(string json);
+
+		/// <summary>The saved state read as the subclass's type.</summary>
+		protected static T Read<T>(string json)
+		{
+			return JsonSerializer.Deserialize<T>(json, StateOptions);
+		}
+
 		public void Start()
 		{
 			if (m_listener != null)
 			{
 				return;
+			}
+			if (StateFile != null && File.Exists(StateFile))
+			{
+				lock (Sync)
+				{
+					Restore(File.ReadAllText(StateFile));
+				}
 			}
 			for (int attempt = 0; ; attempt++)
 			{
@@ -116,6 +150,13 @@ namespace Servers
 			m_listener = null;
 			listener.Close();
 			m_thread.Join(2000);
+			if (StateFile != null)
+			{
+				lock (Sync)
+				{
+					File.WriteAllText(StateFile, JsonSerializer.Serialize(SavedState(), StateOptions));
+				}
+			}
 		}
 
 		public void Dispose()

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Servers;
 using UnityEngine;
@@ -80,6 +81,26 @@ namespace Game.Tests
 			Assert.Equal(reg.uid, login.uid);
 			Assert.Equal("/app/push", account.Requests.Last().Path);
 			Assert.Equal(reg.uid, sdk.IsFastRegisted().uid);
+		}
+
+		[Fact]
+		public void AGuestAccountKeptInTheStateFileSignsInOnTheNextStart()
+		{
+			account.StateFile = Path.Combine(Engine.PersistentDataPath, "AccountServer.json");
+			FastRegisterResponseData reg = Register();
+			account.Dispose();
+
+			using (AccountServer next = new AccountServer(0) { StateFile = account.StateFile })
+			{
+				next.Start();
+				WWW.HostMap[AccountServer.HostName] = "127.0.0.1:" + next.Port;
+				FastLoginResponseData login = null;
+				sdk.SendFastLoginEx(reg.fast_id, reg.fast_sign, d => login = d, OnError, OnError);
+				Wait(() => login != null);
+
+				Assert.Equal(0, errorId);
+				Assert.Equal(reg.uid, login.uid);
+			}
 		}
 
 		[Fact]
