@@ -110,7 +110,9 @@ public static class Scenes
 	// code asks of the prefab's root, else the script whose name and comments say it is that
 	// screen's. A prefab named with no script is content that its owner finds by path and drives.
 	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
-	// code moves the one and reads the other).
+	// code moves the one and reads the other); "a=.": a names the prefab's root itself. "a[N]:m":
+	// the root scripts' serialized array a holds N buttons (children a0, a1, ...) whose UIButton's
+	// onClick calls a's owner's method m, as the asset binds them.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -146,8 +148,8 @@ public static class Scenes
 		{ "diverlist", new string[0] },
 		{ "menu/menu_friend/friend_header", new[] { "MenuFriendRoot" } },
 		{ "menu/menu_friend/friend_window_list", new string[0] },
-		{ "menu/menu_friend/friend_window_notice", new string[0] },
-		{ "menu/menu_friend/friend_window_invite", new string[0] },
+		{ "menu/menu_friend/friend_window_notice", new[] { "FriendNoticeBulkActions", "m_transform=." } },
+		{ "menu/menu_friend/friend_window_invite", new[] { "InputObject" } },
 		{ "menu/menu_friend/friend_window_list_fb_invite", new string[0] },
 		{ "menu/menu_friend/friend_window_list_fb_prefer", new string[0] },
 		{ "menu_shop_root", new[] { "MenuShopRoot" } },
@@ -201,8 +203,9 @@ public static class Scenes
 		{ "menu/menu_common/common_popup_1btn", new[] { "PopupParts" } },
 		{ "menu/menu_common/common_popup_2btn", new[] { "PopupParts" } },
 		{ "menu/menu_common/common_popup_3btn", new[] { "PopupParts" } },
-		{ "player_info_root", new[] { "PopUserInfo" } },
-		{ "friend_sort_popup", new[] { "MenuFriendSort" } },
+		{ "player_info_root", new string[0] },
+		{ "popup_user_info", new[] { "PopUserInfo" } },
+		{ "friend_sort_popup", new[] { "MenuFriendSort", "ButtonsObject", "buttons[12]:onButton" } },
 		{ "menu/menu_common/common_popup_1btn_small", new[] { "PopupParts" } },
 		{ "menu/menu_common/common_popup_2btn_small", new[] { "PopupParts" } },
 		{ "menu/menu_common/common_popup_1btn_variable", new[] { "PopupParts" } },
@@ -228,7 +231,8 @@ public static class Scenes
 		{ "menu/menu_map/map_area_01", new[] { "RailMap.MapRoot" } },
 		{ "menu/menu_map/map_area_02", new[] { "RailMap.MapRoot" } },
 		{ "map_root/map_root_end", new[] { "RailMap.RailMapEnd" } },
-		{ "menu/menu_diver/diver_info", new[] { "MenuDiverInfo" } },
+		{ "menu/menu_diver/diver_info", new[] { "MenuDiverInfo", "ButtonObject" } },
+		{ "menu/menu_friend/friend_list_item", new[] { "MenuCooperatorList" } },
 		{ "menu/menu_common/faceicon_for_list_simple", new[] { "FaceIconSimpleObject" } },
 		{ "ElementObject", new[] { "ElementObject" } },
 		{ "SimpleItemForMenu", new[] { "SimpleItemForMenu" } },
@@ -244,7 +248,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=')))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('[')))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -257,12 +261,24 @@ public static class Scenes
 		foreach (string[] alias in scripts.Where(n => n.Contains('=')).Select(n => n.Split('=')))
 		{
 			MonoBehaviour ownerA, ownerB;
-			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA), b = SerializedField(prefab, alias[1], out ownerB);
-			object value = b.GetValue(ownerB);
+			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA);
+			object value = alias[1] == "." ? prefab : SerializedField(prefab, alias[1], out ownerB).GetValue(ownerB);
 			GameObject target = value as GameObject ?? ((Component)value).gameObject;
 			UnityEngine.Object old = (UnityEngine.Object)a.GetValue(ownerA);
 			a.SetValue(ownerA, a.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(a.FieldType));
 			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
+		}
+		foreach (string[] array in scripts.Where(n => n.Contains('[')).Select(n => n.Split('[', ']', ':')))
+		{
+			MonoBehaviour owner;
+			System.Reflection.FieldInfo f = SerializedField(prefab, array[0], out owner);
+			GameObject[] buttons = new GameObject[int.Parse(array[1])];
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				buttons[i] = Engine.CreatePlaceholder(array[0] + i, prefab.transform);
+				buttons[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(owner, array[3]));
+			}
+			f.SetValue(owner, buttons);
 		}
 		return true;
 	}
@@ -392,11 +408,13 @@ public static class Scenes
 	/// <summary>
 	/// A tap on the active object of that name: NGUI's OnClick. A button of content that isn't
 	/// written has no UIButton; its asset binds the UIButton's onClick to the ButtonObject's
-	/// onButton, so the tap makes that call. False when there is no such object.
+	/// onButton, so the tap makes that call. A name that no object has may be the text a button
+	/// shows: the tap goes to the nearest button above the active label of that text. False when
+	/// there is no such object.
 	/// </summary>
 	public static bool Tap(string name)
 	{
-		GameObject go = GameObject.Find(name);
+		GameObject go = GameObject.Find(name) ?? ButtonShowing(name);
 		if (go == null)
 		{
 			return false;
@@ -410,6 +428,22 @@ public static class Scenes
 			}
 		}
 		return true;
+	}
+
+	/// <summary>The nearest button above an active label that shows text.</summary>
+	static GameObject ButtonShowing(string text)
+	{
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text == text))
+		{
+			for (Transform t = label.transform; t != null; t = t.parent)
+			{
+				if (t.GetComponents<ButtonObject>().Length + t.GetComponents<UIButton>().Length > 0)
+				{
+					return t.gameObject;
+				}
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

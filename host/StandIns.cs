@@ -44,15 +44,22 @@ public sealed class StandIns : IDisposable
 	/// <summary>
 	/// The account of this device on the game server as an earlier install left it, past the
 	/// tutorial stages and the tutorial gacha, with stamina spent on them: a returning player on a
-	/// new install. Made through the server's own session path with the device's id.
+	/// new install. Made through the server's own session path with the device's id. Two more
+	/// players (Dune, Echo), each on a device of its own, have asked it to be friends.
 	/// </summary>
 	public GameServer.Player ReturningPlayer()
 	{
 		using (HttpClient http = new HttpClient())
 		{
-			// /session/create/{device}/{lang}/{market}/{uuid}/{push}
-			string reply = http.PostAsync(Game.BaseUrl + "/session/create/1/ja/2/" + SystemInfo.deviceUniqueIdentifier + "/0", new StringContent("dummy=0")).Result.Content.ReadAsStringAsync().Result;
-			int userId = JsonDocument.Parse(reply).RootElement.GetProperty("SESSION_DATA").GetProperty("user_id").GetInt32();
+			int userId = Post(http, "/session/create/1/ja/2/" + SystemInfo.deviceUniqueIdentifier + "/0").GetProperty("SESSION_DATA").GetProperty("user_id").GetInt32();
+			foreach (string name in new[] { "Dune", "Echo" })
+			{
+				JsonElement session = Post(http, "/session/create/1/ja/2/device-" + name + "/0").GetProperty("SESSION_DATA");
+				string sid = session.GetProperty("session_id").GetString();
+				string token = Post(http, "/accessToken/create/" + sid).GetProperty("ACCESS_TOKEN_DATA").GetProperty("access_token").GetString();
+				Game.PlayerOf(session.GetProperty("user_id").GetInt32()).Name = name;
+				Post(http, "/friend/request/create/" + sid + "@" + token + "/" + userId);
+			}
 			GameServer.Player p = Game.PlayerOf(userId);
 			p.Name = "Diver";
 			p.TutorialFlag = 1;
@@ -64,6 +71,12 @@ public sealed class StandIns : IDisposable
 			}
 			return p;
 		}
+	}
+
+	/// <summary>A form post to the game server (no fields) and its reply.</summary>
+	JsonElement Post(HttpClient http, string path)
+	{
+		return JsonDocument.Parse(http.PostAsync(Game.BaseUrl + path, new StringContent("dummy=0")).Result.Content.ReadAsStringAsync().Result).RootElement;
 	}
 
 	public void Dispose()

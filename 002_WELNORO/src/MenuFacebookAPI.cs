@@ -120,6 +120,8 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 
 		DontDestroyOnLoad (gameObject);
 		Initialize ();
+		// The SDK takes no request before its Init (Request drops them until then).
+		FB.Init ();
 	}
 
 	

@@ -429,6 +429,33 @@ public class MenuFriendRoot : MonoBehaviour
 	}
 
 	//----------------------------------------------------------------------
+	// ヘッダーのタブ (ボタンの onClick から): 一覧・申請・検索の窓に替える
+	//----------------------------------------------------------------------
+	public void OnClickTabList()
+	{
+		changeWindow(SUB_MENU.FRIEND_LIST);
+	}
+
+	public void OnClickTabNotice()
+	{
+		changeWindow(SUB_MENU.FRIEND_NOTICE);
+	}
+
+	public void OnClickTabInvite()
+	{
+		changeWindow(SUB_MENU.FRIEND_INVITE);
+	}
+
+	void changeWindow(SUB_MENU tab)
+	{
+		if (Seq != (int)SEQ.SELECT || SubSeq != 1 || Menu.MenuSubRoot.Tab == (int)tab || Menu.MenuSubRoot.IsMoveMenu()) {
+			return;
+		}
+		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
+		Menu.MenuSubRoot.ChangeMenu((int)tab, false, 20);
+	}
+
+	//----------------------------------------------------------------------
 	// コールバック
 	//----------------------------------------------------------------------
 	void selectCallback(int idx, int param)

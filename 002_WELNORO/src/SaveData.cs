@@ -280,7 +280,7 @@ public class SaveData
 		public List<FriendInfo> friendList = new List<FriendInfo>();
 		public List<FriendInfo> noticeList = new List<FriendInfo>();
 		public List<FriendInfo> cooperatorList = new List<FriendInfo>();
-		public int		FriendSortID;
+		public int		FriendSortID = 1;	// MenuFriendSort の並び (1 は取得順)
 		public InvitedInfo invitedInfo = new InvitedInfo();
 		public int		friend_invite_flag;
 		public int		serial_code_flag;

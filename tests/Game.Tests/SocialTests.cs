@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Facebook.Unity;
 using Servers;
@@ -7,14 +6,18 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Friends, profiles, invite codes, user name and Facebook against the game-server stand-in.</summary>
-	public class SocialTests : ServerTest
+	/// <summary>
+	/// The friend tab, the profile popup, and the invite code, name and Facebook screens, opened as
+	/// the host opens them, against the game-server stand-in's other players (Aster asks the returning
+	/// player to be friends, Brio is a friend, Cyan a stranger; Dune and Echo ask too).
+	/// </summary>
+	public class SocialTests : LaunchTest
 	{
 		readonly GameServer.Player player;
 
 		public SocialTests()
 		{
-			player = Login();
+			player = Servers.ReturningPlayer();
 		}
 
 		public override void Dispose()
@@ -23,181 +26,234 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		/// <summary>
-		/// The menu's sub root as scene MpMenu has it, on no screen yet (the screen switch is the
-		/// shell's: Open puts a screen where it leaves it).
-		/// </summary>
-		MenuSubRoot Menu()
+		GameServer.Player Other(string name)
 		{
-			SingletonMonoBehaviour<GlobalParamObject>.Instance.toMenuScreen = -1;
-			MenuSubRoot sub = Engine.CreateSceneObject("menu_sub_root").AddComponent<MenuSubRoot>();
-			global::Menu.MenuSubRoot = sub;
-			Run(() => MenuSubRoot.MPopup != null && !client.IsBusy());
-			return sub;
+			return Servers.Game.Players.Single(x => x.Name == name);
 		}
 
-		/// <summary>Opens screen tab as MenuSubRoot.inMenu would leave it.</summary>
-		static GameObject Open(MenuSubRoot sub, int tab, string prefab)
+		/// <summary>A tap (a name, a path, or the text a button shows), then the screen's answer.</summary>
+		static void Press(string name, int frames = 60)
 		{
-			GameObject screen = NGUITools.AddChild(sub.gameObject, Resources.Load(prefab) as GameObject);
-			sub.MenuList[tab] = screen;
-			sub.Tab = tab;
-			return screen;
+			Tap(name);
+			Engine.Run(frames);
+			Assert.Empty(Engine.Exceptions);
 		}
 
-		/// <summary>Presses the button in the next frame's update, as NGUI's click would come.</summary>
-		static void Tap(GameObject obj, string path)
+		/// <summary>A button bound to a public method of the scene's script, then the screen's answer.</summary>
+		static void Call(string scriptDotMethod, int frames = 60)
 		{
-			ButtonObject button = obj.transform.Find(path).GetComponent<ButtonObject>();
-			new GameObject("tap").AddComponent<Tapper>().Tap = () => button.callBack(0, button.callBackParam);
-			Engine.Step();
+			Assert.True(Scenes.Call(scriptDotMethod), "no " + scriptDotMethod);
+			Engine.Run(frames);
+			Assert.Empty(Engine.Exceptions);
 		}
 
-		/// <summary>Types text on the device keyboard that a tap on the field opens.</summary>
-		static void Type(InputObject input, string text)
+		static void Type(string field, string text)
 		{
-			input.SendMessage("OnClick");
+			Tap(field);
 			Engine.Keyboard.text = text;
 			Engine.Keyboard.active = false;
 			Engine.Step();
 		}
 
-		class Tapper : MonoBehaviour
+		static string Text(string path)
 		{
-			public Action Tap;
+			GameObject go = GameObject.Find(path);
+			return go == null ? null : go.GetComponent<UILabel>().text;
+		}
 
-			void Update()
-			{
-				Tap();
-				Destroy(gameObject);
-			}
+		/// <summary>The names on the rows of the friend window, in their order.</summary>
+		static string[] Rows(string window)
+		{
+			return GameObject.Find(window).GetComponentsInChildren<MenuCooperatorList>().Select(r => r.transform.Find("base/name/txt").GetComponent<UILabel>().text).ToArray();
+		}
+
+		void OpenFriends()
+		{
+			LaunchToMenu();
+			Call("FooterRoot.OnClickTabFriend", 120);
 		}
 
 		[Fact]
-		public void AnAcceptedRequestJoinsTheFriendListInTheChosenOrder()
+		public void RequestsAreAcceptedDeclinedAndTakenInBulkIntoTheFriendList()
 		{
-			client.Request(ServerClient.SEQ.FRIEND_LIST);
-			Run();
-			Assert.Equal(new[] { "Aster" }, SaveData.Data.noticeList.Select(x => x.UserName));
-			Assert.Equal(new[] { "Brio" }, SaveData.Data.friendList.Select(x => x.UserName));
+			OpenFriends();
+			Assert.Equal(new[] { "Brio" }, Rows("friend_window_list(Clone)"));
+			Call("MenuFriendRoot.OnClickTabNotice");
+			Assert.Equal(new[] { "Aster", "Dune", "Echo" }, Rows("friend_window_notice(Clone)"));
 
-			// 承認して一覧を取り直すと, 申請は消えてフレンドに入る
-			client.Request(ServerClient.SEQ.FRIEND_ACCEPT, SaveData.Data.noticeList[0].FriendListID);
-			client.Request(ServerClient.SEQ.FRIEND_LIST);
-			Run();
+			Press("btn_yes");
+			Press("btn_no");
+			Assert.Equal(new[] { "Echo" }, Rows("friend_window_notice(Clone)"));
+			// in bulk a row's button only marks it, the OK sends the marks
+			Call("FriendNoticeBulkActions.StateToBulkActions", 5);
+			Press("btn_yes", 5);
+			Assert.Equal(new[] { "Echo" }, Rows("friend_window_notice(Clone)"));
+			Call("FriendNoticeBulkActions.BulkActionsOK");
+			Assert.Empty(Rows("friend_window_notice(Clone)"));
+
+			Call("MenuFriendRoot.OnClickTabList");
+			Assert.Equal(new[] { "Aster", "Brio", "Echo" }, Rows("friend_window_list(Clone)"));
+			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/friend/request/decline/"));
 			Assert.Empty(SaveData.Data.noticeList);
-			Assert.Equal(new[] { "Aster", "Brio" }, SaveData.Data.friendList.Select(x => x.UserName));
+		}
 
-			// ランク順は高い順: Brio (15) が Aster (10) より先. 並びは次に開くときのために残る
-			System.Collections.Generic.List<int> order = new System.Collections.Generic.List<int>();
-			MenuFriendSort.SortFriends(10, order, SaveData.Data.friendList);
-			Assert.Equal(new[] { "Brio", "Aster" }, order.Select(i => SaveData.Data.friendList[i].UserName));
+		[Fact]
+		public void TheSortPopupsChoiceOrdersTheListAndIsKept()
+		{
+			OpenFriends();
+			Call("MenuFriendRoot.OnClickTabNotice");
+			Press("btn_yes");
+			Call("MenuFriendRoot.OnClickTabList");
+			Assert.Equal("最新取得", Text("btn_sort/sort_txt"));
+			Assert.Equal(new[] { "Aster", "Brio" }, Rows("friend_window_list(Clone)"));
+
+			// rank order puts Brio (15) before Aster (10); the choice is the next opening's order
+			Press("btn_sort", 30);
+			Press("buttons11", 30);
+			Press("buttons1");
+			Assert.Equal("階級", Text("btn_sort/sort_txt"));
+			Assert.Equal(new[] { "Brio", "Aster" }, Rows("friend_window_list(Clone)"));
 			Assert.Equal(10, SaveData.Data.FriendSortID);
 		}
 
 		[Fact]
-		public void AnotherPlayersProfileIsReadThroughTheSearch()
+		public void AFriendIsRemovedOnlyAfterTheCheckSaysYes()
 		{
-			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
-			client.Request(ServerClient.SEQ.PROFIE_SEARCH, other.UserId);
-			Run();
-			SCAPI_ProfileSearch._USER_DATA user = SCAPI_ProfileSearch.Data.USER_DATA;
-			Assert.Equal("Cyan", user.user_name);
-			Assert.Equal(other.Rank, user.rank);
-			Assert.Equal(9, SCAPI_ProfileSearch.Data.USER_PARTY_DATA.diver3.diver_id);
-			Assert.True(SCAPI_ProfileSearch.Data.IS_FRIEND_POSSIBLE);
+			OpenFriends();
+			Press("btn_lift");
+			Assert.Equal("要將 Brio 從好友中刪除嗎？", Text("common_popup_2btn(Clone)/pos/txt"));
+			Press("common_popup_2btn(Clone)/pos/btn_no");
+			Assert.Equal(new[] { "Brio" }, Rows("friend_window_list(Clone)"));
 
-			// 既にフレンドの相手には申請ボタンを出さない
-			client.Request(ServerClient.SEQ.PROFIE_SEARCH, server.Players.Single(x => x.Name == "Brio").UserId);
-			Run();
-			Assert.False(SCAPI_ProfileSearch.Data.IS_FRIEND_POSSIBLE);
+			Press("btn_lift");
+			Press("common_popup_2btn(Clone)/pos/btn_yes");
+			Assert.Empty(Rows("friend_window_list(Clone)"));
+			Assert.Empty(SaveData.Data.friendList);
 		}
 
 		[Fact]
-		public void AnInviteCodeIsTakenOnceAndRefusedTheSecondTime()
+		public void ASearchByPlayerIdSendsARequestFromTheFoundPlayersProfile()
 		{
-			MenuSubRoot sub = Menu();
-			GameObject screen = Open(sub, (int)SUB_MENU.MENU_INVITECODEINPUT, "menu/menu_option/option_invite_select");
-			screen.AddComponent<MenuInviteCodeInputRoot>();
-			InputObject input = null;
-			Run(() => (input = screen.GetComponentsInChildren<InputObject>().FirstOrDefault()) != null);
-			Transform entry = input.transform.parent.parent;
-			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
+			OpenFriends();
+			Call("MenuFriendRoot.OnClickTabInvite");
+			Type("friend_window_invite(Clone)", "999");
+			Press("btn_search");
+			Assert.Equal("找不到此 ID 的玩家。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Press("common_popup_1btn(Clone)/pos/btn_ok");
 
-			for (int i = 0; i < 2; i++)
-			{
-				// 画面のボタン振動防止ウェイトのあと
-				Engine.Run(40);
-				input.InputString = other.InviteCode;
-				Tap(entry.gameObject, "btn_ok");
-				GameObject popup = null;
-				Run(() => (popup = GameObject.Find("common_popup_1btn(Clone)")) != null && !client.IsBusy());
-				Assert.Equal(i == 0 ? "邀請碼已登錄。" : "您已經登錄過邀請碼。",
-					popup.transform.Find("pos/txt").GetComponent<UILabel>().text);
-				Engine.Run(25);
-				Tap(popup, "pos/btn_ok");
-				Run(() => GameObject.Find("common_popup_1btn(Clone)") == null);
-			}
-			Assert.Equal(other.InviteCode, player.InvitedBy);
+			GameServer.Player cyan = Other("Cyan");
+			Type("friend_window_invite(Clone)", cyan.UserId.ToString());
+			Press("btn_search");
+			Assert.Equal(new[] { "Cyan" }, Rows("friend_window_invite(Clone)"));
+			Press("diver_info(Clone)");
+			Press("btnFriend", 30);
+			Press("common_popup_2btn(Clone)/pos/btn_yes", 90);
+
+			Assert.Equal("已送出好友申請。", Text("common_popup_1btn_small(Clone)/pos/txt"));
+			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/friend/request/create/") && r.Path.EndsWith("/" + cyan.UserId));
 		}
 
 		[Fact]
-		public void ANameChangesAndAnEmptyNameIsRefusedBeforeSending()
+		public void AFriendsProfileShowsTheirPartyAndAttributeLeadersWithoutAFriendButton()
 		{
-			MenuSubRoot sub = Menu();
-			GameObject screen = Open(sub, (int)SUB_MENU.MENU_USERNAMECHANGE, "menu/menu_option/option_username_change");
-			screen.AddComponent<MenuUserNameChangeRoot>();
+			GameServer.Player brio = Other("Brio");
+			brio.Leaders[2] = brio.Divers.Last().Id;
+			OpenFriends();
+			Press("diver_info(Clone)");
+
+			Assert.Equal("Brio", Text("userNameUILabel"));
+			Assert.Equal("階級 15", Text("userRankUILabel"));
+			string[] Levels(string grid) => GameObject.Find(grid).transform.Cast<Transform>().Select(d => d.Find("_body/_levelLabel").GetComponent<UILabel>().text).ToArray();
+			// the party's fourth diver and the third leader are Brio's level-6 one
+			Assert.Equal(new[] { "1", "1", "1", "6" }, Levels("diverTableUIGrid"));
+			Assert.Equal(new[] { "1", "1", "6", "1", "1" }, Levels("elementLeaderDiversTableUIGrid"));
+			Assert.Null(GameObject.Find("btnFriend"));
+		}
+
+		[Fact]
+		public void AnotherPlayersInviteCodeIsTakenOnceAndRefusedTheSecondTime()
+		{
+			GameServer.Player aster = Other("Aster");
+			LaunchToMenu(keepNotices: true);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("webview(Clone)") != null && !MenuSubRoot.MPopup.IsMove(), 600));
+			// the notices' page links to the invite code screen
+			Scenes.Link("action=50");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("option_invite_01(Clone)") != null, 300));
 			Engine.Run(40);
-			InputObject input = screen.transform.Find("pos/input/input_txt").GetComponent<InputObject>();
-			GameObject ok = screen.transform.Find("pos/btn_ok").gameObject;
-			int requests = server.Requests.Count;
+			Assert.Equal("10 gems", Text("option_invite_02(Clone)/info_item_txt"));
 
-			// 空の名前は OK が出ず, 押しても送らない
-			Type(input, "");
-			Assert.False(ok.activeSelf);
-			Tap(screen, "pos/btn_ok");
-			Engine.Run(5);
-			Assert.Equal(requests, server.Requests.Count);
+			Type("input_txt", aster.InviteCode);
+			Press("option_invite_01(Clone)/btn_ok");
+			Assert.Equal("邀請碼已登錄。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Equal(aster.InviteCode, player.InvitedBy);
+			Assert.Contains(player.Presents, x => x.Subject == "Invitation" && x.Amount == 10);
+			Press("common_popup_1btn(Clone)/pos/btn_ok", 30);
 
-			Type(input, "Rin");
-			Assert.True(ok.activeSelf);
-			Tap(screen, "pos/btn_ok");
-			GameObject popup = null;
-			Run(() => (popup = GameObject.Find("common_popup_1btn(Clone)")) != null && !client.IsBusy());
-			Assert.Equal("Rin", player.Name);
-			Assert.Equal("您的名稱已變更。", popup.transform.Find("pos/txt").GetComponent<UILabel>().text);
+			Press("option_invite_01(Clone)/btn_ok");
+			Assert.Equal("您已經登錄過邀請碼。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Single(player.Presents, x => x.Subject == "Invitation");
+		}
+
+		void OpenMenu(params string[] entries)
+		{
+			LaunchToMenu();
+			Call("HeaderRoot.OnClickButtonMenu");
+			foreach (string entry in entries)
+			{
+				Press(entry);
+			}
 		}
 
 		[Fact]
-		public void FacebookLinksOnlyWhenLoggedInAndUnlinksOnLogout()
+		public void ANewNameShowsInTheHeaderAndAnEmptyOneIsNeverSent()
 		{
-			MenuFacebookAPI fb = SingletonMonoBehaviour<MenuFacebookAPI>.Instance;
-			FB.Init();
+			OpenMenu("玩家資訊", "玩家名稱");
+			Assert.Null(GameObject.Find("option_username_change(Clone)/pos/btn_ok"));
 
-			// 誰もログインしていない: ログインは断られ, アカウントはつながらない
-			fb.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
-			Run(() => !fb.IsBusy());
-			Assert.True(fb.IsError((int)MenuFacebookAPI.FB_SEQ.LOGIN));
-			Assert.Equal("無法連線至臉書。", fb.GetErrorMessage((int)MenuFacebookAPI.FB_SEQ.LOGIN));
-			Assert.DoesNotContain(server.Requests, r => r.Path.StartsWith("/user/facebook/"));
-			Assert.Null(player.FacebookId);
+			Type("input_txt", "Rin");
+			Press("option_username_change(Clone)/pos/btn_ok");
+			Assert.Equal("您的名稱已變更。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Equal("Rin", player.Name);
+			Assert.Equal("Rin", Text("nameLabel"));
+			Press("common_popup_1btn(Clone)/pos/btn_ok", 30);
 
-			// テスト自身のログインのあと, その Facebook ID でつなぐ
+			// an empty name keeps the OK hidden
+			int requests = Servers.Game.Requests.Count;
+			Type("input_txt", "");
+			Assert.Null(GameObject.Find("option_username_change(Clone)/pos/btn_ok"));
+			Engine.Run(30);
+			Assert.Equal(requests, Servers.Game.Requests.Count);
+			Assert.Equal("Rin", player.Name);
+		}
+
+		[Fact]
+		public void TheFacebookScreensLoginAnswersNotLoggedInWithoutLinkingTheAccount()
+		{
+			OpenMenu("其他", "臉書");
+			Assert.Equal("登入", Text("option_facebook(Clone)/pos/btn_ok/ok_txt"));
+
+			Press("option_facebook(Clone)/pos/btn_ok");
+			Assert.Equal("無法連線至臉書。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.False(FB.IsLoggedIn);
+			Assert.DoesNotContain(Servers.Game.Requests, r => r.Path.StartsWith("/user/facebook/"));
+		}
+
+		[Fact]
+		public void AFacebookLoginLinksTheAccountAndTheLogoutUnlinksIt()
+		{
+			OpenMenu("其他", "臉書");
 			FB.TestLogIn("fb1001", "token1001");
-			fb.Request((int)MenuFacebookAPI.FB_SEQ.LOGIN);
-			Run(() => !fb.IsBusy());
-			Assert.True(fb.IsLogin());
-			client.FACEBOOK_ID = fb.GetMyUserID();
-			client.Request(ServerClient.SEQ.FACEBOOK_LOGIN);
-			Run();
-			Assert.Equal("fb1001", player.FacebookId);
+			FB.TestSetApiResult("me?fields=id,name,picture", "{\"id\":\"fb1001\",\"name\":\"Rin F\",\"picture\":{\"data\":{\"url\":\"\"}}}");
+			FB.TestSetApiResult("/me/friends?redirect=true&fields=id,name,picture", "{\"data\":[]}");
 
-			// ログアウトは Facebook から抜けてサーバのつながりも外す
-			fb.Request((int)MenuFacebookAPI.FB_SEQ.LOGOUT);
-			Run(() => !fb.IsBusy());
-			Assert.Equal(1, fb.Result((int)MenuFacebookAPI.FB_SEQ.LOGOUT));
-			Assert.False(fb.IsLogin());
+			Press("option_facebook(Clone)/pos/btn_ok", 120);
+			Assert.Equal("fb1001", player.FacebookId);
+			Assert.Equal("登出", Text("option_facebook(Clone)/pos/btn_ok/ok_txt"));
+			Assert.Equal("Rin F", Text("option_facebook(Clone)/pos/main/account"));
+
+			Press("option_facebook(Clone)/pos/btn_ok", 120);
 			Assert.Null(player.FacebookId);
+			Assert.Equal("登入", Text("option_facebook(Clone)/pos/btn_ok/ok_txt"));
 		}
 	}
 }
