@@ -5,7 +5,7 @@
 // (a new empty one when none is given; the stand-ins keep their state in it too); --returning: the
 // device's account exists on the game server, past the tutorial; --game-version-min V: the account
 // service's minimum game version.
-//   tap NAME       sends NGUI's OnClick to the active object of that name
+//   tap NAME       sends NGUI's OnClick to the active object of that name (NAME#N: the Nth of that name)
 //   call SCRIPT.METHOD   a button of scene content that isn't written, bound to that public method
 //   wait N         runs N frames
 //   type TEXT      types into the keyboard the code opened and closes it

@@ -110,7 +110,10 @@ public static class Scenes
 	// code asks of the prefab's root, else the script whose name and comments say it is that
 	// screen's. A prefab named with no script is content that its owner finds by path and drives.
 	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
-	// code moves the one and reads the other).
+	// code moves the one and reads the other). "g*N=list": the root scripts' ButtonsObject g holds
+	// N buttons, numbered from 1 as the code reads them, whose UIButton's onClick calls its
+	// onButton as the asset binds them; the serialized list or array list names them too.
+	// "list*N": the list holds N objects.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -125,6 +128,7 @@ public static class Scenes
 		{ "powerup_check_param", new string[0] },
 		{ "menu_formation_root", new[] { "MenuFormationRoot" } },
 		{ "formation_party_check", new string[0] },
+		{ "formation_party_list", new[] { "MenuPartyListCommon" } },
 		{ "leader_select", new string[0] },
 		{ "menu_evolve_root", new[] { "MenuEvolveRoot" } },
 		{ "evolve_check", new string[0] },
@@ -193,7 +197,7 @@ public static class Scenes
 		{ "menu/menu_special/special_challenge_root", new[] { "MenuChallengeRoot" } },
 		// MenuPopup's popups
 		{ "normal_check_popup", new string[0] },
-		{ "popup_diver_sort", new[] { "MenuDiverSort" } },
+		{ "popup_diver_sort", new[] { "MenuDiverSort", "_elementButtons*6=_elementList", "_rarityButtons*7=_rarityList", "_categoryButtons*6=_categoryList", "_sortButtons*11", "_sortButtonList*11" } },
 		{ "diver_profile_window", new[] { "DiverProfileWindow" } },
 		{ "menu/menu_login_bonus/login_greadup", new string[0] },
 		{ "menu/menu_login_bonus/login_season_change", new[] { "LoginSeasonChangePopup" } },
@@ -228,7 +232,7 @@ public static class Scenes
 		{ "menu/menu_map/map_area_01", new[] { "RailMap.MapRoot" } },
 		{ "menu/menu_map/map_area_02", new[] { "RailMap.MapRoot" } },
 		{ "map_root/map_root_end", new[] { "RailMap.RailMapEnd" } },
-		{ "menu/menu_diver/diver_info", new[] { "MenuDiverInfo" } },
+		{ "menu/menu_diver/diver_info", new[] { "MenuDiverInfo", "ButtonObject" } },
 		{ "menu/menu_common/faceicon_for_list_simple", new[] { "FaceIconSimpleObject" } },
 		{ "ElementObject", new[] { "ElementObject" } },
 		{ "SimpleItemForMenu", new[] { "SimpleItemForMenu" } },
@@ -244,7 +248,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=')))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('*')))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -254,7 +258,7 @@ public static class Scenes
 			}
 			prefab.AddComponent(t);
 		}
-		foreach (string[] alias in scripts.Where(n => n.Contains('=')).Select(n => n.Split('=')))
+		foreach (string[] alias in scripts.Where(n => n.Contains('=') && !n.Contains('*')).Select(n => n.Split('=')))
 		{
 			MonoBehaviour ownerA, ownerB;
 			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA), b = SerializedField(prefab, alias[1], out ownerB);
@@ -263,6 +267,32 @@ public static class Scenes
 			UnityEngine.Object old = (UnityEngine.Object)a.GetValue(ownerA);
 			a.SetValue(ownerA, a.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(a.FieldType));
 			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
+		}
+		foreach (string[] rule in scripts.Where(n => n.Contains('*')).Select(n => n.Split('*', '=')))
+		{
+			MonoBehaviour owner;
+			System.Reflection.FieldInfo f = SerializedField(prefab, rule[0], out owner);
+			GameObject[] made = new GameObject[int.Parse(rule[1])];
+			ButtonsObject group = f.FieldType == typeof(ButtonsObject) ? Engine.CreatePlaceholder(rule[0], prefab.transform).AddComponent<ButtonsObject>() : null;
+			for (int i = 0; i < made.Length; i++)
+			{
+				made[i] = Engine.CreatePlaceholder(group != null ? (i + 1).ToString() : rule[0] + i, (group != null ? group.gameObject : prefab).transform);
+				if (group != null)
+				{
+					made[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(group, "onButton"));
+				}
+			}
+			if (group != null)
+			{
+				f.SetValue(owner, group);
+				typeof(ButtonsObject).GetField("buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(group, new GameObject[1].Concat(made).ToArray());
+				if (rule.Length < 3)
+				{
+					continue;
+				}
+				f = SerializedField(prefab, rule[2], out owner);
+			}
+			f.SetValue(owner, f.FieldType.IsArray ? (object)made : made.ToList());
 		}
 		return true;
 	}
@@ -392,11 +422,14 @@ public static class Scenes
 	/// <summary>
 	/// A tap on the active object of that name: NGUI's OnClick. A button of content that isn't
 	/// written has no UIButton; its asset binds the UIButton's onClick to the ButtonObject's
-	/// onButton, so the tap makes that call. False when there is no such object.
+	/// onButton, so the tap makes that call. "NAME#N" taps the Nth (from 1) active object of that
+	/// name or path, in the order they were made (the items of a list; "*" in the path stands for
+	/// any name). False when there is no such object.
 	/// </summary>
 	public static bool Tap(string name)
 	{
-		GameObject go = GameObject.Find(name);
+		int hash = name.LastIndexOf('#');
+		GameObject go = hash > 0 ? Nth(name.Substring(0, hash).Split('/'), int.Parse(name.Substring(hash + 1))) : GameObject.Find(name);
 		if (go == null)
 		{
 			return false;
@@ -410,6 +443,22 @@ public static class Scenes
 			}
 		}
 		return true;
+	}
+
+	static GameObject Nth(string[] path, int n)
+	{
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t =>
+		{
+			Transform p = t;
+			for (int i = path.Length - 1; i >= 0; i--, p = p.parent)
+			{
+				if (p == null || p.name != path[i] && path[i] != "*")
+				{
+					return false;
+				}
+			}
+			return true;
+		}).Select(t => t.gameObject).Skip(n - 1).FirstOrDefault();
 	}
 
 	/// <summary>

@@ -43,8 +43,9 @@ public sealed class StandIns : IDisposable
 
 	/// <summary>
 	/// The account of this device on the game server as an earlier install left it, past the
-	/// tutorial stages and the tutorial gacha, with stamina spent on them: a returning player on a
-	/// new install. Made through the server's own session path with the device's id.
+	/// tutorial stages and the tutorial gacha, with stamina spent on them and the divers of their
+	/// treasure boxes: a returning player on a new install. Made through the server's own session
+	/// path with the device's id.
 	/// </summary>
 	public GameServer.Player ReturningPlayer()
 	{
@@ -62,6 +63,10 @@ public sealed class StandIns : IDisposable
 			{
 				p.Stages[s] = new GameServer.StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = 1000 * s };
 			}
+			// the boxes' divers: two training divers and a red one, trained since to its max level
+			Game.AddDiver(p, 10, 1);
+			Game.AddDiver(p, 10, 1);
+			Game.AddDiver(p, 1, 10);
 			return p;
 		}
 	}

@@ -287,7 +287,7 @@ namespace Servers
 			return m_players[index];
 		}
 
-		Diver AddDiver(Player p, int masterId, int level)
+		public Diver AddDiver(Player p, int masterId, int level)
 		{
 			Diver d = new Diver { Id = m_nextId++, MasterId = masterId, Level = Math.Max(1, level), CreatedAt = Now };
 			d.Exp = (d.Level - 1) * 100;

@@ -14,7 +14,7 @@ namespace Servers
 
 		static int EvolveCost(DiverMaster m)
 		{
-			return 500 * (m.Rarity + 1);
+			return 1000 * (m.Rarity + 1);
 		}
 
 		void AddRoutes()

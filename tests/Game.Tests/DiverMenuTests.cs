@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Servers;
 using UnityEngine;
@@ -7,144 +6,188 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The diver menus' server calls against the game-server stand-in, with the rules the screens
-	/// run on them: power-up estimate, evolve, party formation with the list's sort and filter,
-	/// selling from the diver box.
+	/// The diver tab's screens as the host opens them: power-up, evolve, party formation with the
+	/// diver list's sort and filter, the diver box with selling, and the menu's gallery.
 	/// </summary>
-	public class DiverMenuTests : ServerTest
+	public class DiverMenuTests : LaunchTest
 	{
-		readonly ServerClientDB db;
-		readonly MenuDiverInventory inventory;
-		readonly GameServer.Player player;
+		GameServer.Player player;
 
-		public DiverMenuTests()
+		/// <summary>A returning player (three party divers, two training divers and a red one at its max level) on the diver tab.</summary>
+		void ToDiverTab()
 		{
-			db = SingletonMonoBehaviour<ServerClientDB>.Instance;
-			inventory = UnityEngine.Object.FindObjectOfType<MenuDiverInventory>();
-			player = Login();
-			client.Request(ServerClient.SEQ.PLAYER_INFO);
-			Run();
+			player = Servers.ReturningPlayer();
+			LaunchToMenu();
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabDiver"));
+			Settle("menu_diver_root(Clone)");
 		}
 
-		/// <summary>Adds divers through the debug call and reloads the list; gives their list indexes.</summary>
-		List<int> AddDivers(params int[] masterIds)
+		/// <summary>Waits until the screen holding that object is up and the menu and the server are idle.</summary>
+		static void Settle(string name)
 		{
-			foreach (int id in masterIds)
-			{
-				client.Request(ServerClient.SEQ.DIVER_ADD, id);
-			}
-			client.Request(ServerClient.SEQ.DIVER_LIST);
-			Run();
-			return player.Divers.Skip(player.Divers.Count - masterIds.Length).Select(d => SaveData.DiverInventoryIDToIndex(d.Id)).ToList();
+			Assert.True(Engine.RunUntil(() => GameObject.Find(name) != null && !Menu.MenuSubRoot.IsMoveMenu() && !Client.IsBusy(), 900), "no " + name);
+			Engine.Step();
 		}
 
-		int PartyDiver(int slot)
+		static string Label(string path)
 		{
-			return SaveData.GetPartySetsIndex(0, slot);
+			return GameObject.Find(path).GetComponent<UILabel>().text;
 		}
 
-		[Fact]
-		public void APowerUpWithMaterialsRaisesTheBaseAsEstimatedAndUsesTheMaterials()
+		/// <summary>The shown line (level, number, kind) of each face icon of the list.</summary>
+		static string[] Icons(string list)
 		{
-			int baseIndex = PartyDiver(0);
-			List<int> materials = AddDivers(1, 10);
-			int baseInventory = SaveData.DiverIndexToInventoryID(baseIndex);
-			List<int> materialInventory = materials.Select(SaveData.DiverIndexToInventoryID).ToList();
+			return GameObject.Find(list).GetComponentsInChildren<MenuFaceIcon>()
+				.Select(i => i.GetComponentsInChildren<UILabel>().Where(l => l.name == "infoLabel").Select(l => l.text).FirstOrDefault() ?? "").ToArray();
+		}
 
-			// 確認画面の見積もり
-			int exp = 0;
-			int price = 0;
-			foreach (int id in materialInventory)
-			{
-				db.EStimateExpRainforceInventoryId(baseInventory, id);
-				exp += db.ExpResult.result;
-				price += db.ExpResult.price;
-			}
-			db.EstimateExpRainforceBonusInventoryId(baseInventory, materialInventory);
-			Assert.True(db.ExpResultSp.incID);
-			db.PostDiver_ExpEstimate(baseIndex, (int)(exp * db.ExpResultSp.rate));
-			int money = SaveData.Data.Money;
-
-			client.Request(ServerClient.SEQ.DIVER_REINFORCE, baseInventory, materialInventory);
-			client.Request(ServerClient.SEQ.DIVER_LIST);
-			Run();
-
-			SaveData.DiverInfo after = SaveData.GetDiverInfoDiverInventoryId(baseInventory);
-			Assert.Equal(db.ExpResult.level, after.Level);
-			Assert.True(after.Level > 1);
-			Assert.Equal(db.ExpResult.infoEstimate.hp, after.hp);
-			Assert.Equal(money - price, SaveData.Data.Money);
-			Assert.All(materialInventory, id => Assert.Equal(0, SaveData.DiverInventoryIDToIndex(id)));
+		bool Sent(string path)
+		{
+			return Servers.Game.Requests.Any(r => r.Path.StartsWith(path));
 		}
 
 		[Fact]
-		public void AnEvolveReplacesTheDiverWithItsEvolvedForm()
+		public void APowerUpTakesTheChosenMaterialsAndRaisesTheBase()
 		{
-			int baseIndex = PartyDiver(0);
-			int material = AddDivers(10)[0];
-			int baseInventory = SaveData.DiverIndexToInventoryID(baseIndex);
-			DiversData.DiverData before = MenuUtil.GetDiverData(baseIndex);
-			Assert.True(MenuUtil.IsEvolve(baseIndex));
+			ToDiverTab();
+			Tap("menu_party_powerup(Clone)/pos");
+			Settle("diver_select(Clone)");
+			Tap("faceicon_for_list_v2(Clone)#2");
+			Settle("powerup_check(Clone)");
+			Assert.Equal("350", Label("base_select_window/hp_value"));
 
-			client.Request(ServerClient.SEQ.DIVER_EVOLVE, baseInventory, new List<int> { SaveData.DiverIndexToInventoryID(material) });
-			client.Request(ServerClient.SEQ.DIVER_LIST, 0);
-			Run();
+			// the check with no material chosen does nothing
+			Tap("powerup_check(Clone)/btn_ok");
+			Engine.Run(30);
+			Assert.NotNull(GameObject.Find("powerup_check(Clone)/faceicon_pos"));
+			Assert.False(Sent("/diver/reinforce/"));
 
-			SaveData.DiverInfo after = SaveData.GetDiverInfoDiverInventoryId(baseInventory);
-			Assert.Equal(before.evolve_id, after.DiverID);
-			Assert.Equal(before.evolve_id, player.Divers.Single(d => d.Id == baseInventory).MasterId);
-			Assert.False(MenuUtil.IsEvolve(SaveData.DiverInventoryIDToIndex(baseInventory)));
+			Tap("faceicon_connect_1");
+			Settle("powerup_material_select(Clone)");
+			Tap("faceicon_for_list_v2(Clone)#2");
+			Tap("faceicon_for_list_v2(Clone)#3");
+			Assert.Equal("200", Label("compose_info/money/money_value"));
+			Tap("powerup_material_select(Clone)/btn_ok");
+			Settle("powerup_check(Clone)");
+			Tap("powerup_check(Clone)/btn_ok");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("prd_synthesis(Clone)") != null, 300));
+			Engine.Run(500);
+			Assert.Equal("3", Label("prd_synthesis(Clone)/prd_success/exp_gauge/LV/lv_count_label"));
+			Input.Press(320, 568);
+			Engine.Step();
+			Input.Release();
+			Settle("powerup_check(Clone)");
+
+			Assert.Equal("3", Label("base_select_window/level"));
+			Assert.Equal(3, player.Divers.Single(d => d.MasterId == 5).Level);
+			Assert.DoesNotContain(player.Divers, d => d.MasterId == 10);
+			Assert.Equal(4, SaveData.Data.diverList.Count(d => d.DiverID > 0));
+			Assert.Equal(800, player.Coins);
+			Assert.Equal(800, SaveData.Data.Money);
 		}
 
 		[Fact]
-		public void APartyChangeIsSentAndReadBackWithTheListSortedAndFiltered()
+		public void AnEvolveNeedsTheMaxLevelAndTurnsTheDiverIntoTheTablesNextForm()
 		{
-			List<int> added = AddDivers(1, 3, 1);
-			player.Divers.Last().Level = 5;
-			client.Request(ServerClient.SEQ.DIVER_LIST);
-			Run();
+			ToDiverTab();
+			int red = player.Divers.Last().Id;
+			Tap("menu_party_evolve(Clone)/pos");
+			Settle("diver_select(Clone)");
 
-			// 編成のダイバー一覧: 赤 (属性ボタン 3) だけをレベルの高い順に
-			inventory.SortCategory = SORT_CATEGORY.DIVER;
-			inventory.ElementSortFilter = "3";
-			inventory.SortType = SORT_TYPE.LEVEL;
-			inventory.bSortOrder = false;
-			List<int> list = new List<int>();
-			MenuDiverSort.SortDivers((int)inventory.SortType, list);
-			Assert.Equal(3, list.Count);
-			Assert.All(list, i => Assert.Equal(1, MenuUtil.GetDiverData(i).attribution));
-			Assert.Equal(added[2], list[0]);
-			Assert.Equal(list.Select(i => SaveData.GetDiverInfoIndex(i).Level).OrderByDescending(x => x), list.Select(i => SaveData.GetDiverInfoIndex(i).Level));
+			// the party's red diver is below its max level: its check stays grey
+			Tap("faceicon_for_list_v2(Clone)#4");
+			Settle("evolve_check(Clone)");
+			Assert.NotNull(GameObject.Find("btn_ok/btn_ok_mat_gray"));
+			Tap("evolve_check(Clone)/btn_ok");
+			Engine.Run(30);
+			Assert.False(Sent("/diver/evolve/"));
+			Tap("evolve_check(Clone)/btn_back");
+			Settle("diver_select(Clone)");
 
-			SaveData.SetPartySetsIndex(0, 3, list[0]);
-			SaveData.RequestPartyAllUpdate();
-			Run();
-			Assert.Equal(SaveData.DiverIndexToInventoryID(list[0]), player.Parties[0][3]);
+			Tap("faceicon_for_list_v2(Clone)#1");
+			Settle("evolve_check(Clone)");
+			Assert.Null(GameObject.Find("btn_ok/btn_ok_mat_gray"));
+			Tap("evolve_check(Clone)/btn_ok");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("diver_profile_window(Clone)") != null, 900));
+			string evolved = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[1].name + "+";
+			Assert.Equal(evolved, Label("diver_profile_window(Clone)/_diverName"));
+			Engine.Run(200);
+			Assert.True(Scenes.Call("DiverProfileWindow.closePopup"));
+			Settle("diver_select(Clone)");
 
-			SaveData.SetPartySetsIndex(0, 3, 0);
-			client.Request(ServerClient.SEQ.PARTY_LIST);
-			Run();
-			Assert.Equal(list[0], PartyDiver(3));
+			Assert.Equal(2, player.Divers.Single(d => d.Id == red).MasterId);
+			Assert.Equal(2, SaveData.GetDiverInfoDiverInventoryId(red).DiverID);
+			Assert.Single(player.Divers, d => d.MasterId == 10);
+			Assert.Equal(0, player.Coins);
 		}
 
 		[Fact]
-		public void APartyDiverCannotBeSoldAndSellingAFreeOneAddsTheCoins()
+		public void APartyDiverChosenFromTheSortedListIsSentAndShownAgain()
 		{
-			int free = AddDivers(7)[0];
-			GameObject go = new GameObject("diverlist");
-			go.SetActive(false);
-			MenuDiversViewRoot view = go.AddComponent<MenuDiversViewRoot>();
-			Assert.True(view.isSetBlack(PartyDiver(0)));
-			Assert.False(view.isSetBlack(free));
+			ToDiverTab();
+			int red = player.Divers.Last().Id;
+			Tap("menu_party_formation(Clone)/pos");
+			Settle("formation_party_check(Clone)");
+			Assert.Equal("970", Label("t_hp_value"));
+			Tap("diver_info(Clone)#4");
+			Settle("diver_select(Clone)");
+			Assert.Equal(new[] { "Lv.10", "Lv.1", "Lv.1", "Lv.1", "強化素材", "強化素材" }, Icons("gridObject"));
 
-			int money = SaveData.Data.Money;
-			int coins = db.GetPriceDiver(free);
-			client.Request(ServerClient.SEQ.DIVER_SELL, new List<int> { SaveData.DiverIndexToInventoryID(free) }, new List<int>());
-			Run();
+			// red only, by level from the lowest
+			Tap("_sortButton");
+			Settle("popup_diver_sort(Clone)");
+			Tap("_elementButtons/*#3");
+			Tap("_sortButtons/*#4");
+			Assert.True(Scenes.Call("MenuDiverSort.setAscending"));
+			Assert.True(Scenes.Call("MenuDiverSort.onConfirm"));
+			Settle("diver_select(Clone)");
+			Assert.Equal(new[] { "Lv.1", "Lv.10" }, Icons("gridObject"));
 
-			Assert.Equal(money + coins, SaveData.Data.Money);
-			Assert.Equal(player.Coins, SaveData.Data.Money);
-			Assert.Equal(db.GetDiverPoint(free), SaveData.Data.ExChangePoint);
+			Tap("faceicon_for_list_v2(Clone)#2");
+			Settle("formation_party_check(Clone)");
+			Tap("formation_party_check(Clone)/btn_back");
+			Settle("menu_diver_root(Clone)");
+			Assert.True(Sent("/user/party/member/update/"));
+			Assert.Equal(red, player.Parties[0][3]);
+
+			Tap("menu_party_formation(Clone)/pos");
+			Settle("formation_party_check(Clone)");
+			Assert.Equal("10", Label("diver_04/diver_info(Clone)/_body/_levelLabel"));
+			Assert.Equal("1405", Label("t_hp_value"));
+		}
+
+		[Fact]
+		public void TheBoxSellsAFreeDiverForCoinsAndTheGalleryShowsTheSeenOnes()
+		{
+			ToDiverTab();
+			Tap("menu_party_diverlist(Clone)/pos");
+			Settle("diverlist(Clone)");
+			Assert.Equal(6, Icons("container").Length);
+
+			// a party diver is not taken for sale, a training diver is
+			Tap("sell/btn_sell");
+			Tap("faceicon_for_list_v2(Clone)#2");
+			Assert.Equal("0/50", Label("sell_info/select/exp_value"));
+			Tap("faceicon_for_list_v2(Clone)#5");
+			Assert.Equal("500", Label("sell_info/money/money_value"));
+			Tap("sell_info/btn_ok");
+			Settle("common_popup_2btn(Clone)");
+			Tap("pos/btn_yes");
+			Assert.True(Engine.RunUntil(() => Icons("container").Length == 5 && !Client.IsBusy(), 600));
+
+			Assert.Equal(1500, player.Coins);
+			Assert.Equal("1500", Label("lblHaveMoney"));
+			Assert.Single(player.Divers, d => d.MasterId == 10);
+
+			// 圖鑑, then its gallery: the divers seen have their numbers, the others an empty frame
+			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonMenu"));
+			Settle("menu_option_select(Clone)");
+			Tap("menu_option_list(Clone)#9");
+			Engine.Run(60);
+			Tap("menu_option_list(Clone)#1");
+			Settle("option_gallery(Clone)");
+			string[] gallery = Icons("option_gallery(Clone)/container");
+			Assert.Equal(new[] { "No.001", "No.003", "No.005", "No.010" }, gallery.Where(t => t.StartsWith("No.")));
 		}
 	}
 }
