@@ -84,10 +84,56 @@ public class SCAPI_GameResult : SCAPI_Base
 		public int gradeLevelAfter;
 	}
 
+	/// <summary>
+	/// 宝箱から出たダイバー (box は 1 から)
+	/// </summary>
+	[System.Serializable]
+	public class _DROP_DIVER
+	{
+		public int		diver_id;
+		public int		box;
+	}
+
+	/// <summary>
+	/// 経験値を得たパーティのダイバーのレベル
+	/// </summary>
+	[System.Serializable]
+	public class _PARTY_DIVER
+	{
+		public int		diver_id;
+		public int		diver_level_before;
+		public int		diver_level;
+	}
+
+	/// <summary>
+	/// ラッキーギフト (無ければ null)
+	/// </summary>
+	[System.Serializable]
+	public class _LUCKY_REWARD
+	{
+		public int		reward_category;
+		public int		reward_item_id;
+	}
+
+	/// <summary>
+	/// 結果. リザルト画面のパネル (GameResult.ResultPanel) がここから数字を出す
+	/// </summary>
 	[System.Serializable]
 	public class GameResult
 	{
 		public int									RESULT;
+		public int									STAGE_ID;
+		public long									SCORE;
+		public long									HIGH_SCORE;
+		public int									GET_COIN;
+		public int									GET_RANK_EXP;
+		public int									GET_DIVER_EXP;
+		public int									USER_RANK_BEFORE;
+		public int									USER_RANK;
+		public int									ACCU_POINT;
+		public List<_PARTY_DIVER>					PARTY_DIVER_LIST;
+		public List<_DROP_DIVER>					DROP_DIVER_LIST;
+		public _LUCKY_REWARD						LUCKY_REWARD;
 		public _CURRENT_SEASON_GRADE_CHANGE_DATA	CURRENT_SEASON_GRADE_CHANGE_DATA;
 		public string								ACCESS_TOKEN_REGEN;
 		public long									CURRENT_TIME;

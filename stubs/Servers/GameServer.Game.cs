@@ -304,7 +304,7 @@ namespace Servers
 		/// <summary>
 		/// Closes the play log. A clear records stars (3 without continues, 2 with one, else 1) and the high
 		/// score (STAGE_SCORE.a), opens the next main stage, and gives coins, rank exp, exp for the first
-		/// party's divers, and the dropped treasure-box divers.
+		/// party's divers (their levels before and after in PARTY_DIVER_LIST), and the dropped treasure-box divers.
 		/// </summary>
 		object Result(Call c, int kind, bool needChecksum)
 		{
@@ -331,7 +331,7 @@ namespace Servers
 			bool clear = c.Int(1) == 1, record = false;
 			int rankBefore = p.Rank, clearBefore = p.StageClear, continues = c.Int(2), stars = 0;
 			long score = Score(c);
-			List<object> drops = new List<object>();
+			List<object> drops = new List<object>(), party = new List<object>();
 			if (clear)
 			{
 				stars = continues == 0 ? 3 : continues == 1 ? 2 : 1;
@@ -351,7 +351,9 @@ namespace Servers
 				AddRankExp(p, s.RankExp);
 				foreach (Diver d in p.Parties[0].Select(id => p.Divers.FirstOrDefault(x => x.Id == id)).Where(x => x != null))
 				{
+					int before = d.Level;
 					AddDiverExp(d, s.DiverExp);
+					party.Add(J("diver_id", d.MasterId, "diver_level_before", before, "diver_level", d.Level));
 				}
 				if (s.BoxDiver != 0)
 				{
@@ -367,7 +369,7 @@ namespace Servers
 			return Ok(c, "ERROR_MESSAGE", "", "STAGE_ID", log.StageId, "CLEAR", clear, "STARS", stars, "HIGH_SCORE", r.HighScore, "SCORE", score, "IS_NEW_RECORD", record,
 				"GET_COIN", clear ? s.Coin : 0, "GET_RANK_EXP", clear ? s.RankExp : 0, "GET_DIVER_EXP", clear ? s.DiverExp : 0, "GAME_COIN", p.Coins,
 				"USER_RANK_BEFORE", rankBefore, "USER_RANK", p.Rank, "USER_EXP", p.Exp, "AP", p.Ap, "AP_MAX", p.ApMax, "AP_RECOVERY_AT", p.ApRecoveryAt,
-				"USER_STAGE_CLEAR_BEFORE", clearBefore, "USER_STAGE_CLEAR", p.StageClear, "DROP_DIVER_LIST", drops, "ACCU_POINT", p.SpecialPoints,
+				"USER_STAGE_CLEAR_BEFORE", clearBefore, "USER_STAGE_CLEAR", p.StageClear, "PARTY_DIVER_LIST", party, "DROP_DIVER_LIST", drops, "ACCU_POINT", p.SpecialPoints,
 				"CURRENT_SEASON_GRADE_CHANGE_DATA", J("gradeLevelBefore", 1, "gradeLevelAfter", 1, "gradeLevelUpRewardInfo", None));
 		}
 
