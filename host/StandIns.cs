@@ -24,6 +24,7 @@ public sealed class StandIns : IDisposable
 			Account.StateFile = Path.Combine(folder, "AccountServer.json");
 			Game.StateFile = Path.Combine(folder, "GameServer.json");
 		}
+		Billing.Wallets = Game.WalletOf;
 		Billing.Start();
 		Account.Start();
 		Game.Start();

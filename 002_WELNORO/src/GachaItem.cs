@@ -13,6 +13,7 @@ public class GachaItem : MonoBehaviour
 	[SerializeField] GameObject btnOnce;
 	[SerializeField] GameObject btnMultiple;
 	[SerializeField] GameObject objButtons;
+	[SerializeField] UIViewGachaStepupGauge gauge;
 
 	GachaRoot gRoot;
 	GachaRoot.ButtonInfo infoOnce;
@@ -42,11 +43,7 @@ public class GachaItem : MonoBehaviour
 		lblPriceMultiple.text = infoMultiple.costMax.ToString();
 		setButton(btnMultiple, 1);
 
-		UIViewGachaStepupGauge gauge = GetComponentInChildren<UIViewGachaStepupGauge>();
-		if (gauge != null)
-		{
-			gauge.Setup(data.is_step_show != 0, data.step_current, data.step_max);
-		}
+		gauge.Setup(data.is_step_show != 0, data.step_current, data.step_max);
 	}
 
 	/// <summary>

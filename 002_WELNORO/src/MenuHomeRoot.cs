@@ -365,12 +365,12 @@ public class MenuHomeRoot : MonoBehaviour
 			break;
 
 		// From here the sequence stays in this case. The background API is requested only once,
-		// when skill data is still empty and the server client is idle.
+		// when the item data it fetches is still empty and the server client is idle.
 		default:
 			Menu.Instance.IsLock = false;
 			if ( !SingletonMonoBehaviour<ServerClient>.Instance.IsBusy() )
 			{
-				if ( SingletonMonoBehaviour<RootController>.Instance.skillData.SkillSets.Count == 0 )
+				if ( SingletonMonoBehaviour<ServerClientDB>.Instance.ItemInfoTable.Count == 0 )
 				{
 					if ( !bBackgroundApiCalled )
 					{

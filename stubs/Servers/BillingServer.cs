@@ -69,6 +69,9 @@ namespace Servers
 			Examination = examination;
 		}
 
+		/// <summary>The balances that the game server keeps for its players, by app user (null for another user, kept here).</summary>
+		public Func<string, long[]> Wallets { get; set; }
+
 		// The app version reply, the same for every app id and market.
 		public int Must { get; set; }
 		public int Latest { get; set; }
@@ -302,8 +305,8 @@ namespace Servers
 
 		long[] BalanceOf(string user)
 		{
-			long[] balance;
-			if (!m_balances.TryGetValue(user, out balance))
+			long[] balance = Wallets?.Invoke(user);
+			if (balance == null && !m_balances.TryGetValue(user, out balance))
 			{
 				balance = new long[4];
 				m_balances[user] = balance;

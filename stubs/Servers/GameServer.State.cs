@@ -50,7 +50,7 @@ namespace Servers
 			public int UserId, Rank = 1, Exp, StageClear, Ap = 10, ApMax = 10, DiverMax = 50, FriendMax = 10, Cost = 28;
 			public string Name = "", InviteCode, FacebookId, TransferCode, TransferPassword, InvitedBy;
 			public long ApRecoveryAt, CreatedAt, LastLoginAt, LastPlayAt;
-			public int Coins = 1000, FreeGems = 50, PaidGems, GachaPoints = 200, ExchangePoints, TutorialFlag, LoginCons, LoginAccu, GoddessInUse = 1, SpecialPoints;
+			public int Coins = 1000, GachaPoints = 200, ExchangePoints, TutorialFlag, LoginCons, LoginAccu, GoddessInUse = 1, SpecialPoints;
 			public long LastLoginDay = -1;
 			public readonly List<Diver> Divers = new List<Diver>();
 			/// <summary>Five parties of four slots each, holding inventory ids (0 = empty).</summary>
@@ -67,6 +67,10 @@ namespace Servers
 			public readonly Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
 			public readonly Dictionary<int, int> ShopBought = new Dictionary<int, int>();
 			public readonly Dictionary<int, int> CurrencyHistory = new Dictionary<int, int>();
+			/// <summary>The gem balance that the billing service keeps too (WalletOf): [1] free, [2] and [3] paid (by market).</summary>
+			public long[] Bank = { 0, 50, 0, 0 };
+			public int FreeGems { get { return (int)Bank[1]; } set { Bank[1] = value; } }
+			public int PaidGems { get { return (int)(Bank[2] + Bank[3]); } }
 			public int Gems { get { return FreeGems + PaidGems; } }
 		}
 
@@ -117,7 +121,7 @@ namespace Servers
 			new StageMaster { Id = 402, Area = 402, Name = "Minor Ranking", Ap = 4, Coin = 200, RankExp = 20, DiverExp = 40, Attr = 2 },
 		};
 
-		// Items 1..5: id, name, type, effect.
+		// Items 1..5 and the shop's stamina recovery: id, name, type, effect.
 		static readonly object[][] ItemMasters =
 		{
 			new object[] { 1, "AP Recovery", 1, 100 },
@@ -125,11 +129,14 @@ namespace Servers
 			new object[] { 3, "Skill Charge All", 3, 1 },
 			new object[] { 4, "Continue Ticket", 4, 1 },
 			new object[] { 5, "Stage Key", 5, 1 },
+			new object[] { 1005, "Stamina Refill", 1, 10 },
 		};
 
-		// Shop items (ids from 101, apart from the purchase kinds 1, 2, 3, 5, 6, 10): id, item id, price in gems, amount, purchase limit (0 none).
+		// Shop items (ids from 101, apart from the purchase kinds 1, 2, 3, 5, 6, 10; kind 1, the stamina refill, is listed
+		// as a row used at once): id, item id, price in gems, amount, purchase limit (0 none).
 		static readonly int[][] ShopItems =
 		{
+			new[] { 1, 1005, 5, 1, 0 },
 			new[] { 101, 1, 5, 1, 0 },
 			new[] { 102, 2, 3, 1, 0 },
 			new[] { 103, 3, 5, 1, 0 },
@@ -150,6 +157,7 @@ namespace Servers
 		{
 			new[] { 1, 1, 1, 200, 2000, 0 },
 			new[] { 2, 2, 2, 5, 50, 0 },
+			new[] { 3, 4, 3, 0, 0, 1 },
 			new[] { 4001, 5, 3, 0, 0, 1 },
 		};
 
@@ -345,8 +353,10 @@ namespace Servers
 				return false;
 			}
 			int free = Math.Min(p.FreeGems, amount);
+			long paid = amount - free, first = Math.Min(p.Bank[2], paid);
 			p.FreeGems -= free;
-			p.PaidGems -= amount - free;
+			p.Bank[2] -= first;
+			p.Bank[3] -= paid - first;
 			return true;
 		}
 

@@ -84,7 +84,7 @@ namespace Servers
 				"COMPLETED_NORMAL_MISSION_COUNT", Missions(c.P).Count(x => x.Done && !c.P.MissionsReceived.Contains(x.Id)),
 				"COMPLETED_DAILY_MISSION_COUNT", 0, "COMPLETED_TERM_MISSION_COUNT", 0, "EXCHANGE_POINT_SALE_FLAG", 0,
 				"SPECIAL_STAGE_TERM", new[] { 1, 2, 3 }, "SPECIAL_STAGE_WEEK", new[] { 1 }, "SPECIAL_STAGE_SUBSTORY", new[] { 1 },
-				"GACHA_NOTICE_LIST", None, "GACHA_OPEN_LIST", new[] { J("gacha_master_id", 2, "status", 1, "url", "banner/gacha_02.png", "closed_at", Now + Day * 30) }));
+				"GACHA_NOTICE_LIST", None, "GACHA_OPEN_LIST", new[] { J("gacha_master_id", 2, "status", 1, "url", Image("banner/gacha_02.png"), "closed_at", Now + Day * 30) }));
 			Get("/user/profile/playerInfo/", c => Ok(c, "USER_ID", c.P.UserId, "RANK", c.P.Rank, "EXP", c.P.Exp, "GEM", c.P.Gems,
 				"POINT", c.P.GachaPoints, "COIN", c.P.Coins, "DIVER_INVENTORY_MAX", c.P.DiverMax, "GODDESS_INVENTORY_MAX", 10,
 				"GODDESS_COUNT", c.P.Goddesses.Count, "EXCHANGE_POINT_BALANCE", c.P.ExchangePoints, "EXCHANGE_POINT_SALE_FLAG", 0));
@@ -373,12 +373,13 @@ namespace Servers
 			Post("/user/presentbox/acquire/multiple/item/", c => AcquireAll(c, x => x.Category != CatDiver && x.Category != CatItem));
 
 			// ---- shop ----
-			Post("/game/shop/list/get/", c => Ok(c, "SHOP_ITEM_LIST", ShopItems.Select(s =>
+			// the stage key is sold from its stage (unlock_key_shop_item_id), not in the shop's list
+			Post("/game/shop/list/get/", c => Ok(c, "SHOP_ITEM_LIST", ShopItems.Where(s => s[1] != KeyItemId).Select(s =>
 			{
 				object[] m = ItemMasters.First(x => (int)x[0] == s[1]);
 				Item held = c.P.Items.FirstOrDefault(x => x.ItemId == s[1]);
 				return J("id", s[0], "item_id", s[1], "item_icon", s[1], "item_price", s[2], "item_name_display", m[1], "item_price_display", s[2],
-					"item_amount", s[3], "item_immediately_flag", 0, "sell_flag", 1, "shop_display_flag", 1, "item_order", s[0], "purchase_limit", s[4],
+					"item_amount", s[3], "item_immediately_flag", s[0] < 100 ? 1 : 0, "sell_flag", 1, "shop_display_flag", 1, "item_order", s[0], "purchase_limit", s[4],
 					"item_amount_hold", held == null ? 0 : held.Amount, "label_text", "", "label_text_unit", "");
 			}).ToList()));
 			// /game/shop/purchase/{sid@tok}/{kind}[/...]: 1 AP refill, 2 diver slots, 3 continue, 5 skill charge, 6 skill charge all,
@@ -427,7 +428,7 @@ namespace Servers
 				{
 					return Err(c, ResultError);
 				}
-				if (g[5] > 0 && played >= g[5])
+				if (g[5] > 0 && played + count > g[5])
 				{
 					return Err(c, -4103);
 				}
@@ -448,10 +449,10 @@ namespace Servers
 					bool isNew = !c.P.DiverHistory.Contains(master);
 					Diver d = AddDiver(c.P, master, 1);
 					got.Add(J("id", d.Id, "user_id", c.P.UserId, "diver_id", master, "diver_level", 1, "diver_skill_level", 1, "diver_overlap_reinforce_count", 0,
-						"isNewDiver", isNew ? 1 : 0, "img_chb", "chb_" + master, "diver_life_promote", 0, "diver_attack_promote", 0, "diver_heal_promote", 0));
+						"isNewDiver", isNew ? 1 : 0, "img_chb", Image("diver/"), "diver_life_promote", 0, "diver_attack_promote", 0, "diver_heal_promote", 0));
 				}
 				return Ok(c, "GET_DIVER_INFOS", got, "GACHA_TICKET_AMOUNT", 0, "GEM_AMOUNT", c.P.Gems, "MESSAGE_SPEAKER", 0, "MESSAGE", "",
-					"step_max", 0, "step_current", 0);
+					"step_max", StepMax(g), "step_current", StepMax(g) == 0 ? 0 : (played + 1) % StepMax(g));
 			});
 
 			// ---- friends ----
@@ -858,7 +859,7 @@ namespace Servers
 			case 1:
 				if (p.Ap >= p.ApMax)
 				{
-					return Err(c, -5002);
+					return Err(c, -5003);
 				}
 				if (!pay(5))
 				{
@@ -937,15 +938,21 @@ namespace Servers
 		{
 			int played;
 			p.GachaPlays.TryGetValue(g[0], out played);
-			return J("id", g[0], "gacha_type", g[1], "gacha_payment_method", g[2], "gacha_name", g[0] == 4001 ? "Tutorial" : g[1] == 1 ? "Normal" : "Rare",
+			return J("id", g[0], "gacha_type", g[1], "gacha_payment_method", g[2], "gacha_name", g[0] == 4001 ? "Tutorial" : g[5] > 0 ? "Daily" : g[1] == 1 ? "Normal" : "Rare",
 				"gacha_play_limit_count", g[5], "gacha_play_count_multiple", 10, "gacha_first_play_once_sale_flag", 0, "gacha_first_play_multiple_sale_flag", 0,
 				"gacha_play_price_once", g[3], "gacha_play_price_multiple", g[4], "gacha_play_price_once_first_sale", g[3], "gacha_play_price_multiple_first_sale", g[4],
 				"gacha_play_special_count", 0, "gacha_play_special_count_cond", 0, "gacha_bonus_item_flag", 0, "gacha_bonus_item_limit_count", 0,
 				"gacha_ticket_usable", 0, "gacha_ticket_only_flag", 0, "gacha_start_at", Now - Day, "gacha_end_at", Now + Day * 30,
-				"gacha_banner_url", "banner/gacha_" + g[0] + ".png", "gacha_banner_link_url", "", "isFirstPlayOnce", played == 0, "gachaPlayCountOnce", played,
+				"gacha_banner_url", Image("banner/gacha_" + g[0] + ".png"), "gacha_banner_link_url", "", "isFirstPlayOnce", played == 0, "gachaPlayCountOnce", played,
 				"isFirstPlayMultiple", played == 0, "gachaPlayCountMultiple", 0, "gacha_display_order", g[0], "user_ticket_amount", 0,
 				"gacha_ticket_view_type", 0, "gacha_ticket_id", 0, "gacha_ticket_amount", 0, "gacha_ticket_name", "", "gacha_ticket_icon", 0,
-				"is_step_show", 0, "step_max", 0, "step_current", 0, "non_free_gem_flag", 0);
+				"is_step_show", g[1] == 2 ? 1 : 0, "step_max", StepMax(g), "step_current", StepMax(g) == 0 ? 0 : played % StepMax(g), "non_free_gem_flag", 0);
+		}
+
+		// a rare draw is a step-up draw: its gauge counts the plays of each round of five
+		static int StepMax(int[] g)
+		{
+			return g[1] == 2 ? 5 : 0;
 		}
 
 		IEnumerable<FriendLink> Friends(Player p)

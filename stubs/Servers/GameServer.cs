@@ -36,7 +36,8 @@
 //      server rotates it, which the client must use from then on), plus the fields the SCAPI class
 //      reads. Other times in replies are in the same milliseconds; intervals (ap_recovery_interval)
 //      are in seconds. Zero-server replies carry status "ok", rid and time (seconds, int).
-//  - Unknown paths answer HTTP 404.
+//  - Unknown paths answer HTTP 404. The images that replies name (gacha banners, diver pictures) are
+//    URLs under /img/ here, each answered with a blank PNG.
 //
 // Paths of the SCAPI classes written beside ServerClient:
 //  GAME_RESULT POST(EBP) /game/result/{sid@tok}/{playLogId}/{clear 0|1}/{continueCount}; the
@@ -71,6 +72,9 @@ namespace Servers
 		const string AesKey = "AES_KEY_16_BYTES";	// DCrypt.cs
 		const string Md5Key = "YOUR_GAME_RESULT_KEY";	// Env_Global.md5Key_game_result
 		const string PatchPath = "/patch/";
+		const string ImagePath = "/img/";
+		// the image every banner and diver picture path answers: a blank 1x1 PNG
+		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
 		sealed class Session
 		{
@@ -162,6 +166,16 @@ namespace Servers
 			}
 		}
 
+		/// <summary>
+		/// The gem balance of the billing service's app user ("{prefix}{userId}", as the code names
+		/// it there) when that is a player here: one balance for both services. Null for others.
+		/// </summary>
+		public long[] WalletOf(string appUser)
+		{
+			int id;
+			return int.TryParse(appUser.Substring(appUser.LastIndexOf('@') + 1), out id) ? PlayerOf(id)?.Bank : null;
+		}
+
 		/// <summary>The next request whose path starts with pathPrefix is answered with this RESULT.</summary>
 		public void FailNext(string pathPrefix, int result = ResultError)
 		{
@@ -185,6 +199,12 @@ namespace Servers
 			get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + m_timeShift; }
 		}
 
+		/// <summary>The absolute URL of an image the replies name (the code downloads it as it is).</summary>
+		string Image(string path)
+		{
+			return BaseUrl + ImagePath + path;
+		}
+
 		void On(string method, string prefix, bool auth, Func<Call, object> run)
 		{
 			m_routes.Add(new Route { Method = method, Prefix = prefix, Auth = auth, Run = run });
@@ -201,6 +221,10 @@ namespace Servers
 			if (path.StartsWith(PatchPath) && path.EndsWith(".zip"))
 			{
 				return PatchZip;
+			}
+			if (path.StartsWith(ImagePath))
+			{
+				return BlankPng;
 			}
 			if (path == "/enc" && method == "POST")
 			{

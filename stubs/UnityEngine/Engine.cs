@@ -351,7 +351,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || HiddenReference(f, mb))
 					{
 						continue;
 					}
@@ -369,6 +369,12 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		/// <summary>A prefab's reference that the inspector doesn't show: the prefab never set it.</summary>
+		static bool HiddenReference(FieldInfo f, Component owner)
+		{
+			return owner != null && owner.gameObject.m_prefab && typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector), true);
 		}
 
 		static bool IsGameComponent(Type type)
@@ -567,7 +573,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || HiddenReference(f, target as Component))
 					{
 						continue;
 					}

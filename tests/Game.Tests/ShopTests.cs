@@ -8,15 +8,166 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Gacha, item shop and premium currency: the calls the gacha and shop screens make against the game-server stand-in,
-	/// and the DC shop's premium currency (GallerexBridge and the SDK's Bank) against the billing stand-in.
+	/// Gacha, item shop and premium currency opened as the host does: the footer's gacha and shop
+	/// tabs and the header's DC button, against the game-server and billing stand-ins.
 	/// </summary>
-	public class ShopTests : ServerTest
+	public class ShopTests : LaunchTest
+	{
+		public ShopTests()
+		{
+			// a new process: no DC shop of an earlier test left listening to the SDK's purchases
+			GallerexEventManager.purchaseSuccessEvent = null;
+			GallerexEventManager.purchaseCancelEvent = null;
+			GallerexEventManager.purchaseErrorEvent = null;
+		}
+
+		/// <summary>Taps the object once it is there and the screen has settled.</summary>
+		static void TapShown(string name)
+		{
+			Assert.True(Engine.RunUntil(() => !Menu.MenuSubRoot.IsMoveMenu() && !Client.IsBusy() && GameObject.Find(name) != null, 600), "no " + name);
+			Engine.Run(40);
+			Tap(name);
+		}
+
+		/// <summary>Whether the label at path comes to show text.</summary>
+		static bool Shows(string path, string text)
+		{
+			return Engine.RunUntil(() => GameObject.Find(path) != null && GameObject.Find(path).GetComponent<UILabel>().text == text, 600);
+		}
+
+		static string Message(string key)
+		{
+			return SingletonMonoBehaviour<MessageData>.Instance.Get("menu", key);
+		}
+
+		GameServer.Player ToMenu()
+		{
+			GameServer.Player player = Servers.ReturningPlayer();
+			LaunchToMenu();
+			return player;
+		}
+
+		[Fact]
+		public void AGachaDrawPlaysItsScreensAndPutsTheDrawnDiverInTheBox()
+		{
+			GameServer.Player player = ToMenu();
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabGacha"));
+			Assert.True(Shows("1/lblName", "Normal"));
+			Assert.True(Shows("3/lblName", "Daily"));
+			TapShown("1/btnOnce");
+			TapShown("check_popup/btn_ok");
+			TapShown("prd_gacha_01(Clone)");
+			TapShown("result_get_diver(Clone)");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("menu_gacha_select2(Clone)") != null && !Client.IsBusy(), 600));
+
+			Assert.Empty(Engine.Exceptions);
+			SCAPI_Gacha._GET_DIVER_INFOS drawn = Assert.Single(SCAPI_Gacha.Data.GET_DIVER_INFOS);
+			Assert.Contains(SaveData.Data.diverList, d => d.InventoryDID == drawn.id && d.DiverID == drawn.diver_id);
+			Assert.Equal(0, player.GachaPoints);
+			Assert.True(Shows("dp_value/txt/dp_value", "0"));
+			// the banners and the drawn diver's picture, downloaded from the stand-in
+			WebFileManager files = SingletonMonoBehaviour<WebFileManager>.Instance;
+			Assert.NotNull(files.LoadTexture("gacha_1.png", WebFileManager.TYPE.BANNER));
+			Assert.NotNull(files.LoadTexture(string.Format("chB_{0:D4}.png", RootController.Instance.diverData.DiverSets[drawn.diver_id].image_id), WebFileManager.TYPE.DIVER));
+		}
+
+		[Fact]
+		public void TheDailyDrawASecondTimeGetsTheListUpdatePopupAndGoesHome()
+		{
+			GameServer.Player player = ToMenu();
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabGacha"));
+			Assert.True(Shows("3/lblName", "Daily"));
+			// drawn today already, after the list on the screen was read
+			player.GachaPlays[3] = 1;
+			int divers = player.Divers.Count;
+			TapShown("3/btnOnce");
+			TapShown("check_popup/btn_ok");
+
+			Assert.True(Shows("common_popup_1btn(Clone)/pos/title_txt", Message("gr_update_list_title")));
+			TapShown("common_popup_1btn(Clone)/pos/btn_ok");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("home_root(Clone)") != null, 600));
+			Assert.Empty(Engine.Exceptions);
+			Assert.Equal(divers, player.Divers.Count);
+		}
+
+		[Fact]
+		public void StaminaBoughtWithGemsFillsTheHeaderAndWhenFullTheShopRefuses()
+		{
+			GameServer.Player player = ToMenu();
+			// the DC shop reads the balance; its back button leads to the item shop
+			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
+			TapShown("dc_shop_select(Clone)/title/btn_back");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("menu_shop_select(Clone)") != null, 600));
+			Assert.True(Shows("apNumLabel", "7/10"));
+			TapShown("Table/shop_item(Clone)");
+			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
+
+			Assert.True(Shows("common_popup_1btn_small(Clone)/pos/title_txt", Message("sr_recovery_ap_title")));
+			Assert.True(Shows("apNumLabel", "10/10"));
+			Assert.True(Shows("dcLabel", "45"));
+			Assert.Equal(player.ApMax, player.Ap);
+
+			TapShown("common_popup_1btn_small(Clone)/pos/btn_ok");
+			TapShown("Table/shop_item(Clone)");
+			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
+			Assert.True(Shows("common_popup_1btn(Clone)/pos/title_txt", Message("sr_error_ap_full_title")));
+			Assert.Empty(Engine.Exceptions);
+			Assert.Equal(45, player.Gems);
+		}
+
+		[Fact]
+		public void WithoutGemsTheShopOffersTheDcShop()
+		{
+			ToMenu().FreeGems = 0;
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabShop"));
+			TapShown("Table/shop_item(Clone)");
+			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
+
+			Assert.True(Shows("common_popup_2btn(Clone)/pos/title_txt", Message("sr_error_short_drop_title")));
+			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
+			Assert.True(Shows("friend_value/txt/friend_value", "0"));
+			Assert.Empty(Engine.Exceptions);
+			Assert.DoesNotContain(Servers.Game.Requests, r => r.Path.StartsWith("/game/shop/purchase/"));
+		}
+
+		[Fact]
+		public void ADcShopPurchaseIsUnpaidUntilTheStoreSaysSoThenTheShopCreditsIt()
+		{
+			GameServer.Player player = ToMenu();
+			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
+			Assert.True(Shows("friend_value/txt/friend_value", "50"));
+			Assert.Equal(new[] { "200", "100", "550", "1200" }, GameObject.Find("Table").GetComponentsInChildren<UIViewDCItem>()
+				.Select(x => x.transform.Find("lblAmount").GetComponent<UILabel>().text));
+			TapShown("Table/viewDCItem(Clone)");
+			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
+
+			// the billing stand-in answers unpaid: the error path, nothing credited
+			Assert.True(Shows("common_popup_1btn(Clone)/pos/title_txt", Message("dc_error_net")));
+			Assert.Contains(Servers.Billing.Requests, r => r.Path.EndsWith("/transactions"));
+			Assert.Equal(50, player.Gems);
+			Assert.Equal(50, SaveData.GetDCNum());
+
+			// the store's word, then the DC shop opened again finishes the pending purchase
+			Assert.True(Servers.Billing.MarkPaid(DataStore.ReadTransaction()));
+			TapShown("common_popup_1btn(Clone)/pos/btn_ok");
+			TapShown("dc_shop_select(Clone)/title/btn_back");
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabHome"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("home_root(Clone)") != null && !Menu.MenuSubRoot.IsMoveMenu(), 600));
+			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
+			Assert.True(Engine.RunUntil(() => DataStore.ReadStatus() == TransactionStatus.PURCHASED, 600));
+			Assert.True(Shows("friend_value/txt/friend_value", "250"));
+			Assert.Empty(Engine.Exceptions);
+			Assert.Equal(250, player.Gems);
+		}
+	}
+
+	/// <summary>The DC shop's purchase limits: GallerexBridge and the SDK's Bank against the billing stand-in.</summary>
+	public class DcShopLimitTests : ServerTest
 	{
 		long purchaseError;
 		string purchased;
 
-		public ShopTests()
+		public DcShopLimitTests()
 		{
 			GallerexEventManager.purchaseSuccessEvent = id => purchased = id;
 			GallerexEventManager.purchaseErrorEvent = e => purchaseError = e;
@@ -61,98 +212,6 @@ namespace Game.Tests
 			Assert.True(billing.MarkPaid(DataStore.ReadTransaction()));
 			Bank.ContinuePurchase();
 			Assert.True(Engine.RunUntil(() => purchased != null, 60));
-		}
-
-		[Fact]
-		public void AGachaDrawAddsTheDrawnDiversAndSpendsThePoints()
-		{
-			Start();
-			client.Request(ServerClient.SEQ.GACHA_LIST);
-			client.Request(ServerClient.SEQ.PLAYER_INFO);
-			Run();
-			SCAPI_GachaList._GACHA_DATA normal = SCAPI_GachaList.Data.GACHA_LIST.Single(x => x.gacha_type == (int)GachaRoot.GACHA_TYPE.NORMAL);
-			int points = SaveData.Data.GachaPoint;
-
-			// GachaRoot: GACHA、ダイバーポイントのガチャならそのあと PLAYER_INFO、DIVER_LIST、PARTY_LIST
-			SCAPI_Gacha.playGachaId = normal.id;
-			client.Request(ServerClient.SEQ.GACHA, normal.id, 1);
-			client.Request(ServerClient.SEQ.PLAYER_INFO);
-			client.Request(ServerClient.SEQ.DIVER_LIST);
-			client.Request(ServerClient.SEQ.PARTY_LIST);
-			Run();
-
-			SCAPI_Gacha._GET_DIVER_INFOS drawn = Assert.Single(SCAPI_Gacha.Data.GET_DIVER_INFOS);
-			Assert.Contains(SaveData.Data.diverList, d => d.InventoryDID == drawn.id && d.DiverID == drawn.diver_id);
-			Assert.Equal(points - normal.gacha_play_price_once, SaveData.Data.GachaPoint);
-		}
-
-		[Fact]
-		public void AGachaOverItsDailyLimitIsAnsweredWithoutAnError()
-		{
-			Start();
-			client.Request(ServerClient.SEQ.GACHA_LIST);
-			Run();
-			int limited = SCAPI_GachaList.Data.GACHA_LIST.Single(x => x.gacha_play_limit_count == 1).id;
-			client.Request(ServerClient.SEQ.GACHA, limited, 1);
-			client.Request(ServerClient.SEQ.GACHA, limited, 1);
-			Run();
-
-			// GachaRoot はこの答えでリスト更新のポップアップを出す
-			Assert.Equal(-4103, SCAPI_Gacha.Data.RESULT);
-			Assert.False(client.IsError());
-		}
-
-		[Fact]
-		public void StaminaIsBoughtWithGemsOnlyWhenItIsNotFull()
-		{
-			GameServer.Player player = Start();
-			player.Ap = 2;
-			int gems = player.Gems;
-
-			client.Request(ServerClient.SEQ.SHOP_ITEM_LIST);
-			client.Request(ServerClient.SEQ.SHOP_AP);
-			Run();
-			Assert.Equal(1, SCAPI_ShopAP.Data.RESULT);
-			Assert.Equal(player.ApMax, SaveData.Data.ap);
-			Assert.Equal(gems - 5, SaveData.GetDCNum());
-
-			// 満タン: MenuShopRoot はこの答えでエラーの表示へ
-			client.Request(ServerClient.SEQ.SHOP_AP);
-			Run();
-			Assert.Equal(-5002, SCAPI_ShopAP.Data.RESULT);
-			Assert.Equal(gems - 5, player.Gems);
-		}
-
-		[Fact]
-		public void TheDcShopContinuesAPaidPendingPurchaseAndReadsTheNewBalance()
-		{
-			Start();
-			GallerexBridge.Instance.BankInit(Env_Global.publicKey, () => { }, e => { });
-
-			// 再開する購入がない端末は支払処理を呼ばない
-			client.Request(ServerClient.SEQ.GALLEREX_BANK_CHECK);
-			Run();
-			Assert.DoesNotContain(billing.Requests, r => r.Path.Contains("/transactions"));
-
-			PurchaseUnpaid(Product("dc_550"));
-			Assert.Null(purchased);
-			Assert.Equal(ErrorCode.PURCHASE_NOT_RIGHT_RECEIPT_DATA, purchaseError);
-			Assert.Equal(TransactionStatus.Proceeded, DataStore.ReadStatus());
-
-			// ストアが支払った: DC ショップを開くと GALLEREX_BANK_CHECK が購入を終え、残高と商品を読む
-			Assert.True(billing.MarkPaid(DataStore.ReadTransaction()));
-			Engine.CreateSceneObject("menu_dc_shop_root").AddComponent<MenuDCShopRoot>();
-			Assert.True(Engine.RunUntil(() => SaveData.Data.BuyPoint != 0 && !client.IsBusy(), 300));
-			Engine.Run(40);
-
-			Assert.Empty(Engine.Exceptions);
-			Assert.Equal(TransactionStatus.PURCHASED, DataStore.ReadStatus());
-			Assert.Equal(500, SaveData.Data.BuyPoint);
-			Assert.Equal(50, SaveData.Data.GiftPoint);
-			Assert.Equal(new long[] { 120, 600, 1200, 120 }, GallerexBridge.ProductList.Select(x => x.Price));
-			ProductGroup group = Assert.Single(GallerexBridge.ProductGroupList);
-			Assert.Equal(new[] { "com.example.app.dc_first" }, group.Products.Select(x => x.ProductID));
-			Assert.True(SCAPI_CurrencyHistoryCheck.isSale);
 		}
 
 		[Fact]
