@@ -253,7 +253,7 @@ namespace UnityEngine
 				string first = slash < 0 ? path : path.Substring(0, slash);
 				foreach (GameObject start in LiveObjects().Where(g => g.name == first && g.activeInHierarchy && (!rooted || g.transform.parent == null)))
 				{
-					Transform t = slash < 0 ? start.transform : start.transform.Find(path.Substring(slash + 1));
+					Transform t = slash < 0 ? start.transform : start.transform.Find(path.Substring(slash + 1), false);
 					if (t != null && t.gameObject.activeInHierarchy)
 					{
 						return t.gameObject;

@@ -144,6 +144,12 @@ namespace UnityEngine
 
 		public Transform Find(string path)
 		{
+			return Find(path, true);
+		}
+
+		/// <summary>A missing child of placeholder content is made blank, unless make is false (GameObject.Find only looks).</summary>
+		internal Transform Find(string path, bool make)
+		{
 			Transform t = this;
 			foreach (string part in path.Split('/'))
 			{
@@ -168,7 +174,7 @@ namespace UnityEngine
 				}
 				if (next == null)
 				{
-					if (!t.m_gameObject.m_placeholder)
+					if (!t.m_gameObject.m_placeholder || !make)
 					{
 						return null;
 					}
