@@ -41,7 +41,12 @@ static class Program
 			{
 				servers.Account.GameVersionMin = args[min + 1];
 			}
-			Engine.SceneLoader = scene => Scenes.Build(scene);
+			// Each scene starts its random numbers from one seed, so an input plays the same game.
+			Engine.SceneLoader = scene =>
+			{
+				UnityEngine.Random.seed = 18;
+				Scenes.Build(scene);
+			};
 			Engine.PrefabLoader = Scenes.Dress;
 			Engine.LoadScene("MpLogo");
 			Engine.Step();

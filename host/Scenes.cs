@@ -110,7 +110,8 @@ public static class Scenes
 	// code asks of the prefab's root, else the script whose name and comments say it is that
 	// screen's. A prefab named with no script is content that its owner finds by path and drives.
 	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
-	// code moves the one and reads the other).
+	// code moves the one and reads the other). "a*N": the root scripts' serialized list a holds N
+	// blank entries (the prefab's entries that the code indexes).
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -229,9 +230,22 @@ public static class Scenes
 		{ "menu/menu_map/map_area_02", new[] { "RailMap.MapRoot" } },
 		{ "map_root/map_root_end", new[] { "RailMap.RailMapEnd" } },
 		{ "menu/menu_diver/diver_info", new[] { "MenuDiverInfo" } },
+		{ "menu/menu_friend/friend_list_item", new[] { "MenuCooperatorList" } },
 		{ "menu/menu_common/faceicon_for_list_simple", new[] { "FaceIconSimpleObject" } },
 		{ "ElementObject", new[] { "ElementObject" } },
 		{ "SimpleItemForMenu", new[] { "SimpleItemForMenu" } },
+		// the battle's cut-ins and effects: the skill cut-in's lists hold one entry per gem colour
+		{ "INGame/prd_skill_cutin", new[] { "prd_Skill_CutIn", "prd_Skill_Cutin.DiverAllRoot", "starParticleList*5", "lineParticleList*5",
+			"backgroundMatColorList*5", "lineColorList*5", "lineAddColorList*5", "skillnameMatColorList*5" } },
+		{ "INGame/ptcl_a", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_btod", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_btod_w", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_dtoe", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_etol", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_etol_block", new[] { "PtclMoveTarget" } },
+		{ "INGame/popup_window_trap_root", new[] { "BlockPanelObject" } },
+		{ "popup/PopupInGameOverDiveSKill", new[] { "PopupInGameOverDiveSkill" } },
+		{ "GameClear", new[] { "ButtonObject" } },
 	};
 
 	static readonly System.Reflection.Assembly Game = typeof(ButtonObject).Assembly;
@@ -244,7 +258,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=')))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('*')))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -263,6 +277,17 @@ public static class Scenes
 			UnityEngine.Object old = (UnityEngine.Object)a.GetValue(ownerA);
 			a.SetValue(ownerA, a.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(a.FieldType));
 			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
+		}
+		foreach (string[] sized in scripts.Where(n => n.Contains('*')).Select(n => n.Split('*')))
+		{
+			MonoBehaviour owner;
+			System.Reflection.FieldInfo f = SerializedField(prefab, sized[0], out owner);
+			System.Collections.IList list = (System.Collections.IList)f.GetValue(owner);
+			Type e = f.FieldType.GetGenericArguments()[0];
+			while (list.Count < int.Parse(sized[1]))
+			{
+				list.Add(e == typeof(GameObject) ? Engine.CreatePlaceholder(sized[0] + list.Count, prefab.transform) : Activator.CreateInstance(e));
+			}
 		}
 		return true;
 	}

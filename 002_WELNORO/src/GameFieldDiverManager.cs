@@ -52,7 +52,7 @@ public class GameFieldDiverManager : GameFieldManager<GameFieldDiverManager>
 				infos.Add(info);
 			}
 		}
-		SaveData.FriendInfo friend = SaveData.GetFriendIndex(global.friendIndex);
+		SaveData.FriendInfo friend = SaveData.GetCooperatorIndex(global.friendIndex);
 		if (friend != null && friend.DiverID > 0)
 		{
 			infos.Add(SaveData.GetFriendInfoToDiverInfo(friend));

@@ -83,6 +83,11 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 
 		// ゲーム
 		GAME_START,
+		GAME_START_WEEK,
+		GAME_START_TERM,
+		GAME_START_SUBSTORY,
+		GAME_START_RANKING,
+		COOPERATOR_LIST,
 		GAME_RESULT,
 		GAME_RESULT_WEEK,
 		GAME_RESULT_TERM,
@@ -213,6 +218,11 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.PARTY_ALL_UPDATE,						"SCAPI_PartyAllUpdate" },
 
 		{ SEQ.GAME_START,							"SCAPI_GameStart" },
+		{ SEQ.GAME_START_WEEK,						"SCAPI_GameStartWeek" },
+		{ SEQ.GAME_START_TERM,						"SCAPI_GameStartTerm" },
+		{ SEQ.GAME_START_SUBSTORY,					"SCAPI_GameStartSubstory" },
+		{ SEQ.GAME_START_RANKING,					"SCAPI_GameStartRanking" },
+		{ SEQ.COOPERATOR_LIST,						"SCAPI_CooperatorList" },
 		{ SEQ.GAME_RESULT,							"SCAPI_GameResult" },
 		{ SEQ.GAME_RESULT_WEEK,						"SCAPI_GameResultWeek" },
 		{ SEQ.GAME_RESULT_TERM,						"SCAPI_GameResultTerm" },
