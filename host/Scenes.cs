@@ -115,7 +115,8 @@ public static class Scenes
 	// onClick calls a's owner's method m, as the asset binds them. "g*N=list": the root scripts'
 	// ButtonsObject g holds N buttons, numbered from 1 as the code reads them, whose UIButton's
 	// onClick calls its onButton as the asset binds them; the serialized list or array list names
-	// them too. "list*N": the list holds N objects.
+	// them too. "list*N": the list holds N
+	// blank entries (the prefab's entries that the code indexes).
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -248,6 +249,18 @@ public static class Scenes
 		{ "menu/menu_common/faceicon_for_list_simple", new[] { "FaceIconSimpleObject" } },
 		{ "ElementObject", new[] { "ElementObject" } },
 		{ "SimpleItemForMenu", new[] { "SimpleItemForMenu" } },
+		// the battle's cut-ins and effects: the skill cut-in's lists hold one entry per gem colour
+		{ "INGame/prd_skill_cutin", new[] { "prd_Skill_CutIn", "prd_Skill_Cutin.DiverAllRoot", "starParticleList*5", "lineParticleList*5",
+			"backgroundMatColorList*5", "lineColorList*5", "lineAddColorList*5", "skillnameMatColorList*5" } },
+		{ "INGame/ptcl_a", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_btod", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_btod_w", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_dtoe", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_etol", new[] { "PtclMoveTarget" } },
+		{ "INGame/ptcl_etol_block", new[] { "PtclMoveTarget" } },
+		{ "INGame/popup_window_trap_root", new[] { "BlockPanelObject" } },
+		{ "popup/PopupInGameOverDiveSKill", new[] { "PopupInGameOverDiveSkill" } },
+		{ "GameClear", new[] { "ButtonObject" } },
 	};
 
 	static readonly System.Reflection.Assembly Game = typeof(ButtonObject).Assembly;
@@ -298,7 +311,8 @@ public static class Scenes
 			System.Reflection.FieldInfo f = SerializedField(prefab, rule[0], out owner);
 			GameObject[] made = new GameObject[int.Parse(rule[1])];
 			ButtonsObject group = f.FieldType == typeof(ButtonsObject) ? Engine.CreatePlaceholder(rule[0], prefab.transform).AddComponent<ButtonsObject>() : null;
-			for (int i = 0; i < made.Length; i++)
+			bool objects = group != null || f.FieldType == typeof(GameObject[]) || f.FieldType == typeof(List<GameObject>);
+			for (int i = 0; i < made.Length && objects; i++)
 			{
 				made[i] = Engine.CreatePlaceholder(group != null ? (i + 1).ToString() : rule[0] + i, (group != null ? group.gameObject : prefab).transform);
 				if (group != null)
@@ -316,7 +330,21 @@ public static class Scenes
 				}
 				f = SerializedField(prefab, rule[2], out owner);
 			}
-			f.SetValue(owner, f.FieldType.IsArray ? (object)made : made.ToList());
+			Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+			System.Collections.IList items = f.FieldType.IsArray ? Array.CreateInstance(e, made.Length) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+			for (int i = 0; i < made.Length; i++)
+			{
+				object v = e == typeof(GameObject) ? made[i] : Activator.CreateInstance(e);
+				if (f.FieldType.IsArray)
+				{
+					items[i] = v;
+				}
+				else
+				{
+					items.Add(v);
+				}
+			}
+			f.SetValue(owner, items);
 		}
 		return true;
 	}

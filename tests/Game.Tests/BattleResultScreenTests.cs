@@ -16,8 +16,8 @@ namespace Game.Tests
 			{
 				// 助っ人: フレンドでない Cyan (ブリーフィングで選んだように)
 				GameServer.Player cyan = battle.Server.Players.Single(x => x.Name == "Cyan");
-				SaveData.Data.friendList.Clear();
-				SaveData.Data.friendList.Add(new SaveData.FriendInfo { Type = "guest", UserID = cyan.UserId, UserName = "Cyan", DiverID = 9, Level = 7 });
+				SaveData.Data.cooperatorList.Clear();
+				SaveData.Data.cooperatorList.Add(new SaveData.FriendInfo { Type = "guest", UserID = cyan.UserId, UserName = "Cyan", DiverID = 9, Level = 7 });
 				SaveData.Save();
 				SingletonMonoBehaviour<GlobalParamObject>.Instance.friendIndex = 0;
 				battle.Start(1);
@@ -56,7 +56,7 @@ namespace Game.Tests
 			Assert.Equal(-1, ResultPanel.NextTab(1));
 
 			// a helper who is a friend already, a box of a diver got before
-			SaveData.Data.friendList.Add(new SaveData.FriendInfo { Type = "friend", UserID = 100002 });
+			SaveData.Data.cooperatorList.Add(new SaveData.FriendInfo { Type = "friend", UserID = 100002 });
 			global.friendIndex = 0;
 			SaveData.UpdateGetDiverList(10);
 			Reply("[{\"diver_id\":10,\"box\":1}]", "null");
@@ -73,7 +73,7 @@ namespace Game.Tests
 			Assert.Equal(-1, ResultPanel.NextTab(4));
 
 			// a guest helper, a new diver, a goddess piece, a score stage, a lucky gift
-			SaveData.Data.friendList[0].Type = "guest";
+			SaveData.Data.cooperatorList[0].Type = "guest";
 			Reply("[{\"diver_id\":9,\"box\":1},{\"diver_id\":9,\"box\":2}]", "{\"reward_category\":2,\"reward_item_id\":1}");
 			global.dropBoxs.Add(10);
 			global.isScoreOn = true;

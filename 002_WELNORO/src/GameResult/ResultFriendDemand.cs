@@ -13,7 +13,7 @@ namespace GameResult
 		/// </summary>
 		public static SaveData.FriendInfo Helper()
 		{
-			SaveData.FriendInfo friend = SaveData.GetFriendIndex(SingletonMonoBehaviour<GlobalParamObject>.Instance.friendIndex);
+			SaveData.FriendInfo friend = SaveData.GetCooperatorIndex(SingletonMonoBehaviour<GlobalParamObject>.Instance.friendIndex);
 			return (friend != null && friend.Type == "guest") ? friend : null;
 		}
 
