@@ -4,9 +4,11 @@
 // takes what a player does as commands on standard input, one a line. Arguments: the data folder
 // (a new empty one when none is given; the stand-ins keep their state in it too); --returning: the
 // device's account exists on the game server, past the tutorial; --game-version-min V: the account
-// service's minimum game version.
-//   tap NAME       sends NGUI's OnClick to the active object of that name
-//   call SCRIPT.METHOD   a button of scene content that isn't written, bound to that public method
+// service's minimum game version; --environment NAME: the build's server settings
+// (ServerClient.serverEnvironment: Product, Staging or SandBox, whose debug option the home shows).
+//   tap NAME       sends NGUI's OnClick to the active object of that name (NAME#N: the Nth of them)
+//   call SCRIPT.METHOD [NAME]   a button of scene content that isn't written, bound to that public
+//                  method (NAME: the button is that object, a row of a list)
 //   wait N         runs N frames
 //   type TEXT      types into the keyboard the code opened and closes it
 //   press X Y / move X Y / release   touch input, read through UnityEngine.Input
@@ -24,9 +26,13 @@ static class Program
 	static int Main(string[] args)
 	{
 		Engine.ResourcesPath = Path.Combine(Scenes.Repo, "002_WELNORO", "Resources");
-		// [DATA_FOLDER] [--returning] [--game-version-min VERSION]
-		int min = Array.IndexOf(args, "--game-version-min");
-		string[] folder = args.Where((a, i) => !a.StartsWith("--") && (min < 0 || i != min + 1)).ToArray();
+		// [DATA_FOLDER] [--returning] [--game-version-min VERSION] [--environment NAME]
+		int min = Array.IndexOf(args, "--game-version-min"), env = Array.IndexOf(args, "--environment");
+		string[] folder = args.Where((a, i) => !a.StartsWith("--") && (min < 0 || i != min + 1) && (env < 0 || i != env + 1)).ToArray();
+		if (env >= 0)
+		{
+			ServerClient.serverEnvironment = args[env + 1];
+		}
 		// Without a folder the device and the stand-ins start empty: a new install. With one, the
 		// stand-ins read their state back from it beside the device's files.
 		Engine.PersistentDataPath = folder.Length > 0 ? Path.GetFullPath(folder[0]) : Path.Combine(Path.GetTempPath(), "game-host", Guid.NewGuid().ToString("N"));
@@ -68,7 +74,7 @@ static class Program
 						Engine.Step();
 						break;
 					case "call":
-						if (w.Length < 2 || !Scenes.Call(w[1]))
+						if (w.Length < 2 || !Scenes.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null))
 						{
 							Console.WriteLine("no active script for " + (w.Length > 1 ? w[1] : ""));
 						}

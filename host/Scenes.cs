@@ -10,7 +10,8 @@ using UnityEngine;
 public static class Scenes
 {
 	// The host's only knowledge of the game: each scene's root objects and the scripts on them.
-	// "Object/Child" (or a deeper path) puts the scripts on a child of the object.
+	// "Object/Child" (or a deeper path) puts the scripts on a child of the object. "field#N=PATH": a
+	// serialized array of the scripts holds the scene's N objects at PATH (a format of the index).
 	public static readonly Dictionary<string, string[][]> Roots = new Dictionary<string, string[][]>
 	{
 		{ "MpLogo", new[]
@@ -103,14 +104,16 @@ public static class Scenes
 			})).ToArray()
 		},
 		{ "MpResult", new[] { new[] { "ResultRoot", "ResultRoot" } } },
-		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption" } } },
+		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption", "ButtonsObject", "buttons#15=Grid/btn_{0:D2}" } } },
 	};
 
 	// The root scripts of each prefab that the code loads by name (its Resources path): what the
 	// code asks of the prefab's root, else the script whose name and comments say it is that
 	// screen's. A prefab named with no script is content that its owner finds by path and drives.
 	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
-	// code moves the one and reads the other).
+	// code moves the one and reads the other). "field#N": a serialized array or list of the root
+	// scripts holds the prefab's N objects. A key "SCRIPT.FIELD" is the prefab that a script's
+	// serialized reference names.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -183,7 +186,8 @@ public static class Scenes
 		{ "menu/menu_special/special_level_recollection_root", new[] { "MenuSpecialRecollection" } },
 		{ "menu/menu_special_ranking/ranking_recollection", new[] { "MenuSpecialRanking.RankingRecollection" } },
 		{ "menu/menu_option/menu_login_bonus", new[] { "MenuLoginBonusConfrimation" } },
-		{ "menu_exchange_items", new[] { "MenuExchangeItems" } },
+		{ "menu_exchange_items", new[] { "MenuExchangeItems", "_gridView=_widget" } },
+		{ "MenuExchangeItems._prefabSort", new[] { "PopupSortExchange", "_exchangeList#6" } },
 		{ "menu_mission", new[] { "MenuMission" } },
 		{ "menu/menu_special/menu_special_top", new[] { "MenuSpecialTop" } },
 		{ "menu/menu_special/substory/substory_root", new[] { "MenuSubstory" } },
@@ -244,7 +248,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=')))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('#')))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -254,7 +258,11 @@ public static class Scenes
 			}
 			prefab.AddComponent(t);
 		}
-		foreach (string[] alias in scripts.Where(n => n.Contains('=')).Select(n => n.Split('=')))
+		foreach (string entry in scripts.Where(n => n.Contains('#')))
+		{
+			Size(prefab, entry, name => prefab.transform.Find(name).gameObject);
+		}
+		foreach (string[] alias in scripts.Where(n => n.Contains('=') && !n.Contains('#')).Select(n => n.Split('=')))
 		{
 			MonoBehaviour ownerA, ownerB;
 			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA), b = SerializedField(prefab, alias[1], out ownerB);
@@ -265,6 +273,34 @@ public static class Scenes
 			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// "field#N" or "field#N=PATH": the serialized array or list field of the object's scripts holds
+	/// the content's N objects, named after the field with their index or at PATH (a format of it).
+	/// </summary>
+	static void Size(GameObject go, string entry, Func<string, GameObject> at)
+	{
+		string[] parts = entry.Split('='), field = parts[0].Split('#');
+		MonoBehaviour owner;
+		System.Reflection.FieldInfo f = SerializedField(go, field[0], out owner);
+		Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+		int n = int.Parse(field[1]);
+		System.Collections.IList list = f.FieldType.IsArray ? Array.CreateInstance(e, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+		for (int i = 0; i < n; i++)
+		{
+			GameObject item = at(parts.Length > 1 ? string.Format(parts[1], i) : field[0] + i);
+			object v = e == typeof(GameObject) ? (object)item : item.GetComponent(e);
+			if (f.FieldType.IsArray)
+			{
+				list[i] = v;
+			}
+			else
+			{
+				list.Add(v);
+			}
+		}
+		f.SetValue(owner, list);
 	}
 
 	static System.Reflection.FieldInfo SerializedField(GameObject prefab, string name, out MonoBehaviour owner)
@@ -314,19 +350,8 @@ public static class Scenes
 		List<Component> added = new List<Component>();
 		foreach (string[] root in roots)
 		{
-			string[] path = root[0].Split('/');
-			GameObject go;
-			if (!built.TryGetValue(path[0], out go))
-			{
-				go = Engine.CreateSceneObject(path[0]);
-				go.SetActive(false);
-				built[path[0]] = go;
-			}
-			if (path.Length > 1)
-			{
-				go = go.transform.Find(string.Join("/", path.Skip(1))).gameObject;
-			}
-			foreach (string typeName in root.Skip(1).Except(without))
+			GameObject go = SceneObject(built, root[0]);
+			foreach (string typeName in root.Skip(1).Except(without).Where(n => !n.Contains('#')))
 			{
 				Type t = Game.GetType(typeName);
 				if (t == null)
@@ -337,11 +362,32 @@ public static class Scenes
 				added.Add(go.AddComponent(t));
 			}
 		}
+		foreach (string[] root in roots)
+		{
+			foreach (string entry in root.Skip(1).Where(n => n.Contains('#')))
+			{
+				Size(SceneObject(built, root[0]), entry, path => SceneObject(built, path));
+			}
+		}
 		LinkSceneReferences(added);
 		foreach (GameObject go in built.Values)
 		{
 			go.SetActive(true);
 		}
+	}
+
+	/// <summary>The scene's object at path ("Object/Child"), its root made inactive the first time.</summary>
+	static GameObject SceneObject(Dictionary<string, GameObject> built, string path)
+	{
+		string[] names = path.Split('/');
+		GameObject go;
+		if (!built.TryGetValue(names[0], out go))
+		{
+			go = Engine.CreateSceneObject(names[0]);
+			go.SetActive(false);
+			built[names[0]] = go;
+		}
+		return names.Length > 1 ? go.transform.Find(string.Join("/", names.Skip(1))).gameObject : go;
 	}
 
 	/// <summary>
@@ -396,7 +442,7 @@ public static class Scenes
 	/// </summary>
 	public static bool Tap(string name)
 	{
-		GameObject go = GameObject.Find(name);
+		GameObject go = Find(name);
 		if (go == null)
 		{
 			return false;
@@ -408,25 +454,72 @@ public static class Scenes
 			{
 				new EventDelegate(b, "onButton").Execute();
 			}
+			// a button of a ButtonsObject's group: its asset's UIButton calls the group's onButton
+			System.Reflection.FieldInfo group = typeof(ButtonsObject).GetField("buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			foreach (ButtonsObject g in UnityEngine.Object.FindObjectsOfType<ButtonsObject>().Where(g => Array.IndexOf((GameObject[])group.GetValue(g) ?? new GameObject[0], go) >= 0))
+			{
+				go.AddComponent<UIButton>().onClick.Add(new EventDelegate(g, "onButton"));
+				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
 		}
 		return true;
 	}
 
 	/// <summary>
+	/// The active object of that name or path; "NAME#N/..." starts at the Nth (from 1) active object
+	/// named NAME, in the order they were made (the rows of a list, which share their prefab's name).
+	/// </summary>
+	static GameObject Find(string name)
+	{
+		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(name, @"^([^/#]+)#(\d+)(?:/(.+))?$");
+		if (!m.Success)
+		{
+			return GameObject.Find(name);
+		}
+		GameObject start = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+			.Where(g => g.name == m.Groups[1].Value && g.activeInHierarchy).ElementAtOrDefault(int.Parse(m.Groups[2].Value) - 1);
+		Transform found = start == null ? null : m.Groups[3].Success ? start.transform.Find(m.Groups[3].Value) : start.transform;
+		return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+	}
+
+	/// <summary>
 	/// A tap on a button of scene content that isn't written, whose UIButton's onClick calls a
 	/// public method of one of the scene's scripts ("FooterRoot.OnClickTabQuest"): NGUI's
-	/// EventDelegate makes that call on the active script. False when there is no such script.
+	/// EventDelegate makes that call on the active script. With on, the button is that object (a
+	/// row of a list): the call goes to its own script of that type, else to the scene's with the
+	/// row's component as the delegate's parameter. False when there is no such script or object.
 	/// </summary>
-	public static bool Call(string scriptDotMethod)
+	public static bool Call(string scriptDotMethod, string on = null)
 	{
 		int dot = scriptDotMethod.LastIndexOf('.');
 		Type t = dot > 0 ? Game.GetType(scriptDotMethod.Substring(0, dot)) : null;
-		MonoBehaviour target = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as MonoBehaviour;
+		GameObject row = on == null ? null : Find(on);
+		MonoBehaviour own = row == null || t == null ? null : row.GetComponents<MonoBehaviour>().FirstOrDefault(t.IsInstanceOfType);
+		MonoBehaviour target = own ?? (t == null || on != null && row == null ? null : UnityEngine.Object.FindObjectOfType(t) as MonoBehaviour);
 		if (target == null)
 		{
 			return false;
 		}
-		return new EventDelegate(target, scriptDotMethod.Substring(dot + 1)).Execute();
+		string name = scriptDotMethod.Substring(dot + 1);
+		if (row == null || own != null)
+		{
+			return new EventDelegate(target, name).Execute();
+		}
+		System.Reflection.MethodInfo m = t.GetMethods().FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1);
+		Component arg = m == null ? null : row.GetComponents<Component>().FirstOrDefault(m.GetParameters()[0].ParameterType.IsInstanceOfType);
+		if (arg == null)
+		{
+			return false;
+		}
+		try
+		{
+			m.Invoke(target, new object[] { arg });
+		}
+		catch (System.Reflection.TargetInvocationException e)
+		{
+			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+		return true;
 	}
 
 	/// <summary>

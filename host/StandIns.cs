@@ -43,8 +43,9 @@ public sealed class StandIns : IDisposable
 
 	/// <summary>
 	/// The account of this device on the game server as an earlier install left it, past the
-	/// tutorial stages and the tutorial gacha, with stamina spent on them: a returning player on a
-	/// new install. Made through the server's own session path with the device's id.
+	/// tutorial stages and the tutorial gacha, with stamina spent on them and exchange points from
+	/// divers sold: a returning player on a new install. Made through the server's own session path
+	/// with the device's id.
 	/// </summary>
 	public GameServer.Player ReturningPlayer()
 	{
@@ -58,6 +59,7 @@ public sealed class StandIns : IDisposable
 			p.TutorialFlag = 1;
 			p.StageClear = 3;
 			p.Ap = p.ApMax - 3;
+			p.ExchangePoints = 250;
 			for (int s = 1; s <= p.StageClear; s++)
 			{
 				p.Stages[s] = new GameServer.StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = 1000 * s };

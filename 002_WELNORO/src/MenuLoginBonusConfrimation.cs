@@ -130,11 +130,11 @@ public class MenuLoginBonusConfrimation : MonoBehaviour {
 	public void BackCallback()
 	{
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
-		Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_ID.MENU, false, 20);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 	}
 
 	public void BackCallbackEx(int idex, int param) {
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
-		Menu.MenuSubRoot.ChangeMenu((int)Menu.MENU_ID.MENU, false, 20);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 	}
 }

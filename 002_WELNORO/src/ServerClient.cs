@@ -555,7 +555,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	}
 
 	/// <summary>
-	/// ユーザーデータの取得 (マスタデータを読み直したあとも呼ばれる)
+	/// ユーザーデータと道具のマスタの取得 (マスタデータを読み直したあとも呼ばれる)
 	/// </summary>
 	public void UserSequence()
 	{
@@ -567,6 +567,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		Request(SEQ.PARTY_LIST);
 		Request(SEQ.GODDESS_LIST);
 		Request(SEQ.USER_ITEM_LIST);
+		Request(SEQ.ITEM_LIST);
 		Request(SEQ.PRESENTBOX_LIST);
 		Request(SEQ.CURRENCY_HISTORY_CHECK);
 		Request(SEQ.USER_SUMMARY_INFOMATION);

@@ -81,8 +81,9 @@ namespace Servers
 			// ---- profile ----
 			Get("/user/profile/summaryInfo/", c => Ok(c, "NOTICE_UPDATE_TIME", c.P.CreatedAt,
 				"FRIEND_REQUEST_COUNT", m_links.Count(x => !x.Accepted && x.To == c.P.UserId), "PRESENT_BOX_COUNT", PresentCount(c.P),
-				"COMPLETED_NORMAL_MISSION_COUNT", Missions(c.P).Count(x => x.Done && !c.P.MissionsReceived.Contains(x.Id)),
-				"COMPLETED_DAILY_MISSION_COUNT", 0, "COMPLETED_TERM_MISSION_COUNT", 0, "EXCHANGE_POINT_SALE_FLAG", 0,
+				"COMPLETED_NORMAL_MISSION_COUNT", Missions(c.P).Count(x => x.Type == 0 && x.Done && !c.P.MissionsReceived.Contains(x.Key)),
+				"COMPLETED_DAILY_MISSION_COUNT", Missions(c.P).Count(x => x.Type == 1 && x.Done && !c.P.MissionsReceived.Contains(x.Key)),
+				"COMPLETED_TERM_MISSION_COUNT", 0, "EXCHANGE_POINT_SALE_FLAG", 0,
 				"SPECIAL_STAGE_TERM", new[] { 1, 2, 3 }, "SPECIAL_STAGE_WEEK", new[] { 1 }, "SPECIAL_STAGE_SUBSTORY", new[] { 1 },
 				"GACHA_NOTICE_LIST", None, "GACHA_OPEN_LIST", new[] { J("gacha_master_id", 2, "status", 1, "url", "banner/gacha_02.png", "closed_at", Now + Day * 30) }));
 			Get("/user/profile/playerInfo/", c => Ok(c, "USER_ID", c.P.UserId, "RANK", c.P.Rank, "EXP", c.P.Exp, "GEM", c.P.Gems,
@@ -659,32 +660,21 @@ namespace Servers
 			});
 
 			// ---- missions ----
-			Get("/user/mission/list/normal/", c => Ok(c, "USER_MISSION_LIST", Missions(c.P).Where(x => !c.P.MissionsReceived.Contains(x.Id)).Select(x => MissionJson(c.P, x)).ToList(),
-				"RECEIVED_USER_MISSION_LIST", Missions(c.P).Where(x => c.P.MissionsReceived.Contains(x.Id)).Select(x => MissionJson(c.P, x)).ToList()));
-			Get("/user/mission/list/term/", c => Ok(c, "USER_TERM_MISSION_LIST", None, "RECEIVED_USER_TERM_MISSION_LIST", None));
+			Get("/user/mission/list/normal/", c => MissionList(c, 0, "USER_MISSION_LIST", "RECEIVED_USER_MISSION_LIST"));
+			Get("/user/mission/list/term/", c => MissionList(c, 1, "USER_TERM_MISSION_LIST", "RECEIVED_USER_TERM_MISSION_LIST"));
 			// /user/mission/acquire/normal/{sid@tok}/{missionId}: a done mission's reward into the present box, once.
-			Post("/user/mission/acquire/normal/", c =>
-			{
-				Mission m = Missions(c.P).FirstOrDefault(x => x.Id == c.Int(0));
-				if (m == null || !m.Done || c.P.MissionsReceived.Contains(m.Id))
-				{
-					return Err(c, ResultError);
-				}
-				c.P.MissionsReceived.Add(m.Id);
-				AddPresent(c.P, CatGem, 0, m.Gems, m.Title);
-				return Ok(c);
-			});
-			// /user/mission/acquire/term/{sid@tok}/{day}/{missionId}: no term missions run here.
-			Post("/user/mission/acquire/term/", c => Err(c, ResultError));
+			Post("/user/mission/acquire/normal/", c => AcquireMission(c, Missions(c.P).FirstOrDefault(x => x.Type == 0 && x.Id == c.Int(0))));
+			// /user/mission/acquire/term/{sid@tok}/{day}/{missionId}: a daily mission of that day, likewise.
+			Post("/user/mission/acquire/term/", c => AcquireMission(c, Missions(c.P).FirstOrDefault(x => x.Type == 1 && x.Day == c.Int(0) && x.Id == c.Int(1))));
 			// /user/mission/post/{sid@tok}/{kind}/{missionId}: a browse mission is done by opening its page; its reward goes to the present box.
 			Post("/user/mission/post/", c =>
 			{
 				Mission m = Missions(c.P).FirstOrDefault(x => x.Id == c.Int(1));
-				if (m == null || m.Url == null || c.P.MissionsReceived.Contains(m.Id))
+				if (m == null || m.Url == null || c.P.MissionsReceived.Contains(m.Key))
 				{
 					return Err(c, ResultError);
 				}
-				c.P.MissionsReceived.Add(m.Id);
+				c.P.MissionsReceived.Add(m.Key);
 				AddPresent(c.P, CatGem, 0, m.Gems, m.Title);
 				return Ok(c);
 			});
@@ -1027,33 +1017,57 @@ namespace Servers
 
 		sealed class Mission
 		{
-			public int Id, Kind, Stage, Gems;
+			public int Id, Kind, Stage, Gems, Type, Day;
 			public string Title, Url;
 			public bool Done;
+			/// <summary>The key of its received reward: a daily mission's is of its day.</summary>
+			public int Key { get { return Day * 1000 + Id; } }
 		}
 
-		// Mission kinds as MissionInfo.Kind numbers them (1 stage cleared); 10 a rank reached, 11 a page opened.
-		const int KindStageCleared = 1, KindRank = 10, KindBrowse = 11;
+		// Mission kinds as MissionInfo.Kind numbers them (1 stage cleared); 10 a rank reached, 11 a page opened, 12 a login.
+		const int KindStageCleared = 1, KindRank = 10, KindBrowse = 11, KindLogin = 12;
 
-		/// <summary>The normal missions and whether the account has done them.</summary>
+		/// <summary>The normal missions (type 0) and today's daily ones (type 1, ending at the day's end), and whether the account has done them.</summary>
 		List<Mission> Missions(Player p)
 		{
+			int today = (int)(Now / Day);
 			return new List<Mission>
 			{
 				new Mission { Id = 1, Kind = KindStageCleared, Stage = 1, Title = "Clear stage 1", Gems = 5, Done = p.StageClear >= 1 },
 				new Mission { Id = 2, Kind = KindStageCleared, Stage = 3, Title = "Clear stage 3", Gems = 10, Done = p.StageClear >= 3 },
 				new Mission { Id = 3, Kind = KindRank, Title = "Reach rank 5", Gems = 10, Done = p.Rank >= 5 },
 				new Mission { Id = 4, Kind = KindBrowse, Title = "Visit the official site", Gems = 3, Url = BaseUrl + "/web/official_site" },
+				new Mission { Id = 101, Type = 1, Day = today, Kind = KindLogin, Title = "Log in today", Gems = 2, Done = p.LastLoginDay == today },
+				new Mission { Id = 102, Type = 1, Day = today, Kind = KindStageCleared, Stage = 4, Title = "Clear stage 4 today", Gems = 5,
+					Done = p.Stages.ContainsKey(4) && p.LastPlayAt / Day == today },
 			};
+		}
+
+		object MissionList(Call c, int type, string open, string received)
+		{
+			List<Mission> list = Missions(c.P).Where(x => x.Type == type).ToList();
+			return Ok(c, open, list.Where(x => !c.P.MissionsReceived.Contains(x.Key)).Select(x => MissionJson(c.P, x)).ToList(),
+				received, list.Where(x => c.P.MissionsReceived.Contains(x.Key)).Select(x => MissionJson(c.P, x)).ToList());
+		}
+
+		object AcquireMission(Call c, Mission m)
+		{
+			if (m == null || !m.Done || c.P.MissionsReceived.Contains(m.Key))
+			{
+				return Err(c, ResultError);
+			}
+			c.P.MissionsReceived.Add(m.Key);
+			AddPresent(c.P, CatGem, 0, m.Gems, m.Title);
+			return Ok(c);
 		}
 
 		/// <summary>A MissionInfo: status 0 not done, 1 done, 2 reward received; rewardList as MissionReward.</summary>
 		static object MissionJson(Player p, Mission m)
 		{
-			int status = p.MissionsReceived.Contains(m.Id) ? 2 : m.Done ? 1 : 0;
-			return J("missionId", m.Id, "missionDay", 0, "missionType", 0, "missionKind", m.Kind, "missionParam1", m.Stage, "stageIdType", 0,
+			int status = p.MissionsReceived.Contains(m.Key) ? 2 : m.Done ? 1 : 0;
+			return J("missionId", m.Id, "missionDay", m.Day, "missionType", m.Type, "missionKind", m.Kind, "missionParam1", m.Stage, "stageIdType", 0,
 				"missionTitle", m.Title, "rewardTitle", m.Gems + " gems", "browseUrl", m.Url ?? "", "status", status,
-				"progress", J("comp", m.Done || status == 2 ? 1 : 0, "total", m.Stage > 0 ? 1 : 0), "endTime", 0,
+				"progress", J("comp", m.Done || status == 2 ? 1 : 0, "total", m.Stage > 0 ? 1 : 0), "endTime", m.Type == 0 ? 0 : (m.Day + 1) * Day,
 				"rewardList", new[] { J("reward_category", CatGem, "reward_item_icon", 1, "reward_item_id", 0, "reward_item_level", 0, "reward_item_amount", m.Gems) });
 		}
 	}

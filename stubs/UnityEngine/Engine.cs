@@ -571,6 +571,14 @@ namespace UnityEngine
 					{
 						continue;
 					}
+					// the empty entries of an array of engine objects that the script sized: the content's objects
+					if (f.GetValue(target) is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+					{
+						for (int i = 0; i < a.Length; i++)
+						{
+							a.SetValue(a.GetValue(i) ?? BlankValue(a.GetType().GetElementType(), f.Name + i, target as Component, placeholderRefs, depth), i);
+						}
+					}
 					if (f.GetValue(target) != null)
 					{
 						continue;
@@ -607,6 +615,16 @@ namespace UnityEngine
 				if (!typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject))
 				{
 					return Activator.CreateInstance(ft, true);
+				}
+				if (ft == typeof(GameObject) && owner is MonoBehaviour && PrefabLoader != null)
+				{
+					// a prefab that the script instantiates: the asset, when the host's table names its root scripts under SCRIPT.FIELD
+					GameObject asset = CreateAssetPlaceholder(name, owner.GetType().Name + "." + name);
+					if (asset.m_dressed)
+					{
+						return asset;
+					}
+					Object.DestroyImmediate(asset);
 				}
 				GameObject go = CreatePlaceholder(name, owner.transform);
 				if (ft == typeof(GameObject))

@@ -108,17 +108,18 @@ namespace UnityEngine
 		public static string TextField(string text) { return text; }
 	}
 
-	/// <summary>The Android bridge: there is no Java runtime here, so calls answer default values.</summary>
+	/// <summary>The Android bridge: there is no Java runtime here, so calls answer default values (a Java object: a blank one).</summary>
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(); }
+		public T Get<T>(string fieldName) { return Blank<T>(); }
+		public T GetStatic<T>(string fieldName) { return Blank<T>(); }
 		public void Dispose() { }
+		static T Blank<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

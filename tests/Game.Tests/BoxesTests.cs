@@ -1,125 +1,144 @@
 using System.Linq;
-using System.Reflection;
 using Servers;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Present box, missions, point exchange and the option screen against the game-server stand-in.</summary>
-	public class BoxesTests : ServerTest
+	/// <summary>The present box (the home's button), the missions (the header's) and the point exchange (the diver tab's), as the host opens them.</summary>
+	public class BoxesTests : MenuScreenTest
 	{
 		[Fact]
-		public void AcquiringAllPresentsMovesThemIntoTheItemsAndDivers()
+		public void OnePresentThenAllAreReceivedIntoTheSaveData()
 		{
-			GameServer.Player player = Login();
-			int divers = SaveData.Data.diverList.Count(x => x.DiverID > 0);
-			int items = SaveData.Data.itemList.Sum(x => x.ItemNum);
-			int diverPresents = player.Presents.Count(x => x.Category == GameServer.CatDiver);
-			int itemPresents = player.Presents.Where(x => x.Category == GameServer.CatItem).Sum(x => x.Amount);
-			Assert.True(diverPresents > 0 && itemPresents > 0);
+			Start();
+			int coins = SaveData.Data.Money, presents = Player.Presents.Count;
+			Tap("btn_present");
+			UntilShown("present_list(Clone)");
+			Assert.Equal("Login bonus day 1", Text("present_list(Clone)/name_item_txt"));
 
-			// MenuPresentBoxRoot の全受取と、そのあとに取り直すもの
-			client.Request(ServerClient.SEQ.PRESENTBOX_ACQUIRE_ALL);
-			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
-			client.Request(ServerClient.SEQ.DIVER_LIST);
-			client.Request(ServerClient.SEQ.DIVER_HISTORY);
-			client.Request(ServerClient.SEQ.USER_ITEM_LIST);
-			Run();
+			Tap("present_list(Clone)");
+			UntilShown("common_popup_1btn(Clone)");
+			Assert.Equal("已領取禮物。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Equal(presents - 1, Player.Presents.Count);
+			Assert.Equal(coins + 500, SaveData.Data.Money);
+			Tap("btn_ok");
+			Until(() => GameObject.Find("common_popup_1btn(Clone)") == null);
 
-			Assert.Equal(0, SaveData.GetPresentInfoMax());
-			Assert.Equal(divers + diverPresents, SaveData.Data.diverList.Count(x => x.DiverID > 0));
-			Assert.Equal(items + itemPresents, SaveData.Data.itemList.Sum(x => x.ItemNum));
+			// the welcome presents: coins, a diver, two items, a custom skill and gems
+			Tap("btn_receive_all");
+			UntilShown("common_popup_1btn(Clone)");
+			Assert.Equal("已領取全部禮物。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Empty(Player.Presents);
+			Assert.Equal("0", Text("present_limit_top/value"));
+			Assert.Equal(coins + 1500, SaveData.Data.Money);
+			Assert.Contains(SaveData.Data.diverList, x => x.DiverID == 7);
+			Assert.Equal(2, SaveData.FindItem(2).ItemNum);
+			Assert.Null(GameObject.Find("present_list(Clone)"));
 		}
 
 		[Fact]
-		public void AMissionRewardIsClaimedOnce()
+		public void ReceivingAllBeyondTheBoxsLimitAsksFirst()
 		{
-			GameServer.Player player = Login();
-			player.StageClear = 1;
-			client.Request(ServerClient.SEQ.MISSION_LIST_NORMAL);
-			client.Request(ServerClient.SEQ.USER_SUMMARY_INFOMATION);
-			Run();
-			MissionInfo mission = SCAPI_MissionList_Normal.Data.USER_MISSION_LIST.Single(x => x.status == MissionInfo.Status.Cleared);
-			Assert.Equal(MissionInfo.Kind.StageCleared, mission.missionKind);
-			Assert.Equal(GameServer.CatGem, (int)mission.rewardList[0].reward_category);
-			Assert.True(SCAPI_MissionList_Normal.IsShowBadge());
-			int presents = player.Presents.Count;
+			Start(p => p.Presents.AddRange(Enumerable.Range(0, 200).Select(i => new GameServer.Present { Id = 900000 + i, Category = GameServer.CatCoin, Amount = 1, Subject = "Coin" })));
+			Tap("btn_present");
+			UntilShown("present_list(Clone)");
+			Tap("btn_receive_all");
+			UntilShown("common_popup_2btn(Clone)");
+			Assert.Equal("您有 206 個禮物，超過可持有的數量。仍要領取嗎？", Text("common_popup_2btn(Clone)/pos/txt"));
 
-			client.Request(ServerClient.SEQ.MISSION_ACIRE_NORMAL, mission.missionId);
-			client.Request(ServerClient.SEQ.MISSION_LIST_NORMAL);
-			client.Request(ServerClient.SEQ.USER_SUMMARY_INFOMATION);
-			Run();
-			Assert.Equal(presents + 1, player.Presents.Count);
-			Assert.Contains(SCAPI_MissionList_Normal.Data.RECEIVED_USER_MISSION_LIST, x => x.missionId == mission.missionId && x.status == MissionInfo.Status.Recieved);
-			Assert.False(SCAPI_MissionList_Normal.IsShowBadge());
-
-			client.Request(ServerClient.SEQ.MISSION_ACIRE_NORMAL, mission.missionId);
-			Assert.True(Engine.RunUntil(() => client.IsError(), 600));
-			Assert.Equal(presents + 1, player.Presents.Count);
+			// no: nothing received; yes: all
+			Tap("btn_no");
+			Until(() => GameObject.Find("common_popup_2btn(Clone)") == null);
+			Assert.Equal(206, Player.Presents.Count);
+			Engine.Run(35);
+			Tap("btn_receive_all");
+			UntilShown("common_popup_2btn(Clone)");
+			Tap("btn_yes");
+			UntilShown("common_popup_1btn(Clone)");
+			Assert.Empty(Player.Presents);
 		}
 
-		/// <summary>PopupExchange's count after pressing plus until it stops, for an offer of the list.</summary>
-		static string ExchangeCount(ExchangeItemInfo info)
+		[Fact]
+		public void ACompletedMissionsRewardIsClaimedAndAnUnfinishedOneLeadsToItsStage()
 		{
-			// 品目アイコンのプレハブ (ボタン付き)
-			GameObject icon = Engine.CreateSceneObject("SimpleItemForMenu");
-			icon.SetActive(false);
-			icon.AddComponent<SimpleItemForMenu>().m_button = icon.AddComponent<ButtonObject>();
-			icon.SetActive(true);
-			PopupExchange popup = Engine.CreateSceneObject("exchange_popup").AddComponent<PopupExchange>();
-			typeof(PopupExchange).GetField("_simpleIconObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, icon);
-			popup.initData(info);
+			Start();
+			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonMission"));
+			UntilShown("prefabMissionItem(Clone)");
+			Assert.Equal("Clear stage 1", Text("prefabMissionItem(Clone)/labelMissionTitle"));
+
+			Call("MenuMission.OpenPopup", "prefabMissionItem(Clone)#1");
+			UntilShown("mission_detail(Clone)");
+			Assert.Single(Player.Presents, x => x.Subject == "Clear stage 1");
+			Tap("mission_detail(Clone)/buttonBack");
+			Until(() => GameObject.Find("mission_detail(Clone)") == null);
+
+			// the limited (daily) list: today's login is done, stage 4 is not
+			Call("MenuMission.OnClick_ChangeMissionMode");
+			Until(() => Text("prefabMissionItem(Clone)/labelMissionTitle") == "Log in today");
+			Engine.Run(35);
+			Call("MenuMission.OpenPopup", "prefabMissionItem(Clone)#1");
+			UntilShown("mission_detail(Clone)");
+			Assert.Single(Player.Presents, x => x.Subject == "Log in today");
+			Tap("mission_detail(Clone)/buttonBack");
+			Until(() => GameObject.Find("mission_detail(Clone)") == null);
+
+			int requests = Servers.Game.Requests.Count;
+			Call("MenuMission.OpenPopup", "prefabMissionItem(Clone)#2");
+			UntilShown("mission_detail(Clone)");
+			Assert.Equal("Clear stage 4 today", Text("mission_detail(Clone)/labelMissionTitle"));
+			Assert.DoesNotContain(Servers.Game.Requests.Skip(requests), r => r.Path.StartsWith("/user/mission/acquire/"));
+			Call("PopupMissionDetail.OnClick_Close");
+			Until(() => Menu.MenuSubRoot.Tab == (int)SUB_MENU.MAP_SELECT && !Menu.MenuSubRoot.IsMoveMenu());
+			Assert.Equal(4, SaveData.Data.selectStageNo);
+		}
+
+		/// <summary>The exchange's offers, from the diver tab.</summary>
+		static void OpenExchange()
+		{
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabDiver"));
+			UntilShown("menu_exchange_items(Clone)/pos");
+			Tap("menu_exchange_items(Clone)/pos");
+			UntilShown("_exItemObject(Clone)");
+		}
+
+		/// <summary>The popup's count after pressing plus until it stops.</summary>
+		static string MostOf(int row)
+		{
+			Call("ExchangeItem.onConfirm", "_exItemObject(Clone)#" + row);
 			for (int i = 0; i < 12; i++)
 			{
-				popup.onButtonPlus();
+				Call("PopupExchange.onButtonPlus");
 			}
-			return popup.transform.Find("_lblCount").GetComponent<UILabel>().text;
+			return Text("_prefabPopup(Clone)/_lblCount");
 		}
 
 		[Fact]
-		public void AnExchangeBeyondThePointsIsCappedByThePopupAndBoughtAtThatCount()
+		public void AnOfferIsBoughtWithPointsUpToWhatThePointsAndTheStockAllow()
 		{
-			GameServer.Player player = Login();
-			player.ExchangePoints = 250;
-			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_LIST);
-			Run();
-			ExchangeItemInfo gems = SaveData.Data.ExchangeItemList.Single(x => x.itemID == 3);
-			ExchangeItemInfo diver = SaveData.Data.ExchangeItemList.Single(x => x.itemID == 1);
+			Start();
+			OpenExchange();
+			Assert.Equal(new[] { "Light Diver", "AP Recovery", "5 gems" }, Object.FindObjectsOfType<ExchangeItem>().Select(x => x.transform.Find("_lblTitle").GetComponent<UILabel>().text));
 
-			// 250 ポイントで 50 ポイントの品は 5 個まで、残り 1 つの品は 1 個まで
-			Assert.Equal("5個", ExchangeCount(gems));
-			Assert.Equal("1個", ExchangeCount(diver));
-
-			int presents = player.Presents.Count;
-			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_PURCHASE, string.Format("{0}/{1}/{2}", gems.itemID, 5, gems.sale));
-			client.Request(ServerClient.SEQ.EXCHANGE_ITEM_LIST);
-			Run();
+			// 250 points: the diver (100) is left once, the gems (50) five times
+			Assert.Equal("1個", MostOf(1));
+			Call("PopupExchange.Hide");
+			Assert.Equal("5個", MostOf(3));
+			int presents = Player.Presents.Count;
+			Call("PopupExchange.OnConfirm");
+			UntilShown("common_popup_1btn(Clone)");
+			Assert.Equal("已交換 5 gems。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Equal(presents + 5, Player.Presents.Count);
+			Assert.Equal(0, Player.ExchangePoints);
 			Assert.Equal(0, SaveData.Data.ExChangePoint);
-			Assert.Equal(presents + 5, player.Presents.Count);
-		}
+			Tap("btn_ok");
+			Until(() => GameObject.Find("common_popup_1btn(Clone)") == null);
 
-		[Fact]
-		public void AnOptionChangedOnTheOptionScreenIsKeptInTheSaveData()
-		{
-			Engine.CreateSceneObject("MenuSystem").AddComponent<MenuSystem>();
-			GameObject screen = Engine.CreateSceneObject("option_root");
-			MenuOption option = screen.AddComponent<MenuOption>();
-			Engine.Step();
-			bool hidden = SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB);
-
-			// ATB 表示スイッチのタップと BGM のスライダー
-			option.OnButtonATB();
-			screen.transform.Find("pos/music/volume_slider/Slider").GetComponent<UISlider>().value = 0.25f;
-			Engine.Step();
-			SaveData.Save();
-			SaveData.Data = new SaveData.GameData();
-			SaveData.Load();
-
-			Assert.Equal(!hidden, SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB));
-			int full = (int)(SingletonMonoBehaviour<SoundManager>.Instance.GetVolumeDefault(SaveData.VOLUME_ID.VOLUME_BGM) * 2.0f * 100.0f);
-			Assert.Equal(full / 4, SaveData.GetVolume(SaveData.VOLUME_ID.VOLUME_BGM));
-			Assert.Empty(Engine.Exceptions);
+			// no points left: the offer isn't opened
+			Call("ExchangeItem.onConfirm", "_exItemObject(Clone)#1");
+			UntilShown("common_popup_1btn(Clone)");
+			Assert.Equal("交換點數不足。", Text("common_popup_1btn(Clone)/pos/txt"));
+			Assert.Equal(presents + 5, Player.Presents.Count);
 		}
 	}
 }

@@ -3,25 +3,30 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The debug option screen (scene MpDebugOption) changing the player through the server.</summary>
-	public class DebugOptionTests : LaunchTest
+	/// <summary>The debug option screen (scene MpDebugOption), reached from the home of a build on the SandBox settings.</summary>
+	public class DebugOptionTests : MenuScreenTest
 	{
-		[Fact]
-		public void TheRankButtonRaisesThePlayersRankOnTheServer()
+		public override void Dispose()
 		{
-			LaunchToTitle();
-			Servers.Game.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id).Rank = 3;
-			SaveData.Data.playerRank = 3;
-			SingletonMonoBehaviour<RootViewController>.Instance.ChangeScene("MpDebugOption");
-			RunTo("MpDebugOption");
-			Engine.Step();
+			ServerClient.serverEnvironment = "Product";
+			base.Dispose();
+		}
 
-			GameObject.Find("DebugOption").GetComponent<ButtonsObject>().callBack(11, 1);
-			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
+		[Fact]
+		public void TheHomeOfTheSandBoxBuildOpensItAndItsRankButtonRaisesTheRankOnTheServer()
+		{
+			ServerClient.serverEnvironment = "SandBox";
+			Start();
+			Tap("btn_debug");
+			RunTo("MpDebugOption", 300);
+			Engine.Run(35);
+			Assert.Equal("伺服器端提升玩家階級:1", Text("Grid/btn_11/Label_11"));
+			Tap("btn_11");
+			Until(() => !Client.IsBusy());
 
-			Assert.Equal(8, Servers.Game.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id).Rank);
-			Assert.Equal(8, SaveData.Data.playerRank);
-			Assert.Empty(Engine.Exceptions);
+			Assert.Equal(6, Player.Rank);
+			Assert.Equal("伺服器端提升玩家階級:6", Text("Grid/btn_11/Label_11"));
+			Assert.Equal(6, SCAPI_UserProfile.Data.USER_PROFILE.rank);
 		}
 	}
 }

@@ -1,0 +1,90 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The header's menu button and the screens of its options tree, as the host opens them.</summary>
+	public class MenuTabTests : MenuScreenTest
+	{
+		// the places of the entries in the tree's lists
+		const int PlayerInfo = 3, Campaign = 4, Option = 8, Transfer = 11, Items = 3, LoginBonus = 4;
+
+		[Fact]
+		public void AnOptionChangedIsKeptInTheSaveFileAndTheItemListIsTheServers()
+		{
+			Start();
+			bool hidden = SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB);
+			OpenMenu(Option);
+			UntilShown("option_option(Clone)");
+			Call("MenuOption.OnButtonATB");
+			Tap("option_option(Clone)/btn_back");
+
+			// the app sent to the background writes the save file
+			Engine.ApplicationPause(true);
+			Engine.ApplicationPause(false);
+			SaveData.Data = new SaveData.GameData();
+			SaveData.Load();
+			Assert.Equal(!hidden, SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB));
+
+			OpenMenu(PlayerInfo, Items);
+			UntilShown("option_itemlist_list(Clone)");
+			Assert.Equal(new[] { "夢石", "AP Recovery" }, Rows("option_itemlist_list(Clone)", "name_item_txt"));
+			Assert.Equal(new[] { "x0", "x1" }, Rows("option_itemlist_list(Clone)", "unit_value"));
+		}
+
+		[Fact]
+		public void TheLoginBonusListShowsTheDaysAndTomorrowsRewardAndGoesBackToTheTree()
+		{
+			Start();
+			OpenMenu(PlayerInfo, LoginBonus);
+			UntilShown("menu_login_bonus(Clone)");
+			Assert.Equal("累計登入：1 天（連續 1 天）", Text("m_totalLoginLabel"));
+			Assert.Equal("Day 2", Text("m_tomorrowItemLabel"));
+
+			// back to the options tree, where it was opened
+			Call("MenuLoginBonusConfrimation.BackCallback");
+			UntilShown("menu_option_select(Clone)");
+			Assert.Equal((int)SUB_MENU.MENU_SELECT, Menu.MenuSubRoot.Tab);
+			Assert.Equal("玩家資訊", Text("menu_option_select(Clone)/title/title_txt"));
+		}
+
+		[Fact]
+		public void ASerialCodeTheServerKnowsGivesItsRewardAndAnEmptyOrUnknownOneIsRefused()
+		{
+			Start();
+			OpenMenu(Campaign);
+			UntilShown("option_campaign_list(Clone)");
+			Assert.Equal("Campaign 1", Text("option_campaign_list(Clone)/title"));
+			// the code goes in the encrypted post
+			int sent = Servers.Game.Requests.Count(r => r.Path.StartsWith("/enc"));
+
+			foreach (string code in new[] { "", "NOSUCHCODE", "serial0003" })
+			{
+				Type("input_txt", code);
+				Tap("option_campaign_list(Clone)/btn_ok");
+				UntilShown("common_popup_1btn(Clone)");
+				Assert.Equal(code == "serial0003" ? "獎勵已發送至禮物箱。" : "此序號無效。", Text("common_popup_1btn(Clone)/pos/txt"));
+				Tap("common_popup_1btn(Clone)/pos/btn_ok");
+				Until(() => GameObject.Find("common_popup_1btn(Clone)") == null);
+			}
+			// the empty code is refused before it is sent
+			Assert.Equal(sent + 2, Servers.Game.Requests.Count(r => r.Path.StartsWith("/enc")));
+			Assert.Single(Player.Presents, x => x.Subject == "Serial code");
+		}
+
+		[Fact]
+		public void TheTransferScreenIssuesACodeWithThePassword()
+		{
+			Start();
+			OpenMenu(Transfer);
+			UntilShown("option_transfer(Clone)");
+			Type("input_txt", "pass1234");
+			Tap("option_transfer(Clone)/pos/btn_ok");
+			UntilShown("option_transfer_popup(Clone)");
+			Assert.Equal(Player.TransferCode, Text("option_transfer_popup(Clone)/pos/code/input_txt"));
+			Assert.Equal("pass1234", Player.TransferPassword);
+			Assert.Equal("pass1234", Text("option_transfer_popup(Clone)/pos/password/input_txt"));
+		}
+	}
+}
