@@ -10,7 +10,8 @@ using UnityEngine;
 public static class Scenes
 {
 	// The host's only knowledge of the game: each scene's root objects and the scripts on them.
-	// "Object/Child" (or a deeper path) puts the scripts on a child of the object.
+	// "Object/Child" (or a deeper path) puts the scripts on a child of the object. "field#N=PATH": a
+	// serialized array of the scripts holds the scene's N objects at PATH (a format of the index).
 	public static readonly Dictionary<string, string[][]> Roots = new Dictionary<string, string[][]>
 	{
 		{ "MpLogo", new[]
@@ -103,20 +104,20 @@ public static class Scenes
 			})).ToArray()
 		},
 		{ "MpResult", new[] { new[] { "ResultRoot", "ResultRoot" } } },
-		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption" } } },
+		{ "MpDebugOption", new[] { new[] { "DebugOption", "DebugOption", "ButtonsObject", "buttons#15=Grid/btn_{0:D2}" } } },
 	};
 
 	// The root scripts of each prefab that the code loads by name (its Resources path): what the
 	// code asks of the prefab's root, else the script whose name and comments say it is that
 	// screen's. A prefab named with no script is content that its owner finds by path and drives.
 	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
-	// code moves the one and reads the other); "a=.": a names the prefab's root itself. "a[N]:m":
-	// the root scripts' serialized array a holds N buttons (children a0, a1, ...) whose UIButton's
-	// onClick calls a's owner's method m, as the asset binds them. "g*N=list": the root scripts'
-	// ButtonsObject g holds N buttons, numbered from 1 as the code reads them, whose UIButton's
-	// onClick calls its onButton as the asset binds them; the serialized list or array list names
-	// them too. "list*N": the list holds N
-	// blank entries (the prefab's entries that the code indexes).
+	// code moves the one and reads the other); "a=.": a names the prefab's root itself.
+	// "field#N[=PATH]": a serialized array or list of the root scripts holds N entries: the
+	// prefab's objects field0, field1, ... (or at PATH, a format of the index), or a component on
+	// each, or blank values. "g*N[=list]": the root scripts' ButtonsObject g holds N buttons,
+	// numbered from 1 as the code reads them, whose UIButton's onClick calls its onButton as the
+	// asset binds them; the serialized list or array list names them too. A key "SCRIPT.FIELD" is
+	// the prefab that a script's serialized reference names.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -198,7 +199,15 @@ public static class Scenes
 		{ "menu/menu_special/special_level_recollection_root", new[] { "MenuSpecialRecollection" } },
 		{ "menu/menu_special_ranking/ranking_recollection", new[] { "MenuSpecialRanking.RankingRecollection" } },
 		{ "menu/menu_option/menu_login_bonus", new[] { "MenuLoginBonusConfrimation" } },
-		{ "menu_exchange_items", new[] { "MenuExchangeItems" } },
+		{ "menu_exchange_items", new[] { "MenuExchangeItems", "_gridView=_widget" } },
+		{ "MenuExchangeItems._prefabSort", new[] { "PopupSortExchange", "_exchangeList#6" } },
+		{ "menu/menu_presentbox/present_list", new[] { "ButtonObject" } },
+		{ "menu/menu_option/menu_option_list", new[] { "ButtonObject" } },
+		{ "menu/menu_option/option_itemlist_list", new[] { "ButtonObject" } },
+		{ "menu/menu_option/option_campaign_list", new string[0] },
+		{ "menu/menu_option/option_campaign_notice", new string[0] },
+		{ "menu/menu_option/option_transfer_popup", new string[0] },
+		{ "menu/menu_common/ecomode_popup", new string[0] },
 		{ "menu_mission", new[] { "MenuMission" } },
 		{ "menu/menu_special/menu_special_top", new[] { "MenuSpecialTop" } },
 		{ "menu/menu_special/substory/substory_root", new[] { "MenuSubstory" } },
@@ -208,7 +217,7 @@ public static class Scenes
 		{ "menu/menu_special/special_challenge_root", new[] { "MenuChallengeRoot" } },
 		// MenuPopup's popups
 		{ "normal_check_popup", new string[0] },
-		{ "popup_diver_sort", new[] { "MenuDiverSort", "_elementButtons*6=_elementList", "_rarityButtons*7=_rarityList", "_categoryButtons*6=_categoryList", "_sortButtons*11", "_sortButtonList*11" } },
+		{ "popup_diver_sort", new[] { "MenuDiverSort", "_elementButtons*6=_elementList", "_rarityButtons*7=_rarityList", "_categoryButtons*6=_categoryList", "_sortButtons*11", "_sortButtonList#11" } },
 		{ "diver_profile_window", new[] { "DiverProfileWindow" } },
 		{ "menu/menu_login_bonus/login_greadup", new string[0] },
 		{ "menu/menu_login_bonus/login_season_change", new[] { "LoginSeasonChangePopup" } },
@@ -218,7 +227,7 @@ public static class Scenes
 		{ "menu/menu_common/common_popup_3btn", new[] { "PopupParts" } },
 		{ "player_info_root", new string[0] },
 		{ "popup_user_info", new[] { "PopUserInfo" } },
-		{ "friend_sort_popup", new[] { "MenuFriendSort", "ButtonsObject", "buttons[12]:onButton" } },
+		{ "friend_sort_popup", new[] { "MenuFriendSort", "ButtonsObject", "buttons#12" } },
 		{ "menu/menu_common/common_popup_1btn_small", new[] { "PopupParts" } },
 		{ "menu/menu_common/common_popup_2btn_small", new[] { "PopupParts" } },
 		{ "menu/menu_common/common_popup_1btn_variable", new[] { "PopupParts" } },
@@ -250,8 +259,8 @@ public static class Scenes
 		{ "ElementObject", new[] { "ElementObject" } },
 		{ "SimpleItemForMenu", new[] { "SimpleItemForMenu" } },
 		// the battle's cut-ins and effects: the skill cut-in's lists hold one entry per gem colour
-		{ "INGame/prd_skill_cutin", new[] { "prd_Skill_CutIn", "prd_Skill_Cutin.DiverAllRoot", "starParticleList*5", "lineParticleList*5",
-			"backgroundMatColorList*5", "lineColorList*5", "lineAddColorList*5", "skillnameMatColorList*5" } },
+		{ "INGame/prd_skill_cutin", new[] { "prd_Skill_CutIn", "prd_Skill_Cutin.DiverAllRoot", "starParticleList#5", "lineParticleList#5",
+			"backgroundMatColorList#5", "lineColorList#5", "lineAddColorList#5", "skillnameMatColorList#5" } },
 		{ "INGame/ptcl_a", new[] { "PtclMoveTarget" } },
 		{ "INGame/ptcl_btod", new[] { "PtclMoveTarget" } },
 		{ "INGame/ptcl_btod_w", new[] { "PtclMoveTarget" } },
@@ -273,7 +282,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('[') && !n.Contains('*')))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('#') && !n.Contains('*')))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -283,7 +292,11 @@ public static class Scenes
 			}
 			prefab.AddComponent(t);
 		}
-		foreach (string[] alias in scripts.Where(n => n.Contains('=') && !n.Contains('*')).Select(n => n.Split('=')))
+		foreach (string entry in scripts.Where(n => n.Contains('#')))
+		{
+			Size(prefab, entry, name => prefab.transform.Find(name).gameObject);
+		}
+		foreach (string[] alias in scripts.Where(n => n.Contains('=') && !n.Contains('#') && !n.Contains('*')).Select(n => n.Split('=')))
 		{
 			MonoBehaviour ownerA, ownerB;
 			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA);
@@ -293,60 +306,57 @@ public static class Scenes
 			a.SetValue(ownerA, a.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(a.FieldType));
 			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
 		}
-		foreach (string[] array in scripts.Where(n => n.Contains('[')).Select(n => n.Split('[', ']', ':')))
-		{
-			MonoBehaviour owner;
-			System.Reflection.FieldInfo f = SerializedField(prefab, array[0], out owner);
-			GameObject[] buttons = new GameObject[int.Parse(array[1])];
-			for (int i = 0; i < buttons.Length; i++)
-			{
-				buttons[i] = Engine.CreatePlaceholder(array[0] + i, prefab.transform);
-				buttons[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(owner, array[3]));
-			}
-			f.SetValue(owner, buttons);
-		}
 		foreach (string[] rule in scripts.Where(n => n.Contains('*')).Select(n => n.Split('*', '=')))
 		{
 			MonoBehaviour owner;
 			System.Reflection.FieldInfo f = SerializedField(prefab, rule[0], out owner);
+			ButtonsObject group = Engine.CreatePlaceholder(rule[0], prefab.transform).AddComponent<ButtonsObject>();
 			GameObject[] made = new GameObject[int.Parse(rule[1])];
-			ButtonsObject group = f.FieldType == typeof(ButtonsObject) ? Engine.CreatePlaceholder(rule[0], prefab.transform).AddComponent<ButtonsObject>() : null;
-			bool objects = group != null || f.FieldType == typeof(GameObject[]) || f.FieldType == typeof(List<GameObject>);
-			for (int i = 0; i < made.Length && objects; i++)
-			{
-				made[i] = Engine.CreatePlaceholder(group != null ? (i + 1).ToString() : rule[0] + i, (group != null ? group.gameObject : prefab).transform);
-				if (group != null)
-				{
-					made[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(group, "onButton"));
-				}
-			}
-			if (group != null)
-			{
-				f.SetValue(owner, group);
-				typeof(ButtonsObject).GetField("buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(group, new GameObject[1].Concat(made).ToArray());
-				if (rule.Length < 3)
-				{
-					continue;
-				}
-				f = SerializedField(prefab, rule[2], out owner);
-			}
-			Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-			System.Collections.IList items = f.FieldType.IsArray ? Array.CreateInstance(e, made.Length) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
 			for (int i = 0; i < made.Length; i++)
 			{
-				object v = e == typeof(GameObject) ? made[i] : Activator.CreateInstance(e);
-				if (f.FieldType.IsArray)
-				{
-					items[i] = v;
-				}
-				else
-				{
-					items.Add(v);
-				}
+				made[i] = Engine.CreatePlaceholder(i.ToString(), group.transform);
+				made[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(group, "onButton"));
 			}
-			f.SetValue(owner, items);
+			f.SetValue(owner, group);
+			typeof(ButtonsObject).GetField("buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(group, new GameObject[1].Concat(made).ToArray());
+			if (rule.Length > 2)
+			{
+				Size(prefab, rule[2] + "#" + made.Length + "=" + rule[0] + "/{0}", name => prefab.transform.Find(name).gameObject);
+			}
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// "field#N" or "field#N=PATH": the serialized array or list field of the object's scripts holds
+	/// the content's N objects, named after the field with their index or at PATH (a format of it).
+	/// </summary>
+	static void Size(GameObject go, string entry, Func<string, GameObject> at)
+	{
+		string[] parts = entry.Split('='), field = parts[0].Split('#');
+		MonoBehaviour owner;
+		System.Reflection.FieldInfo f = SerializedField(go, field[0], out owner);
+		Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+		int n = int.Parse(field[1]);
+		System.Collections.IList list = f.FieldType.IsArray ? Array.CreateInstance(e, n) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+		for (int i = 0; i < n; i++)
+		{
+			object v = !typeof(UnityEngine.Object).IsAssignableFrom(e) ? Activator.CreateInstance(e) : null;
+			if (v == null)
+			{
+				GameObject item = at(parts.Length > 1 ? string.Format(parts[1], i) : field[0] + i);
+				v = e == typeof(GameObject) ? (object)item : item.GetComponent(e);
+			}
+			if (f.FieldType.IsArray)
+			{
+				list[i] = v;
+			}
+			else
+			{
+				list.Add(v);
+			}
+		}
+		f.SetValue(owner, list);
 	}
 
 	static System.Reflection.FieldInfo SerializedField(GameObject prefab, string name, out MonoBehaviour owner)
@@ -396,19 +406,8 @@ public static class Scenes
 		List<Component> added = new List<Component>();
 		foreach (string[] root in roots)
 		{
-			string[] path = root[0].Split('/');
-			GameObject go;
-			if (!built.TryGetValue(path[0], out go))
-			{
-				go = Engine.CreateSceneObject(path[0]);
-				go.SetActive(false);
-				built[path[0]] = go;
-			}
-			if (path.Length > 1)
-			{
-				go = go.transform.Find(string.Join("/", path.Skip(1))).gameObject;
-			}
-			foreach (string typeName in root.Skip(1).Except(without))
+			GameObject go = SceneObject(built, root[0]);
+			foreach (string typeName in root.Skip(1).Except(without).Where(n => !n.Contains('#')))
 			{
 				Type t = Game.GetType(typeName);
 				if (t == null)
@@ -419,11 +418,32 @@ public static class Scenes
 				added.Add(go.AddComponent(t));
 			}
 		}
+		foreach (string[] root in roots)
+		{
+			foreach (string entry in root.Skip(1).Where(n => n.Contains('#')))
+			{
+				Size(SceneObject(built, root[0]), entry, path => SceneObject(built, path));
+			}
+		}
 		LinkSceneReferences(added);
 		foreach (GameObject go in built.Values)
 		{
 			go.SetActive(true);
 		}
+	}
+
+	/// <summary>The scene's object at path ("Object/Child"), its root made inactive the first time.</summary>
+	static GameObject SceneObject(Dictionary<string, GameObject> built, string path)
+	{
+		string[] names = path.Split('/');
+		GameObject go;
+		if (!built.TryGetValue(names[0], out go))
+		{
+			go = Engine.CreateSceneObject(names[0]);
+			go.SetActive(false);
+			built[names[0]] = go;
+		}
+		return names.Length > 1 ? go.transform.Find(string.Join("/", names.Skip(1))).gameObject : go;
 	}
 
 	/// <summary>
@@ -475,14 +495,12 @@ public static class Scenes
 	/// A tap on the active object of that name: NGUI's OnClick. A button of content that isn't
 	/// written has no UIButton; its asset binds the UIButton's onClick to the ButtonObject's
 	/// onButton, so the tap makes that call. A name that no object has may be the text a button
-	/// shows: the tap goes to the nearest button above the active label of that text. "NAME#N"
-	/// taps the Nth (from 1) active object of that name or path, in the order they were made (the
-	/// items of a list; "*" in the path stands for any name). False when there is no such object.
+	/// shows: the tap goes to the nearest button above the active label of that text. "PATH#N/SUB":
+	/// see Find. False when there is no such object.
 	/// </summary>
 	public static bool Tap(string name)
 	{
-		int hash = name.LastIndexOf('#');
-		GameObject go = hash > 0 ? Nth(name.Substring(0, hash).Split('/'), int.Parse(name.Substring(hash + 1))) : GameObject.Find(name) ?? ButtonShowing(name);
+		GameObject go = Find(name) ?? ButtonShowing(name);
 		if (go == null)
 		{
 			return false;
@@ -493,6 +511,13 @@ public static class Scenes
 			foreach (ButtonObject b in go.GetComponents<ButtonObject>())
 			{
 				new EventDelegate(b, "onButton").Execute();
+			}
+			// a button of a ButtonsObject's group: its asset's UIButton calls the group's onButton
+			System.Reflection.FieldInfo group = typeof(ButtonsObject).GetField("buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			foreach (ButtonsObject g in UnityEngine.Object.FindObjectsOfType<ButtonsObject>().Where(g => Array.IndexOf((GameObject[])group.GetValue(g) ?? new GameObject[0], go) >= 0))
+			{
+				go.AddComponent<UIButton>().onClick.Add(new EventDelegate(g, "onButton"));
+				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		return true;
@@ -514,9 +539,20 @@ public static class Scenes
 		return null;
 	}
 
-	static GameObject Nth(string[] path, int n)
+	/// <summary>
+	/// The active object of that name or path; "PATH#N/SUB" starts at the Nth (from 1) active object
+	/// that PATH names ("*" in it stands for any name), in the order they were made (the rows of a
+	/// list, which share their prefab's name), then goes down SUB.
+	/// </summary>
+	static GameObject Find(string name)
 	{
-		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t =>
+		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(name, @"^(.+?)#(\d+)(?:/(.+))?$");
+		if (!m.Success)
+		{
+			return GameObject.Find(name);
+		}
+		string[] path = m.Groups[1].Value.Split('/');
+		Transform found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t =>
 		{
 			Transform p = t;
 			for (int i = path.Length - 1; i >= 0; i--, p = p.parent)
@@ -527,24 +563,56 @@ public static class Scenes
 				}
 			}
 			return true;
-		}).Select(t => t.gameObject).Skip(n - 1).FirstOrDefault();
+		}).ElementAtOrDefault(int.Parse(m.Groups[2].Value) - 1);
+		foreach (string part in m.Groups[3].Success && found != null ? m.Groups[3].Value.Split('/') : new string[0])
+		{
+			found = found.Cast<Transform>().FirstOrDefault(c => c.name == part);
+			if (found == null)
+			{
+				break;
+			}
+		}
+		return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
 	}
 
 	/// <summary>
 	/// A tap on a button of scene content that isn't written, whose UIButton's onClick calls a
 	/// public method of one of the scene's scripts ("FooterRoot.OnClickTabQuest"): NGUI's
-	/// EventDelegate makes that call on the active script. False when there is no such script.
+	/// EventDelegate makes that call on the active script. With on, the button is that object (a
+	/// row of a list): the call goes to its own script of that type, else to the scene's with the
+	/// row's component as the delegate's parameter. False when there is no such script or object.
 	/// </summary>
-	public static bool Call(string scriptDotMethod)
+	public static bool Call(string scriptDotMethod, string on = null)
 	{
 		int dot = scriptDotMethod.LastIndexOf('.');
 		Type t = dot > 0 ? Game.GetType(scriptDotMethod.Substring(0, dot)) : null;
-		MonoBehaviour target = t == null ? null : UnityEngine.Object.FindObjectOfType(t) as MonoBehaviour;
+		GameObject row = on == null ? null : Find(on);
+		MonoBehaviour own = row == null || t == null ? null : row.GetComponents<MonoBehaviour>().FirstOrDefault(t.IsInstanceOfType);
+		MonoBehaviour target = own ?? (t == null || on != null && row == null ? null : UnityEngine.Object.FindObjectOfType(t) as MonoBehaviour);
 		if (target == null)
 		{
 			return false;
 		}
-		return new EventDelegate(target, scriptDotMethod.Substring(dot + 1)).Execute();
+		string name = scriptDotMethod.Substring(dot + 1);
+		if (row == null || own != null)
+		{
+			return new EventDelegate(target, name).Execute();
+		}
+		System.Reflection.MethodInfo m = t.GetMethods().FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1);
+		Component arg = m == null ? null : row.GetComponents<Component>().FirstOrDefault(m.GetParameters()[0].ParameterType.IsInstanceOfType);
+		if (arg == null)
+		{
+			return false;
+		}
+		try
+		{
+			m.Invoke(target, new object[] { arg });
+		}
+		catch (System.Reflection.TargetInvocationException e)
+		{
+			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+		return true;
 	}
 
 	/// <summary>

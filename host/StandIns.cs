@@ -44,10 +44,10 @@ public sealed class StandIns : IDisposable
 
 	/// <summary>
 	/// The account of this device on the game server as an earlier install left it, past the
-	/// tutorial stages and the tutorial gacha, with stamina spent on them and the divers of their
-	/// treasure boxes: a returning player on a new install. Made through the server's own session
-	/// path with the device's id. Two more players (Dune, Echo), each on a device of its own, have
-	/// asked it to be friends.
+	/// tutorial stages and the tutorial gacha, with stamina spent on them, the divers of their
+	/// treasure boxes and exchange points from divers sold: a returning player on a new install.
+	/// Made through the server's own session path with the device's id. Two more players (Dune,
+	/// Echo), each on a device of its own, have asked it to be friends.
 	/// </summary>
 	public GameServer.Player ReturningPlayer()
 	{
@@ -67,6 +67,7 @@ public sealed class StandIns : IDisposable
 			p.TutorialFlag = 1;
 			p.StageClear = 3;
 			p.Ap = p.ApMax - 3;
+			p.ExchangePoints = 250;
 			for (int s = 1; s <= p.StageClear; s++)
 			{
 				p.Stages[s] = new GameServer.StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = 1000 * s };
