@@ -110,12 +110,15 @@ public static class Scenes
 	// code asks of the prefab's root, else the script whose name and comments say it is that
 	// screen's. A prefab named with no script is content that its owner finds by path and drives.
 	// "a=b": the root scripts' serialized references a and b name one object of the prefab (the
-	// code moves the one and reads the other); "a=.": a names the prefab's root itself. "a[N]:m":
-	// the root scripts' serialized array a holds N buttons (children a0, a1, ...) whose UIButton's
-	// onClick calls a's owner's method m, as the asset binds them. "g*N=list": the root scripts'
-	// ButtonsObject g holds N buttons, numbered from 1 as the code reads them, whose UIButton's
-	// onClick calls its onButton as the asset binds them; the serialized list or array list names
-	// them too. "list*N": the list holds N objects.
+	// code moves the one and reads the other); "a=.": a names the prefab's root itself; "a=-": a is
+	// a child of its own though the root holds one of its type; "a=@path": a is the prefab of that
+	// path (a part the code copies, dressed by its own entry). "a[N]:m": the root scripts'
+	// serialized array a holds N buttons (children a0, a1, ...) whose UIButton's onClick calls a's
+	// owner's method m, as the asset binds them. "g*N=list": the root scripts' ButtonsObject g holds
+	// N buttons, numbered from 1 as the code reads them, whose UIButton's onClick calls its onButton
+	// as the asset binds them; the serialized list or array list names them too. "list*N": the list
+	// holds N objects (blank ones of its type); "a.list*N": the list of the script that a names.
+	// "-a": the root scripts' serialized object a starts hidden, as the asset has it.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -179,13 +182,19 @@ public static class Scenes
 		{ "menu/menu_option/option_invite_select", new[] { "MenuInviteCodeInputRoot" } },
 		{ "menu/menu_option/option_transfer", new[] { "MenuDataTransferRoot" } },
 		{ "menu/menu_option/option_option", new[] { "MenuOption" } },
-		{ "menu/menu_special/menu_special_root", new[] { "MenuSpecialRoot" } },
+		{ "menu/menu_special/menu_special_root", new[] { "MenuSpecialRoot", "masterListObj=@menu/menu_special/special_list_top", "levelListObj=@menu/menu_special/special_list_difficulty" } },
+		{ "menu/menu_special/special_list_top", new[] { "SpecialListTop", "ButtonObject", "m_objects*7", "m_transform=." } },
+		{ "menu/menu_special/special_list_difficulty", new[] { "SpecialListDifficulty", "ButtonObject", "m_objects*7", "m_transform=." } },
 		{ "menu/menu_special/special_root", new string[0] },
 		{ "menu/menu_special/special_level_root", new[] { "MenuLevelParts" } },
-		{ "menu/menu_special_ranking/ranking_root", new string[0] },
-		{ "menu/menu_special_ranking/ranking_detail", new[] { "MenuSpecialRanking.RankingDetail" } },
-		{ "menu/menu_special_ranking/ranking_reward", new[] { "MenuSpecialRanking.RankingReward" } },
-		{ "menu/menu_special_ranking/past_ranking", new[] { "MenuSpecialRanking.PastRanking" } },
+		{ "menu/menu_special_ranking/ranking_root", new[] { "MenuSpecialRanking.RankingRoot", "prefabBanner=@ranking_stage_banner" } },
+		{ "menu/menu_special_ranking/ranking_detail", new[] { "MenuSpecialRanking.RankingDetail", "prefabgBanner=@ranking_stage_banner", "prefabRankingPanel=@ranking_detail_panel",
+			"prefabListItem=@ranking_detail_list_item", "prefabPopup=@popup_user_info" } },
+		{ "ranking_stage_banner", new[] { "MenuSpecialRanking.RankingStageBanner", "ButtonObject", "buttonConditions=-" } },
+		{ "ranking_detail_panel", new[] { "MenuSpecialRanking.RankingDetailPanel", "m_rightFrameToggle.toggleList*2" } },
+		{ "menu/menu_special_ranking/ranking_reward", new[] { "MenuSpecialRanking.RankingReward", "prefabListItem*6" } },
+		{ "menu/menu_special_ranking/past_ranking", new[] { "MenuSpecialRanking.PastRanking", "prefabListItem=@past_ranking_list_item" } },
+		{ "past_ranking_list_item", new[] { "MenuSpecialRanking.PastRankingListItem" } },
 		{ "menu/menu_national/menu_score_ranking_root", new[] { "MenuScoreRankingRoot" } },
 		{ "menu/menu_national/national_stage_select", new string[0] },
 		{ "menu/menu_national/national_stage_select_pastranking", new string[0] },
@@ -194,17 +203,25 @@ public static class Scenes
 		{ "menu/menu_national/national_window", new string[0] },
 		{ "menu/menu_national/national_window_pastranking", new string[0] },
 		{ "menu/menu_national/national_reward", new string[0] },
-		{ "menu/menu_special/special_level_recollection_root", new[] { "MenuSpecialRecollection" } },
+		{ "menu/menu_special/special_level_recollection_root", new[] { "MenuSpecialRecollection", "m_sroryButton=@recollection_story", "m_openingButton=@recollection_opening" } },
+		{ "recollection_story", new[] { "RecollectionParts" } },
+		{ "recollection_opening", new[] { "RecollectionParts" } },
 		{ "menu/menu_special_ranking/ranking_recollection", new[] { "MenuSpecialRanking.RankingRecollection" } },
+		{ "menu/menu_special_ranking/list_recollection_opening", new[] { "MenuSpecialRanking.RankingRecollectionParts" } },
+		{ "menu/menu_special_ranking/list_recollection_story", new[] { "MenuSpecialRanking.RankingRecollectionParts", "m_sprites*5" } },
 		{ "menu/menu_option/menu_login_bonus", new[] { "MenuLoginBonusConfrimation" } },
 		{ "menu_exchange_items", new[] { "MenuExchangeItems" } },
 		{ "menu_mission", new[] { "MenuMission" } },
-		{ "menu/menu_special/menu_special_top", new[] { "MenuSpecialTop" } },
+		{ "menu/menu_special/menu_special_top", new[] { "MenuSpecialTop", "m_transform=." } },
 		{ "menu/menu_special/substory/substory_root", new[] { "MenuSubstory" } },
 		{ "menu/menu_special/substory/substory_level_root", new[] { "MenuLevelParts" } },
-		{ "ranking_base", new[] { "PointRankingReward" } },
-		{ "reward_base", new[] { "PointRankingReward" } },
-		{ "menu/menu_special/special_challenge_root", new[] { "MenuChallengeRoot" } },
+		{ "ranking_base", new[] { "PointRankingDetail", "_prefabRankingDetailItem=@ranking_detail_list_item", "_prefabPopUserInfo=@popup_user_info" } },
+		{ "reward_base", new[] { "PointRankingReward", "-_enableRanking", "-_enableReward", "_prefabRankingRewardItem=@ranking_reward_item", "_prefabPointRewardItem=@point_reward_item" } },
+		{ "ranking_reward_item", new[] { "RankingRewardItem" } },
+		{ "point_reward_item", new[] { "PointRewardItem", "-_maskComplete", "-_iconClear" } },
+		{ "ranking_detail_list_item", new[] { "MenuSpecialRanking.RankingDetailListItem", "ButtonObject" } },
+		{ "special_list_challenge", new[] { "SpecialListChallenge" } },
+		{ "menu/menu_special/special_challenge_root", new[] { "MenuChallengeRoot", "m_listItemPrefab=@special_list_challenge" } },
 		// MenuPopup's popups
 		{ "normal_check_popup", new string[0] },
 		{ "popup_diver_sort", new[] { "MenuDiverSort", "_elementButtons*6=_elementList", "_rarityButtons*7=_rarityList", "_categoryButtons*6=_categoryList", "_sortButtons*11", "_sortButtonList*11" } },
@@ -260,7 +277,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('[') && !n.Contains('*')))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('[') && !n.Contains('*') && !n.StartsWith("-")))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -274,11 +291,15 @@ public static class Scenes
 		{
 			MonoBehaviour ownerA, ownerB;
 			System.Reflection.FieldInfo a = SerializedField(prefab, alias[0], out ownerA);
-			object value = alias[1] == "." ? prefab : SerializedField(prefab, alias[1], out ownerB).GetValue(ownerB);
+			object value = alias[1] == "." ? prefab : alias[1] == "-" ? Engine.CreatePlaceholder(alias[0], prefab.transform)
+				: alias[1].StartsWith("@") ? Resources.Load(alias[1].Substring(1)) : SerializedField(prefab, alias[1], out ownerB).GetValue(ownerB);
 			GameObject target = value as GameObject ?? ((Component)value).gameObject;
 			UnityEngine.Object old = (UnityEngine.Object)a.GetValue(ownerA);
 			a.SetValue(ownerA, a.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(a.FieldType));
-			UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
+			if (old != null)
+			{
+				UnityEngine.Object.DestroyImmediate(old is Component c ? c.gameObject : old);
+			}
 		}
 		foreach (string[] array in scripts.Where(n => n.Contains('[')).Select(n => n.Split('[', ']', ':')))
 		{
@@ -300,7 +321,7 @@ public static class Scenes
 			ButtonsObject group = f.FieldType == typeof(ButtonsObject) ? Engine.CreatePlaceholder(rule[0], prefab.transform).AddComponent<ButtonsObject>() : null;
 			for (int i = 0; i < made.Length; i++)
 			{
-				made[i] = Engine.CreatePlaceholder(group != null ? (i + 1).ToString() : rule[0] + i, (group != null ? group.gameObject : prefab).transform);
+				made[i] = Engine.CreatePlaceholder(group != null ? (i + 1).ToString() : rule[0].Split('.').Last() + i, (group != null ? group.gameObject : prefab).transform);
 				if (group != null)
 				{
 					made[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(group, "onButton"));
@@ -316,19 +337,51 @@ public static class Scenes
 				}
 				f = SerializedField(prefab, rule[2], out owner);
 			}
-			f.SetValue(owner, f.FieldType.IsArray ? (object)made : made.ToList());
+			Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+			System.Collections.IList entries = f.FieldType.IsArray ? Array.CreateInstance(e, made.Length) : (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+			for (int i = 0; i < made.Length; i++)
+			{
+				object entry = e == typeof(GameObject) ? made[i] : (object)made[i].GetComponent(e);
+				if (f.FieldType.IsArray)
+				{
+					entries[i] = entry;
+				}
+				else
+				{
+					entries.Add(entry);
+				}
+			}
+			f.SetValue(owner, entries);
+		}
+		foreach (string hidden in scripts.Where(n => n.StartsWith("-")))
+		{
+			MonoBehaviour owner;
+			object value = SerializedField(prefab, hidden.Substring(1), out owner).GetValue(owner);
+			(value as GameObject ?? ((Component)value).gameObject).SetActive(false);
 		}
 		return true;
 	}
 
+	/// <summary>A serialized field of the root scripts; "a.b": the field b of the script that a names.</summary>
 	static System.Reflection.FieldInfo SerializedField(GameObject prefab, string name, out MonoBehaviour owner)
 	{
+		string[] path = name.Split('.');
 		foreach (MonoBehaviour m in prefab.GetComponents<MonoBehaviour>())
 		{
-			System.Reflection.FieldInfo f = m.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			System.Reflection.FieldInfo f = m.GetType().GetField(path[0], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
 			if (f != null)
 			{
 				owner = m;
+				for (int i = 1; i < path.Length; i++)
+				{
+					// a reference still empty while the prefab is dressed: the blank one it links to later
+					if (f.GetValue(owner) == null)
+					{
+						f.SetValue(owner, Engine.CreatePlaceholder(path[i - 1], prefab.transform).AddComponent(f.FieldType));
+					}
+					owner = (MonoBehaviour)f.GetValue(owner);
+					f = owner.GetType().GetField(path[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				}
 				return f;
 			}
 		}

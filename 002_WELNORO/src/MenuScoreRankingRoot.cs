@@ -1930,7 +1930,7 @@ public class MenuScoreRankingRoot : MonoBehaviour {
 
 	/// <summary>
 	/// Ignored during WAIT so a transition cannot be started mid-wait. The header tags keep SubSeq,
-	/// because initHeader does not use it.
+	/// because initHeader does not use it; "select_stage" keeps it for the stage list's own step.
 	/// </summary>
 	void ChangeScreen(string tag) {
 		if(Seq == (int)SEQ.WAIT) {
@@ -1947,7 +1947,6 @@ public class MenuScoreRankingRoot : MonoBehaviour {
 		}else if(tag == "select_stage") {
             Menu.MenuSubRoot.ChangeMenu(61, false, 20, null);
 			Seq=(int)SEQ.SELECT_STAGE;
-			SubSeq=0;
 		}else if(tag == "go_to_select_stage") {
 			Seq=(int)SEQ.SELECT_STAGE;
 			SubSeq=0;

@@ -1338,6 +1338,8 @@ public class MenuSpecialRoot : MonoBehaviour
 		case SEQ.KEY_LOCK_LEVEL_SELECT:		return SceneTag.KEY_LOCK_BACK_TO_LEVEL;
 		case SEQ.SUBSTORY_MASTER_SELECT:
 		case SEQ.SUBSTORY_LEVEL_SELECT:		return SceneTag.SUBSTORY_BACK_TO_LEVEL;
+		case SEQ.CHALLENGE_MASTER_SELECT:
+		case SEQ.CHALLENGE_LEVEL_SELECT:	return SceneTag.CHALLENGE_BACK_TO_LEVEL;
 		}
 		return SceneTag.TERM_BACK_TO_LEVEL;
 	}

@@ -273,7 +273,7 @@ public class SaveData
 		public List<AreaInfo> areaList = new List<AreaInfo>();
 		public int		selectStageNo = 1;
 		public List<int> specialStageList = new List<int>();
-		public bool		isUnlockMasters;
+		public bool		isUnlockMasters { get { return playerRank >= rankingStageUnlockUesrRank; } }	// ランキングステージ解放 (設定の解放ランク以上)
 		public int		rankingStageUnlockUesrRank;
 
 		// フレンド

@@ -114,6 +114,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		SPECIAL_RANKING_REWARD,
 		SPECIAL_RANKING_SCORE_LOG,
 		SPECIAL_PAST_RANKING_LIST,
+		SPECIAL_RANKING_LIST,
 
 		// ショップ・ガチャ・交換
 		SHOP_ITEM_LIST,
@@ -242,6 +243,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.SPECIAL_RANKING_REWARD,				"SCAPI_SpecialRankingStageReward" },
 		{ SEQ.SPECIAL_RANKING_SCORE_LOG,			"SCAPI_SpecialRankingScoreLog" },
 		{ SEQ.SPECIAL_PAST_RANKING_LIST,			"SCAPI_SpecialPastRankingStageList" },
+		{ SEQ.SPECIAL_RANKING_LIST,					"SCAPI_SpecialRankingStageList" },
 
 		{ SEQ.SHOP_ITEM_LIST,						"SCAPI_ShopItemList" },
 		{ SEQ.SHOP_ITEM,							"SCAPI_ShopItem" },

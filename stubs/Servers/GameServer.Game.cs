@@ -22,11 +22,14 @@ namespace Servers
 		readonly List<PlayLog> m_plays = new List<PlayLog>();
 
 		// Special stage masters: term schedule 1 holds term master 1 (stages 101, 102), key-locked master 2 (111) and
-		// challenge master 3 (121); week master 1 (201, 202); substory master 1 (301, 302); ranking masters 1 and 2 (401, 402).
+		// challenge master 3 (121); week master 1 (201, 202); substory master 1 (301, 302); ranking masters 1 and 2 (401, 402),
+		// and ranking master 3, the ended last round of ranking 1 (PastRankingMaster, on 401 too).
 		static readonly Dictionary<int, int[]> TermStages = new Dictionary<int, int[]> { { 1, new[] { 101, 102 } }, { 2, new[] { 111 } }, { 3, new[] { 121 } } };
 		static readonly int[] WeekStages = { 201, 202 }, SubstoryStages = { 301, 302 };
-		static readonly Dictionary<int, int> RankingStages = new Dictionary<int, int> { { 1, 401 }, { 2, 402 } };
-		const int ScheduleId = 1, ScoreRankingId = 1, ScoreRankingStage = 6, KeyItemId = 5;
+		static readonly Dictionary<int, int> RankingStages = new Dictionary<int, int> { { 1, 401 }, { 2, 402 }, { 3, 401 } };
+		const int PastRankingMaster = 3;
+		// Ranking stages open from rank RankingUnlockRank (CONFIG's rankingStageUnlockUesrRank).
+		const int ScheduleId = 1, ScoreRankingId = 1, PastScoreRankingId = 2, ScoreRankingStage = 3, KeyItemId = 5, RankingUnlockRank = 1;
 
 		void AddGameRoutes()
 		{
@@ -47,7 +50,7 @@ namespace Servers
 				"USER_STATE_SCORE_LIST", c.P.Stages.Where(x => x.Key <= 6).Select(x => J("stage_id", x.Key, "high_score", x.Value.HighScore, "stars", x.Value.Stars)).ToList(),
 				"FRIEND_HIGH_SCORE_RANKING_DATA", c.P.Stages.Where(x => x.Key <= 6).Select(x => J("stage_id", x.Key,
 					"ranking", Ranked(FriendsOf(c.P).Concat(new[] { c.P }), x.Key).IndexOf(c.P) + 1)).ToList(),
-				"SUBSTORY_STAGE_LIST", new[] { J("stage_master_id", 1, "stage_name", "Side Story", "cond_main_stage_id", 3, "banner_url", "banner/substory_1.png",
+				"SUBSTORY_STAGE_LIST", new[] { J("stage_master_id", 1, "stage_name", "Side Story", "cond_main_stage_id", 3, "banner_url", Image("banner/substory_1.png"),
 					"playCount", SubstoryStages.Sum(s => Rec(c.P, s).PlayCount), "stageUnlockConditionStatus", UnlockStatus(c.P), "isStageUnlock", c.P.StageClear >= 3,
 					"character_name", DiverMasters[2].Name) }));
 
@@ -55,13 +58,15 @@ namespace Servers
 			// /game/weekstage/start/{sid@tok}/{masterId}/{stageId}/..., /game/substory/start/{sid@tok}/{masterId}/{stageId}/...,
 			// /rankingstage/start/{sid@tok}/{rankingMasterId}/... ; body ebp {"STAGE_SCORE":{"a":helperDiverId,"b":level,"c":skillLevel,"d":[...]}}.
 			Post("/game/start/", c => Start(c, KindMain, c.Int(0)));
-			Post("/game/specialstage/start/", c => Start(c, KindTerm, c.Int(2)));
-			Post("/game/weekstage/start/", c => Start(c, KindWeek, c.Int(1)));
-			Post("/game/substory/start/", c => Start(c, KindSubstory, c.Int(1)));
+			// an event stage starts only under the schedule and master that hold it
+			Post("/game/specialstage/start/", c => c.Int(0) == ScheduleId && TermStages.ContainsKey(c.Int(1)) && TermStages[c.Int(1)].Contains(c.Int(2))
+				? Start(c, KindTerm, c.Int(2)) : Err(c, ResultError, "ERROR_MESSAGE", "stage not available"));
+			Post("/game/weekstage/start/", c => c.Int(0) == 1 ? Start(c, KindWeek, c.Int(1)) : Err(c, ResultError, "ERROR_MESSAGE", "stage not available"));
+			Post("/game/substory/start/", c => c.Int(0) == 1 ? Start(c, KindSubstory, c.Int(1)) : Err(c, ResultError, "ERROR_MESSAGE", "stage not available"));
 			Post("/rankingstage/start/", c =>
 			{
 				int stage;
-				return RankingStages.TryGetValue(c.Int(0), out stage) ? Start(c, KindRanking, stage) : Err(c, ResultError);
+				return RankingStages.TryGetValue(c.Int(0), out stage) && c.Int(0) != PastRankingMaster ? Start(c, KindRanking, stage) : Err(c, ResultError);
 			});
 			// Stage result: .../{sid@tok}/{playLogId}/{clear 0|1}/{continueCount}; body ebp {"STAGE_SCORE":{"STAGE_SCORE":{"a":score,"b":turns,...}},"cs2":...}.
 			Post("/game/result/", c => Result(c, KindMain, false));
@@ -73,7 +78,7 @@ namespace Servers
 			// ---- special stages ----
 			Post("/game/eventstage/entrance/", c => Ok(c, "SP_STAGE_NORMAL_LIST", new[] { 1 }, "SP_STAGE_KEYLOCKED_LIST", new[] { 2 }, "SP_STAGE_CHALLENGE_LIST", new[] { 3 },
 				"WEEK_STAGE_LIST", new[] { 1 }, "SUBSTORY_STAGE_LIST", new[] { 1 },
-				"STAGE_ENTRANCE_BANNER_LIST", new[] { J("banner_type", 1, "banner_image", "banner/term_1.png", "banner_link_type", 0, "banner_link_url", "", "stage_type", 1,
+				"STAGE_ENTRANCE_BANNER_LIST", new[] { J("banner_type", 1, "banner_image", Image("banner/term_1.png"), "banner_link_type", 0, "banner_link_url", "", "stage_type", 2,
 					"stage_master_id", 1, "enabled_at", Now - Day, "disabled_at", Now + Day * 30) },
 				"WEEK_STAGE_INFO", WeekMaster(c.P)));
 			// /game/specialstage/list/get/master/{sid@tok}/{termType 0 normal|1 key-locked|2 challenge}
@@ -91,17 +96,18 @@ namespace Servers
 					"ACCU_POINT_REWARD_DATA", J("accu_point", c.P.SpecialPoints, "accu_point_reward_complete", c.P.SpecialPoints >= 300,
 						"accu_point_next_reward_remain_point", Math.Max(0, 300 - c.P.SpecialPoints),
 						"accu_point_next_reward", J("reward_category", CatDiver, "reward_item_icon", 7, "reward_item_id", 7, "item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(7))),
-					"SCORE_OWN_RANKING", J("ranking", 1, "score", (int)Math.Min(int.MaxValue, stages.Max(s => Rec(c.P, s).HighScore)), "accu_point", c.P.SpecialPoints),
-					"POINT_OWN_RANKING", J("ranking", 1, "score", 0, "accu_point", c.P.SpecialPoints),
+					"SCORE_OWN_RANKING", J("ranking", m_players.Where(x => stages.Any(s => Rec(x, s).ClearCount > 0))
+						.OrderByDescending(x => stages.Max(s => Rec(x, s).HighScore)).ToList().IndexOf(c.P) + 1, "score", (int)Math.Min(int.MaxValue, stages.Max(s => Rec(c.P, s).HighScore)), "accu_point", c.P.SpecialPoints),
+					"POINT_OWN_RANKING", J("ranking", PointRanked().IndexOf(c.P) + 1, "score", 0, "accu_point", c.P.SpecialPoints),
 					"TERM_EVENT_SCENARIO_OPENING", false, "TERM_EVENT_SCENARIO_VIEW", true);
 			});
 			Post("/game/weekstage/list/get/master/", c => Ok(c, "WEEK_EVENT_STAGE_MASTER_LIST", new[] { WeekMaster(c.P) }));
-			// /game/weekstage/list/get/grade/{sid@tok}/{masterId} (GET and POST)
-			Any("/game/weekstage/list/get/grade/", c => Ok(c, "WEEK_EVENT_STAGE_GRADE_DATA", WeekStages.Select((s, i) => GradeJson(c.P, s, 1, i + 1)).ToList(),
+			// /game/weekstage/list/get/grade/{sid@tok}/{masterId} (GET and POST): the hardest grade first, as the list shows them.
+			Any("/game/weekstage/list/get/grade/", c => c.Int(0) != 1 ? Err(c, ResultError) : Ok(c, "WEEK_EVENT_STAGE_GRADE_DATA", WeekStages.Select((s, i) => GradeJson(c.P, s, 1, i + 1)).Reverse().ToList(),
 				"TERM_EVENT_STAGE_GRADE_DATA", None, "TERM_EVENT_SCENARIO_OPENING", false, "TERM_EVENT_SCENARIO_VIEW", true));
 			Post("/game/substory/list/master/", c => Ok(c, "SUBSTORY_STAGE_MASTER_LIST_DATA", new[] { J("stage_master_id", 1, "stage_name", "Side Story",
 				"cond_main_stage_id", 3, "cond_get_diver_id", 0, "cond_lv_max_diver_id", 0, "cond_overdive_diver_id", 0, "cond_overdive_count", 0,
-				"banner_url", "banner/substory_1.png", "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "", "start_at", Now - Day,
+				"banner_url", Image("banner/substory_1.png"), "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "", "start_at", Now - Day,
 				"end_at", Now + Day * 30, "ip_flag", 0, "order_no", 1, "stageUnlockConditionStatus", UnlockStatus(c.P), "isStageUnlock", c.P.StageClear >= 3,
 				"isAllStageClear", SubstoryStages.All(s => Rec(c.P, s).ClearCount > 0), "playCountTotal", SubstoryStages.Sum(s => Rec(c.P, s).PlayCount),
 				"chapter_title", "Side Story", "sp_auto_skill_diver_ids", new int[0]) }));
@@ -152,15 +158,15 @@ namespace Servers
 				"stage_master_id", (long)c.Int(1), "target_point", (long)t, "reward_category", i == 0 ? CatGem : CatDiver, "reward_item_icon", i == 0 ? 1 : 7,
 				"reward_item_id", i == 0 ? 0 : 7, "reward_item_level", 1, "reward_item_amount", i == 0 ? 10 : 1, "diver_overdive", 0, "diver_skill_level", 1,
 				"diver_param_promote_atk", 0, "diver_param_promote_life", 0, "diver_param_promote_heal", 0, "present_expired_day", 30,
-				"reward_description1", "Reward " + (i + 1), "reward_description2", "", "complete_flag", c.P.SpecialPoints >= t,
+				"reward_description1", "Reward " + (i + 1), "reward_description2", i == 0 ? "10 gems" : DM(7).Name, "complete_flag", c.P.SpecialPoints >= t,
 				"item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(7))).ToList()));
 
 			// ---- ranking stages ----
 			Post("/rankingstage/list/get/open/", c => Ok(c, "ERROR_MESSAGE", "", "RANKING_STAGE_MASTERS_LIST_DATA", new[] { RankingMaster(c.P, 1) },
 				"RANKING_STAGE_MINOR_LIST_DATA", new[] { RankingMaster(c.P, 2) },
-				"RANKING_STAGE_CATEGORY_BANNER", J("MASTERS", J("banner_url", "banner/masters.png", "banner_link_url", ""), "MINOR", J("banner_url", "banner/minor.png", "banner_link_url", ""))));
-			// /rankingstage/list/get/past/{sid@tok}/{category}
-			Post("/rankingstage/list/get/past/", c => Ok(c, "ERROR_MESSAGE", "", "RANKING_STAGE_PAST_MASTERS_LIST_DATA", None));
+				"RANKING_STAGE_CATEGORY_BANNER", J("MASTERS", J("banner_url", Image("banner/masters.png"), "banner_link_url", ""), "MINOR", J("banner_url", Image("banner/minor.png"), "banner_link_url", ""))));
+			// /rankingstage/list/get/past/{sid@tok}/{rankingMasterId}: the ended rounds of that ranking.
+			Post("/rankingstage/list/get/past/", c => Ok(c, "ERROR_MESSAGE", "", "RANKING_STAGE_PAST_MASTERS_LIST_DATA", c.Int(0) == 1 ? new[] { RankingMaster(c.P, PastRankingMaster) } : None));
 			// /rankingstage/detail/get/{sid@tok}/{rankingMasterId}[/...]
 			Post("/rankingstage/detail/get/", c =>
 			{
@@ -170,7 +176,7 @@ namespace Servers
 					return Err(c, ResultError, "ERROR_MESSAGE", "unknown ranking stage");
 				}
 				List<Player> ranked = Ranked(m_players, stage);
-				return Ok(c, "ERROR_MESSAGE", "", "IS_OPEN", true, "STATUS_CODE", 0, "RANKING_STAGE_DATA", RankingStageData(c.P, c.Int(0), stage),
+				return Ok(c, "ERROR_MESSAGE", "", "IS_OPEN", c.Int(0) != PastRankingMaster, "STATUS_CODE", 0, "RANKING_STAGE_DATA", RankingStageData(c.P, c.Int(0), stage),
 					"OWN_RANKING", J("ranking", ranked.IndexOf(c.P) + 1, "score", Rec(c.P, stage).HighScore),
 					"USER_DATA", RankUser(c.P), "STAGE_PLAY_CONDITION", PlayCondition(),
 					"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, stage)).ToList(), "STAGE_PRIZE_LIST", Prizes(stage),
@@ -191,23 +197,35 @@ namespace Servers
 			});
 
 			// ---- score ranking ----
-			Get("/game/ranking/list/get/", c => Ok(c, "SCORE_RANKING_MASTER_DATA_LIST", new[] { J("scoreRankingId", (long)ScoreRankingId, "stageId", ScoreRankingStage,
-				"rankinStartAt", Now - Day, "rankinEndAt", Now + Day * 7, "bannerUrl", "banner/score_ranking.png",
+			// The running score ranking (ScoreRankingId, on ScoreRankingStage) and an ended one (PastScoreRankingId, on stage 2).
+			Get("/game/ranking/list/get/", c => Ok(c, "SCORE_RANKING_MASTER_DATA_LIST", new[] { ScoreRankingId, PastScoreRankingId }.Select(id => J("scoreRankingId", (long)id,
+				"stageId", ScoreRankingStageOf(id), "rankinStartAt", id == ScoreRankingId ? Now - Day : Now - Day * 14, "rankinEndAt", id == ScoreRankingId ? Now + Day * 7 : Now - Day,
+				"bannerUrl", Image("banner/score_ranking_" + id + ".png"),
 				"rewardList", new[] { J("rankingStart", 1, "rankingEnd", 3, "rewardCategory", CatGem, "rewardItemIcon", 1, "rewardItemId", 0, "rewardItemLevel", 0,
 					"rewardItemAmount", 30, "subject", "Top 3") },
 				"entryRewardList", new[] { J("rankingStart", 1, "rankingEnd", 1000, "rewardCategory", CatCoin, "rewardItemIcon", 2, "rewardItemId", 0,
-					"rewardItemLevel", 0, "rewardItemAmount", 1000, "subject", "Entry") }) }));
-			// /ranking/get/{sid@tok}/{rankingId}/{first}/{last} (1-based, inclusive)
+					"rewardItemLevel", 0, "rewardItemAmount", 1000, "subject", "Entry") })).ToList()));
+			// /ranking/get/{sid@tok}/{rankingId}/{first}/{last} (1-based, inclusive); status 1 running, 3 ended and fixed.
 			Get("/ranking/get/", c =>
 			{
-				List<Player> ranked = Ranked(m_players, ScoreRankingStage);
+				int stage = ScoreRankingStageOf(c.Int(0));
+				if (stage == 0)
+				{
+					return Err(c, ResultError);
+				}
+				List<Player> ranked = Ranked(m_players, stage);
 				int first = Math.Max(1, c.Int(1)), last = c.Int(2) < first ? first + 99 : c.Int(2);
-				Func<Player, int, object> entry = (o, rank) => J("ranking", rank, "userId", o.UserId, "userName", o.Name, "score", (int)Math.Min(int.MaxValue, Rec(o, ScoreRankingStage).HighScore),
+				Func<Player, int, object> entry = (o, rank) => J("ranking", rank, "userId", o.UserId, "userName", o.Name, "score", (int)Math.Min(int.MaxValue, Rec(o, stage).HighScore),
 					"rank", o.Rank, "partyInfo", RankPartyInfo(o), "date", o.LastPlayAt);
-				return Ok(c, "SCORE_RANKING_ID", c.Long(0), "SCORE_RANKING_STATUS", 1, "TOP_GLOBAL_STAGE_SCORE_USER_RANKING_LIST_COUNT", ranked.Count,
+				return Ok(c, "SCORE_RANKING_ID", c.Long(0), "SCORE_RANKING_STATUS", c.Int(0) == ScoreRankingId ? 1 : 3, "TOP_GLOBAL_STAGE_SCORE_USER_RANKING_LIST_COUNT", ranked.Count,
 					"TOP_GLOBAL_STAGE_SCORE_USER_RANKING_LIST", ranked.Select((o, i) => entry(o, i + 1)).Skip(first - 1).Take(last - first + 1).ToList(),
 					"GLOBAL_STAGE_SCORE_USER_RANKING", ranked.Contains(c.P) ? entry(c.P, ranked.IndexOf(c.P) + 1) : null);
 			});
+		}
+
+		static int ScoreRankingStageOf(int rankingId)
+		{
+			return rankingId == ScoreRankingId ? ScoreRankingStage : rankingId == PastScoreRankingId ? 2 : 0;
 		}
 
 		StageRecord Rec(Player p, int stageId)
@@ -219,6 +237,12 @@ namespace Servers
 		IEnumerable<Player> FriendsOf(Player p)
 		{
 			return Friends(p).Select(l => PlayerOf(l.From == p.UserId ? l.To : l.From));
+		}
+
+		/// <summary>Players with term event points, most first.</summary>
+		List<Player> PointRanked()
+		{
+			return m_players.Where(x => x.SpecialPoints > 0).OrderByDescending(x => x.SpecialPoints).ToList();
 		}
 
 		/// <summary>Players that cleared the stage, best high score first.</summary>
@@ -245,7 +269,7 @@ namespace Servers
 			case KindTerm: return TermStages.Values.Any(x => x.Contains(stageId)) && (stageId != 111 || p.Items.Any(x => x.ItemId == KeyItemId && x.Amount > 0));
 			case KindWeek: return WeekStages.Contains(stageId);
 			case KindSubstory: return SubstoryStages.Contains(stageId) && p.StageClear >= 3 && (stageId == SubstoryStages[0] || Rec(p, stageId - 1).ClearCount > 0);
-			default: return RankingStages.ContainsValue(stageId) && p.Rank >= 5;
+			default: return RankingStages.ContainsValue(stageId) && p.Rank >= RankingUnlockRank;
 			}
 		}
 
@@ -394,10 +418,10 @@ namespace Servers
 			StageRecord r = Rec(p, stageId);
 			return J("stage_id", stageId, "stage_master_id", masterId, "grade_type", grade, "use_ap", s.Ap, "use_ap_default", s.Ap, "stage_attribution", s.Attr,
 				"get_coin", s.Coin, "get_rank_exp", s.RankExp, "get_diver_exp", s.DiverExp, "reward_rate_id", 1, "reward_rate_id_event_mid", 1, "reward_rate_id_event_big", 1,
-				"treasure_box_drop_rate_id", 1, "treasure_box_drop_rate_id_event", 1, "client_ai_file_name", "ai_" + stageId, "banner_url", "banner/stage_" + stageId + ".png",
+				"treasure_box_drop_rate_id", 1, "treasure_box_drop_rate_id_event", 1, "client_ai_file_name", "ai_" + stageId, "banner_url", Image("banner/stage_" + stageId + ".png"),
 				"banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
 				"continue_flag", 1, "continue_cost", 5, "playCount", r.PlayCount, "clearCount", r.ClearCount, "stage_name", s.Name, "stage_name_ko", s.Name, "stage_name_en", s.Name,
-				"chapter_title", s.Name, "chapter_title_ko", s.Name, "chapter_title_en", s.Name, "scenario_title", s.Name, "scenario_desc", "",
+				"chapter_title", s.Name, "chapter_title_ko", s.Name, "chapter_title_en", s.Name, "scenario_title", s.Name, "scenario_desc", "The story of " + s.Name,
 				"reward_diver_id_list", s.BoxDiver == 0 ? new int[0] : new[] { s.BoxDiver }, "set_effect", SetEffect(),
 				"event_ap", EventData(), "event_coin", EventData(), "event_exp", EventData(), "event_reward_rate_mid", EventData(), "event_reward_rate_big", EventData(),
 				"event_treasurebox_drop_rate_mid", EventData(), "event_treasurebox_drop_rate_big", EventData(),
@@ -409,7 +433,7 @@ namespace Servers
 		object WeekMaster(Player p)
 		{
 			return J("id", 1, "enable_weekday", 127, "stage_name", "Week Stage", "chapter_title", "Week Stage", "event_start_at", Now - Day, "event_end_at", Now + Day * 7,
-				"enable_flag", 1, "ip_flag", 0, "banner_url", "banner/week_1.png", "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
+				"enable_flag", 1, "ip_flag", 0, "banner_url", Image("banner/week_1.png"), "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
 				"sp_auto_skill_diver_ids", new int[0], "overlap_reinforce_lucky_flag", 0, "event_close_at", Now + Day * 7,
 				"event_ap", EventData(), "event_exp", EventData(), "event_coin", EventData(true, 2), "event_drop_rate_mid", EventData(), "event_drop_rate_big", EventData(),
 				"event_treasurebox_drop_rate", EventData(), "isAllStageClear", WeekStages.All(s => Rec(p, s).ClearCount > 0), "playCountTotal", WeekStages.Sum(s => Rec(p, s).PlayCount));
@@ -421,7 +445,7 @@ namespace Servers
 			Item key = p.Items.FirstOrDefault(x => x.ItemId == KeyItemId);
 			return J("id", masterId, "schedule_master_id", ScheduleId, "stage_name", SM(stages[0]).Name, "stage_name_ko", SM(stages[0]).Name, "stage_name_en", SM(stages[0]).Name,
 				"chapter_title", "Term Event", "chapter_title_ko", "Term Event", "chapter_title_en", "Term Event", "event_start_at", Now - Day, "event_end_at", Now + Day * 14,
-				"enable_flag", 1, "ip_flag", 0, "banner_url", "banner/term_" + masterId + ".png", "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
+				"enable_flag", 1, "ip_flag", 0, "banner_url", Image("banner/term_" + masterId + ".png"), "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
 				"order_no", masterId, "isAllStageClear", stages.All(s => Rec(p, s).ClearCount > 0), "playCountTotal", stages.Sum(s => Rec(p, s).PlayCount),
 				"sp_auto_skill_diver_ids", new int[0], "unlock_key_id", masterId == 2 ? KeyItemId : 0, "unlock_key_flag", masterId == 2 ? 1 : 0,
 				"unlock_key_shop_item_flag", masterId == 2 ? 1 : 0, "unlock_key_shop_item_id", masterId == 2 ? 105 : 0, "unlock_key_shop_item_price", masterId == 2 ? 10 : 0,
@@ -431,9 +455,10 @@ namespace Servers
 				"schedule_start_date_time", Now - Day, "schedule_end_date_time", Now + Day * 14, "schedule_entry_end_at", Now + Day * 13);
 		}
 
+		/// <summary>The term's point ranking (the players with event points, most first), or the challenge stage's clears.</summary>
 		object TermDetail(Call c, int stageId)
 		{
-			List<Player> ranked = Ranked(m_players, stageId);
+			List<Player> ranked = stageId == 121 ? Ranked(m_players, stageId) : PointRanked();
 			Diver d = Leader(c.P);
 			return Ok(c, "OWN_RANKING", J("ranking", ranked.IndexOf(c.P) + 1, "accu_score", Rec(c.P, stageId).HighScore, "accu_point", (long)c.P.SpecialPoints, "clear_date", c.P.LastPlayAt),
 				"USER_DATA", J("user_id", c.P.UserId, "user_name", c.P.Name, "user_rank", c.P.Rank, "diver_id", d.MasterId, "diver_inventory_id", d.Id,
@@ -462,7 +487,7 @@ namespace Servers
 		{
 			return new[] { new[] { 1, 3, CatGem, 30 }, new[] { 4, 100, CatCoin, 3000 } }.Select((x, i) => J("id", i + 1, "schedule_master_id", ScheduleId,
 				"stage_master_id", stageId, "stage_id", stageId, "ranking_start", x[0], "ranking_end", x[1], "reward_category", x[2], "reward_item_icon", x[2],
-				"reward_item_id", 0, "reward_item_level", 0, "reward_item_amount", x[3], "subject", "Rank " + x[0] + "-" + x[1], "enable_flag", 1,
+				"reward_item_id", 0, "reward_item_level", 0, "reward_item_amount", x[3], "subject", x[3] + (x[2] == CatGem ? " gems" : " coins"), "enable_flag", 1,
 				"item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(7))).ToList();
 		}
 
@@ -472,10 +497,11 @@ namespace Servers
 			StageMaster s = SM(stage);
 			StageRecord r = Rec(p, stage);
 			Dictionary<string, object> campaign = J("event_on", false, "effective_amount", 0);
-			return J("ranking_master_id", masterId, "ranking_category", masterId, "ranking_number", 1, "ranking_type", 1, "ranking_type_attribution", s.Attr,
+			bool past = masterId == PastRankingMaster;
+			return J("ranking_master_id", masterId, "ranking_category", masterId == 2 ? 2 : 1, "ranking_number", 1, "ranking_type", 1, "ranking_type_attribution", s.Attr,
 				"group_flag", 0, "set_effect_id", 0, "stage_name", s.Name, "stage_name_ko", s.Name, "stage_name_en", s.Name, "stage_name_short", s.Name,
-				"chapter_title", s.Name, "chapter_title_ko", s.Name, "chapter_title_en", s.Name, "ranking_start_at", Now - Day, "ranking_end_at", Now + Day * 7,
-				"ip_flag", 0, "banner_url", "banner/ranking_" + masterId + ".png", "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
+				"chapter_title", s.Name, "chapter_title_ko", s.Name, "chapter_title_en", s.Name, "ranking_start_at", past ? Now - Day * 14 : Now - Day, "ranking_end_at", past ? Now - Day * 7 : Now + Day * 7,
+				"ip_flag", 0, "banner_url", Image("banner/ranking_" + masterId + ".png"), "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
 				"banner_url_fix", "", "unlock_key_flag", 0, "unlock_key_id", 0, "unlock_key_shop_item_flag", 0, "unlock_key_shop_item_id", 0,
 				"unlock_key_shop_item_price", 0, "key_item_amount", 0, "isKeyHold", false, "use_ap", s.Ap, "continue_flag", 1, "continue_cost", 5,
 				"skill_charge_ticket_enable_flag", 1, "skill_charge_ticket_limit_count", 3, "skill_all_charge_ticket_limit_count", 1,
@@ -487,7 +513,7 @@ namespace Servers
 		{
 			Dictionary<string, object> d = (Dictionary<string, object>)RankingMaster(p, masterId);
 			d["entry_end_at"] = Now + Day * 6;
-			d["ranking_fix_flag"] = false;
+			d["ranking_fix_flag"] = masterId == PastRankingMaster;
 			d["ranking_turn_limit"] = 0;
 			d["client_ai_file_name"] = "ai_" + stage;
 			d["cooperator_enable_flag"] = 1;

@@ -280,6 +280,7 @@ namespace Servers
 				o.Presents.Clear();
 				o.Rank = 10 + i * 5;
 				o.StageClear = 6;
+				o.SpecialPoints = 100 * (i + 1);
 				AddDiver(o, 7 + i, 5 + i);
 				o.Parties[0][3] = o.Divers.Last().Id;
 				for (int s = 1; s <= 6; s++)

@@ -697,7 +697,7 @@ namespace Servers
 		{
 			string web = BaseUrl + "/web/";
 			Dictionary<string, object> d = J("game_service", true, "user_rankup_limit", 99, "diver_inventory_expand_limit", DiverMaxLimit,
-				"game_version_min", 0, "game_version_release", 0, "rankingStageUnlockUesrRank", 5, "friend_invite_flag", 0, "serial_code_flag", 1,
+				"game_version_min", 0, "game_version_release", 0, "rankingStageUnlockUesrRank", RankingUnlockRank, "friend_invite_flag", 0, "serial_code_flag", 1,
 				"lobi_flag", 0, "enableGallerexConnect", 1);
 			foreach (string n in new[] { "notice", "event", "rule", "cs", "help", "commercial_law", "settlement_law", "license", "review", "ranking",
 				"stars_reward", "official_site", "official_twitter", "official_line", "official_community_gallerex", "official_community_lobi",

@@ -565,23 +565,39 @@ namespace UnityEngine
 		/// <summary>
 		/// Gives the fields that Unity would have deserialized their values: empty strings, arrays and
 		/// lists, serializable classes, and on placeholder content blank references for engine and
-		/// plug-in objects that a scene or prefab would have set.
+		/// plug-in objects that a scene or prefab would have set. The serializable objects of a
+		/// game script (also those the script made, and the entries of its arrays and lists of
+		/// them) are the script's content: their references are set the same way, under the script
+		/// (only the references, in those the script made).
 		/// </summary>
-		internal static void FillSerializedFields(object target, bool placeholderRefs, int depth)
+		internal static void FillSerializedFields(object target, bool placeholderRefs, int depth, Component owner = null, bool refsOnly = false)
 		{
+			owner = owner ?? target as Component;
 			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || HiddenReference(f, target as Component))
+					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || HiddenReference(f, owner))
 					{
 						continue;
 					}
-					if (f.GetValue(target) != null)
+					object value = f.GetValue(target);
+					if (value != null)
+					{
+						foreach (object o in value as IList ?? new[] { value })
+						{
+							if (o != null && depth < 4 && !(o is Object) && !(o is string) && o.GetType().IsClass && IsSerializable(o.GetType()) && !IsBlankable(owner.GetType(), false))
+							{
+								FillSerializedFields(o, placeholderRefs, depth + 1, owner, true);
+							}
+						}
+						continue;
+					}
+					if (refsOnly && !typeof(Object).IsAssignableFrom(f.FieldType))
 					{
 						continue;
 					}
-					object v = BlankValue(f.FieldType, f.Name, target as Component, placeholderRefs, depth);
+					object v = BlankValue(f.FieldType, f.Name, owner, placeholderRefs, depth);
 					if (v != null)
 					{
 						f.SetValue(target, v);
@@ -624,7 +640,7 @@ namespace UnityEngine
 			if (ft.IsClass && !ft.IsAbstract && IsSerializable(ft) && depth < 4 && ft.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object o = Activator.CreateInstance(ft);
-				FillSerializedFields(o, false, depth + 1);
+				FillSerializedFields(o, placeholderRefs && owner != null && !IsBlankable(owner.GetType(), false), depth + 1, owner);
 				return o;
 			}
 			return null;
