@@ -13,7 +13,7 @@ namespace Game.Tests
 	/// built from the host's scene table (Scenes). Touches go through UnityEngine.Input at
 	/// the screen positions of the gem cells.
 	/// </summary>
-	public sealed class BattleFixture : IDisposable
+	public sealed class BattleFixture : BattleBoard, IDisposable
 	{
 		public readonly GameServer Server = new GameServer();
 		public readonly ServerClient Client;
@@ -50,26 +50,6 @@ namespace Game.Tests
 			SaveData.Save();
 		}
 
-		public GameFieldObject Field
-		{
-			get { return SingletonMonoBehaviour<GameFieldObject>.Instance; }
-		}
-
-		public GameFieldGemManager Gems
-		{
-			get { return SingletonMonoBehaviour<GameFieldGemManager>.Instance; }
-		}
-
-		public EnemyManager Enemies
-		{
-			get { return Field.enemy_manager; }
-		}
-
-		public DiverManager Divers
-		{
-			get { return SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager; }
-		}
-
 		/// <summary>
 		/// Chooses stage stageNo with party 0, starts it on the server and plays into the first
 		/// player turn.
@@ -99,6 +79,36 @@ namespace Game.Tests
 		{
 			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 900), "server: " + Client.ErrorCode);
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		public void Dispose()
+		{
+			Engine.SceneLoader = null;
+			Server.Dispose();
+		}
+	}
+
+	/// <summary>The battle's board, its enemies and divers, as a player touches them in scene MpStage.</summary>
+	public class BattleBoard
+	{
+		public GameFieldObject Field
+		{
+			get { return SingletonMonoBehaviour<GameFieldObject>.Instance; }
+		}
+
+		public GameFieldGemManager Gems
+		{
+			get { return SingletonMonoBehaviour<GameFieldGemManager>.Instance; }
+		}
+
+		public EnemyManager Enemies
+		{
+			get { return Field.enemy_manager; }
+		}
+
+		public DiverManager Divers
+		{
+			get { return SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager; }
 		}
 
 		/// <summary>
@@ -230,12 +240,6 @@ namespace Game.Tests
 			}
 			path.RemoveAt(path.Count - 1);
 			return false;
-		}
-
-		public void Dispose()
-		{
-			Engine.SceneLoader = null;
-			Server.Dispose();
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWeeklyStageChosenFromTheMapGoesToTheBriefingWithItsIds()
+		public void AWeeklyStageChosenFromTheMapIsPlayedThroughTheWeeklyStartAndResult()
 		{
 			ToLevels("QuestToWeek");
 			// hardest first: stage 202 stays locked until the easier 201 is cleared
@@ -82,7 +82,20 @@ namespace Game.Tests
 			Assert.Equal((int)SUB_MENU.MENU_SPECIAL_LEVEL, Menu.MenuSubRoot.Tab);
 			Tap("special_list_difficulty(Clone)#2");
 			AtBriefing(StageType.Week, 1, 201);
-			Assert.Empty(Engine.Exceptions);
+
+			// the briefing starts it through the weekly start, and the won battle's result goes back through the weekly result
+			Tap("friend_list_item(Clone)/base");
+			Settle("briefing_party_check(Clone)");
+			Tap("btn_ok");
+			RunTo("MpStage");
+			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/game/weekstage/start/"));
+			BattleBoard board = new BattleBoard();
+			board.WaitInput();
+			board.PlayToWin();
+			Tap("GameClear(Clone)");
+			RunTo("MpResult", 300);
+			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/game/weekstage/result/"));
+			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
 		}
 
 		[Fact]
