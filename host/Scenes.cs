@@ -677,7 +677,7 @@ public static class Scenes
 
 	static void Print(Transform t, int depth)
 	{
-		if (!t.gameObject.activeSelf && Environment.GetEnvironmentVariable("SCENE_ALL") == null)
+		if (!t.gameObject.activeSelf)
 		{
 			return;
 		}
