@@ -116,9 +116,8 @@ public static class Scenes
 	// path (a part the code copies, dressed by its own entry). "field#N[=PATH]": a serialized array
 	// or list of the root scripts holds N entries: the prefab's objects field0, field1, ... (or at
 	// PATH, a format of the index), or a component on each, or blank values. "g*N[=list]": the root
-	// scripts' ButtonsObject g holds N buttons, numbered from 1 as the code reads them, whose
-	// UIButton's onClick calls its onButton as the asset binds them; the serialized list or array
-	// list names them too. "a.b" names the field b of the script that a names. "-a": the root
+	// scripts' ButtonsObject g holds N buttons, numbered from 1 as the code reads them (a tap calls
+	// its onButton, see Tap); the serialized list or array list names them too. "a.b" names the field b of the script that a names. "-a": the root
 	// scripts' serialized object a starts hidden, as the asset has it. A key "SCRIPT.FIELD" is the
 	// prefab that a script's serialized reference names.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
@@ -336,7 +335,6 @@ public static class Scenes
 			for (int i = 0; i < made.Length; i++)
 			{
 				made[i] = Engine.CreatePlaceholder(i.ToString(), group.transform);
-				made[i].AddComponent<UIButton>().onClick.Add(new EventDelegate(group, "onButton"));
 			}
 			f.SetValue(owner, group);
 			typeof(ButtonsObject).GetField("buttons", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(group, new GameObject[1].Concat(made).ToArray());

@@ -351,7 +351,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || HiddenReference(f, mb))
+					if (!IsSerialized(f) || HiddenReference(f, mb))
 					{
 						continue;
 					}
@@ -369,6 +369,12 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		/// <summary>A field that Unity serializes: a public or [SerializeField] one that is neither readonly nor [NonSerialized].</summary>
+		static bool IsSerialized(FieldInfo f)
+		{
+			return !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 		}
 
 		/// <summary>A prefab's reference that the inspector doesn't show: the prefab never set it.</summary>
@@ -577,7 +583,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || HiddenReference(f, owner))
+					if (!IsSerialized(f) || HiddenReference(f, owner))
 					{
 						continue;
 					}
