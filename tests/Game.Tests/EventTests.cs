@@ -94,6 +94,8 @@ namespace Game.Tests
 			board.PlayToWin();
 			Tap("GameClear(Clone)");
 			RunTo("MpResult", 300);
+			// the result is sent as the scene changes; its answer comes in on a later frame
+			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
 			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/game/weekstage/result/"));
 			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
 		}
