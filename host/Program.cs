@@ -66,61 +66,70 @@ static class Program
 					continue;
 				}
 				Console.WriteLine("> " + line.Trim());
-				switch (w[0])
+				try
 				{
-					case "wait":
-						Engine.Run(w.Length > 1 ? int.Parse(w[1]) : 1);
-						break;
-					case "tap":
-						if (!Scenes.Tap(string.Join(" ", w.Skip(1))))
-						{
-							Console.WriteLine("no active object named " + string.Join(" ", w.Skip(1)));
-						}
-						Engine.Step();
-						break;
-					case "call":
-						if (w.Length < 2 || !Scenes.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null))
-						{
-							Console.WriteLine("no active script for " + (w.Length > 1 ? w[1] : ""));
-						}
-						Engine.Step();
-						break;
-					case "type":
-						if (Engine.Keyboard == null || !Engine.Keyboard.active)
-						{
-							Console.WriteLine("no keyboard open");
-						}
-						else
-						{
-							Engine.Keyboard.text = string.Join(" ", w.Skip(1));
-							Engine.Keyboard.active = false;
-						}
-						Engine.Step();
-						break;
-					case "press":
-						Input.Press(float.Parse(w[1]), float.Parse(w[2]));
-						Engine.Step();
-						break;
-					case "move":
-						Input.Move(float.Parse(w[1]), float.Parse(w[2]));
-						Engine.Step();
-						break;
-					case "release":
-						Input.Release();
-						Engine.Step();
-						break;
-					case "link":
-						Scenes.Link(w.Length > 1 ? w[1] : "");
-						Engine.Step();
-						break;
-					case "scene":
-						Scenes.Print();
-						break;
-					case "quit":
-						return Engine.Exceptions.Count == 0 ? 0 : 1;
-					default:
-						Console.WriteLine("unknown command: " + w[0]);
-						break;
+					switch (w[0])
+					{
+						case "wait":
+							Engine.Run(w.Length > 1 ? int.Parse(w[1]) : 1);
+							break;
+						case "tap":
+							if (!Scenes.Tap(string.Join(" ", w.Skip(1))))
+							{
+								Console.WriteLine("no active object named " + string.Join(" ", w.Skip(1)));
+							}
+							Engine.Step();
+							break;
+						case "call":
+							if (w.Length < 2 || !Scenes.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null))
+							{
+								Console.WriteLine("no active script for " + (w.Length > 1 ? w[1] : ""));
+							}
+							Engine.Step();
+							break;
+						case "type":
+							if (Engine.Keyboard == null || !Engine.Keyboard.active)
+							{
+								Console.WriteLine("no keyboard open");
+							}
+							else
+							{
+								Engine.Keyboard.text = string.Join(" ", w.Skip(1));
+								Engine.Keyboard.active = false;
+							}
+							Engine.Step();
+							break;
+						case "press":
+							Input.Press(float.Parse(w[1]), float.Parse(w[2]));
+							Engine.Step();
+							break;
+						case "move":
+							Input.Move(float.Parse(w[1]), float.Parse(w[2]));
+							Engine.Step();
+							break;
+						case "release":
+							Input.Release();
+							Engine.Step();
+							break;
+						case "link":
+							Scenes.Link(w.Length > 1 ? w[1] : "");
+							Engine.Step();
+							break;
+						case "scene":
+							Scenes.Print();
+							break;
+						case "quit":
+							return Engine.Exceptions.Count == 0 ? 0 : 1;
+						default:
+							Console.WriteLine("unknown command: " + w[0]);
+							break;
+					}
+				}
+				catch (Exception e) when (w[0] == "tap" || w[0] == "call")
+				{
+					// Unity logs an exception of a button's handler and goes on.
+					Engine.Exceptions.Add(e);
+					Debug.LogException(e);
 				}
 			}
 			return Engine.Exceptions.Count == 0 ? 0 : 1;
