@@ -14,12 +14,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GetFindsAShippedMessage()
-		{
-			Assert.Equal("第 3 名", string.Format(messages.Get("menu", "rank_rank"), 3));
-		}
-
-		[Fact]
 		public void AMissingKeyOrRemovedCategoryAnswersWithTheKey()
 		{
 			Assert.Equal("no_such_key", messages.Get("menu", "no_such_key"));

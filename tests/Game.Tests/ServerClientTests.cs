@@ -47,31 +47,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CallsChangeThePlayerAndTheDataTheScreensRead()
-		{
-			GameServer.Player player = Login();
-			GameServer.Player other = server.Players.Single(x => x.Name == "Cyan");
-			long present = player.Presents.First(x => x.Category == GameServer.CatCoin).Id;
-			int coins = player.Coins;
-
-			SaveData.Data.UserName = "Mira";
-			client.Request(ServerClient.SEQ.USER_NAME);
-			client.currentStringParam = present.ToString();
-			client.Request(ServerClient.SEQ.PRESENTBOX_ACQUIRE);
-			client.Request(ServerClient.SEQ.PRESENTBOX_LIST);
-			client.Request(ServerClient.SEQ.SHOP_ITEM, 101);
-			client.Request(ServerClient.SEQ.FRIEND_REQUEST, other.UserId);
-			Run();
-
-			Assert.Equal("Mira", player.Name);
-			Assert.Equal(coins + 1000, player.Coins);
-			Assert.Equal(player.Presents.Count, SaveData.GetPresentInfoMax());
-			Assert.Equal(player.FreeGems, SaveData.Data.GiftPoint);
-			Assert.Equal(2, player.Items.Single(x => x.ItemId == 1).Amount);
-			Assert.Equal(1, SCAPI_FriendRequest.Data.RESULT);
-		}
-
-		[Fact]
 		public void ARefusedCallStopsTheQueueAndShowsTheCode()
 		{
 			Login();

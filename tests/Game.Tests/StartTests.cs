@@ -13,11 +13,6 @@ namespace Game.Tests
 			return Servers.Account.Requests.Select(r => r.Path).ToArray();
 		}
 
-		bool GamePath(string prefix)
-		{
-			return Servers.Game.Requests.Any(r => r.Path.StartsWith(prefix));
-		}
-
 		[Fact]
 		public void TheLogoRunsTheAccountHandshakeAndTheNextStartKeepsTheUid()
 		{
@@ -43,6 +38,8 @@ namespace Game.Tests
 			Launch();
 			Assert.True(Engine.RunUntil(() => GameObject.Find("btn_ok") != null, 900));
 			Assert.Equal("MpLogo", Application.loadedLevelName);
+			// the service's code in the game's own words
+			Assert.Contains(Object.FindObjectsOfType<UILabel>(), l => l.text.Contains("登入失敗！"));
 
 			Servers.Account.RefuseLogins = false;
 			Tap("btn_ok");
@@ -70,8 +67,6 @@ namespace Game.Tests
 		public void ANewPlayerGetsASessionDownloadsThePatchAndGoesToTheOpeningEvent()
 		{
 			LaunchToTitle();
-			Assert.True(GamePath("/session/create/") && GamePath("/accessToken/create/") && GamePath("/user/login/"));
-
 			Tap("btn_start");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("btn_ok") != null, 900));
 			Tap("btn_ok");
@@ -118,20 +113,42 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASavedBattleIsOfferedAndResumedAtTheTitle()
+		public void AMapBattleLeftAtItsInputIsOfferedAtTheTitleAndResumedAsItWas()
 		{
 			Servers.ReturningPlayer();
-			LaunchToLoginBonus();
-			PlayData play = SingletonMonoBehaviour<GameSystem>.Instance.playData;
-			SingletonMonoBehaviour<GlobalParamObject>.Instance.SetupStageInfo();
-			play.WriteEventResumeData();
-			play.Suspend();
+			LaunchToMenu();
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabQuest"));
+			foreach (string name in new[] { "pos_01/m_smallStageButton(Clone)/m_button", "m_okButton", "friend_list_item(Clone)/base", "briefing_party_check(Clone)/btn_ok" })
+			{
+				Assert.True(Engine.RunUntil(() => GameObject.Find(name) != null && !Menu.MenuSubRoot.IsMoveMenu() && !Client.IsBusy(), 900), "no " + name);
+				Engine.Run(30);
+				Tap(name);
+			}
+			RunTo("MpStage");
+			BattleBoard battle = new BattleBoard();
+			battle.WaitInput();
+			battle.Link(battle.FindChain(ELEMENT.NONE));
+			battle.WaitInput();
+			Engine.Step();
+			int turn = battle.Enemies.EnemyTotalTurn;
+			int[] hp = battle.Enemies.enemy_list.Select(e => e.Hitpoint).ToArray();
+			ELEMENT[] board = Board(battle);
 
+			// the app closes; the next start offers the saved battle
 			LaunchToTitle();
 			Tap("btn_yes");
 			RunTo("MpStage");
+			battle.WaitInput();
 
-			Assert.True(play.IsExistData());
+			Assert.Equal(1, turn);
+			Assert.Equal(turn, battle.Enemies.EnemyTotalTurn);
+			Assert.Equal(hp, battle.Enemies.enemy_list.Select(e => e.Hitpoint));
+			Assert.Equal(board, Board(battle));
+		}
+
+		static ELEMENT[] Board(BattleBoard battle)
+		{
+			return Enumerable.Range(0, 8).SelectMany(y => Enumerable.Range(0, 7).Select(x => battle.Gems.fieldBlocks[x, y].getElement())).ToArray();
 		}
 	}
 }

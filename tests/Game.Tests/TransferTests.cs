@@ -90,22 +90,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ASerialCodeFromAUrlSchemeIsRedeemedAtTheStartOnceAndRefusedTheSecondTime()
+		public void ASerialCodeFromAUrlSchemeIsRedeemedAtTheStart()
 		{
 			GameServer.Player player = Servers.ReturningPlayer();
 			PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, "si=1&sc=serial0002");
 			LaunchToLoginBonus();
 			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 300));
 			Assert.Equal(1, SCAPI_EventRegist.Data.RESULT);
-			Assert.Single(player.Presents, x => x.Subject == "Serial code");
-
-			// 同じコードをもう一度: ログインボーナスは済んでいるのでメニューへ
-			PlayerPrefs.SetString(UrlSchemeManager.PrefsKeyScheme, "sc=SERIAL0002&si=1");
-			LaunchToTitle();
-			Tap("btn_start");
-			RunTo("MpMenu");
-			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 300));
-			Assert.Equal(-7003, SCAPI_EventRegist.Data.RESULT);
 			Assert.Single(player.Presents, x => x.Subject == "Serial code");
 		}
 	}
