@@ -1114,14 +1114,20 @@ public class SaveData
 		return "icon_frame_silver";
 	}
 
+	// 背景: 8〜11 (ダイバー枠・おはよう/おやすみアイテム・ガチャチケット) は青, ほかは緑
 	public static string GetIconBGSpriteName(int icon)
 	{
-		return "icon_bg_00";
+		return (icon >= 8 && icon <= 11) ? "icon_bg_01" : "icon_bg_00";
 	}
+
+	// 鍵 (アイコン 100〜110) は同じ形 (ロックや鍵のスプライト) を色で分ける. ほかは色を付けない
+	private const int ICON_KEY = 100;
+	private const int ICON_KEY_NUM = 11;
+	private static readonly Color[] keyColors = { Color.red, Color.blue, Color.green, Color.yellow, Color.magenta, Color.cyan };
 
 	public static Color GetIconSpriteColor(int icon)
 	{
-		return Color.white;
+		return (icon >= ICON_KEY && icon < ICON_KEY + ICON_KEY_NUM) ? keyColors[(icon - ICON_KEY) % keyColors.Length] : Color.white;
 	}
 
 	//--------------------

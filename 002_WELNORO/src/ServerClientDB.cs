@@ -79,12 +79,17 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 	// 経験値 EXP_PER_LEVEL ごとにレベルが 1 上がり (上限は diver_max_level + diver_max_level_over),
 	// 素材 1 体で素材のレベル x MATERIAL_EXP の経験値 (ベースと同じダイバーなら SAME_DIVER_RATE 倍) と MATERIAL_PRICE コイン,
 	// 体力・攻撃・回復はレベル 1 の値に (レベル - 1) x レベル 1 の値 / GROW_DIVISOR と強化分 (promote) を足したもの.
+	// スキルを持つベースに同じ属性の素材 1 体でスキルレベルが上がる確率 SKILL_UP_RATE %.
+	// 同じ属性 (なければ同系: type_name が同じ) の素材があれば, サーバの成功の抽選で経験値に掛かる倍率を示す.
 	//----------------------------------------------------------------
 	private const int EXP_PER_LEVEL = 100;
 	private const int MATERIAL_EXP = 100;
 	private const int MATERIAL_PRICE = 100;
 	private const int SAME_DIVER_RATE = 2;
 	private const int GROW_DIVISOR = 20;
+	private const int SKILL_UP_RATE = 20;
+	private const int TYPE_BONUS_RATE = 2;
+	private const int ELEMENT_BONUS_RATE = 3;
 
 	/// <summary>
 	/// 見積もりの結果. 経験値は全て累計 (レベル 1 で 0).
@@ -111,7 +116,7 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 		public bool		incID;			// ベースと同じダイバー (同族) の素材がある
 		public int		incID_rate;		// 同族の素材 1 体の倍率
 		public int		incID_index;	// 最初の同族の素材の位置 (素材のリストの中)
-		public int		fiveID;			// リーダーによる補正 (0:なし 1:同系 2:属性). サーバにないので 0
+		public int		fiveID;			// 素材による成功の補正 (0:なし 1:同系 2:属性)
 		public int		fiveID_rate;
 	}
 
@@ -137,9 +142,11 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 	public void EstimateExpRainforce(int baseIndex, int materialIndex)
 	{
 		SaveData.DiverInfo material = SaveData.GetDiverInfoIndex(materialIndex);
+		DiversData.DiverData baseData = MenuUtil.GetDiverData(baseIndex);
+		DiversData.DiverData materialData = MenuUtil.GetDiverData(materialIndex);
 		ExpResult.result = (material != null) ? MATERIAL_EXP * Mathf.Max(1, material.Level) : 0;
 		ExpResult.price = MATERIAL_PRICE;
-		ExpResult.skillUpRate = 0;
+		ExpResult.skillUpRate = (baseData != null && materialData != null && baseData.skill_id > 0 && materialData.attribution == baseData.attribution) ? SKILL_UP_RATE : 0;
 	}
 
 	public void EStimateExpRainforceInventoryId(int baseInventoryId, int materialInventoryId)
@@ -154,6 +161,7 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 	public void EstimateExpRainforceBonus(int baseIndex, List<int> materialIndexes)
 	{
 		int baseDiverID = SaveData.DiverIndexToDiverID(baseIndex);
+		DiversData.DiverData baseData = MenuUtil.GetDiverData(baseIndex);
 		int total = 0;
 		int bonusTotal = 0;
 		ExpResultSp.rate = 1f;
@@ -172,6 +180,20 @@ public class ServerClientDB : SingletonMonoBehaviour<ServerClientDB>
 			{
 				ExpResultSp.incID = true;
 				ExpResultSp.incID_index = i;
+			}
+			DiversData.DiverData materialData = MenuUtil.GetDiverData(materialIndexes[i]);
+			if (baseData != null && materialData != null)
+			{
+				if (materialData.attribution == baseData.attribution)
+				{
+					ExpResultSp.fiveID = 2;
+					ExpResultSp.fiveID_rate = ELEMENT_BONUS_RATE;
+				}
+				else if (materialData.type_name == baseData.type_name && ExpResultSp.fiveID == 0)
+				{
+					ExpResultSp.fiveID = 1;
+					ExpResultSp.fiveID_rate = TYPE_BONUS_RATE;
+				}
 			}
 		}
 		if (total > 0)

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// サウンド管理 (BGM, SE, ボイス). シーンをまたいで残る.
 /// SE は名前 (シート) と番号, ボイスは (ID, キー) で LoadVoice した素材を鳴らす.
-/// 素材は Resources の "sound/" 以下から読む.
+/// 素材は Load の後はダウンロードしたもの (AssetFileManager.LoadAudio) を, なければ Resources の "sound/" 以下から読む.
+/// 音量は SaveData の音量 (百分率) を掛ける.
 /// </summary>
 public class SoundManager : SingletonMonoBehaviour<SoundManager>
 {
@@ -54,6 +55,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	private AudioSource voiceSource;
 
 	private bool bPause = false;
+	private bool bDownload = false;		// ダウンロードした素材を読む
 
 	// 読み込んだ素材
 	private readonly Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
@@ -97,10 +99,12 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 			return;
 		}
 
+		// オプションで変えた音量にすぐ合わせる
+		bgmSource.volume = Volume(SaveData.VOLUME_ID.VOLUME_BGM);
 		if (fadeCount > 0)
 		{
 			fadeCount--;
-			bgmSource.volume = (float)fadeCount / (float)fadeCountMax;
+			bgmSource.volume *= (float)fadeCount / (float)fadeCountMax;
 			if (fadeCount <= 0)
 			{
 				StartBGM(nextBGM);
@@ -142,10 +146,23 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		AudioClip clip;
 		if (!clips.TryGetValue(name, out clip))
 		{
-			clip = Resources.Load<AudioClip>(SOUND_PATH + name);
+			AssetFileManager assets = SingletonMonoBehaviour<AssetFileManager>.Instance;
+			clip = (bDownload && assets != null) ? assets.LoadAudio(name, SOUND_PATH, null) : null;
+			if (clip == null)
+			{
+				clip = Resources.Load<AudioClip>(SOUND_PATH + name);
+			}
 			clips[name] = clip;
 		}
 		return clip;
+	}
+
+	/// <summary>
+	/// SaveData の音量 (百分率) を AudioSource の音量に.
+	/// </summary>
+	private static float Volume(SaveData.VOLUME_ID id)
+	{
+		return SaveData.GetVolume(id) * 0.01f;
 	}
 
 	//-------------------------------------------
@@ -156,6 +173,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	/// </summary>
 	public void Load()
 	{
+		bDownload = true;
 		clips.Clear();
 	}
 
@@ -167,6 +185,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		StopBGM();
 		ResetSE();
 		ResetVoice();
+		bDownload = false;
 		clips.Clear();
 	}
 
@@ -198,7 +217,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	{
 		playingBGM = no;
 		nextBGM = -1;
-		bgmSource.volume = 1.0f;
+		bgmSource.volume = Volume(SaveData.VOLUME_ID.VOLUME_BGM);
 		bgmSource.clip = (no >= 0) ? LoadClip(string.Format("bgm_{0:D2}", no)) : null;
 		if (no >= 0 && !bPause)
 		{
@@ -349,6 +368,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		if (loop)
 		{
 			AudioSource source = gameObject.AddComponent<AudioSource>();
+			source.volume = Volume(SaveData.VOLUME_ID.VOLUME_SE);
 			source.clip = clip;
 			source.loop = true;
 			source.Play();
@@ -356,6 +376,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		}
 		else
 		{
+			seSource.volume = Volume(SaveData.VOLUME_ID.VOLUME_SE);
 			seSource.PlayOneShot(clip);
 		}
 		if (finished != null)
@@ -437,6 +458,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		}
 		voiceSource.Stop();
 		voiceSource.clip = clip;
+		voiceSource.volume = Volume(SaveData.VOLUME_ID.VOLUME_VOICE);
 		if (!bPause)
 		{
 			voiceSource.Play();

@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// 子 (バナー) を一定時間ごとに順に中央へ送るスクロール. 中央に来た子を onCenter で知らせる.
-/// 子を使い回して並べ直す時は SetupWrapContent の呼び出し先に (元の子, 使い回す子) を渡す;
-/// 子は 1 件に 1 つ置かれ使い回さないので, 今の並べ方では呼ばれない.
+/// 最後の子の次は先頭の子を最後の子の後ろへ回して (使い回して) 送り, SetupWrapContent の呼び出し先に
+/// (元の子, 使い回す子) を渡す. 子は 1 件に 1 つなので, 最後の次に出る元の子は回した子そのもの.
 /// </summary>
 public class UIAutoScrollOnChild : MonoBehaviour
 {
@@ -37,7 +37,19 @@ public class UIAutoScrollOnChild : MonoBehaviour
 			return;
 		}
 		time = 0;
-		index = (index + 1) % count;
+		index++;
+		if (index >= count)
+		{
+			Transform first = transform.GetChild(0);
+			Transform last = transform.GetChild(count - 1);
+			first.localPosition = last.localPosition + (last.localPosition - transform.GetChild(count - 2).localPosition);
+			first.SetAsLastSibling();
+			index = count - 1;
+			if (onWrap != null)
+			{
+				onWrap(first, first);
+			}
+		}
 		Transform child = transform.GetChild(index);
 		Vector3 pos = transform.localPosition;
 		transform.localPosition = new Vector3(-child.localPosition.x, pos.y, pos.z);

@@ -767,7 +767,8 @@ namespace Servers
 			}
 			AddDiverExp(b, exp);
 			b.Overlap = Math.Min(10, b.Overlap + same);
-			return Ok(c, "RESULT_TYPE", "normal", "REINFORCE_RATE", 1.0, "GET_EXP", exp, "GAME_COIN", c.P.Coins, "USE_GAME_COIN", cost, "SKILL_LEVEL_UP_RATE", 0,
+			return Ok(c, "RESULT_TYPE", "normal", "REINFORCE_RATE", 1.0, "GET_EXP", exp, "GAME_COIN", c.P.Coins, "USE_GAME_COIN", cost,
+				"SKILL_LEVEL_UP_RATE", Math.Min(100, 20 * mats.Count(m => DM(m.MasterId).Attr == DM(b.MasterId).Attr)),
 				"RELEASE_OD_SKILL_ID", new int[0], "IS_CUSTOM_SKILL_RELEASE", false,
 				"BASE_DIVER", J("diverAttackAfter", Attack(b), "diverExpAfter", b.Exp, "diverExpBefore", expBefore, "diverHealAfter", Heal(b), "diverHealBefore", healBefore,
 					"diverInventoryId", b.Id, "diverLevelAfter", b.Level, "diverLevelBefore", levelBefore, "diverLifeAfter", Life(b), "diverLifeBefore", lifeBefore, "skillLevel", b.SkillLevel),

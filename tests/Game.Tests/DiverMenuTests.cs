@@ -87,6 +87,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APowerUpWithAMaterialOfTheBasesElementShowsTheSkillUpChanceAndTheBonus()
+		{
+			player = Servers.ReturningPlayer();
+			Servers.Game.AddDiver(player, 9, 1);
+			LaunchToMenu();
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabDiver"));
+			Settle("menu_diver_root(Clone)");
+			Tap("menu_party_powerup(Clone)/pos");
+			Settle("diver_select(Clone)");
+			// the crimson diver, and the red one at its max level as the material
+			Tap("faceicon_for_list_v2(Clone)#1");
+			Settle("powerup_check(Clone)");
+			Assert.Equal("800", Label("base_select_window/hp_value"));
+			Tap("faceicon_connect_1");
+			Settle("powerup_material_select(Clone)");
+			Tap("faceicon_for_list_v2(Clone)#5");
+			Tap("powerup_material_select(Clone)/btn_ok");
+			Settle("powerup_check(Clone)");
+			Assert.Equal("20%", Label("skill_levelup_value"));
+			Assert.Equal("極大成功！經驗值 x3", Label("set_bonus/bonus_A"));
+			Assert.Null(GameObject.Find("set_bonus/bonus_B"));
+
+			// the server's chance is the estimate's
+			Tap("powerup_check(Clone)/btn_ok");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("prd_synthesis(Clone)") != null, 300));
+			Assert.Equal(20, SCAPI_DiverReinforce.Data.SKILL_LEVEL_UP_RATE);
+		}
+
+		[Fact]
 		public void AnEvolveNeedsTheMaxLevelAndTurnsTheDiverIntoTheTablesNextForm()
 		{
 			ToDiverTab();

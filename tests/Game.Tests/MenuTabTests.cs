@@ -34,6 +34,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheVolumesSetOnTheOptionScreenAreWhatTheSoundsPlayAt()
+		{
+			Start();
+			OpenMenu(Option);
+			UntilShown("option_option(Clone)");
+			// a slider's middle is the saved 100 %: a quarter of the music's is half the volume, the effects' start is none
+			GameObject.Find("option_option(Clone)/pos/music/volume_slider/Slider").GetComponent<UISlider>().value = 0.25f;
+			GameObject.Find("option_option(Clone)/pos/fx/volume_slider/Slider").GetComponent<UISlider>().value = 0f;
+			Engine.Run(2);
+			AudioSource[] sources = SingletonMonoBehaviour<SoundManager>.Instance.GetComponents<AudioSource>();
+			Assert.Equal(0.5f, sources[0].volume, 3);
+			Tap("option_option(Clone)/btn_back");
+			Assert.Equal(0f, sources[1].volume);
+		}
+
+		[Fact]
 		public void TheLoginBonusListShowsTheDaysAndTomorrowsRewardAndGoesBackToTheTree()
 		{
 			Start();
