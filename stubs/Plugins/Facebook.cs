@@ -2,8 +2,9 @@
 // types, HttpMethod, OGActionType and FacebookDelegate<T>. A plain stand-in, not the real SDK: the
 // sign-in service is not rebuilt. Nobody is logged in; a login answers "not logged in" with an error
 // saying Facebook is not available, unless a test's own call to FB.TestLogIn has armed the next login.
-// Graph API calls answer with an error unless a test has set the answer with FB.TestSetApiResult.
-// App requests (the friend dialog) answer as cancelled.
+// Graph API calls of the logged-in user answer its profile ("me?fields=...") and its friend lists
+// ("/me/...friends...", empty); others answer with an error. App requests (the friend dialog) answer as
+// cancelled.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -60,6 +61,9 @@ namespace Facebook.Unity
 			UserId = userId;
 		}
 
+		/// <summary>The user's name, as the profile answers it.</summary>
+		internal string Name;
+
 		/// <summary>The token of the logged-in user; null while nobody is logged in.</summary>
 		public static AccessToken CurrentAccessToken { get; internal set; }
 
@@ -91,8 +95,6 @@ namespace Facebook.Unity
 	{
 		private const string NotAvailable = "Facebook is not available here: login cancelled";
 
-		private static readonly Dictionary<string, string> apiResults = new Dictionary<string, string>();
-
 		/// <summary>Every call made to this stand-in, as "Name(args)", for tests to read.</summary>
 		public static readonly List<string> Calls = new List<string>();
 
@@ -111,25 +113,10 @@ namespace Facebook.Unity
 		/// For tests: the user the next LogInWithReadPermissions logs in, as a completed Facebook
 		/// login would (AccessToken.CurrentAccessToken is set then).
 		/// </summary>
-		public static void TestLogIn(string userId, string token)
+		public static void TestLogIn(string userId, string token, string name = "")
 		{
 			IsInitialized = true;
-			testLogin = new AccessToken(token, userId);
-		}
-
-		/// <summary>
-		/// For tests: the raw JSON that FB.API answers for query (as the game passes it). Null removes it.
-		/// </summary>
-		public static void TestSetApiResult(string query, string rawResult)
-		{
-			if (rawResult == null)
-			{
-				apiResults.Remove(query);
-			}
-			else
-			{
-				apiResults[query] = rawResult;
-			}
+			testLogin = new AccessToken(token, userId) { Name = name };
 		}
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
@@ -176,15 +163,19 @@ namespace Facebook.Unity
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
 			Calls.Add("API(" + query + "," + method + ")");
-			string raw;
 			Result result;
+			AccessToken me = AccessToken.CurrentAccessToken;
 			if (!IsLoggedIn)
 			{
 				result = new Result("not logged in", "", false, null);
 			}
-			else if (apiResults.TryGetValue(query, out raw))
+			else if (query.StartsWith("me?"))
 			{
-				result = new Result(null, raw, false, null);
+				result = new Result(null, "{\"id\":\"" + me.UserId + "\",\"name\":\"" + me.Name + "\",\"picture\":{\"data\":{\"is_silhouette\":true,\"url\":\"\"}}}", false, null);
+			}
+			else if (query.StartsWith("/me/") && query.Contains("friends"))
+			{
+				result = new Result(null, "{\"data\":[]}", false, null);
 			}
 			else
 			{

@@ -28,6 +28,10 @@ namespace Servers
 		static readonly int[] WeekStages = { 201, 202 }, SubstoryStages = { 301, 302 };
 		static readonly Dictionary<int, int> RankingStages = new Dictionary<int, int> { { 1, 401 }, { 2, 402 }, { 3, 401 } };
 		const int PastRankingMaster = 3;
+		// The term's point rewards (given into the present box when the points reach them): points, category, item id, amount.
+		static readonly int[][] PointRewards = { new[] { 100, CatGem, 0, 10 }, new[] { 300, CatDiver, 7, 1 } };
+		// The week stages' coin campaign: the coins of a clear times this.
+		const int WeekCoinRate = 2;
 		// Ranking stages open from rank RankingUnlockRank (CONFIG's rankingStageUnlockUesrRank).
 		const int ScheduleId = 1, ScoreRankingId = 1, PastScoreRankingId = 2, ScoreRankingStage = 3, KeyItemId = 5, RankingUnlockRank = 1;
 
@@ -92,10 +96,11 @@ namespace Servers
 				{
 					return Err(c, ResultError);
 				}
+				int[] next = PointRewards.FirstOrDefault(x => x[0] > c.P.SpecialPoints) ?? PointRewards.Last();
 				return Ok(c, "TERM_EVENT_STAGE_GRADE_DATA", stages.Select((s, i) => GradeJson(c.P, s, c.Int(1), i + 1)).ToList(), "WEEK_EVENT_STAGE_GRADE_DATA", None,
-					"ACCU_POINT_REWARD_DATA", J("accu_point", c.P.SpecialPoints, "accu_point_reward_complete", c.P.SpecialPoints >= 300,
-						"accu_point_next_reward_remain_point", Math.Max(0, 300 - c.P.SpecialPoints),
-						"accu_point_next_reward", J("reward_category", CatDiver, "reward_item_icon", 7, "reward_item_id", 7, "item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(7))),
+					"ACCU_POINT_REWARD_DATA", J("accu_point", c.P.SpecialPoints, "accu_point_reward_complete", c.P.SpecialPoints >= next[0],
+						"accu_point_next_reward_remain_point", Math.Max(0, next[0] - c.P.SpecialPoints), "accu_point_next_reward", J("reward_category", next[1],
+							"reward_item_icon", next[1] == CatDiver ? next[2] : next[1], "reward_item_id", next[2], "item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(next[1] == CatDiver ? next[2] : 7))),
 					"SCORE_OWN_RANKING", J("ranking", m_players.Where(x => stages.Any(s => Rec(x, s).ClearCount > 0))
 						.OrderByDescending(x => stages.Max(s => Rec(x, s).HighScore)).ToList().IndexOf(c.P) + 1, "score", (int)Math.Min(int.MaxValue, stages.Max(s => Rec(c.P, s).HighScore)), "accu_point", c.P.SpecialPoints),
 					"POINT_OWN_RANKING", J("ranking", PointRanked().IndexOf(c.P) + 1, "score", 0, "accu_point", c.P.SpecialPoints),
@@ -136,8 +141,8 @@ namespace Servers
 
 			// ---- term rankings (special stage detail, search, rewards) ----
 			// /game/specialstage/detail/get/{sid@tok}/{scheduleId}/{masterId}/{kind}; challengestage likewise with the stage id last.
-			Post("/game/specialstage/detail/get/", c => TermDetail(c, 101));
-			Post("/game/challengestage/detail/get/", c => TermDetail(c, 121));
+			Post("/game/specialstage/detail/get/", c => TermDetail(c, false));
+			Post("/game/challengestage/detail/get/", c => TermDetail(c, true));
 			// .../detail/search/{sid@tok}/{scheduleId}/{masterId}/{kind or stageId}/{userId}
 			Post("/game/specialstage/detail/search/", c =>
 			{
@@ -152,13 +157,14 @@ namespace Servers
 					"IS_FRIEND_POSSIBLE", FriendPossible(c.P, o));
 			});
 			Post("/game/specialstage/reward/ranking/", c => Ok(c, "PRIZE_LIST", Prizes(101)));
-			Post("/game/specialstage/reward/challenge/", c => Ok(c, "PRIZE_LIST", Prizes(121)));
+			// /game/specialstage/reward/challenge/{sid@tok}/{scheduleId}/{masterId}/{stageId}
+			Post("/game/specialstage/reward/challenge/", c => Ok(c, "PRIZE_LIST", Prizes(c.Int(2))));
 			// /game/specialstage/reward/point/{sid@tok}/{scheduleId}/{masterId}
-			Post("/game/specialstage/reward/point/", c => Ok(c, "CURRENT_POINT", (long)c.P.SpecialPoints, "POINT_REWARD_LIST", new[] { 100, 300 }.Select((t, i) => J("id", i + 1,
-				"stage_master_id", (long)c.Int(1), "target_point", (long)t, "reward_category", i == 0 ? CatGem : CatDiver, "reward_item_icon", i == 0 ? 1 : 7,
-				"reward_item_id", i == 0 ? 0 : 7, "reward_item_level", 1, "reward_item_amount", i == 0 ? 10 : 1, "diver_overdive", 0, "diver_skill_level", 1,
+			Post("/game/specialstage/reward/point/", c => Ok(c, "CURRENT_POINT", (long)c.P.SpecialPoints, "POINT_REWARD_LIST", PointRewards.Select((x, i) => J("id", i + 1,
+				"stage_master_id", (long)c.Int(1), "target_point", (long)x[0], "reward_category", x[1], "reward_item_icon", x[1] == CatDiver ? x[2] : x[1],
+				"reward_item_id", x[2], "reward_item_level", 1, "reward_item_amount", x[3], "diver_overdive", 0, "diver_skill_level", 1,
 				"diver_param_promote_atk", 0, "diver_param_promote_life", 0, "diver_param_promote_heal", 0, "present_expired_day", 30,
-				"reward_description1", "Reward " + (i + 1), "reward_description2", i == 0 ? "10 gems" : DM(7).Name, "complete_flag", c.P.SpecialPoints >= t,
+				"reward_description1", "Reward " + (i + 1), "reward_description2", i == 0 ? "10 gems" : DM(7).Name, "complete_flag", c.P.SpecialPoints >= x[0],
 				"item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(7))).ToList()));
 
 			// ---- ranking stages ----
@@ -333,9 +339,9 @@ namespace Servers
 		object Result(Call c, int kind, bool needChecksum)
 		{
 			PlayLog log = m_plays.FirstOrDefault(x => x.Id == c.Long(0) && x.Player == c.P && x.Kind == kind);
-			if (log == null && c.Long(0) == 0 && kind == KindMain)
+			if (log == null && c.Long(0) == 0 && kind == KindMain && c.P.StageClear == 0)
 			{
-				// The tutorial battle is played without a GAME_START (play log id 0) on stage 1's map.
+				// The tutorial battle is played without a GAME_START (play log id 0) on stage 1's map, until it is cleared.
 				log = new PlayLog { Kind = kind, StageId = 1, Player = c.P };
 				c.P.Stages[1] = Rec(c.P, 1);
 			}
@@ -355,6 +361,7 @@ namespace Servers
 			bool clear = c.Int(1) == 1, record = false;
 			int rankBefore = p.Rank, clearBefore = p.StageClear, continues = c.Int(2), stars = 0;
 			long score = Score(c);
+			int coin = kind == KindWeek ? s.Coin * WeekCoinRate : s.Coin;
 			List<object> drops = new List<object>(), party = new List<object>();
 			if (clear)
 			{
@@ -369,9 +376,14 @@ namespace Servers
 				}
 				if (kind == KindTerm)
 				{
+					int before = p.SpecialPoints;
 					p.SpecialPoints += 100;
+					foreach (int[] x in PointRewards.Where(x => before < x[0] && x[0] <= p.SpecialPoints))
+					{
+						AddPresent(p, x[1], x[2], x[3], "Point reward");
+					}
 				}
-				p.Coins += s.Coin;
+				p.Coins += coin;
 				AddRankExp(p, s.RankExp);
 				foreach (Diver d in p.Parties[0].Select(id => p.Divers.FirstOrDefault(x => x.Id == id)).Where(x => x != null))
 				{
@@ -391,7 +403,7 @@ namespace Servers
 				}
 			}
 			return Ok(c, "ERROR_MESSAGE", "", "STAGE_ID", log.StageId, "CLEAR", clear, "STARS", stars, "HIGH_SCORE", r.HighScore, "SCORE", score, "IS_NEW_RECORD", record,
-				"GET_COIN", clear ? s.Coin : 0, "GET_RANK_EXP", clear ? s.RankExp : 0, "GET_DIVER_EXP", clear ? s.DiverExp : 0, "GAME_COIN", p.Coins,
+				"GET_COIN", clear ? coin : 0, "GET_RANK_EXP", clear ? s.RankExp : 0, "GET_DIVER_EXP", clear ? s.DiverExp : 0, "GAME_COIN", p.Coins,
 				"USER_RANK_BEFORE", rankBefore, "USER_RANK", p.Rank, "USER_EXP", p.Exp, "AP", p.Ap, "AP_MAX", p.ApMax, "AP_RECOVERY_AT", p.ApRecoveryAt,
 				"USER_STAGE_CLEAR_BEFORE", clearBefore, "USER_STAGE_CLEAR", p.StageClear, "PARTY_DIVER_LIST", party, "DROP_DIVER_LIST", drops, "ACCU_POINT", p.SpecialPoints,
 				"CURRENT_SEASON_GRADE_CHANGE_DATA", J("gradeLevelBefore", 1, "gradeLevelAfter", 1, "gradeLevelUpRewardInfo", None));
@@ -435,7 +447,7 @@ namespace Servers
 			return J("id", 1, "enable_weekday", 127, "stage_name", "Week Stage", "chapter_title", "Week Stage", "event_start_at", Now - Day, "event_end_at", Now + Day * 7,
 				"enable_flag", 1, "ip_flag", 0, "banner_url", Image("banner/week_1.png"), "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",
 				"sp_auto_skill_diver_ids", new int[0], "overlap_reinforce_lucky_flag", 0, "event_close_at", Now + Day * 7,
-				"event_ap", EventData(), "event_exp", EventData(), "event_coin", EventData(true, 2), "event_drop_rate_mid", EventData(), "event_drop_rate_big", EventData(),
+				"event_ap", EventData(), "event_exp", EventData(), "event_coin", EventData(true, WeekCoinRate), "event_drop_rate_mid", EventData(), "event_drop_rate_big", EventData(),
 				"event_treasurebox_drop_rate", EventData(), "isAllStageClear", WeekStages.All(s => Rec(p, s).ClearCount > 0), "playCountTotal", WeekStages.Sum(s => Rec(p, s).PlayCount));
 		}
 
@@ -455,10 +467,19 @@ namespace Servers
 				"schedule_start_date_time", Now - Day, "schedule_end_date_time", Now + Day * 14, "schedule_entry_end_at", Now + Day * 13);
 		}
 
-		/// <summary>The term's point ranking (the players with event points, most first), or the challenge stage's clears.</summary>
-		object TermDetail(Call c, int stageId)
+		/// <summary>
+		/// The term's point ranking (the players with event points, most first) of the master asked, or the clears of the challenge
+		/// stage asked: .../{sid@tok}/{scheduleId}/{masterId}/{kind or stageId}.
+		/// </summary>
+		object TermDetail(Call c, bool challenge)
 		{
-			List<Player> ranked = stageId == 121 ? Ranked(m_players, stageId) : PointRanked();
+			int[] stages;
+			if (!TermStages.TryGetValue(c.Int(1), out stages) || (challenge && !stages.Contains(c.Int(2))))
+			{
+				return Err(c, ResultError);
+			}
+			int stageId = challenge ? c.Int(2) : stages[0];
+			List<Player> ranked = challenge ? Ranked(m_players, stageId) : PointRanked();
 			Diver d = Leader(c.P);
 			return Ok(c, "OWN_RANKING", J("ranking", ranked.IndexOf(c.P) + 1, "accu_score", Rec(c.P, stageId).HighScore, "accu_point", (long)c.P.SpecialPoints, "clear_date", c.P.LastPlayAt),
 				"USER_DATA", J("user_id", c.P.UserId, "user_name", c.P.Name, "user_rank", c.P.Rank, "diver_id", d.MasterId, "diver_inventory_id", d.Id,

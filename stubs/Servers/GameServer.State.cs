@@ -152,14 +152,16 @@ namespace Servers
 			new[] { 3, CatGem, 0, 5, 50, 0 },
 		};
 
-		// Gachas: id, type, payment (1 gacha points, 2 gems, 3 free), price once, price x10, daily limit (0 none).
+		// Gachas: id, type, payment (1 gacha points, 2 gems, 3 free), price once, price x10, daily limit (0 none;
+		// counted again from the day's first login).
 		static readonly int[][] Gachas =
 		{
 			new[] { 1, 1, 1, 200, 2000, 0 },
 			new[] { 2, 2, 2, 5, 50, 0 },
 			new[] { 3, 4, 3, 0, 0, 1 },
-			new[] { 4001, 5, 3, 0, 0, 1 },
+			new[] { TutorialGacha, 5, 3, 0, 0, 1 },
 		};
+		const int TutorialGacha = 4001;
 
 		// Serial codes: event master id -> codes, each redeemable once.
 		static readonly Dictionary<int, string[]> SerialCodes = new Dictionary<int, string[]>
@@ -451,6 +453,7 @@ namespace Servers
 		{
 			DiverMaster m = DM(d.MasterId);
 			int life = Life(d), attack = Attack(d), heal = Heal(d);
+			CustomSkill custom = m_players.Where(x => x.UserId == userId).SelectMany(x => x.CustomSkills).FirstOrDefault(x => x.Id == d.CustomSkillId);
 			return J("id", d.Id, "user_id", userId, "diver_id", d.MasterId, "diver_level", d.Level, "diver_exp", d.Exp,
 				"diver_life", life, "diver_attack", attack, "diver_heal", heal,
 				"diver_skill_auto", 0, "diver_skill_auto_level", 0, "diver_skill", d.MasterId, "diver_skill_level", d.SkillLevel,
@@ -458,7 +461,7 @@ namespace Servers
 				"category_id", 1, "diver_category_id", 1, "rarity", m.Rarity, "diver_rarity", m.Rarity, "cost", m.Cost, "diver_cost", m.Cost,
 				"attribution", m.Attr, "diver_attribution", m.Attr, "diver_attribution_sub", -1, "diver_grow_type", 1,
 				"skill_id", d.MasterId, "skill_id_auto", 0, "evolve", m.EvolveTo, "diver_evolve", m.EvolveTo > 0 ? 1 : 0, "diver_evolve_id", m.EvolveTo,
-				"diver_evolve_cost", EvolveCost(m), "diver_evolve_card1", 10, "diver_evolve_card2", 0, "diver_evolve_card3", 0, "diver_evolve_card4", 0, "diver_evolve_card5", 0,
+				"diver_evolve_cost", EvolveCost(m), "diver_evolve_card1", m.EvolveTo > 0 ? EvolveCard : 0, "diver_evolve_card2", 0, "diver_evolve_card3", 0, "diver_evolve_card4", 0, "diver_evolve_card5", 0,
 				"diver_base_life", m.Life, "diver_base_attack", m.Attack, "diver_base_heal", m.Heal,
 				"diver_max_level", m.MaxLevel, "diver_max_level_over", 0, "diver_max_level_over_limit", m.MaxLevel,
 				"diver_overlap_reinforce_enable_flag", true, "diver_overlap_reinforce_rate_up_flag", false,
@@ -467,7 +470,8 @@ namespace Servers
 				"diver_param_promote_count", d.PromoteCount, "diver_param_promote_reset_count", d.PromoteResetCount,
 				"param_promote_limit_count", PromoteLimit, "param_promote_reset_cost", PromoteResetCost, "param_promote_grade", 0,
 				"param_promote_evolve_flag", 0, "param_promote_evolve_id", 0, "sell_flag", 1, "evolve_num", 0, "evolve_num_status", 0,
-				"custom_od_skill_release_count", d.CustomSkillId != 0 ? 1 : 0, "overdiveSkill", OdSkills(d), "customOverdiveSkill", J(),
+				"custom_od_skill_release_count", d.CustomSkillId != 0 ? 1 : 0, "overdiveSkill", OdSkills(d),
+				"customOverdiveSkill", J("skill_id", custom == null ? 0 : custom.SkillId, "skill_released", custom != null),
 				"diverId", d.MasterId, "diverName", m.Name, "diverLevel", d.Level, "diverSkillLevel", d.SkillLevel,
 				"diverLife", life, "diverAttack", attack, "diverHeal", heal, "diverOverdiveCount", d.Overlap);
 		}

@@ -11,6 +11,8 @@ namespace Servers
 	public partial class GameServer
 	{
 		const int PromoteLimit = 10, PromoteResetCost = 5, DiverMaxLimit = 300, FriendRequestLimit = 20;
+		/// <summary>The training diver, the material that the diver table's evolve_card names for each evolve.</summary>
+		const int EvolveCard = 10;
 
 		static int EvolveCost(DiverMaster m)
 		{
@@ -83,7 +85,7 @@ namespace Servers
 				"FRIEND_REQUEST_COUNT", m_links.Count(x => !x.Accepted && x.To == c.P.UserId), "PRESENT_BOX_COUNT", PresentCount(c.P),
 				"COMPLETED_NORMAL_MISSION_COUNT", Missions(c.P).Count(x => x.Type == 0 && x.Done && !c.P.MissionsReceived.Contains(x.Key)),
 				"COMPLETED_DAILY_MISSION_COUNT", Missions(c.P).Count(x => x.Type == 1 && x.Done && !c.P.MissionsReceived.Contains(x.Key)),
-				"COMPLETED_TERM_MISSION_COUNT", 0, "EXCHANGE_POINT_SALE_FLAG", 0,
+				"COMPLETED_TERM_MISSION_COUNT", Missions(c.P).Count(x => x.Type == 2 && x.Done && !c.P.MissionsReceived.Contains(x.Key)), "EXCHANGE_POINT_SALE_FLAG", 0,
 				"SPECIAL_STAGE_TERM", new[] { 1, 2, 3 }, "SPECIAL_STAGE_WEEK", new[] { 1 }, "SPECIAL_STAGE_SUBSTORY", new[] { 1 },
 				"GACHA_NOTICE_LIST", None, "GACHA_OPEN_LIST", new[] { J("gacha_master_id", 2, "status", 1, "url", Image("banner/gacha_02.png"), "closed_at", Now + Day * 30) }));
 			Get("/user/profile/playerInfo/", c => Ok(c, "USER_ID", c.P.UserId, "RANK", c.P.Rank, "EXP", c.P.Exp, "GEM", c.P.Gems,
@@ -153,6 +155,8 @@ namespace Servers
 					p.LoginCons = day == p.LastLoginDay + 1 ? p.LoginCons + 1 : 1;
 					p.LoginAccu++;
 					p.LastLoginDay = day;
+					// a daily draw's count starts again
+					Gachas.Where(g => g[5] > 0).ToList().ForEach(g => p.GachaPlays.Remove(g[0]));
 					object[] bonus = LoginBonus((p.LoginCons - 1) % LoginBonusDays.Length);
 					AddPresent(p, (int)bonus[0], (int)bonus[1], (int)bonus[2], "Login bonus day " + p.LoginCons);
 				}
@@ -429,7 +433,8 @@ namespace Servers
 				{
 					return Err(c, ResultError);
 				}
-				if (g[5] > 0 && played + count > g[5])
+				// the tutorial draw is made once, before the tutorial ends
+				if ((g[5] > 0 && played + count > g[5]) || (g[0] == TutorialGacha && c.P.TutorialFlag != 0))
 				{
 					return Err(c, -4103);
 				}
@@ -442,6 +447,10 @@ namespace Servers
 					c.P.GachaPoints -= price;
 				}
 				c.P.GachaPlays[g[0]] = played + 1;
+				if (g[0] == TutorialGacha)
+				{
+					c.P.TutorialFlag = 1;
+				}
 				List<object> got = new List<object>();
 				for (int i = 0; i < count; i++)
 				{
@@ -466,13 +475,19 @@ namespace Servers
 				{
 					return Err(c, -9011);
 				}
-				if (LinkBetween(c.P, o) != null)
+				// -9991 friends already, -3005 asked already, -3017 asked by the other; -3006 the own list full, -3018 the other's
+				FriendLink l = LinkBetween(c.P, o);
+				if (l != null)
 				{
-					return Err(c, -9991);
+					return Err(c, l.Accepted ? -9991 : l.From == c.P.UserId ? -3005 : -3017);
 				}
-				if (Friends(c.P).Count() >= c.P.FriendMax || Friends(o).Count() >= o.FriendMax || m_links.Count(x => !x.Accepted && x.From == c.P.UserId) >= FriendRequestLimit)
+				if (Friends(c.P).Count() >= c.P.FriendMax || m_links.Count(x => !x.Accepted && x.From == c.P.UserId) >= FriendRequestLimit)
 				{
-					return Err(c, -3003);
+					return Err(c, -3006);
+				}
+				if (Friends(o).Count() >= o.FriendMax)
+				{
+					return Err(c, -3018);
 				}
 				m_links.Add(new FriendLink { Id = m_nextId++, From = c.P.UserId, To = o.UserId, CreatedAt = Now });
 				return Ok(c);
@@ -661,12 +676,12 @@ namespace Servers
 			});
 
 			// ---- missions ----
-			Get("/user/mission/list/normal/", c => MissionList(c, 0, "USER_MISSION_LIST", "RECEIVED_USER_MISSION_LIST"));
-			Get("/user/mission/list/term/", c => MissionList(c, 1, "USER_TERM_MISSION_LIST", "RECEIVED_USER_TERM_MISSION_LIST"));
+			Get("/user/mission/list/normal/", c => MissionList(c, false, "USER_MISSION_LIST", "RECEIVED_USER_MISSION_LIST"));
+			Get("/user/mission/list/term/", c => MissionList(c, true, "USER_TERM_MISSION_LIST", "RECEIVED_USER_TERM_MISSION_LIST"));
 			// /user/mission/acquire/normal/{sid@tok}/{missionId}: a done mission's reward into the present box, once.
 			Post("/user/mission/acquire/normal/", c => AcquireMission(c, Missions(c.P).FirstOrDefault(x => x.Type == 0 && x.Id == c.Int(0))));
-			// /user/mission/acquire/term/{sid@tok}/{day}/{missionId}: a daily mission of that day, likewise.
-			Post("/user/mission/acquire/term/", c => AcquireMission(c, Missions(c.P).FirstOrDefault(x => x.Type == 1 && x.Day == c.Int(0) && x.Id == c.Int(1))));
+			// /user/mission/acquire/term/{sid@tok}/{day}/{missionId}: a daily mission of that day or a term mission (day 0), likewise.
+			Post("/user/mission/acquire/term/", c => AcquireMission(c, Missions(c.P).FirstOrDefault(x => x.Type != 0 && x.Day == c.Int(0) && x.Id == c.Int(1))));
 			// /user/mission/post/{sid@tok}/{kind}/{missionId}: a browse mission is done by opening its page; its reward goes to the present box.
 			Post("/user/mission/post/", c =>
 			{
@@ -775,13 +790,13 @@ namespace Servers
 					"baseDiverOverlapReinforceCountAfter", b.Overlap, "diverOverlapReinforceCountChangeAmount", b.Overlap - overlapBefore));
 		}
 
-		/// <summary>Turns the base diver into its evolved master; needs one material and EvolveCost coins.</summary>
+		/// <summary>Turns the base diver into its evolved master; needs one EvolveCard diver and EvolveCost coins.</summary>
 		object Evolve(Call c, bool keepLevel)
 		{
 			Diver b = c.P.Divers.FirstOrDefault(x => x.Id == c.Int(0));
 			List<Diver> mats = c.Ints(1).Distinct().Select(id => c.P.Divers.FirstOrDefault(x => x.Id == id)).ToList();
 			DiverMaster m = b == null ? null : DM(b.MasterId);
-			if (m == null || m.EvolveTo == 0 || mats.Count == 0 || mats.Any(x => x == null || x == b || InParty(c.P, x.Id)))
+			if (m == null || m.EvolveTo == 0 || mats.Count != 1 || mats.Any(x => x == null || x == b || x.MasterId != EvolveCard || InParty(c.P, x.Id)))
 			{
 				return Err(c, ResultError);
 			}
@@ -928,7 +943,7 @@ namespace Servers
 		{
 			int played;
 			p.GachaPlays.TryGetValue(g[0], out played);
-			return J("id", g[0], "gacha_type", g[1], "gacha_payment_method", g[2], "gacha_name", g[0] == 4001 ? "Tutorial" : g[5] > 0 ? "Daily" : g[1] == 1 ? "Normal" : "Rare",
+			return J("id", g[0], "gacha_type", g[1], "gacha_payment_method", g[2], "gacha_name", g[0] == TutorialGacha ? "Tutorial" : g[5] > 0 ? "Daily" : g[1] == 1 ? "Normal" : "Rare",
 				"gacha_play_limit_count", g[5], "gacha_play_count_multiple", 10, "gacha_first_play_once_sale_flag", 0, "gacha_first_play_multiple_sale_flag", 0,
 				"gacha_play_price_once", g[3], "gacha_play_price_multiple", g[4], "gacha_play_price_once_first_sale", g[3], "gacha_play_price_multiple_first_sale", g[4],
 				"gacha_play_special_count", 0, "gacha_play_special_count_cond", 0, "gacha_bonus_item_flag", 0, "gacha_bonus_item_limit_count", 0,
@@ -1025,6 +1040,7 @@ namespace Servers
 		sealed class Mission
 		{
 			public int Id, Kind, Stage, Gems, Type, Day;
+			public long End;
 			public string Title, Url;
 			public bool Done;
 			/// <summary>The key of its received reward: a daily mission's is of its day.</summary>
@@ -1034,7 +1050,10 @@ namespace Servers
 		// Mission kinds as MissionInfo.Kind numbers them (1 stage cleared); 10 a rank reached, 11 a page opened, 12 a login.
 		const int KindStageCleared = 1, KindRank = 10, KindBrowse = 11, KindLogin = 12;
 
-		/// <summary>The normal missions (type 0) and today's daily ones (type 1, ending at the day's end), and whether the account has done them.</summary>
+		/// <summary>
+		/// The normal missions (type 0), today's daily ones (type 1, ending at the day's end) and the term event's (type 2, on
+		/// its stage 101, ending with the event), and whether the account has done them.
+		/// </summary>
 		List<Mission> Missions(Player p)
 		{
 			int today = (int)(Now / Day);
@@ -1044,15 +1063,18 @@ namespace Servers
 				new Mission { Id = 2, Kind = KindStageCleared, Stage = 3, Title = "Clear stage 3", Gems = 10, Done = p.StageClear >= 3 },
 				new Mission { Id = 3, Kind = KindRank, Title = "Reach rank 5", Gems = 10, Done = p.Rank >= 5 },
 				new Mission { Id = 4, Kind = KindBrowse, Title = "Visit the official site", Gems = 3, Url = BaseUrl + "/web/official_site" },
-				new Mission { Id = 101, Type = 1, Day = today, Kind = KindLogin, Title = "Log in today", Gems = 2, Done = p.LastLoginDay == today },
-				new Mission { Id = 102, Type = 1, Day = today, Kind = KindStageCleared, Stage = 4, Title = "Clear stage 4 today", Gems = 5,
+				new Mission { Id = 101, Type = 1, Day = today, End = (today + 1) * Day, Kind = KindLogin, Title = "Log in today", Gems = 2, Done = p.LastLoginDay == today },
+				new Mission { Id = 102, Type = 1, Day = today, End = (today + 1) * Day, Kind = KindStageCleared, Stage = 4, Title = "Clear stage 4 today", Gems = 5,
 					Done = p.Stages.ContainsKey(4) && p.LastPlayAt / Day == today },
+				new Mission { Id = 201, Type = 2, End = Now + Day * 14, Kind = KindStageCleared, Stage = 101, Title = "Clear " + SM(101).Name, Gems = 10,
+					Done = Rec(p, 101).ClearCount > 0 },
 			};
 		}
 
-		object MissionList(Call c, int type, string open, string received)
+		/// <summary>The normal list, or the term list (the daily and the term missions).</summary>
+		object MissionList(Call c, bool term, string open, string received)
 		{
-			List<Mission> list = Missions(c.P).Where(x => x.Type == type).ToList();
+			List<Mission> list = Missions(c.P).Where(x => (x.Type != 0) == term).ToList();
 			return Ok(c, open, list.Where(x => !c.P.MissionsReceived.Contains(x.Key)).Select(x => MissionJson(c.P, x)).ToList(),
 				received, list.Where(x => c.P.MissionsReceived.Contains(x.Key)).Select(x => MissionJson(c.P, x)).ToList());
 		}
@@ -1072,9 +1094,9 @@ namespace Servers
 		static object MissionJson(Player p, Mission m)
 		{
 			int status = p.MissionsReceived.Contains(m.Key) ? 2 : m.Done ? 1 : 0;
-			return J("missionId", m.Id, "missionDay", m.Day, "missionType", m.Type, "missionKind", m.Kind, "missionParam1", m.Stage, "stageIdType", 0,
+			return J("missionId", m.Id, "missionDay", m.Day, "missionType", m.Type, "missionKind", m.Kind, "missionParam1", m.Stage, "stageIdType", m.Type == 2 ? 1 : 0,
 				"missionTitle", m.Title, "rewardTitle", m.Gems + " gems", "browseUrl", m.Url ?? "", "status", status,
-				"progress", J("comp", m.Done || status == 2 ? 1 : 0, "total", m.Stage > 0 ? 1 : 0), "endTime", m.Type == 0 ? 0 : (m.Day + 1) * Day,
+				"progress", J("comp", m.Done || status == 2 ? 1 : 0, "total", m.Stage > 0 ? 1 : 0), "endTime", m.End,
 				"rewardList", new[] { J("reward_category", CatGem, "reward_item_icon", 1, "reward_item_id", 0, "reward_item_level", 0, "reward_item_amount", m.Gems) });
 		}
 	}

@@ -98,6 +98,8 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
 			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/game/weekstage/result/"));
 			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
+			// the week's coin campaign doubles the stage's 1000
+			Assert.Equal(2000, SCAPI_GameResult.Data.GET_COIN);
 		}
 
 		[Fact]

@@ -72,6 +72,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTutorialDrawFromTheHomesBannerEndsTheTutorialAndFreesTheFooter()
+		{
+			GameServer.Player player = Servers.ReturningPlayer();
+			player.TutorialFlag = 0;
+			LaunchToTitle();
+			Tap("btn_start");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("btn_ok") != null, 900));
+			Tap("btn_ok");
+			RunTo("MpEvent");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("user_name(Clone)") != null, 60));
+			Engine.Step();
+			Tap("input_txt");
+			Engine.Keyboard.text = "Nemo";
+			Engine.Keyboard.active = false;
+			Engine.Step();
+			Tap("btn_ok");
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<EventManager>.Instance.IsActive(), 300));
+			Tap("EventManager");
+			RunTo("MpMenu", 60);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("webview(Clone)") != null && !MenuSubRoot.MPopup.IsMove(), 600));
+			Scenes.Link("action=-1");
+
+			TapShown("banner_list(Clone)");
+			TapShown("4001/btnOnce");
+			TapShown("prd_gacha_01(Clone)");
+			TapShown("result_get_diver(Clone)");
+			Engine.Run(300);
+			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
+			// the draw's USER_PROFILE keeps the tutorial ended, so the footer's tabs answer
+			Assert.Equal(1, player.TutorialFlag);
+			Assert.True(SaveData.Data.bTutorialGacha);
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabQuest"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("StageSelectRoot(Clone)") != null, 600));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
 		public void TheDailyDrawASecondTimeGetsTheListUpdatePopupAndGoesHome()
 		{
 			GameServer.Player player = ToMenu();
@@ -131,11 +168,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADcShopPurchaseIsUnpaidUntilTheStoreSaysSoThenTheShopCreditsIt()
+		public void ADcShopPurchaseIsUnpaidUntilTheStoreSaysSoThenTheShopCreditsItAndTheItemShopSpendsIt()
 		{
 			GameServer.Player player = ToMenu();
+			player.FreeGems = 0;
 			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
-			Assert.True(Shows("friend_value/txt/friend_value", "50"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("Table/viewDCItem(Clone)") != null && !Client.IsBusy(), 600));
+			Assert.True(Shows("friend_value/txt/friend_value", "0"));
 			Assert.Equal(new[] { "200", "100", "550", "1200" }, GameObject.Find("Table").GetComponentsInChildren<UIViewDCItem>()
 				.Select(x => x.transform.Find("lblAmount").GetComponent<UILabel>().text));
 			TapShown("Table/viewDCItem(Clone)");
@@ -144,8 +183,8 @@ namespace Game.Tests
 			// the billing stand-in answers unpaid: the error path, nothing credited
 			Assert.True(Shows("common_popup_1btn(Clone)/pos/title_txt", Message("dc_error_net")));
 			Assert.Contains(Servers.Billing.Requests, r => r.Path.EndsWith("/transactions"));
-			Assert.Equal(50, player.Gems);
-			Assert.Equal(50, SaveData.GetDCNum());
+			Assert.Equal(0, player.Gems);
+			Assert.Equal(0, SaveData.GetDCNum());
 
 			// the store's word, then the DC shop opened again finishes the pending purchase
 			Assert.True(Servers.Billing.MarkPaid(DataStore.ReadTransaction()));
@@ -155,9 +194,17 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => GameObject.Find("home_root(Clone)") != null && !Menu.MenuSubRoot.IsMoveMenu(), 600));
 			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
 			Assert.True(Engine.RunUntil(() => DataStore.ReadStatus() == TransactionStatus.PURCHASED, 600));
-			Assert.True(Shows("friend_value/txt/friend_value", "250"));
+			Assert.True(Shows("friend_value/txt/friend_value", "200"));
+			Assert.Equal(200, player.Gems);
+
+			// the bought gems pay the item shop's stamina refill
+			TapShown("dc_shop_select(Clone)/title/btn_back");
+			TapShown("Table/shop_item(Clone)");
+			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
+			Assert.True(Shows("dcLabel", "195"));
 			Assert.Empty(Engine.Exceptions);
-			Assert.Equal(250, player.Gems);
+			Assert.Equal(195, player.Gems);
+			Assert.Equal(player.ApMax, player.Ap);
 		}
 	}
 

@@ -242,11 +242,11 @@ namespace Game.Tests
 		public void AFacebookLoginLinksTheAccountAndTheLogoutUnlinksIt()
 		{
 			OpenMenu("其他", "臉書");
-			FB.TestLogIn("fb1001", "token1001");
-			FB.TestSetApiResult("me?fields=id,name,picture", "{\"id\":\"fb1001\",\"name\":\"Rin F\",\"picture\":{\"data\":{\"url\":\"\"}}}");
-			FB.TestSetApiResult("/me/friends?redirect=true&fields=id,name,picture", "{\"data\":[]}");
+			FB.TestLogIn("fb1001", "token1001", "Rin F");
 
+			// MenuFacebookAPI's login: the profile, then FACEBOOK_LOGIN
 			Press("option_facebook(Clone)/pos/btn_ok", 120);
+			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/user/facebook/login/") && r.Path.EndsWith("/fb1001"));
 			Assert.Equal("fb1001", player.FacebookId);
 			Assert.Equal("登出", Text("option_facebook(Clone)/pos/btn_ok/ok_txt"));
 			Assert.Equal("Rin F", Text("option_facebook(Clone)/pos/main/account"));
