@@ -569,7 +569,7 @@ namespace Servers
 			// ---- invitations ----
 			Get("/user/invitation/list/", c => Ok(c, "INVITE_MASTER_DATA", J("id", 1, "invite_start_at", c.P.CreatedAt - Day, "invite_end_at", Now + Day * 30,
 				"condition_rank_invite", 1, "condition_clear_stage_id_invite", 0, "condition_limit_invite_count_invite", 10, "condition_clear_stage_id_invited", 0,
-				"condition_limit_invite_count_invited", 1, "banner_url_to", "banner/invite_to.png", "banner_url_from", "banner/invite_from.png"),
+				"condition_limit_invite_count_invited", 1, "banner_url_to", Image("banner/invite_to.png"), "banner_url_from", Image("banner/invite_from.png")),
 				"INVITE_REWARD_FOR_INVITED_USER", new[] { InviteReward(CatGem, 0, 10) }, "INVITE_REWARD_FOR_INVITE_USER", new[] { InviteReward(CatGem, 0, 5) }));
 			Get("/user/invitation/count/", c =>
 			{
@@ -643,7 +643,7 @@ namespace Servers
 			// ---- serial codes ----
 			Get("/event/serialcode/get/list/", c => Ok(c, "SERIAL_CODE_EVENTS", SerialCodes.Keys.Select(id => J("serial_master_id", id,
 				"event_title", "Campaign " + id, "regist_limit_count", 1, "language_code", "JA", "start_at", Now - Day, "end_at", Now + Day * 30,
-				"banner_url", "banner/serial_" + id + ".png")).ToList()));
+				"banner_url", Image("banner/serial_" + id + ".png"))).ToList()));
 			// (Enc) /event/serialcode/regist/{sid@tok}/{serialMasterId}/{code}: each code redeems once; 30 gems into the present box.
 			Post("/event/serialcode/regist/", c =>
 			{
@@ -715,7 +715,7 @@ namespace Servers
 
 		object Banner(int id, string image)
 		{
-			return J("id", id, "language_code", "JA", "app_market_id", 0, "banner_image", image, "banner_link_type", 0, "banner_link_url", "",
+			return J("id", id, "language_code", "JA", "app_market_id", 0, "banner_image", Image(image), "banner_link_type", 0, "banner_link_url", "",
 				"enabled_at", Now - Day, "edisabled_at", Now + Day * 30, "comment", "");
 		}
 
