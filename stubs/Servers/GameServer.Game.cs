@@ -164,8 +164,8 @@ namespace Servers
 				"stage_master_id", (long)c.Int(1), "target_point", (long)x[0], "reward_category", x[1], "reward_item_icon", x[1] == CatDiver ? x[2] : x[1],
 				"reward_item_id", x[2], "reward_item_level", 1, "reward_item_amount", x[3], "diver_overdive", 0, "diver_skill_level", 1,
 				"diver_param_promote_atk", 0, "diver_param_promote_life", 0, "diver_param_promote_heal", 0, "present_expired_day", 30,
-				"reward_description1", "Reward " + (i + 1), "reward_description2", i == 0 ? "10 gems" : DM(7).Name, "complete_flag", c.P.SpecialPoints >= x[0],
-				"item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(7))).ToList()));
+				"reward_description1", "Reward " + (i + 1), "reward_description2", x[1] == CatDiver ? DM(x[2]).Name : x[3] + " gems", "complete_flag", c.P.SpecialPoints >= x[0],
+				"item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(x[1] == CatDiver ? x[2] : 7))).ToList()));
 
 			// ---- ranking stages ----
 			Post("/rankingstage/list/get/open/", c => Ok(c, "ERROR_MESSAGE", "", "RANKING_STAGE_MASTERS_LIST_DATA", new[] { RankingMaster(c.P, 1) },
