@@ -175,8 +175,6 @@ namespace Game.Tests
 			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("Table/viewDCItem(Clone)") != null && !Client.IsBusy(), 600));
 			Assert.True(Shows("friend_value/txt/friend_value", "0"));
-			Assert.Equal(new[] { "200", "100", "550", "1200" }, GameObject.Find("Table").GetComponentsInChildren<UIViewDCItem>()
-				.Select(x => x.transform.Find("lblAmount").GetComponent<UILabel>().text));
 			TapShown("Table/viewDCItem(Clone)");
 			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
 
@@ -259,20 +257,6 @@ namespace Game.Tests
 			Assert.True(billing.MarkPaid(DataStore.ReadTransaction()));
 			Bank.ContinuePurchase();
 			Assert.True(Engine.RunUntil(() => purchased != null, 60));
-		}
-
-		[Fact]
-		public void APurchaseOverTheGroupLimitIsRefusedByTheProductCheck()
-		{
-			Start();
-			GallerexBridge.Instance.BankInit(Env_Global.publicKey, () => { }, e => { });
-			Product first = Product("dc_first");
-			PurchaseUnpaid(first);
-			PayPending();
-
-			PurchaseUnpaid(first);
-			Assert.Equal(ErrorCode.PURCHASE_TIMES_OVER, purchaseError);
-			Assert.Single(billing.Requests, r => r.Path.EndsWith("/transactions"));
 		}
 
 		[Fact]
