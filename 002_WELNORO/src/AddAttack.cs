@@ -3,4 +3,22 @@
 /// </summary>
 public class AddAttack
 {
+	ELEMENT element;		//!< 追撃の属性（女神の属性）
+	int point;				//!< 追撃の攻撃力
+
+	public AddAttack(ELEMENT element, int point)
+	{
+		this.element = element;
+		this.point = point;
+	}
+
+	public ELEMENT GetAttackElement()
+	{
+		return element;
+	}
+
+	public int GetAttackPoint()
+	{
+		return point;
+	}
 }

@@ -13,6 +13,8 @@ public class GoddessSkill
 	{
 		NONE,			// 女神の加護 (攻撃の倍率のみ)
 		DAMAGE_CUT,		// ダメージカット
+		ADD_ATTACK,		// 追撃
+		SCORE_UP,		// スコアアップ (1度だけ発動)
 	}
 
 	public SKILL Skill { get; private set; }
@@ -37,6 +39,17 @@ public class GoddessSkill
 		skill.goddessID = SaveData.Data.setGoddess;
 		skill.SkillActive = (skill.goddessID != 0);
 		skill.Skill = SKILL.NONE;
+		GoddessesData.GoddessData d = skill.data;
+		if (d != null)
+		{
+			skill.Skill = (SKILL)d.skill;
+			switch (skill.Skill)
+			{
+				case SKILL.DAMAGE_CUT:	skill.behave = new DamageCut(d.skill_rate); break;
+				case SKILL.ADD_ATTACK:	skill.behave = new AddAttack(GameFieldObject.GetNowSetGoddessElement(), d.skill_point); break;
+				case SKILL.SCORE_UP:	skill.behave = new DreamMastersScoreUp(d.skill_rate); break;
+			}
+		}
 		return skill;
 	}
 
@@ -68,15 +81,17 @@ public class GoddessSkill
 		return manager.GetEighteenPowerUpDamage(10000) / 10000f;
 	}
 
-	// 女神の攻撃の属性と攻撃力 (女神の加護は攻撃しない)
+	// 女神の攻撃の属性と攻撃力 (追撃のほかは攻撃しない)
 	public ELEMENT GetAttackElement()
 	{
-		return ELEMENT.NONE;
+		AddAttack add = ToBehave<AddAttack>();
+		return (add != null) ? add.GetAttackElement() : ELEMENT.NONE;
 	}
 
 	public int GetAttackPoint()
 	{
-		return 0;
+		AddAttack add = ToBehave<AddAttack>();
+		return (add != null) ? add.GetAttackPoint() : 0;
 	}
 
 	//--------------------
@@ -152,18 +167,30 @@ public class GoddessSkill
 		}
 	}
 
+	// 追撃はダイバーの攻撃の後に女神の攻撃を要求し, スコアアップは1度発動したら続く
 	public void ActivateDiverAfter()
 	{
 		skillStarted = true;
+		skillOneShot = (Skill == SKILL.SCORE_UP);
+		if (Skill == SKILL.ADD_ATTACK)
+		{
+			SingletonMonoBehaviour<GameFieldGoddessManager>.Instance.AdditionalAttackReq();
+		}
 	}
 
+	// ダメージカットは敵の攻撃の後にバリアを張り直す
 	public void ActivateEnemyAfter()
 	{
 		skillStarted = true;
+		NotCutinTurnActivate();
 	}
 
 	public void NotCutinTurnActivate()
 	{
+		if (Skill == SKILL.DAMAGE_CUT)
+		{
+			ToBehave<DamageCut>().BarrierEffect();
+		}
 	}
 
 	//--------------------

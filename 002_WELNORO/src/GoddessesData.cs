@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// 女神情報
 /// The goddesses (xml/goddess_data: a list of GoddessData elements), keyed by goddess id: one for
-/// each area, with the area's id, and 99 for the battle without a goddess.
+/// each area, with the area's id (3 has no area), and 99 for the battle without a goddess.
 /// </summary>
 public class GoddessesData : SingletonMonoBehaviour<GoddessesData>
 {
@@ -33,6 +33,9 @@ public class GoddessesData : SingletonMonoBehaviour<GoddessesData>
 		public string[]	voice_18 = new string[3];
 		public string[]	voice_18_battle = new string[3];
 		public string[]	voice_result = new string[3];
+		public int		skill;								// 女神スキル (GoddessSkill.SKILL) 0:女神の加護 1:ダメージカット 2:追撃 3:スコアアップ
+		public float	skill_rate = 1.0f;					// ダメージカットは受けるダメージの倍率, スコアアップはスコアの倍率
+		public int		skill_point;						// 追撃の攻撃力
 	}
 
 	public Dictionary<int, GoddessData> GoddessDataSets = new Dictionary<int, GoddessData>();

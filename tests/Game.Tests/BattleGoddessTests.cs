@@ -12,22 +12,7 @@ namespace Game.Tests
 		{
 			using (BattleFixture battle = new BattleFixture())
 			{
-				SaveData.Data.setGoddess = 1;
-				SaveData.Data.bEnable18 = true;
-				SaveData.Save();
-				battle.Start(1);
-				// A snake of eighteen cells over the three bottom rows, all made red.
-				(int x, int y)[] snake = Enumerable.Range(0, 7).Select(x => (x, 0))
-					.Concat(Enumerable.Range(0, 7).Reverse().Select(x => (x, 1)))
-					.Concat(Enumerable.Range(0, 4).Select(x => (x, 2))).ToArray();
-				foreach ((int x, int y) c in snake)
-				{
-					battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.RED);
-				}
-				GameFieldGoddessManager goddess = SingletonMonoBehaviour<GameFieldGoddessManager>.Instance;
-
-				battle.Link(snake);
-				battle.WaitInput();
+				GameFieldGoddessManager goddess = Summon(battle, 1);
 
 				Assert.True(goddess.InGameGoddess());
 				Assert.Equal(1, goddess.totalCount);
@@ -54,6 +39,67 @@ namespace Game.Tests
 				Assert.Equal(0, battle.Field.GetValidBottomIndex());
 				Assert.All(Enumerable.Range(0, 7), x => Assert.False(battle.Gems.fieldBlocks[x, 0].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK)));
 			}
+		}
+
+		[Fact]
+		public void TheDamageCutGoddessHalvesAnEnemyHit()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				// Goddess 1's skill is the damage cut at 0.5.
+				Summon(battle, 1);
+				EnemyObject enemy = battle.Enemies.enemy_list.First(e => 0 < e.Hitpoint);
+				int before = battle.Divers.Hitpoint;
+
+				enemy.SetDirectAttack();
+				Assert.True(Engine.RunUntil(() => battle.Divers.Hitpoint < before, 600));
+
+				Assert.Equal(battle.Divers.Guard(enemy.BaseAttack, enemy.Element) / 2, before - battle.Divers.Hitpoint);
+			}
+		}
+
+		[Fact]
+		public void TheFollowUpGoddessHitsEveryLivingEnemyAfterTheDivers()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				// Goddess 2's skill is the follow-up attack of 300 on every enemy.
+				Summon(battle, 2);
+				EnemyObject[] living = battle.Enemies.enemy_list.Where(e => 0 < e.Hitpoint).ToArray();
+				foreach (EnemyObject enemy in living)
+				{
+					enemy.Hitpoint = enemy.MaxHitpoint = 100000;
+				}
+				battle.Link(battle.FindChain(ELEMENT.NONE));
+				Assert.True(Engine.RunUntil(() => battle.Field.GameStatus == GameFieldObject.GAME_STATUS.GODDESS_ATK_DIVER_AFTER_WAIT, 3000));
+				int[] hp = living.Select(e => e.Hitpoint).ToArray();
+
+				battle.WaitInput();
+
+				Assert.All(Enumerable.Range(0, living.Length), i => Assert.True(living[i].Hitpoint < hp[i]));
+			}
+		}
+
+		/// <summary>
+		/// Starts stage 1 with goddess goddessId set and summons her with a snake of eighteen red
+		/// gems over the three bottom rows.
+		/// </summary>
+		static GameFieldGoddessManager Summon(BattleFixture battle, int goddessId)
+		{
+			SaveData.Data.setGoddess = goddessId;
+			SaveData.Data.bEnable18 = true;
+			SaveData.Save();
+			battle.Start(1);
+			(int x, int y)[] snake = Enumerable.Range(0, 7).Select(x => (x, 0))
+				.Concat(Enumerable.Range(0, 7).Reverse().Select(x => (x, 1)))
+				.Concat(Enumerable.Range(0, 4).Select(x => (x, 2))).ToArray();
+			foreach ((int x, int y) c in snake)
+			{
+				battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.RED);
+			}
+			battle.Link(snake);
+			battle.WaitInput();
+			return SingletonMonoBehaviour<GameFieldGoddessManager>.Instance;
 		}
 	}
 }
