@@ -31,10 +31,10 @@ public class EnemyAttackManager : MonoBehaviour
 		VOID,				// 無効マス
 		GUARD,				// ガード
 		POWER_UP,			// パワーアップ
-		SPECIAL,			// 特殊ブロック
+		SPECIAL,			// 特殊ブロック (パワーアップのブロック)
 		SEAL_GODDESS,		// 女神封印
 		LOCK,				// ロック (敵ターン終了ごとに EndField)
-		BREAK,				// 破壊
+		BREAK,				// 破壊 (敵ターンの追加)
 		STATUS_CHANGE,		// 状態異常 (魅了・催眠の元. 守るのは GuardEnemyAttack_StatusBase)
 		COUNTER_ATTACK = 30,	// 反撃 (ビーム)
 	}
@@ -129,8 +129,12 @@ public class EnemyAttackManager : MonoBehaviour
 			case ATTACK_TYPE.METEO:			return new EnemyAttackMeteo();
 			case ATTACK_TYPE.WITCHBREATHE:	return new EnemyAttackWitchBreathe();
 			case ATTACK_TYPE.VOID:			return new EnemyAttackVoid();
+			case ATTACK_TYPE.GUARD:			return new EnemyAttackGuard();
+			case ATTACK_TYPE.POWER_UP:		return new EnemyAttackPowerUp();
+			case ATTACK_TYPE.SPECIAL:		return new EnemyAttackPowerUp();	// 中断からの復帰はパワーアップをここで戻す (PlayData)
 			case ATTACK_TYPE.SEAL_GODDESS:	return new EnemyAttackSealGoddess();
 			case ATTACK_TYPE.LOCK:			return new EnemyAttackBlockLock();
+			case ATTACK_TYPE.BREAK:			return new EnemyAttackBreak();
 			case ATTACK_TYPE.STATUS_CHANGE:	return new EnemyAttackDiverStatusChange();
 			case ATTACK_TYPE.COUNTER_ATTACK:	return new EnemyAttackCounterAttack();
 		}

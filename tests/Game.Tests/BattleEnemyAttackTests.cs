@@ -83,5 +83,47 @@ namespace Game.Tests
 				Assert.Equal(DiverObject.STATUS.NORMAL, diver.Status);
 			}
 		}
+
+		[Fact]
+		public void TheStageFiveGuardShieldsTheEnemyUntilBrokenAndItsPowerUpRaisesTheHitOfItsExtraTurn()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				battle.Server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id).StageClear = 4;
+				battle.Start(5);
+				EnemyAttackManager attacks = battle.Field.enemy_atk_manager;
+				EnemyObject enemy = battle.Enemies.enemy_list[0];
+				enemy.Hitpoint = enemy.MaxHitpoint = 100000;
+
+				// Its first turn: "guard" on the top gem.
+				battle.Link(battle.FindChain(ELEMENT.NONE));
+				battle.WaitInput();
+				Assert.True(attacks.IsEnemyGuard(0));
+				int hp = enemy.Hitpoint;
+
+				// The divers' hit is guarded; then "power_up" (50%) on the two bottom gems.
+				battle.Link(battle.FindChain(ELEMENT.NONE));
+				battle.WaitInput();
+				Assert.Equal(hp, enemy.Hitpoint);
+				Assert.Equal(2f, attacks.GetPowerUpRate(0));
+
+				// A link through the guard gem breaks it and the hit lands; then "break" gives the
+				// enemy an extra turn at once, in which it attacks with the power-up.
+				(int x, int y) guard = Enumerable.Range(0, 7).SelectMany(x => Enumerable.Range(0, 8).Select(y => (x, y)))
+					.Single(c => battle.Gems.fieldBlocks[c.Item1, c.Item2].Test(BlockObject.BLOCK_STATUS.BLOCK_GUARD));
+				(int x, int y)[] chain = { guard, (guard.x, guard.y - 1), (guard.x, guard.y - 2) };
+				foreach ((int x, int y) c in chain)
+				{
+					battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.RED);
+				}
+				int life = battle.Divers.Hitpoint;
+				battle.Link(chain);
+				battle.WaitInput();
+
+				Assert.False(attacks.IsEnemyGuard(0));
+				Assert.True(enemy.Hitpoint < hp);
+				Assert.Equal(battle.Divers.Guard(enemy.BaseAttack * 2, enemy.Element), life - battle.Divers.Hitpoint);
+			}
+		}
 	}
 }
