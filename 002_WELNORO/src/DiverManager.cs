@@ -44,6 +44,7 @@ public class DiverManager
 	public int counterTurn;
 	public int counterRate;
 	public ELEMENT counterElement = ELEMENT.NONE;
+	private int counterEnemyTurn = -1;	// 反撃している敵ターン
 
 	// HPゲージ
 	private UISlider hpGauge;
@@ -161,10 +162,16 @@ public class DiverManager
 		return (int)(point * rate);
 	}
 
-	// 反撃スキル中なら, 受けたダメージを敵へ返す
+	// 反撃スキル中なら, 受けたダメージを敵へ返す. 攻撃を受けた敵ターンごとに残りターンが1つ減る
 	public void Counter()
 	{
-		if (counterTurn <= 0 || lastDamage <= 0 || !CheckDiversAlive())
+		int turn = SingletonMonoBehaviour<GameSystem>.Instance.enemy_manager.EnemyTotalTurn;
+		if (turn != counterEnemyTurn && 0 < counterTurn)
+		{
+			counterEnemyTurn = turn;
+			counterTurn--;
+		}
+		if (turn != counterEnemyTurn || lastDamage <= 0 || !CheckDiversAlive())
 		{
 			lastDamage = 0;
 			return;

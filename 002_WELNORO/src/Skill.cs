@@ -179,6 +179,28 @@ public class Skill
 				return RESULT.MOVE_BLOCK;
 			case "delete":
 				return RESULT.FIELD;
+			case "buff":
+				// num ターンの間, 攻撃を dmg_rate ％にする (type all なら全員)
+				foreach (DiverObject target in SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager.GetDivers())
+				{
+					if (target == diver || data.type == "all")
+					{
+						target.buffTurnLeft = Mathf.Max(data.num, 1);
+						target.buffAtkRate = data.dmg_rate;
+						target.buffAtkDmg = 0;
+						target.SetBuffMsg(target.buffTurnLeft, true);
+					}
+				}
+				return RESULT.DIRECT;
+			case "counter":
+			{
+				// num 回の敵ターンの間, 受けたダメージの dmg_rate ％を返す (rm_color が無ければ受けた属性で)
+				DiverManager dm = SingletonMonoBehaviour<GameFieldDiverManager>.Instance.diver_manager;
+				dm.counterTurn = Mathf.Max(data.num, 1);
+				dm.counterRate = data.dmg_rate;
+				dm.counterElement = string.IsNullOrEmpty(data.rm_color) ? ELEMENT.NONE : skillElement;
+				return RESULT.DIRECT;
+			}
 		}
 		return RESULT.END_DO_NOTHING;
 	}

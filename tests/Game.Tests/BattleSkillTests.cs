@@ -58,5 +58,31 @@ namespace Game.Tests
 				Assert.Equal(before + battle.Divers.MaxHitpoint * 5 / 100, battle.Divers.Hitpoint);
 			}
 		}
+
+		[Fact]
+		public void ACounterSkillReturnsAnEnemyHit()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				// Blue Diver+ in the second place brings skill 10: counters 100% of the damage taken
+				// for two enemy turns.
+				SaveData.AddDiver(4);
+				SaveData.SetPartySetsIndex(0, 1, SaveData.Data.diverList.Count - 1);
+				SaveData.Save();
+				battle.Start(1);
+				DiverObject guardian = battle.Divers.Diver(1);
+				guardian.skill.SkillGauge = guardian.skill.SkillGaugeMax;
+				guardian.FaceIcon.TouchClick();
+				Assert.True(Engine.RunUntil(() => 0 < battle.Divers.counterTurn, 600));
+				battle.WaitInput();
+				EnemyObject enemy = battle.Enemies.enemy_list.First(e => 0 < e.Hitpoint);
+				enemy.Hitpoint = enemy.MaxHitpoint = 100000;
+
+				enemy.SetDirectAttack();
+				Assert.True(Engine.RunUntil(() => enemy.Hitpoint < 100000, 600));
+
+				Assert.Equal(1, battle.Divers.counterTurn);
+			}
+		}
 	}
 }
