@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Stage gimmicks that act once per player turn, before input: the moving floor (the gems of
-/// every row slide one column to the right), cannons and black holes.
+/// Stage gimmicks of the stage's map that act once per player turn, before input: the moving floor
+/// (the gems on its cells slide one floor cell to the right), cannons and black holes.
 /// </summary>
 public class GameFieldStageGimmickManager : GameFieldManager<GameFieldStageGimmickManager>
 {
@@ -20,15 +20,16 @@ public class GameFieldStageGimmickManager : GameFieldManager<GameFieldStageGimmi
 	float runTime = -1f;
 
 	/// <summary>
-	/// ステージ開始時. 仕掛けを全て無くす.
+	/// ステージ開始時. マップの大砲とブラックホールを置く (中断からの復帰は OnRestoreData で置き直す).
 	/// </summary>
 	public void Initialize()
 	{
 		isTurnOnceMoveField = false;
 		isTurnOnceCannon = false;
 		isTurnOnceBlackHole = false;
-		cannons.list.Clear();
-		blackHole.list.Clear();
+		MapData map = SingletonMonoBehaviour<RootController>.Instance.mapData;
+		cannons.list = map.CannonList.ConvertAll(cannon => new Cannons.Cannon(cannon));
+		blackHole.list = map.BlackHoleList.ConvertAll(info => new BlackHole.BlackHoleInfo(info));
 		runTime = -1f;
 	}
 
@@ -162,18 +163,20 @@ public class GameFieldStageGimmickManager : GameFieldManager<GameFieldStageGimmi
 	}
 
 	/// <summary>
-	/// 見えている行の普通の宝石を１列右へずらす. 右端の宝石は左端へ回る. 普通の宝石でないマスは動かない.
+	/// 動く床 (MoveFloorList のマス) の普通の宝石を, 行ごとに次の床のマスへ右へずらす. 右端の床の宝石は左端の床へ回る.
+	/// 普通の宝石でないマスは動かない.
 	/// </summary>
 	void SlideRows()
 	{
 		GameFieldGemManager gem = SingletonMonoBehaviour<GameFieldGemManager>.Instance;
+		List<MapData.Position> floor = SingletonMonoBehaviour<RootController>.Instance.mapData.MoveFloorList;
 		for (int y = SingletonMonoBehaviour<GameFieldObject>.Instance.GetValidBottomIndex(); y < 8; y++)
 		{
 			List<BlockObject> row = new List<BlockObject>();
 			for (int x = 0; x < GameFieldParam.PUZZLE_GRID_MAX_X; x++)
 			{
 				BlockObject block = gem.fieldBlocks[x, y];
-				if (block.IsNormal() && !block.Equal(ELEMENT.MULTI))
+				if (floor.Exists(pos => pos.x == x && pos.y == y) && block.IsNormal() && !block.Equal(ELEMENT.MULTI))
 				{
 					row.Add(block);
 				}

@@ -10,8 +10,8 @@ using UnityEngine;
 /// マップ情報
 /// The stage tables (xml/stage_info, xml/stage_reward: lists of StageInfo and StageReward
 /// elements), the areas with their stages (xml/area) and the map of the stage being played
-/// (xml/NAME, loaded by LoadFromName): field, gems, waves of enemies, enemy action tables and
-/// lock-on targets.
+/// (xml/NAME, loaded by LoadFromName): field, gems, waves of enemies, enemy action tables,
+/// lock-on targets and stage gimmicks (moving floor, cannons, black holes).
 /// </summary>
 public class MapData : SingletonMonoBehaviour<MapData>
 {
@@ -199,6 +199,8 @@ public class MapData : SingletonMonoBehaviour<MapData>
 	public Dictionary<int, ActionTable>		ActionTables		= new Dictionary<int, ActionTable>();
 	public Dictionary<int, TargetSet>		TargetSets			= new Dictionary<int, TargetSet>();
 	public List<Position>					MoveFloorList		= new List<Position>();
+	public List<Cannons.Cannon>				CannonList			= new List<Cannons.Cannon>();
+	public List<BlackHole.BlackHoleInfo>	BlackHoleList		= new List<BlackHole.BlackHoleInfo>();
 
 	// エクストラを含む全ウェーブ
 	private List<WaveSet> waveAll = new List<WaveSet>();
@@ -370,6 +372,26 @@ public class MapData : SingletonMonoBehaviour<MapData>
 		foreach (XmlElement e in root.GetElementsByTagName("move_floor"))
 		{
 			MoveFloorList.Add(position(e));
+		}
+
+		// 大砲 (x の列を interval ターンごとに撃つ) とブラックホール (turn ターン後に周りを吸い込む)
+		CannonList = new List<Cannons.Cannon>();
+		foreach (XmlElement e in root.GetElementsByTagName("cannon"))
+		{
+			Cannons.Cannon cannon = new Cannons.Cannon();
+			cannon.x = getInt(e, "x");
+			cannon.interval = getInt(e, "interval");
+			cannon.turn = getInt(e, "turn", cannon.interval);
+			CannonList.Add(cannon);
+		}
+		BlackHoleList = new List<BlackHole.BlackHoleInfo>();
+		foreach (XmlElement e in root.GetElementsByTagName("black_hole"))
+		{
+			BlackHole.BlackHoleInfo hole = new BlackHole.BlackHoleInfo();
+			hole.x = getInt(e, "x");
+			hole.y = getInt(e, "y");
+			hole.turn = getInt(e, "turn");
+			BlackHoleList.Add(hole);
 		}
 	}
 

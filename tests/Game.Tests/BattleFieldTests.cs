@@ -88,6 +88,24 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheStageTwoCannonBreaksItsColumn()
+		{
+			using (BattleFixture battle = new BattleFixture())
+			{
+				// Stage 2's cannon over column 3 fires every second turn, counting the wave's start.
+				battle.Server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id).StageClear = 1;
+				battle.Start(2);
+				battle.Link(battle.FindChain(ELEMENT.NONE));
+				Assert.True(Engine.RunUntil(() => battle.Field.GameStatus == GameFieldObject.GAME_STATUS.CANNON, 3000));
+				int[] uids = Enumerable.Range(0, 8).Select(y => battle.Gems.fieldBlocks[3, y].uid).ToArray();
+
+				battle.WaitInput();
+
+				Assert.All(Enumerable.Range(0, 8), y => Assert.NotEqual(uids[y], battle.Gems.fieldBlocks[3, y].uid));
+			}
+		}
+
 		static (int x, int y)[] Neighbours((int x, int y) c)
 		{
 			return Enumerable.Range(-1, 3).SelectMany(dy => Enumerable.Range(-1, 3).Select(dx => (c.x + dx, c.y + dy)))
