@@ -31,10 +31,11 @@ public class BlockMarker
 	}
 
 	/// <summary>
-	/// 新しいマーカー群の番号.
+	/// 新しいマーカー群の番号. 新しい群れは光らせない (StartMarker で光らせる).
 	/// </summary>
 	public int GetMarkerGUID()
 	{
+		flash = false;
 		return ++guidCount;
 	}
 
@@ -90,22 +91,16 @@ public class BlockMarker
 	}
 
 	/// <summary>
-	/// これから降ってくる宝石の入る位置（見えている一番上の行）に付ける.
+	/// これから降ってくる宝石の入る位置（見えている一番上の行）のうち, type の宝石がある所に付ける.
 	/// </summary>
 	public void SetMarkerForce(string type, int num, int guid, bool noOverlap, bool bMarker, bool diagonal)
 	{
-		List<int> columns = new List<int>();
-		for (int x = 0; x < GameFieldParam.PUZZLE_GRID_MAX_X; x++)
+		List<BlockObject> candidates = Candidates(type, noOverlap);
+		candidates.RemoveAll(block => block.GetY() != 7);
+		Shuffle(candidates);
+		for (int i = 0; i < candidates.Count && i < num; i++)
 		{
-			if (!Gem.fieldBlocks[x, 7].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
-			{
-				columns.Add(x);
-			}
-		}
-		Shuffle(columns);
-		for (int i = 0; i < columns.Count && i < num; i++)
-		{
-			SetMarkerStaticPos(columns[i], 7, guid, bMarker);
+			SetMarkerStaticPos(candidates[i].GetX(), 7, guid, bMarker);
 		}
 	}
 

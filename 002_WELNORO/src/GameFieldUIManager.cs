@@ -145,7 +145,7 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupDisableContinue(System.Action ok)
 	{
-		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", null);
+		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", "gf_continue_disable_info");
 		SetButton(obj, "pos/btn_ok", ok);
 	}
 
@@ -154,7 +154,7 @@ public class GameFieldUIManager : SingletonMonoBehaviour<GameFieldUIManager>
 	/// </summary>
 	public void OpenPopupTurnOver(System.Action ok)
 	{
-		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", null);
+		GameObject obj = OpenPopup("menu/menu_common/common_popup_1btn", "gf_turn_over_info");
 		SetButton(obj, "pos/btn_ok", ok);
 	}
 
