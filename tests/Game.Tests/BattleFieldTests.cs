@@ -8,13 +8,20 @@ namespace Game.Tests
 	public class BattleFieldTests : GameTest
 	{
 		[Fact]
-		public void ALinkOfThreeClearsTheGemsAndTheDiverOfThatElementHitsAnEnemyByElement()
+		public void ALinkOfThreeClearsTheGemsAndTheDiverOfThatElementHitsAnEnemyByElementAndTheLeadersSkill()
 		{
 			using (BattleFixture battle = new BattleFixture())
 			{
 				battle.Start(1);
-				DiverObject diver = Enumerable.Range(0, battle.Divers.GetDiverNum()).Select(i => battle.Divers.Diver(i)).First(d => battle.FindChain(d.Element) != null);
-				(int x, int y)[] chain = battle.FindChain(diver.Element);
+				// The leader, Red Diver, brings leader skill 1: red attack x1.5 (ELEMENT_N).
+				DiverObject diver = battle.Divers.Diver(0);
+				Assert.Equal(ELEMENT.RED, diver.Element);
+				Assert.Equal(1f, RateUpSkill.AtkRate(ELEMENT.BLUE, diver.DiverType));
+				(int x, int y)[] chain = { (0, 0), (1, 0), (2, 0) };
+				foreach ((int x, int y) c in chain)
+				{
+					battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.RED);
+				}
 				int[] uids = chain.Select(c => battle.Gems.fieldBlocks[c.x, c.y].uid).ToArray();
 				int[] hp = battle.Enemies.enemy_list.Select(e => e.Hitpoint).ToArray();
 
@@ -27,7 +34,7 @@ namespace Game.Tests
 				// element rule: double against the element it beats, half against the one beating it.
 				int hit = Enumerable.Range(0, hp.Length).Single(i => battle.Enemies.enemy_list[i].Hitpoint < hp[i]);
 				EnemyObject enemy = battle.Enemies.enemy_list[hit];
-				int charge = (int)(diver.AttackPower * (1 + 0.1f * 2) * RateUpSkill.AtkRate(diver.Element, diver.DiverType));
+				int charge = (int)(diver.AttackPower * (1 + 0.1f * 2) * 1.5f);
 				float rate = new[] { 1f, 2f, 0.5f, 2f }[new[] { 0, 1, -1, 2 }.ToList().IndexOf(ElementUtil.Match(diver.Element, enemy.Element))];
 				Assert.Equal((int)(charge * rate), hp[hit] - enemy.Hitpoint);
 				Assert.Equal(1, battle.Enemies.EnemyTotalTurn);

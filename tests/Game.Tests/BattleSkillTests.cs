@@ -4,37 +4,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 17 and 18: the leader's skill and a diver's over-dive skill, from the shipped skill tables.</summary>
+	/// <summary>Job 18: a diver's over-dive skill, from the shipped skill tables (the leader's skill: BattleFieldTests).</summary>
 	public class BattleSkillTests : GameTest
 	{
-		[Fact]
-		public void TheRedLeadersSkillRaisesTheRedDiversHitByHalf()
-		{
-			using (BattleFixture battle = new BattleFixture())
-			{
-				battle.Start(1);
-				// The leader, Red Diver, brings leader skill 1: red attack x1.5 (ELEMENT_N).
-				DiverObject red = battle.Divers.Diver(0);
-				Assert.Equal(ELEMENT.RED, red.Element);
-				Assert.Equal(1.5f, RateUpSkill.AtkRate(ELEMENT.RED, red.DiverType));
-				Assert.Equal(1f, RateUpSkill.AtkRate(ELEMENT.BLUE, red.DiverType));
-
-				(int x, int y)[] chain = { (0, 0), (1, 0), (2, 0) };
-				foreach ((int x, int y) c in chain)
-				{
-					battle.Gems.ChangeBlockElementOnly(c.x, c.y, ELEMENT.RED);
-				}
-				int[] hp = battle.Enemies.enemy_list.Select(e => e.Hitpoint).ToArray();
-				battle.Link(chain);
-				battle.WaitInput();
-
-				int hit = Enumerable.Range(0, hp.Length).Single(i => battle.Enemies.enemy_list[i].Hitpoint < hp[i]);
-				EnemyObject enemy = battle.Enemies.enemy_list[hit];
-				float rate = new[] { 1f, 2f, 0.5f, 2f }[new[] { 0, 1, -1, 2 }.ToList().IndexOf(ElementUtil.Match(ELEMENT.RED, enemy.Element))];
-				Assert.Equal((int)((int)(red.AttackPower * (1 + 0.1f * 2) * 1.5f) * rate), hp[hit] - enemy.Hitpoint);
-			}
-		}
-
 		[Fact]
 		public void ARegenOverDiveSkillHealsAtTheStartOfTheNextTurn()
 		{
