@@ -118,12 +118,13 @@ public static class Scenes
 	// PATH, a format of the index), or a component on each, or blank values. "g*N[=list]": the root
 	// scripts' ButtonsObject g holds N buttons, numbered from 1 as the code reads them (a tap calls
 	// its onButton, see Tap); the serialized list or array list names them too. "a.b" names the field b of the script that a names. "-a": the root
-	// scripts' serialized object a starts hidden, as the asset has it. A key "SCRIPT.FIELD" is the
+	// scripts' serialized object a starts hidden, as the asset has it. "a:V": the serialized setting
+	// a holds the value V (an enum's name or a number), as the asset sets it. A key "SCRIPT.FIELD" is the
 	// prefab that a script's serialized reference names.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
-		{ "menu/menu_map/StageSelectRoot", new[] { "MenuStageSelect", "scroll=m_scrollView" } },
+		{ "menu/menu_map/StageSelectRoot", new[] { "MenuStageSelect", "scroll=m_scrollView", "m_scrollView.movement:Vertical" } },
 		{ "menu_diver_root", new[] { "MenuDiverRoot" } },
 		{ "menu_powerup_root", new[] { "MenuPowerUpRoot" } },
 		{ "diver_select", new[] { "MenuDiverSelect" } },
@@ -298,7 +299,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('#') && !n.Contains('*') && !n.StartsWith("-")))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('#') && !n.Contains('*') && !n.Contains(':') && !n.StartsWith("-")))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -342,6 +343,12 @@ public static class Scenes
 			{
 				Size(prefab, rule[2] + "#" + made.Length + "=" + rule[0] + "/{0}", name => prefab.transform.Find(name).gameObject);
 			}
+		}
+		foreach (string[] set in scripts.Where(n => n.Contains(':')).Select(n => n.Split(':')))
+		{
+			MonoBehaviour owner;
+			System.Reflection.FieldInfo f = SerializedField(prefab, set[0], out owner);
+			f.SetValue(owner, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, set[1]) : Convert.ChangeType(set[1], f.FieldType));
 		}
 		foreach (string hidden in scripts.Where(n => n.StartsWith("-")))
 		{

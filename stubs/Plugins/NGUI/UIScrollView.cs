@@ -1,8 +1,8 @@
 // Stands in for NGUI's scrolling parts: UIScrollView, UIDragScrollView, SpringPanel,
 // UICenterOnChild and UIWrapContent. A small replacement written from the game's calls and NGUI's
-// public API shape, not NGUI's source. There is no pointer dragging here (isDragging stays false);
-// a scroll view keeps its position until the code moves it, and a moved panel shifts its clip offset
-// the opposite way, so the region seen stays put on screen while the content moves under it.
+// public API shape, not NGUI's source. A scroll view keeps its position until the code or a pointer
+// drag moves it, and a moved panel shifts its clip offset the opposite way, so the region seen stays
+// put on screen while the content moves under it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -38,10 +38,34 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	/// <summary>Pointer dragging is not delivered in this stand-in.</summary>
+	private bool mDragging;
+
+	private Vector3 mLastPointer;
+
+	/// <summary>Whether a pointer drag is moving the content.</summary>
 	public bool isDragging
 	{
-		get { return false; }
+		get { return mDragging; }
+	}
+
+	/// <summary>
+	/// A pointer held and moved (the host's press, move, release) drags the content along the view's
+	/// axes, a unit a screen pixel. There is no hit test: each active view takes the drag.
+	/// </summary>
+	protected void Update()
+	{
+		Vector3 pointer = Input.mousePosition;
+		if (Input.GetMouseButton(0) && !Input.GetMouseButtonDown(0))
+		{
+			Vector3 d = pointer - mLastPointer;
+			mDragging = mDragging || d != Vector3.zero;
+			MoveRelative(new Vector3(canMoveHorizontally ? d.x : 0f, canMoveVertically ? d.y : 0f, 0f));
+		}
+		else if (!Input.GetMouseButton(0))
+		{
+			mDragging = false;
+		}
+		mLastPointer = pointer;
 	}
 
 	internal bool canMoveHorizontally
@@ -135,7 +159,7 @@ public class UIScrollView : MonoBehaviour
 	}
 }
 
-/// <summary>Lets drags on its object scroll the view above; drags are not delivered here.</summary>
+/// <summary>Lets drags on its object scroll the view above (here each view takes every drag).</summary>
 public class UIDragScrollView : MonoBehaviour
 {
 }
