@@ -77,6 +77,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		DIVER_SELL,
 		SET_CUSTOM_SKILL,
 		GODDESS_LIST,
+		GODDESS_PIECE_LIST,
 		GODDESS_SET,
 		PARTY_LIST,
 		PARTY_ALL_UPDATE,
@@ -214,6 +215,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.DIVER_SELL,							"SCAPI_DiverSell" },
 		{ SEQ.SET_CUSTOM_SKILL,						"SCAPI_SetCustomSkill" },
 		{ SEQ.GODDESS_LIST,							"SCAPI_GoddessList" },
+		{ SEQ.GODDESS_PIECE_LIST,					"SCAPI_GoddessPiece" },
 		{ SEQ.GODDESS_SET,							"SCAPI_GoddessSet" },
 		{ SEQ.PARTY_LIST,							"SCAPI_PartyList" },
 		{ SEQ.PARTY_ALL_UPDATE,						"SCAPI_PartyAllUpdate" },
@@ -578,6 +580,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		Request(SEQ.DIVER_HISTORY);
 		Request(SEQ.PARTY_LIST);
 		Request(SEQ.GODDESS_LIST);
+		Request(SEQ.GODDESS_PIECE_LIST);
 		Request(SEQ.USER_ITEM_LIST);
 		Request(SEQ.ITEM_LIST);
 		Request(SEQ.PRESENTBOX_LIST);

@@ -314,7 +314,7 @@ namespace Servers
 				"REWARD_ITEM_DATAS", J("treasurebox1Reward", box, "treasurebox2Reward", box, "treasurebox3Reward", box, "treasurebox4Reward", box,
 					"luckyRewardRare1", box, "luckyRewardRare2", box, "luckyRewardSilver1", box, "luckyRewardSilver2", box, "luckyRewardGold1", box, "luckyRewardGold2", box),
 				"STAGE_SCORE", J("sid", stageId), "SKILL_CHARGE_TICKET_STOCK", J("DIVER_ONE", Ticket(c.P, 2), "DIVER_ALL", Ticket(c.P, 3)),
-				"DROP_GODDESS_PIECE_TYPE", 0, "CLIENT_COEFFICIENT", J("isStageNewCoefficient", true, "isScoreOn", kind == KindRanking || kind == KindTerm,
+				"DROP_GODDESS_PIECE_TYPE", kind == KindMain && r.ClearCount == 0 && !c.P.Goddesses.Contains(s.Area) ? 1 : 0, "CLIENT_COEFFICIENT", J("isStageNewCoefficient", true, "isScoreOn", kind == KindRanking || kind == KindTerm,
 					"score_over_kill_pow", 1.2, "score_over_kill_max", 2.5, "score_1turn_kill_bonus_rate", 1.5, "score_18_bonus_rate_list", new[] { 1.0, 1.1, 1.2 },
 					"score_element_bonus_rate", 1.1, "score_bonus_clear_turn", 10, "score_bonus_clear_turn_rate", 1.1, "score_bonus_hp_max_rate", 1.2,
 					"score_bonus_hp_rate", 1.1, "score_bonus_chain_average_rate", 1.05, "score_bonus_chain_average_pow", 1.5, "score_bonus_18_pow", 1.5,
@@ -373,6 +373,10 @@ namespace Servers
 				if (kind == KindMain)
 				{
 					p.StageClear = Math.Max(p.StageClear, log.StageId);
+					if (GoddessPieces(p, s.Area) >= 6)
+					{
+						p.Goddesses.Add(s.Area);
+					}
 				}
 				if (kind == KindTerm)
 				{
@@ -440,6 +444,12 @@ namespace Servers
 				"is_challenge_target", stageId == 121, "challenge_max_num", stageId == 121 ? 3 : 0, "challenge_cleared_count", stageId == 121 ? r.ClearCount : 0,
 				"skill_charge_ticket_enable_flag", 1, "skill_charge_ticket_limit_count", 3, "skill_all_charge_ticket_limit_count", 1,
 				"sp_auto_skill_diver_ids", new int[0], "overlap_reinforce_lucky_flag", 0);
+		}
+
+		/// <summary>The pieces of an area's goddess: two for each of its stages cleared, six at most.</summary>
+		static int GoddessPieces(Player p, int area)
+		{
+			return Math.Min(6, 2 * p.Stages.Count(x => SM(x.Key) != null && SM(x.Key).Area == area && x.Value.ClearCount > 0));
 		}
 
 		object WeekMaster(Player p)

@@ -322,9 +322,10 @@ namespace Servers
 				J("id", g, "user_id", c.P.UserId, "area_id", g, "goddess_id", g, "use_flag", g == c.P.GoddessInUse ? 1 : 0)).ToList()));
 			Get("/user/goddess/piece/list/", c => Ok(c, "GODDESS_PIECE_INVENTORY_LIST", new[] { 1, 2 }.Select(a =>
 			{
-				int n = c.P.Stages.Count(x => SM(x.Key) != null && SM(x.Key).Area == a && x.Value.ClearCount > 0);
+				// two pieces a stage of the area cleared; the sixth completes the goddess (GoddessPieces)
+				int n = GoddessPieces(c.P, a);
 				return J("id", a, "area_id", a, "goddess_id", a, "piece1_count", n > 0 ? 1 : 0, "piece2_count", n > 1 ? 1 : 0, "piece3_count", n > 2 ? 1 : 0,
-					"piece4_count", 0, "piece5_count", 0, "piece6_count", 0, "piece_complete_count", c.P.Goddesses.Contains(a) ? 1 : 0);
+					"piece4_count", n > 3 ? 1 : 0, "piece5_count", n > 4 ? 1 : 0, "piece6_count", n > 5 ? 1 : 0, "piece_complete_count", c.P.Goddesses.Contains(a) ? 1 : 0);
 			}).ToList()));
 			// /user/goddess/use/{sid@tok}/{goddessInventoryId}/{flag}
 			Post("/user/goddess/use/", c =>
