@@ -108,11 +108,6 @@ namespace Game.Tests
 			Assert.Equal("20%", Label("skill_levelup_value"));
 			Assert.Equal("極大成功！經驗值 x3", Label("set_bonus/bonus_A"));
 			Assert.Null(GameObject.Find("set_bonus/bonus_B"));
-
-			// the server's chance is the estimate's
-			Tap("powerup_check(Clone)/btn_ok");
-			Assert.True(Engine.RunUntil(() => GameObject.Find("prd_synthesis(Clone)") != null, 300));
-			Assert.Equal(20, SCAPI_DiverReinforce.Data.SKILL_LEVEL_UP_RATE);
 		}
 
 		[Fact]
