@@ -26,33 +26,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTutorialGachaEventAsksTheFirstNameThenGoesToTheMenu()
-		{
-			Servers.ReturningPlayer().TutorialFlag = 0;
-			LaunchToTitle();
-			Tap("btn_start");
-			Assert.True(Engine.RunUntil(() => GameObject.Find("btn_ok") != null, 900));
-			Tap("btn_ok");
-			RunTo("MpEvent");
-
-			// the naming window's prefab holds UserName beside its EventObject
-			Assert.True(Engine.RunUntil(() => GameObject.Find("user_name(Clone)") != null, 60));
-			GameObject.Find("user_name(Clone)").GetComponent<UserName>();
-			Engine.Step();
-			Tap("input_txt");
-			Engine.Keyboard.text = "Nemo";
-			Engine.Keyboard.active = false;
-			Engine.Step();
-			Tap("btn_ok");
-			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<EventManager>.Instance.IsActive(), 300));
-			Tap("EventManager");
-			RunTo("MpMenu", 60);
-
-			Assert.Equal("Nemo", Player.Name);
-			Assert.Equal("Nemo", SaveData.Data.UserName);
-		}
-
-		[Fact]
 		public void TheLoginBonusLeavesTheDaysRewardInThePresentsAndADayChangeInTheMenuGoesBackToIt()
 		{
 			Servers.ReturningPlayer();

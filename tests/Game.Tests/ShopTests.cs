@@ -72,7 +72,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTutorialDrawFromTheHomesBannerEndsTheTutorialAndFreesTheFooter()
+		public void TheTutorialGachaEventAsksTheFirstNameThenTheHomesTutorialDrawEndsTheTutorial()
 		{
 			GameServer.Player player = Servers.ReturningPlayer();
 			player.TutorialFlag = 0;
@@ -81,6 +81,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => GameObject.Find("btn_ok") != null, 900));
 			Tap("btn_ok");
 			RunTo("MpEvent");
+			// the naming window's prefab holds UserName beside its EventObject
 			Assert.True(Engine.RunUntil(() => GameObject.Find("user_name(Clone)") != null, 60));
 			Engine.Step();
 			Tap("input_txt");
@@ -91,6 +92,8 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<EventManager>.Instance.IsActive(), 300));
 			Tap("EventManager");
 			RunTo("MpMenu", 60);
+			Assert.Equal("Nemo", player.Name);
+			Assert.Equal("Nemo", SaveData.Data.UserName);
 			Assert.True(Engine.RunUntil(() => GameObject.Find("webview(Clone)") != null && !MenuSubRoot.MPopup.IsMove(), 600));
 			Scenes.Link("action=-1");
 
