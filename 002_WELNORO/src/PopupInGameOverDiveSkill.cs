@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The list of the party's over-dive skills: one row per skill with its name and description.
+/// The list of the party's over-dive skills: one row per skill with its name and description (the diver's name and figures filled in).
 /// </summary>
 public class PopupInGameOverDiveSkill : PopupInGame2Btn
 {
@@ -15,7 +15,7 @@ public class PopupInGameOverDiveSkill : PopupInGame2Btn
 			GameObject item = NGUITools.AddChild(grid, prefab);
 			MenuUtil.SetLayer(item, prefab.layer);
 			MenuUtil.LabelText(item, "name", skill.skill_name, false);
-			MenuUtil.LabelText(item, "description", skill.skill_description, false);
+			MenuUtil.LabelText(item, "description", skill.ToString(), false);
 		}
 		UIGrid uiGrid = grid.GetComponent<UIGrid>();
 		uiGrid.Reposition();

@@ -166,6 +166,9 @@ public class SCAPI_CooperatorList : SCAPI_Base
 					friend.Level = cooper.diver_level;
 					friend.LifePromote = cooper.diver_life_promote;
 					friend.AttackPromote = cooper.diver_attack_promote;
+					friend.Life = cooper.diver_life;
+					friend.Attack = cooper.diver_attack;
+					friend.Heal = cooper.diver_heal;
 					friend.HealPromote = cooper.diver_heal_promote;
 					friend.OverlapCount = cooper.diver_overlap_reinforce_count;
 					friend.SkillLevel = cooper.diver_skill_level;
@@ -213,6 +216,9 @@ public class SCAPI_CooperatorList : SCAPI_Base
 					friend.Level = guest.diver_level;
 					friend.LifePromote = guest.diver_life_promote;
 					friend.AttackPromote = guest.diver_attack_promote;
+					friend.Life = guest.diver_life;
+					friend.Attack = guest.diver_attack;
+					friend.Heal = guest.diver_heal;
 					friend.HealPromote = guest.diver_heal_promote;
 					friend.OverlapCount = guest.diver_overlap_reinforce_count;
 					friend.SkillLevel = guest.diver_skill_level;

@@ -126,6 +126,9 @@ public class SCAPI_FriendList : SCAPI_Base
 					add.TotalStars	= d.total_stars;
 					add.LifePromote = d.diver_life_promote;
 					add.AttackPromote = d.diver_attack_promote;
+					add.Life = d.diver_life;
+					add.Attack = d.diver_attack;
+					add.Heal = d.diver_heal;
 					add.LifePromote = d.diver_life_promote;
 					add.OverlapCount = d.diver_overlap_reinforce_count;
           			add.GradeLevel = d.grade_level;
@@ -170,6 +173,9 @@ public class SCAPI_FriendList : SCAPI_Base
 			add.TotalStars	= d.total_stars;
 			add.LifePromote = d.diver_life_promote;
 			add.AttackPromote = d.diver_attack_promote;
+			add.Life = d.diver_life;
+			add.Attack = d.diver_attack;
+			add.Heal = d.diver_heal;
 			add.LifePromote = d.diver_life_promote;
 			add.OverlapCount = d.diver_overlap_reinforce_count;
             add.GradeLevel = d.grade_level;

@@ -140,6 +140,9 @@ public class SCAPI_FriendSearch : SCAPI_Base
 					add.PlayTime	= f.last_play_at;
 					add.LifePromote = f.diver_life_promote;
 					add.AttackPromote = f.diver_attack_promote;
+					add.Life = f.diver_life;
+					add.Attack = f.diver_attack;
+					add.Heal = f.diver_heal;
 					add.LifePromote = f.diver_life_promote;
 					add.OverlapCount = f.diver_overlap_reinforce_count;
                     add.GradeLevel = f.grade_level;

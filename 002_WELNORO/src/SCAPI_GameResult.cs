@@ -190,6 +190,14 @@ public class SCAPI_GameResult : SCAPI_Base
 		UpdateTime(Data.CURRENT_TIME);
 		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		ResultCode(Data.RESULT);
+		if (Data.RESULT == 1)
+		{
+			// 結果で変わったユーザー (ランク)、プレイヤー情報 (コイン)、ステージ、ダイバーを取り直す
+			sc.Request(ServerClient.SEQ.USER_PROFILE);
+			sc.Request(ServerClient.SEQ.PLAYER_INFO);
+			sc.Request(ServerClient.SEQ.STAGE_INFO);
+			sc.Request(ServerClient.SEQ.DIVER_LIST);
+		}
 
 		return Data.RESULT == 1;
 	}

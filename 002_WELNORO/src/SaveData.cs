@@ -144,6 +144,9 @@ public class SaveData
 		public int		Level;
 		public int		SkillLevel;
 		public int		Cost;
+		public int		Life;
+		public int		Attack;
+		public int		Heal;
 		public int		LifePromote;
 		public int		AttackPromote;
 		public int		HealPromote;
@@ -679,6 +682,9 @@ public class SaveData
 		info.InventoryDID = friend.InventoryDID;
 		info.Level = friend.Level;
 		info.SkillLevel = friend.SkillLevel;
+		info.hp = friend.Life;
+		info.atk = friend.Attack;
+		info.heal = friend.Heal;
 		info.overlap_count = friend.OverlapCount;
 		info.diver_life_promote = friend.LifePromote;
 		info.diver_attack_promote = friend.AttackPromote;

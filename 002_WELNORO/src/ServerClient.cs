@@ -49,6 +49,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		ITEM_LIST,
 		GRADE_SEASON,
 		MQ,
+		ANALYSTYCS,
 		FACEBOOK_LOGIN,
 		FACEBOOK_LOGOUT,
 		GALLEREX_CONNECT_REGISTER,
@@ -189,6 +190,7 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 		{ SEQ.ITEM_LIST,							"SCAPI_ItemList" },
 		{ SEQ.GRADE_SEASON,							"SCAPI_GameDataGradeSeason" },
 		{ SEQ.MQ,									"SCAPI_MQ" },
+		{ SEQ.ANALYSTYCS,							"SCAPI_Analystycs" },
 		{ SEQ.FACEBOOK_LOGIN,						"SCAPI_FacebookLogin" },
 		{ SEQ.FACEBOOK_LOGOUT,						"SCAPI_FacebookLogout" },
 		{ SEQ.GALLEREX_CONNECT_REGISTER,			"SCAPI_GallerexConnectRegister" },
@@ -575,7 +577,9 @@ public class ServerClient : SingletonMonoBehaviour<ServerClient>
 	{
 		Request(SEQ.USER_PROFILE);
 		Request(SEQ.PLAYER_INFO);
+		Request(SEQ.GALLEREX_BANK_INFO);
 		Request(SEQ.STAGE_INFO);
+		Request(SEQ.ANALYSTYCS);
 		Request(SEQ.DIVER_LIST);
 		Request(SEQ.DIVER_HISTORY);
 		Request(SEQ.PARTY_LIST);

@@ -44,6 +44,12 @@ namespace Game.Tests
 
 				Assert.True(Engine.RunUntil(() => Engine.LoadedScene == "MpMenu" && Menu.MenuSubRoot != null && Menu.MenuSubRoot.Tab == (int)SUB_MENU.MAP_SELECT, 300));
 				Assert.Empty(Engine.Exceptions);
+				// the map, the header and the box show the server's state after the result: stage 2 open, the coins, the dropped diver
+				GameServer.Player me = battle.Server.PlayerOf(SCAPI_Session.Data.SESSION_DATA.user_id);
+				Assert.True(Engine.RunUntil(() => GameObject.Find("pos_02/m_smallStageButton(Clone)/m_stageNo") != null, 300));
+				Assert.Null(GameObject.Find("pos_02/m_smallStageButton(Clone)/m_shadowObject"));
+				Assert.Equal(me.Coins.ToString(), GameObject.Find("coinLabel").GetComponent<UILabel>().text);
+				Assert.Contains(SaveData.Data.diverList, d => d.DiverID == 10);
 			}
 		}
 

@@ -30,7 +30,7 @@ namespace Game.Tests
 			OpenMenu(PlayerInfo, Items);
 			UntilShown("option_itemlist_list(Clone)");
 			Assert.Equal(new[] { "夢石", "AP Recovery" }, Rows("option_itemlist_list(Clone)", "name_item_txt"));
-			Assert.Equal(new[] { "x0", "x1" }, Rows("option_itemlist_list(Clone)", "unit_value"));
+			Assert.Equal(new[] { "x50", "x1" }, Rows("option_itemlist_list(Clone)", "unit_value"));
 		}
 
 		[Fact]

@@ -54,17 +54,23 @@ namespace Game.Tests
 			Assert.True(Scenes.Call("FooterRoot.OnClickTabGacha"));
 			Assert.True(Shows("1/lblName", "Normal"));
 			Assert.True(Shows("3/lblName", "Daily"));
-			TapShown("1/btnOnce");
+			// the rare draw, paid from the balance asked at the start
+			Assert.True(Shows("dc_value/txt/dc_value", "50"));
+			TapShown("2/btnOnce");
 			TapShown("check_popup/btn_ok");
 			TapShown("prd_gacha_01(Clone)");
 			TapShown("result_get_diver(Clone)");
+			// a new diver's profile, closed
+			Assert.True(Engine.RunUntil(() => GameObject.Find("diver_profile_window(Clone)") != null, 600));
+			Engine.Run(40);
+			Assert.True(Scenes.Call("DiverProfileWindow.closePopup"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("menu_gacha_select2(Clone)") != null && !Client.IsBusy(), 600));
 
 			Assert.Empty(Engine.Exceptions);
 			SCAPI_Gacha._GET_DIVER_INFOS drawn = Assert.Single(SCAPI_Gacha.Data.GET_DIVER_INFOS);
 			Assert.Contains(SaveData.Data.diverList, d => d.InventoryDID == drawn.id && d.DiverID == drawn.diver_id);
-			Assert.Equal(0, player.GachaPoints);
-			Assert.True(Shows("dp_value/txt/dp_value", "0"));
+			Assert.Equal(45, player.Gems);
+			Assert.True(Shows("dc_value/txt/dc_value", "45"));
 			// the banners and the drawn diver's picture, downloaded from the stand-in
 			WebFileManager files = SingletonMonoBehaviour<WebFileManager>.Instance;
 			Assert.NotNull(files.LoadTexture("gacha_1.png", WebFileManager.TYPE.BANNER));
@@ -134,9 +140,7 @@ namespace Game.Tests
 		public void StaminaBoughtWithGemsFillsTheHeaderAndWhenFullTheShopRefuses()
 		{
 			GameServer.Player player = ToMenu();
-			// the DC shop reads the balance; its back button leads to the item shop
-			Assert.True(Scenes.Call("HeaderRoot.OnClickButtonDc"));
-			TapShown("dc_shop_select(Clone)/title/btn_back");
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabShop"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("menu_shop_select(Clone)") != null, 600));
 			Assert.True(Shows("apNumLabel", "7/10"));
 			TapShown("Table/shop_item(Clone)");
@@ -158,7 +162,8 @@ namespace Game.Tests
 		[Fact]
 		public void WithoutGemsTheShopOffersTheDcShop()
 		{
-			ToMenu().FreeGems = 0;
+			Servers.ReturningPlayer().FreeGems = 0;
+			LaunchToMenu();
 			Assert.True(Scenes.Call("FooterRoot.OnClickTabShop"));
 			TapShown("Table/shop_item(Clone)");
 			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
