@@ -145,7 +145,7 @@ namespace Servers
 			// /user/facebook/login/{sid@tok}/{facebookId}
 			Post("/user/facebook/login/", c => { c.P.FacebookId = c.Arg(0); return Ok(c); });
 			Post("/user/facebook/logout/", c => { c.P.FacebookId = null; return Ok(c); });
-			// /user/login/{sid@tok}: counts login days (consecutive and total) and gives the day's bonus into the present box.
+			// /user/login/{sid@tok}: counts login days (consecutive and total) and gives the day's bonus, and a total days' bonus on its day, into the present box.
 			Post("/user/login/", c =>
 			{
 				Player p = c.P;
@@ -159,20 +159,24 @@ namespace Servers
 					Gachas.Where(g => g[5] > 0).ToList().ForEach(g => p.GachaPlays.Remove(g[0]));
 					object[] bonus = LoginBonus((p.LoginCons - 1) % LoginBonusDays.Length);
 					AddPresent(p, (int)bonus[0], (int)bonus[1], (int)bonus[2], "Login bonus day " + p.LoginCons);
+					foreach (int[] t in LoginBonusTotals.Where(t => t[0] == p.LoginAccu))
+					{
+						AddPresent(p, t[1], t[2], t[3], "Total login bonus " + t[0] + " days");
+					}
 				}
 				p.LastLoginAt = Now;
 				return Ok(c, "LOGIN_COUNT", J("cons", p.LoginCons, "accu", p.LoginAccu),
 					"COOPERATE_INFO", J("cooperate_friend", 0, "cooperate_guest", 0, "cooperate_reward_point", 0),
 					"IS_SEASON_CHANGED", 0, "CURRENT_SEASON_GRADE_CHANGE_DATA", null, "RANKING_STAGE_PARTICIPATE_LIST_DATA", None);
 			});
-			// consecutive days (login_type 1); the total-days list (login_type 2) gives a bonus every 10 days.
+			// consecutive days (login_type 1); the total days (login_type 2).
 			Get("/user/loginbonus/list/", c => Ok(c, "GAME_DATA", J("gameDataLoginBonusItem", Enumerable.Range(0, LoginBonusDays.Length).Select(i =>
 			{
 				object[] b = LoginBonus(i);
 				return J("login_type", 1, "login_day", i + 1, "reward_category", b[0], "reward_item_id", b[1], "reward_item_amount", b[2], "reward_item_icon", b[1],
 					"subject", "Day " + (i + 1), "message", "Login bonus day " + (i + 1));
-			}).Concat(new[] { J("login_type", 2, "login_day", 10, "reward_category", CatGem, "reward_item_id", 0, "reward_item_amount", 10, "reward_item_icon", 0,
-				"subject", "10 days", "message", "Total login bonus") }).ToList())));
+			}).Concat(LoginBonusTotals.Select(t => J("login_type", 2, "login_day", t[0], "reward_category", t[1], "reward_item_id", t[2], "reward_item_amount", t[3],
+				"reward_item_icon", t[2], "subject", t[0] + " days", "message", "Total login bonus"))).ToList())));
 			// game data: the item masters and the grade seasons.
 			Get("/gamedata/item/list/", c => Ok(c, "GAME_DATA", J("gameDataItem", ItemMasters.Select(m => J("id", m[0], "item_name", m[1], "item_description", m[1] + ".",
 				"item_icon", m[0], "item_effect", m[3])).ToList())));
@@ -1031,8 +1035,15 @@ namespace Servers
 			return string.IsNullOrEmpty(key) ? null : key;
 		}
 
-		// Login bonus by day: category, item id, amount.
-		static readonly int[][] LoginBonusDays = { new[] { CatCoin, 0, 500 }, new[] { CatGachaPoint, 0, 100 }, new[] { CatItem, 1, 1 }, new[] { CatGem, 0, 5 } };
+		// Login bonus by day of the client's 18-day cycle (MenuLoginBonusConfrimation): category, item id, amount.
+		static readonly int[][] LoginBonusDays =
+		{
+			new[] { CatCoin, 0, 500 }, new[] { CatGachaPoint, 0, 100 }, new[] { CatItem, 1, 1 }, new[] { CatGem, 0, 5 }, new[] { CatCoin, 0, 1000 }, new[] { CatItem, 2, 1 },
+			new[] { CatGachaPoint, 0, 200 }, new[] { CatCoin, 0, 1500 }, new[] { CatItem, 1, 2 }, new[] { CatGem, 0, 5 }, new[] { CatItem, 3, 1 }, new[] { CatCoin, 0, 2000 },
+			new[] { CatGachaPoint, 0, 300 }, new[] { CatItem, 4, 1 }, new[] { CatGem, 0, 10 }, new[] { CatCoin, 0, 3000 }, new[] { CatItem, 2, 2 }, new[] { CatGem, 0, 20 },
+		};
+		// Total login days' bonus (login_type 2): day, category, item id, amount.
+		static readonly int[][] LoginBonusTotals = { new[] { 10, CatGem, 0, 10 } };
 
 		static object[] LoginBonus(int day)
 		{

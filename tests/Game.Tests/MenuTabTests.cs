@@ -52,11 +52,12 @@ namespace Game.Tests
 		[Fact]
 		public void TheLoginBonusListShowsTheDaysAndTomorrowsRewardAndGoesBackToTheTree()
 		{
-			Start();
+			// the cycle's last day (yesterday the 17th): its popup at the login, then the list, whose tomorrow is the first day again
+			Start(p => { p.LoginCons = p.LoginAccu = 17; p.LastLoginDay = p.CreatedAt / (24L * 3600 * 1000) - 1; });
 			OpenMenu(PlayerInfo, LoginBonus);
 			UntilShown("menu_login_bonus(Clone)");
-			Assert.Equal("累計登入：1 天（連續 1 天）", Text("m_totalLoginLabel"));
-			Assert.Equal("Day 2", Text("m_tomorrowItemLabel"));
+			Assert.Equal("累計登入：18 天（連續 18 天）", Text("m_totalLoginLabel"));
+			Assert.Equal("Day 1", Text("m_tomorrowItemLabel"));
 
 			// back to the options tree, where it was opened
 			Call("MenuLoginBonusConfrimation.BackCallback");
