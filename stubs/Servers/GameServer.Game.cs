@@ -88,7 +88,7 @@ namespace Servers
 			// /game/specialstage/list/get/master/{sid@tok}/{termType 0 normal|1 key-locked|2 challenge}
 			Post("/game/specialstage/list/get/master/", c => Ok(c, "TERM_EVENT_STAGE_MASTER_NO_RANKING_DATA", new[] { TermMaster(c.P, c.Int(0) + 1) },
 				"TERM_EVENT_STAGE_MASTER_RANKING_ENTRY_ENABLED_DATA", None, "TERM_EVENT_STAGE_MASTER_RANKING_ENTRY_CLOSED_DATA", None));
-			// /game/specialstage/list/get/grade/{sid@tok}/{scheduleId}/{masterId}
+			// /game/specialstage/list/get/grade/{sid@tok}/{scheduleId}/{masterId}: the hardest grade first, as the list shows them.
 			Post("/game/specialstage/list/get/grade/", c =>
 			{
 				int[] stages;
@@ -97,7 +97,7 @@ namespace Servers
 					return Err(c, ResultError);
 				}
 				int[] next = PointRewards.FirstOrDefault(x => x[0] > c.P.SpecialPoints) ?? PointRewards.Last();
-				return Ok(c, "TERM_EVENT_STAGE_GRADE_DATA", stages.Select((s, i) => GradeJson(c.P, s, c.Int(1), i + 1)).ToList(), "WEEK_EVENT_STAGE_GRADE_DATA", None,
+				return Ok(c, "TERM_EVENT_STAGE_GRADE_DATA", stages.Select((s, i) => GradeJson(c.P, s, c.Int(1), i + 1)).Reverse().ToList(), "WEEK_EVENT_STAGE_GRADE_DATA", None,
 					"ACCU_POINT_REWARD_DATA", J("accu_point", c.P.SpecialPoints, "accu_point_reward_complete", c.P.SpecialPoints >= next[0],
 						"accu_point_next_reward_remain_point", Math.Max(0, next[0] - c.P.SpecialPoints), "accu_point_next_reward", J("reward_category", next[1],
 							"reward_item_icon", next[1] == CatDiver ? next[2] : next[1], "reward_item_id", next[2], "item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(next[1] == CatDiver ? next[2] : 7))),

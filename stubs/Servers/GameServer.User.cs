@@ -1103,11 +1103,18 @@ namespace Servers
 			return Ok(c);
 		}
 
+		/// <summary>A term stage as a mission names it (MenuMission takes the term master as the tenth of it): master id x 10 + its grade.</summary>
+		static int TermParam(int stageId)
+		{
+			KeyValuePair<int, int[]> t = TermStages.First(x => x.Value.Contains(stageId));
+			return t.Key * 10 + Array.IndexOf(t.Value, stageId) + 1;
+		}
+
 		/// <summary>A MissionInfo: status 0 not done, 1 done, 2 reward received; rewardList as MissionReward.</summary>
 		static object MissionJson(Player p, Mission m)
 		{
 			int status = p.MissionsReceived.Contains(m.Key) ? 2 : m.Done ? 1 : 0;
-			return J("missionId", m.Id, "missionDay", m.Day, "missionType", m.Type, "missionKind", m.Kind, "missionParam1", m.Stage, "stageIdType", m.Type == 2 ? 1 : 0,
+			return J("missionId", m.Id, "missionDay", m.Day, "missionType", m.Type, "missionKind", m.Kind, "missionParam1", m.Type == 2 ? TermParam(m.Stage) : m.Stage, "stageIdType", m.Type == 2 ? 1 : 0,
 				"missionTitle", m.Title, "rewardTitle", m.Gems + " gems", "browseUrl", m.Url ?? "", "status", status,
 				"progress", J("comp", m.Done || status == 2 ? 1 : 0, "total", m.Stage > 0 ? 1 : 0), "endTime", m.End,
 				"rewardList", new[] { J("reward_category", CatGem, "reward_item_icon", 1, "reward_item_id", 0, "reward_item_level", 0, "reward_item_amount", m.Gems) });
