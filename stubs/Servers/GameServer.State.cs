@@ -77,6 +77,8 @@ namespace Servers
 		sealed class DiverMaster
 		{
 			public int Id, Rarity, Cost, Attr, Life, Attack, Heal, MaxLevel, EvolveTo, SellCoin;
+			/// <summary>The over-dive that releases the custom skill's slot (the diver table's custom_od_skill_release_count; 0: none).</summary>
+			public int CustomOd = 3;
 			public string Name;
 		}
 
@@ -97,7 +99,7 @@ namespace Servers
 			new DiverMaster { Id = 7, Name = "Light Diver", Rarity = 2, Cost = 8, Attr = 0, Life = 600, Attack = 180, Heal = 60, MaxLevel = 30, SellCoin = 800 },
 			new DiverMaster { Id = 8, Name = "Purple Diver", Rarity = 2, Cost = 8, Attr = 4, Life = 580, Attack = 190, Heal = 55, MaxLevel = 30, SellCoin = 800 },
 			new DiverMaster { Id = 9, Name = "Crimson Diver", Rarity = 3, Cost = 12, Attr = 1, Life = 800, Attack = 260, Heal = 80, MaxLevel = 40, SellCoin = 2000 },
-			new DiverMaster { Id = 10, Name = "Training Diver", Rarity = 0, Cost = 1, Attr = 0, Life = 100, Attack = 10, Heal = 10, MaxLevel = 1, SellCoin = 500 },
+			new DiverMaster { Id = 10, Name = "Training Diver", Rarity = 0, Cost = 1, Attr = 0, Life = 100, Attack = 10, Heal = 10, MaxLevel = 1, SellCoin = 500, CustomOd = 0 },
 		};
 
 		static readonly StageMaster[] StageMasters =
@@ -470,8 +472,8 @@ namespace Servers
 				"diver_param_promote_count", d.PromoteCount, "diver_param_promote_reset_count", d.PromoteResetCount,
 				"param_promote_limit_count", PromoteLimit, "param_promote_reset_cost", PromoteResetCost, "param_promote_grade", 0,
 				"param_promote_evolve_flag", 0, "param_promote_evolve_id", 0, "sell_flag", 1, "evolve_num", 0, "evolve_num_status", 0,
-				"custom_od_skill_release_count", d.CustomSkillId != 0 ? 1 : 0, "overdiveSkill", OdSkills(d),
-				"customOverdiveSkill", J("skill_id", custom == null ? 0 : custom.SkillId, "skill_released", custom != null),
+				"custom_od_skill_release_count", m.CustomOd, "overdiveSkill", OdSkills(d),
+				"customOverdiveSkill", J("skill_id", custom == null ? 0 : custom.SkillId, "skill_released", m.CustomOd > 0 && d.Overlap >= m.CustomOd),
 				"diverId", d.MasterId, "diverName", m.Name, "diverLevel", d.Level, "diverSkillLevel", d.SkillLevel,
 				"diverLife", life, "diverAttack", attack, "diverHeal", heal, "diverOverdiveCount", d.Overlap);
 		}

@@ -7,16 +7,17 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The diver tab's screens as the host opens them: power-up, evolve, party formation with the
-	/// diver list's sort and filter, the diver box with selling, and the menu's gallery.
+	/// diver list's sort and filter, the diver box with a profile's custom skill and selling, and the menu's gallery.
 	/// </summary>
 	public class DiverMenuTests : LaunchTest
 	{
 		GameServer.Player player;
 
 		/// <summary>A returning player (three party divers, two training divers and a red one at its max level) on the diver tab.</summary>
-		void ToDiverTab()
+		void ToDiverTab(System.Action<GameServer.Player> before = null)
 		{
 			player = Servers.ReturningPlayer();
+			before?.Invoke(player);
 			LaunchToMenu();
 			Assert.True(Scenes.Call("FooterRoot.OnClickTabDiver"));
 			Settle("menu_diver_root(Clone)");
@@ -183,10 +184,25 @@ namespace Game.Tests
 		[Fact]
 		public void TheBoxSellsAFreeDiverForCoinsAndTheGalleryShowsTheSeenOnes()
 		{
-			ToDiverTab();
+			// the red diver at over-dive 3, where its custom skill's slot opens, and a custom skill held
+			ToDiverTab(p => { p.Divers.Last().Overlap = 3; p.CustomSkills.Add(new GameServer.CustomSkill { Id = 900, SkillId = 1 }); });
 			Tap("menu_party_diverlist(Clone)/pos");
 			Settle("diverlist(Clone)");
 			Assert.Equal(6, Icons("container").Length);
+
+			// its profile's slot takes the skill
+			Tap("faceicon_for_list_v2(Clone)#1");
+			Settle("diver_profile_window(Clone)");
+			Tap("_csSkillObj");
+			Assert.True(Scenes.Call("DiverProfileWindow.onClickCustomSkill"));
+			Engine.Step();
+			Tap("_prefabItem(Clone)");
+			Assert.True(Scenes.Call("PopupConfirm.onClickOK"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("_prefabPopup(Clone)") == null && !Client.IsBusy(), 300));
+			Assert.Equal(SingletonMonoBehaviour<RootController>.Instance.overDiveSkillDictionary[1].skill_name, Label("_odSkillTitle"));
+			Assert.Equal(900, player.Divers.Last().CustomSkillId);
+			Assert.True(Scenes.Call("DiverProfileWindow.closePopup"));
+			Settle("diverlist(Clone)");
 
 			// a party diver is not taken for sale, a training diver is
 			Tap("sell/btn_sell");
