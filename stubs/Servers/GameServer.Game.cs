@@ -378,7 +378,8 @@ namespace Servers
 						p.Goddesses.Add(s.Area);
 					}
 				}
-				if (kind == KindTerm)
+				// the term's points and point rewards come of its own stages (term master 1), not of the key-locked or the challenge stage
+				if (kind == KindTerm && TermStages[1].Contains(log.StageId))
 				{
 					int before = p.SpecialPoints;
 					p.SpecialPoints += 100;
