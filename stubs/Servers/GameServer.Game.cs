@@ -23,7 +23,7 @@ namespace Servers
 
 		// Special stage masters: term schedule 1 holds term master 1 (stages 101, 102), key-locked master 2 (111) and
 		// challenge master 3 (121); week master 1 (201, 202); substory master 1 (301, 302); ranking masters 1 and 2 (401, 402),
-		// and ranking master 3, the ended last round of ranking 1 (PastRankingMaster, on 401 too).
+		// and ranking master 3, the ended last round of ranking 1 (PastRankingMaster, on 401 too, with the standings it ended with).
 		static readonly Dictionary<int, int[]> TermStages = new Dictionary<int, int[]> { { 1, new[] { 101, 102 } }, { 2, new[] { 111 } }, { 3, new[] { 121 } } };
 		static readonly int[] WeekStages = { 201, 202 }, SubstoryStages = { 301, 302 };
 		static readonly Dictionary<int, int> RankingStages = new Dictionary<int, int> { { 1, 401 }, { 2, 402 }, { 3, 401 } };
@@ -181,11 +181,14 @@ namespace Servers
 				{
 					return Err(c, ResultError, "ERROR_MESSAGE", "unknown ranking stage");
 				}
-				List<Player> ranked = Ranked(m_players, stage);
+				// the ended round keeps the standings it ended with: the seeded players' scores, played before it ended
+				List<KeyValuePair<Player, long>> ranked = (c.Int(0) == PastRankingMaster ? Enumerable.Range(0, 3).Select(i => new KeyValuePair<Player, long>(Other(i), SeededRankingScore(i)))
+					: Ranked(m_players, stage).Select(o => new KeyValuePair<Player, long>(o, Rec(o, stage).HighScore))).OrderByDescending(x => x.Value).ToList();
+				int own = ranked.FindIndex(x => x.Key == c.P) + 1;
 				return Ok(c, "ERROR_MESSAGE", "", "IS_OPEN", c.Int(0) != PastRankingMaster, "STATUS_CODE", 0, "RANKING_STAGE_DATA", RankingStageData(c.P, c.Int(0), stage),
-					"OWN_RANKING", J("ranking", ranked.IndexOf(c.P) + 1, "score", Rec(c.P, stage).HighScore),
+					"OWN_RANKING", J("ranking", own, "score", own > 0 ? ranked[own - 1].Value : 0),
 					"USER_DATA", RankUser(c.P), "STAGE_PLAY_CONDITION", PlayCondition(),
-					"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, stage)).ToList(), "STAGE_PRIZE_LIST", Prizes(stage),
+					"TOP_RANKING_LIST", ranked.Select((x, i) => TopEntry(x.Key, i + 1, x.Value)).ToList(), "STAGE_PRIZE_LIST", Prizes(stage),
 					"IS_GROUP_RANK_UNLOCKED", false, "IS_GROUP_ENTRY", false, "GROUP_INFO", J("groupId", 0, "groupName", "", "entryCount", 0));
 			});
 			// /rankingstage/detail/get/highscore/{sid@tok}/{rankingMasterId}/{rank}/{userId}: that player's best party on the stage.
@@ -497,14 +500,20 @@ namespace Servers
 					"diver_attribution", DM(d.MasterId).Attr, "diver_rarity", DM(d.MasterId).Rarity, "grade_point", c.P.Rank * 10, "grade_level", 1, "grade_rank", 1),
 				"RANKING_STAGE_DATA", J("id", (long)stageId, "schedule_master_id", ScheduleId, "stage_name", SM(stageId).Name, "stage_name_short", SM(stageId).Name,
 					"event_start_at", Now - Day, "event_end_at", Now + Day * 14),
-				"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, stageId)).ToList(), "IS_OPEN", true);
+				"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, Rec(o, stageId).HighScore)).ToList(), "IS_OPEN", true);
 		}
 
-		Dictionary<string, object> TopEntry(Player o, int rank, int stageId)
+		Dictionary<string, object> TopEntry(Player o, int rank, long score)
 		{
 			return J("user_id", o.UserId, "ranking", rank, "user_name", o.Name, "user_rank", o.Rank, "user_grade_point", o.Rank * 10, "user_grade_level", 1,
 				"user_grade_rank", 1, "party_info", RankPartyInfo(o), "goddess_id", o.GoddessInUse, "accu_point", o.SpecialPoints,
-				"high_score", Rec(o, stageId).HighScore, "clear_date", o.LastPlayAt);
+				"high_score", score, "clear_date", o.LastPlayAt);
+		}
+
+		/// <summary>The ranking stage score of the Nth seeded player (SeedOthers), which the ended round ranks.</summary>
+		static long SeededRankingScore(int index)
+		{
+			return 50000 + 5000 * index;
 		}
 
 		object RankUser(Player p)

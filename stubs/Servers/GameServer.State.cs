@@ -291,7 +291,7 @@ namespace Servers
 				{
 					o.Stages[s] = new StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = 10000 * s + 1000 * i };
 				}
-				o.Stages[401] = new StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = 50000 + 5000 * i };
+				o.Stages[401] = new StageRecord { Stars = 3, PlayCount = 1, ClearCount = 1, HighScore = SeededRankingScore(i) };
 			}
 		}
 
