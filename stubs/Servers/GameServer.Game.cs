@@ -23,7 +23,7 @@ namespace Servers
 
 		// Special stage masters: term schedule 1 holds term master 1 (stages 101, 102), key-locked master 2 (111) and
 		// challenge master 3 (121); week master 1 (201, 202); substory master 1 (301, 302); ranking masters 1 and 2 (401, 402),
-		// and ranking master 3, the ended last round of ranking 1 (PastRankingMaster, on 401 too).
+		// and ranking master 3, the ended last round of ranking 1 (PastRankingMaster, on 401 too, with the standings it ended with).
 		static readonly Dictionary<int, int[]> TermStages = new Dictionary<int, int[]> { { 1, new[] { 101, 102 } }, { 2, new[] { 111 } }, { 3, new[] { 121 } } };
 		static readonly int[] WeekStages = { 201, 202 }, SubstoryStages = { 301, 302 };
 		static readonly Dictionary<int, int> RankingStages = new Dictionary<int, int> { { 1, 401 }, { 2, 402 }, { 3, 401 } };
@@ -88,7 +88,7 @@ namespace Servers
 			// /game/specialstage/list/get/master/{sid@tok}/{termType 0 normal|1 key-locked|2 challenge}
 			Post("/game/specialstage/list/get/master/", c => Ok(c, "TERM_EVENT_STAGE_MASTER_NO_RANKING_DATA", new[] { TermMaster(c.P, c.Int(0) + 1) },
 				"TERM_EVENT_STAGE_MASTER_RANKING_ENTRY_ENABLED_DATA", None, "TERM_EVENT_STAGE_MASTER_RANKING_ENTRY_CLOSED_DATA", None));
-			// /game/specialstage/list/get/grade/{sid@tok}/{scheduleId}/{masterId}
+			// /game/specialstage/list/get/grade/{sid@tok}/{scheduleId}/{masterId}: the hardest grade first, as the list shows them.
 			Post("/game/specialstage/list/get/grade/", c =>
 			{
 				int[] stages;
@@ -97,7 +97,7 @@ namespace Servers
 					return Err(c, ResultError);
 				}
 				int[] next = PointRewards.FirstOrDefault(x => x[0] > c.P.SpecialPoints) ?? PointRewards.Last();
-				return Ok(c, "TERM_EVENT_STAGE_GRADE_DATA", stages.Select((s, i) => GradeJson(c.P, s, c.Int(1), i + 1)).ToList(), "WEEK_EVENT_STAGE_GRADE_DATA", None,
+				return Ok(c, "TERM_EVENT_STAGE_GRADE_DATA", stages.Select((s, i) => GradeJson(c.P, s, c.Int(1), i + 1)).Reverse().ToList(), "WEEK_EVENT_STAGE_GRADE_DATA", None,
 					"ACCU_POINT_REWARD_DATA", J("accu_point", c.P.SpecialPoints, "accu_point_reward_complete", c.P.SpecialPoints >= next[0],
 						"accu_point_next_reward_remain_point", Math.Max(0, next[0] - c.P.SpecialPoints), "accu_point_next_reward", J("reward_category", next[1],
 							"reward_item_icon", next[1] == CatDiver ? next[2] : next[1], "reward_item_id", next[2], "item_info", ItemMasterJson(1), "diver_info", DiverMasterJson(next[1] == CatDiver ? next[2] : 7))),
@@ -181,11 +181,14 @@ namespace Servers
 				{
 					return Err(c, ResultError, "ERROR_MESSAGE", "unknown ranking stage");
 				}
-				List<Player> ranked = Ranked(m_players, stage);
+				// the ended round keeps the standings it ended with: the seeded players' scores, played before it ended
+				List<KeyValuePair<Player, long>> ranked = (c.Int(0) == PastRankingMaster ? Enumerable.Range(0, 3).Select(i => new KeyValuePair<Player, long>(Other(i), SeededRankingScore(i)))
+					: Ranked(m_players, stage).Select(o => new KeyValuePair<Player, long>(o, Rec(o, stage).HighScore))).OrderByDescending(x => x.Value).ToList();
+				int own = ranked.FindIndex(x => x.Key == c.P) + 1;
 				return Ok(c, "ERROR_MESSAGE", "", "IS_OPEN", c.Int(0) != PastRankingMaster, "STATUS_CODE", 0, "RANKING_STAGE_DATA", RankingStageData(c.P, c.Int(0), stage),
-					"OWN_RANKING", J("ranking", ranked.IndexOf(c.P) + 1, "score", Rec(c.P, stage).HighScore),
+					"OWN_RANKING", J("ranking", own, "score", own > 0 ? ranked[own - 1].Value : 0),
 					"USER_DATA", RankUser(c.P), "STAGE_PLAY_CONDITION", PlayCondition(),
-					"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, stage)).ToList(), "STAGE_PRIZE_LIST", Prizes(stage),
+					"TOP_RANKING_LIST", ranked.Select((x, i) => TopEntry(x.Key, i + 1, x.Value)).ToList(), "STAGE_PRIZE_LIST", Prizes(stage),
 					"IS_GROUP_RANK_UNLOCKED", false, "IS_GROUP_ENTRY", false, "GROUP_INFO", J("groupId", 0, "groupName", "", "entryCount", 0));
 			});
 			// /rankingstage/detail/get/highscore/{sid@tok}/{rankingMasterId}/{rank}/{userId}: that player's best party on the stage.
@@ -378,7 +381,8 @@ namespace Servers
 						p.Goddesses.Add(s.Area);
 					}
 				}
-				if (kind == KindTerm)
+				// the term's points and point rewards come of its own stages (term master 1), not of the key-locked or the challenge stage
+				if (kind == KindTerm && TermStages[1].Contains(log.StageId))
 				{
 					int before = p.SpecialPoints;
 					p.SpecialPoints += 100;
@@ -496,14 +500,20 @@ namespace Servers
 					"diver_attribution", DM(d.MasterId).Attr, "diver_rarity", DM(d.MasterId).Rarity, "grade_point", c.P.Rank * 10, "grade_level", 1, "grade_rank", 1),
 				"RANKING_STAGE_DATA", J("id", (long)stageId, "schedule_master_id", ScheduleId, "stage_name", SM(stageId).Name, "stage_name_short", SM(stageId).Name,
 					"event_start_at", Now - Day, "event_end_at", Now + Day * 14),
-				"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, stageId)).ToList(), "IS_OPEN", true);
+				"TOP_RANKING_LIST", ranked.Select((o, i) => TopEntry(o, i + 1, Rec(o, stageId).HighScore)).ToList(), "IS_OPEN", true);
 		}
 
-		Dictionary<string, object> TopEntry(Player o, int rank, int stageId)
+		Dictionary<string, object> TopEntry(Player o, int rank, long score)
 		{
 			return J("user_id", o.UserId, "ranking", rank, "user_name", o.Name, "user_rank", o.Rank, "user_grade_point", o.Rank * 10, "user_grade_level", 1,
 				"user_grade_rank", 1, "party_info", RankPartyInfo(o), "goddess_id", o.GoddessInUse, "accu_point", o.SpecialPoints,
-				"high_score", Rec(o, stageId).HighScore, "clear_date", o.LastPlayAt);
+				"high_score", score, "clear_date", o.LastPlayAt);
+		}
+
+		/// <summary>The ranking stage score of the Nth seeded player (SeedOthers), which the ended round ranks.</summary>
+		static long SeededRankingScore(int index)
+		{
+			return 50000 + 5000 * index;
 		}
 
 		object RankUser(Player p)
