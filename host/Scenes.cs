@@ -89,6 +89,9 @@ public static class Scenes
 				new[] { "GameFieldObject/diagram" },
 				new[] { "GameFieldObject/count_connect" },
 				new[] { "GameFieldObject/stageNum_mat" },
+				// the wave's label, which a ranking stage's type sets (the element's mark beside it)
+				new[] { "GameFieldObject/wave_root/wave_label" },
+				new[] { "GameFieldObject/wave_root/wave_label_element" },
 				new[] { "GameFieldObject/Effect_shuffle" },
 				new[] { "GameFieldObject/FirstMask" },
 				new[] { "GameFieldObject/puzzle_score_root", "PuzzleScoreRoot" },

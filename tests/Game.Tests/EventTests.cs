@@ -238,6 +238,20 @@ namespace Game.Tests
 			Settle("ranking_detail_list_item(Clone)");
 			Tap("banner_area/ranking_stage_banner(Clone)");
 			AtBriefing(StageType.Ranking, 1, 1);
+
+			// its battle (ranking type 1: the wave's label is the scene's) is played to the ranking stage's result
+			Tap("friend_list_item(Clone)/base");
+			Settle("briefing_party_check(Clone)");
+			Tap("btn_ok");
+			RunTo("MpStage");
+			BattleBoard board = new BattleBoard();
+			board.WaitInput();
+			board.PlayToWin();
+			Tap("GameClear(Clone)");
+			RunTo("MpResult", 300);
+			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
+			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/rankingstage/result/"));
+			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
 			Assert.Empty(Engine.Exceptions);
 		}
 
