@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop. Not a Unity API: this is the hook that the host
-// example and the tests drive. Each Step() is one frame: Start, Update, Invoke, coroutines,
-// LateUpdate, end-of-frame coroutines, deferred destroys, then a pending scene change, which hands
-// the scene name to SceneLoader (the host builds that scene's root scripts).
+// example and the tests drive. Each Step() is one frame: the destroys asked between frames (in a
+// scene's Awake, by a tap), Start, Update, Invoke, coroutines, LateUpdate, end-of-frame
+// coroutines, deferred destroys, then a pending scene change, which hands the scene name to
+// SceneLoader (the host builds that scene's root scripts).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,6 +67,8 @@ namespace UnityEngine
 		public static void Step()
 		{
 			WWW.WaitPending();
+			// what was destroyed since the last frame (an object destroyed in its Awake) gets no Start or Update
+			FlushDestroys();
 			Input.BeginFrame();
 			Time.Advance();
 			int frame = Time.frameCount;
