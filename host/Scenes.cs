@@ -129,6 +129,7 @@ public static class Scenes
 		// MenuSubRoot's screens
 		{ "menu/menu_map/StageSelectRoot", new[] { "MenuStageSelect", "scroll=m_scrollView", "m_scrollView.movement:Vertical" } },
 		{ "menu_diver_root", new[] { "MenuDiverRoot" } },
+		{ "menu_diver_item", new[] { "MenuDiverItem", "-saleObj", "-newObj" } },
 		{ "menu_powerup_root", new[] { "MenuPowerUpRoot" } },
 		{ "diver_select", new[] { "MenuDiverSelect" } },
 		{ "powerup_check", new string[0] },
@@ -159,6 +160,7 @@ public static class Scenes
 		{ "briefing_friend_select", new string[0] },
 		{ "briefing_party_check", new string[0] },
 		{ "menu_diversview_root", new[] { "MenuDiversViewRoot" } },
+		{ "MenuDiversViewRoot.prefabSubExchange", new[] { "PopupSubExchange" } },
 		{ "diverlist", new string[0] },
 		{ "menu/menu_friend/friend_header", new[] { "MenuFriendRoot" } },
 		{ "menu/menu_friend/friend_window_list", new string[0] },
