@@ -122,8 +122,9 @@ public static class Scenes
 	// scripts' ButtonsObject g holds N buttons, numbered from 1 as the code reads them (a tap calls
 	// its onButton, see Tap); the serialized list or array list names them too. "a.b" names the field b of the script that a names. "-a": the root
 	// scripts' serialized object a starts hidden, as the asset has it. "a:V": the serialized setting
-	// a holds the value V (an enum's name or a number), as the asset sets it. A key "SCRIPT.FIELD" is the
-	// prefab that a script's serialized reference names.
+	// a holds the value V (an enum's name or a number), as the asset sets it. "t>E@S": the root's
+	// Animator plays on the trigger t a clip of S seconds whose end event calls E on the root's
+	// scripts. A key "SCRIPT.FIELD" is the prefab that a script's serialized reference names.
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
@@ -292,6 +293,7 @@ public static class Scenes
 		{ "INGame/popup_window_trap_root", new[] { "BlockPanelObject" } },
 		{ "popup/PopupInGameOverDiveSKill", new[] { "PopupInGameOverDiveSkill" } },
 		{ "GameClear", new[] { "ButtonObject" } },
+		{ "PuzzleScoreRoot.addValuePrefab", new[] { "PuzzleScoreAddValue", "valueAnimator=.", "start>OnAnimationEnd@1" } },
 	};
 
 	static readonly System.Reflection.Assembly Game = typeof(ButtonObject).Assembly;
@@ -304,7 +306,7 @@ public static class Scenes
 		{
 			return false;
 		}
-		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('#') && !n.Contains('*') && !n.Contains(':') && !n.StartsWith("-")))
+		foreach (string typeName in scripts.Where(n => !n.Contains('=') && !n.Contains('#') && !n.Contains('*') && !n.Contains(':') && !n.Contains('>') && !n.StartsWith("-")))
 		{
 			Type t = Game.GetType(typeName);
 			if (t == null)
@@ -354,6 +356,10 @@ public static class Scenes
 			MonoBehaviour owner;
 			System.Reflection.FieldInfo f = SerializedField(prefab, set[0], out owner);
 			f.SetValue(owner, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, set[1]) : Convert.ChangeType(set[1], f.FieldType));
+		}
+		foreach (string[] clip in scripts.Where(n => n.Contains('>')).Select(n => n.Split('>', '@')))
+		{
+			prefab.GetComponent<Animator>().EndEvents[clip[0]] = new KeyValuePair<string, float>(clip[1], float.Parse(clip[2], System.Globalization.CultureInfo.InvariantCulture));
 		}
 		foreach (string hidden in scripts.Where(n => n.StartsWith("-")))
 		{

@@ -21,12 +21,19 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Keeps its parameters and the last state played; with no animation assets, every state is at its end.</summary>
+	/// <summary>
+	/// Keeps its parameters and the last state played; with no animation assets, every state is at
+	/// its end. A clip's end event that the host's prefab table names is sent to the object when the
+	/// clip that its trigger starts would end.
+	/// </summary>
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
 		int m_state;
 		int m_shortState;
+
+		/// <summary>Not a Unity API: by trigger, the end event of the clip it starts and the clip's length in seconds.</summary>
+		public readonly Dictionary<string, KeyValuePair<string, float>> EndEvents = new Dictionary<string, KeyValuePair<string, float>>();
 
 		public float speed { get; set; } = 1f;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -61,7 +68,23 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { m_parameters[name] = value; }
 		public void SetInteger(int id, int value) { m_parameters["#" + id] = value; }
 		public void SetFloat(string name, float value) { m_parameters[name] = value; }
-		public void SetTrigger(string name) { m_parameters[name] = true; }
+		public void SetTrigger(string name)
+		{
+			m_parameters[name] = true;
+			KeyValuePair<string, float> end;
+			MonoBehaviour[] scripts = GetComponents<MonoBehaviour>();
+			if (EndEvents.TryGetValue(name, out end) && scripts.Length > 0)
+			{
+				scripts[0].StartCoroutine(EndEvent(end.Key, end.Value));
+			}
+		}
+
+		System.Collections.IEnumerator EndEvent(string method, float length)
+		{
+			yield return new WaitForSeconds(length);
+			SendMessage(method);
+		}
+
 		public void ResetTrigger(string name) { m_parameters.Remove(name); }
 		public bool GetBool(string name) { return m_parameters.TryGetValue(name, out object v) && v is bool b && b; }
 		public int GetInteger(string name) { return m_parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
