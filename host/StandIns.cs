@@ -1,7 +1,7 @@
 // The three server stand-ins started on free ports of 127.0.0.1, with the host names the code's
 // settings name (the Env_* base URLs, the SDK hosts) sent to them. The host and the tests start the
 // game against them. Given a data folder, each keeps its state in a file there (read at the start,
-// written at Dispose); else they start empty.
+// written at Dispose); else they start empty. The game server's clock runs on the game's time.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -25,6 +25,19 @@ public sealed class StandIns : IDisposable
 			Game.StateFile = Path.Combine(folder, "GameServer.json");
 		}
 		Billing.Wallets = Game.WalletOf;
+		// The game server's clock follows the game's time, which the client adds to the server's last
+		// time: the wall clock at the start, then the frames run; a new process (Engine.Reset) goes on from there.
+		long start = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), last = 0;
+		Game.Clock = () =>
+		{
+			long now = start + (long)(Time.realtimeSinceStartup * 1000);
+			if (now < last)
+			{
+				start += last - now;
+				now = last;
+			}
+			return last = now;
+		};
 		Billing.Start();
 		Account.Start();
 		Game.Start();

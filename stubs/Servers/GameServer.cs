@@ -194,9 +194,12 @@ namespace Servers
 			}
 		}
 
+		/// <summary>The server clock before AdvanceTime's shift, in Unix milliseconds: the wall clock unless the starter sets it (the host: the game's time).</summary>
+		public Func<long> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
 		long Now
 		{
-			get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + m_timeShift; }
+			get { return Clock() + m_timeShift; }
 		}
 
 		/// <summary>The absolute URL of an image the replies name (the code downloads it as it is).</summary>
