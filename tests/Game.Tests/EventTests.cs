@@ -61,6 +61,22 @@ namespace Game.Tests
 			Settle("special_list_difficulty(Clone)");
 		}
 
+		/// <summary>From the briefing: the first helper, the party check's OK, the battle won and its result's answer in.</summary>
+		static void PlayFromBriefing()
+		{
+			Tap("friend_list_item(Clone)/base");
+			Settle("briefing_party_check(Clone)");
+			Tap("btn_ok");
+			RunTo("MpStage");
+			BattleBoard board = new BattleBoard();
+			board.WaitInput();
+			board.PlayToWin();
+			Tap("GameClear(Clone)");
+			RunTo("MpResult", 300);
+			// the result is sent as the scene changes; its answer comes in on a later frame
+			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
+		}
+
 		/// <summary>The stage was handed to the briefing: its screen is up with the stage's kind and ids set.</summary>
 		static void AtBriefing(StageType kind, int masterId, int stageId)
 		{
@@ -84,18 +100,8 @@ namespace Game.Tests
 			AtBriefing(StageType.Week, 1, 201);
 
 			// the briefing starts it through the weekly start, and the won battle's result goes back through the weekly result
-			Tap("friend_list_item(Clone)/base");
-			Settle("briefing_party_check(Clone)");
-			Tap("btn_ok");
-			RunTo("MpStage");
+			PlayFromBriefing();
 			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/game/weekstage/start/"));
-			BattleBoard board = new BattleBoard();
-			board.WaitInput();
-			board.PlayToWin();
-			Tap("GameClear(Clone)");
-			RunTo("MpResult", 300);
-			// the result is sent as the scene changes; its answer comes in on a later frame
-			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
 			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/game/weekstage/result/"));
 			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
 			// the week's coin campaign doubles the stage's 1000
@@ -240,16 +246,7 @@ namespace Game.Tests
 			AtBriefing(StageType.Ranking, 1, 1);
 
 			// its battle (ranking type 1: the wave's label is the scene's) is played to the ranking stage's result
-			Tap("friend_list_item(Clone)/base");
-			Settle("briefing_party_check(Clone)");
-			Tap("btn_ok");
-			RunTo("MpStage");
-			BattleBoard board = new BattleBoard();
-			board.WaitInput();
-			board.PlayToWin();
-			Tap("GameClear(Clone)");
-			RunTo("MpResult", 300);
-			Assert.True(Engine.RunUntil(() => !Client.IsBusy(), 600));
+			PlayFromBriefing();
 			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/rankingstage/result/"));
 			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
 			Assert.Empty(Engine.Exceptions);
