@@ -57,6 +57,7 @@ namespace Game.Tests
 		public void APanelIsShownOnlyWhenTheResultHoldsItsFigures()
 		{
 			GlobalParamObject global = SingletonMonoBehaviour<GlobalParamObject>.Instance;
+			SaveData.Data = new SaveData.GameData();
 			SaveData.Data.areaList.Add(new SaveData.AreaInfo { AreaID = 1, Stage = { new SaveData.StageInfo { StageNo = 1 } } });
 			Reply("[]", "null");
 			Assert.Equal(-1, ResultPanel.NextTab(1));
