@@ -199,7 +199,7 @@ public static class Scenes
 		{ "menu/menu_special_ranking/ranking_detail", new[] { "MenuSpecialRanking.RankingDetail", "prefabgBanner=@ranking_stage_banner", "prefabRankingPanel=@ranking_detail_panel",
 			"prefabListItem=@ranking_detail_list_item", "prefabPopup=@popup_user_info" } },
 		{ "ranking_stage_banner", new[] { "MenuSpecialRanking.RankingStageBanner", "ButtonObject", "buttonConditions=-" } },
-		{ "ranking_detail_panel", new[] { "MenuSpecialRanking.RankingDetailPanel", "m_rightFrameToggle.toggleList#2" } },
+		{ "ranking_detail_panel", new[] { "MenuSpecialRanking.RankingDetailPanel", "m_rightFrameToggle.toggleList#2", "prefabDiverInfo=@menu/menu_diver/diver_info" } },
 		{ "menu/menu_special_ranking/ranking_reward", new[] { "MenuSpecialRanking.RankingReward", "prefabListItem#6" } },
 		{ "menu/menu_special_ranking/past_ranking", new[] { "MenuSpecialRanking.PastRanking", "prefabListItem=@past_ranking_list_item" } },
 		{ "past_ranking_list_item", new[] { "MenuSpecialRanking.PastRankingListItem" } },

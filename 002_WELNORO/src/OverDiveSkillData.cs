@@ -146,7 +146,10 @@ public class OverDiveSkillData
 		if (skill_params.ContainsKey("LIMIT"))
 			int.TryParse(skill_params["LIMIT"], out limit);
 		var ex = ODSkillExpandTool.CalcExpandValue(current_od, release_od, this);
-		return skill_description.Replace("[PERCENT]", Mathf.Min(skill_rate, 100).ToString()).Replace("[PARAMETER]", (skill_parameter + ex).ToString()).Replace("[LIMIT]", (skill_parameter + limit).ToString());
+		DiversData.DiverData diverData;
+		SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets.TryGetValue(diverId, out diverData);
+		return skill_description.Replace("[PERCENT]", Mathf.Min(skill_rate, 100).ToString()).Replace("[PARAMETER]", (skill_parameter + ex).ToString()).Replace("[LIMIT]", (skill_parameter + limit).ToString())
+			.Replace("[DIVERNAME]", diverData != null ? diverData.name : SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "over_dive_skill_myself"));
 	}
 
 	public ProfileData_OverDiveSkill profile

@@ -322,7 +322,7 @@ namespace Servers
 					"score_element_bonus_rate", 1.1, "score_bonus_clear_turn", 10, "score_bonus_clear_turn_rate", 1.1, "score_bonus_hp_max_rate", 1.2,
 					"score_bonus_hp_rate", 1.1, "score_bonus_chain_average_rate", 1.05, "score_bonus_chain_average_pow", 1.5, "score_bonus_18_pow", 1.5,
 					"score_bonus_18_rate", 1.2, "score_rarity_rate", 1.1, "score_over_dive_rate", 1.2, "score_bonus_set_effect_rate", 1.1),
-				"RANKING_STAGE_PLAY_COEFFICIENT", J("ranking_type", 1, "ranking_type_attribution", s.Attr, "score_rarity_base", 1.0, "score_rarity_pow", 1.5,
+				"RANKING_STAGE_PLAY_COEFFICIENT", J("ranking_type", s.RankingType, "ranking_type_attribution", s.Attr, "score_rarity_base", 1.0, "score_rarity_pow", 1.5,
 					"score_over_kill_pow", 1.2, "score_over_kill_max", 2.5, "score_1turn_kill_bonus_rate", 1.5, "score_18_bonus_rate", 1.2, "attribution_bonus", 1.1,
 					"overdive1_1", 1.0, "overdive1_2", 1.1, "overdive1_3", 1.2, "overdive1_4", 1.3, "overdive2_1", 1.0, "overdive2_2", 1.2, "overdive2_3", 1.4, "overdive2_4", 1.6,
 					"diverRarityOverDivePointScoreMagnify", 1.0));
@@ -539,7 +539,7 @@ namespace Servers
 			StageRecord r = Rec(p, stage);
 			Dictionary<string, object> campaign = J("event_on", false, "effective_amount", 0);
 			bool past = masterId == PastRankingMaster;
-			return J("ranking_master_id", masterId, "ranking_category", masterId == 2 ? 2 : 1, "ranking_number", 1, "ranking_type", 1, "ranking_type_attribution", s.Attr,
+			return J("ranking_master_id", masterId, "ranking_category", masterId == 2 ? 2 : 1, "ranking_number", 1, "ranking_type", s.RankingType, "ranking_type_attribution", s.Attr,
 				"group_flag", 0, "set_effect_id", 0, "stage_name", s.Name, "stage_name_ko", s.Name, "stage_name_en", s.Name, "stage_name_short", s.Name,
 				"chapter_title", s.Name, "chapter_title_ko", s.Name, "chapter_title_en", s.Name, "ranking_start_at", past ? Now - Day * 14 : Now - Day, "ranking_end_at", past ? Now - Day * 7 : Now + Day * 7,
 				"ip_flag", 0, "banner_url", Image("banner/ranking_" + masterId + ".png"), "banner_info_enable", 0, "banner_info_url", "", "banner_info_link_url", "",

@@ -85,6 +85,8 @@ namespace Servers
 		sealed class StageMaster
 		{
 			public int Id, Area, Ap, Coin, RankExp, DiverExp, Attr, BoxDiver;
+			// a ranking stage's type (the client's RankingType: 1 the 18 ranking, 2 the ranking of its attribute)
+			public int RankingType;
 			public string Name;
 		}
 
@@ -119,8 +121,8 @@ namespace Servers
 			new StageMaster { Id = 202, Area = 201, Name = "Week Stage 2", Ap = 8, Coin = 2000, RankExp = 40, DiverExp = 400, Attr = 3, BoxDiver = 10 },
 			new StageMaster { Id = 301, Area = 301, Name = "Side Story 1", Ap = 4, Coin = 200, RankExp = 20, DiverExp = 40, Attr = 2, BoxDiver = 3 },
 			new StageMaster { Id = 302, Area = 301, Name = "Side Story 2", Ap = 6, Coin = 300, RankExp = 30, DiverExp = 60, Attr = 2, BoxDiver = 4 },
-			new StageMaster { Id = 401, Area = 401, Name = "Masters Ranking", Ap = 6, Coin = 300, RankExp = 30, DiverExp = 60, Attr = 1 },
-			new StageMaster { Id = 402, Area = 402, Name = "Minor Ranking", Ap = 4, Coin = 200, RankExp = 20, DiverExp = 40, Attr = 2 },
+			new StageMaster { Id = 401, Area = 401, Name = "Masters Ranking", Ap = 6, Coin = 300, RankExp = 30, DiverExp = 60, Attr = 1, RankingType = 1 },
+			new StageMaster { Id = 402, Area = 402, Name = "Minor Ranking", Ap = 4, Coin = 200, RankExp = 20, DiverExp = 40, Attr = 2, RankingType = 2 },
 		};
 
 		// Items 1..5 and the shop's stamina recovery: id, name, type, effect.

@@ -152,12 +152,13 @@ namespace Servers
 				long day = Now / Day;
 				if (day != p.LastLoginDay)
 				{
-					p.LoginCons = day == p.LastLoginDay + 1 ? p.LoginCons + 1 : 1;
+					// after the cycle's last day the streak starts the cycle again
+					p.LoginCons = day == p.LastLoginDay + 1 ? p.LoginCons % LoginBonusDays.Length + 1 : 1;
 					p.LoginAccu++;
 					p.LastLoginDay = day;
 					// a daily draw's count starts again
 					Gachas.Where(g => g[5] > 0).ToList().ForEach(g => p.GachaPlays.Remove(g[0]));
-					object[] bonus = LoginBonus((p.LoginCons - 1) % LoginBonusDays.Length);
+					object[] bonus = LoginBonus(p.LoginCons - 1);
 					AddPresent(p, (int)bonus[0], (int)bonus[1], (int)bonus[2], "Login bonus day " + p.LoginCons);
 					foreach (int[] t in LoginBonusTotals.Where(t => t[0] == p.LoginAccu))
 					{
@@ -186,7 +187,7 @@ namespace Servers
 
 			// ---- divers ----
 			Get("/user/diver/list/", c => Ok(c, "USER_DIVER_LIST", c.P.Divers.Select(d => DiverJson(d, c.P.UserId)).ToList(),
-				"USER_CUSTOM_SKILL_LIST", c.P.CustomSkills.Select(CustomSkillJson).ToList()));
+				"USER_CUSTOM_SKILL_LIST", c.P.CustomSkills.Where(s => !c.P.Divers.Any(d => d.CustomSkillId == s.Id)).Select(CustomSkillJson).ToList()));
 			Get("/user/diver/history/list/", c => Ok(c, "ACQUIRE_DIVER_IDS", c.P.DiverHistory.OrderBy(x => x).ToList()));
 			// /user/diver/add/{sid@tok}/{masterId}[/{level}] (debug option)
 			Post("/user/diver/add/", c =>

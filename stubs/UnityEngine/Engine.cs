@@ -313,10 +313,14 @@ namespace UnityEngine
 				s_dressing++;
 				go.m_dressed = PrefabLoader(path, go);
 				s_dressing--;
+				// its references are linked also when another prefab that names it is being dressed
+				int outer = s_dressing;
+				s_dressing = 0;
 				foreach (MonoBehaviour mb in go.m_components.OfType<MonoBehaviour>().ToList())
 				{
 					LinkPrefabReferences(mb);
 				}
+				s_dressing = outer;
 			}
 			return go;
 		}

@@ -85,7 +85,7 @@ namespace Game.Tests
 			Assert.Equal((int)kind, Global.SpecialStageType);
 			Assert.Equal(masterId, Global.EventMasterID);
 			Assert.Equal(stageId, Global.EventStageID);
-			Assert.Equal("ai_" + (kind == StageType.Ranking ? 401 : stageId), Global.EventStageName);
+			Assert.Equal("ai_" + (kind == StageType.Ranking ? 400 + stageId : stageId), Global.EventStageName);
 		}
 
 		[Fact]
@@ -250,6 +250,39 @@ namespace Game.Tests
 			Assert.Contains(Servers.Game.Requests, r => r.Path.StartsWith("/rankingstage/result/"));
 			Assert.Equal(1, SCAPI_GameResult.Data.RESULT);
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void TheMinorRankingStageScoresOnlyTheAttacksOfItsAttribute()
+		{
+			ToSpecialTop();
+			Assert.True(Scenes.Call("MenuSpecialTop.QuestToDreamMasters"));
+			Settle("ranking_stage_banner(Clone)");
+			Tap("ranking_stage_banner(Clone)#2");
+			Settle("banner_area/ranking_stage_banner(Clone)");
+			Tap("banner_area/ranking_stage_banner(Clone)");
+			AtBriefing(StageType.Ranking, 1, 2);
+			Tap("friend_list_item(Clone)/base");
+			Settle("briefing_party_check(Clone)");
+			Tap("btn_ok");
+			RunTo("MpStage");
+			BattleBoard board = new BattleBoard();
+			board.WaitInput();
+
+			// the ranking of the stage's blue: a red link's attacks score nothing, a blue one's do
+			GameFieldPuzzleScoreManager score = SingletonMonoBehaviour<GameFieldPuzzleScoreManager>.Instance;
+			foreach (ELEMENT element in new[] { ELEMENT.RED, ELEMENT.BLUE })
+			{
+				(int x, int y)[] chain = { (0, 0), (1, 0), (2, 0) };
+				foreach ((int x, int y) c in chain)
+				{
+					board.Gems.ChangeBlockElementOnly(c.x, c.y, element);
+				}
+				board.Link(chain);
+				board.WaitInput();
+				Assert.NotEmpty(score.scoreLog.GetTurnHistory().SelectMany(t => t.dmg));
+				Assert.Equal(element == ELEMENT.BLUE, 0 < score.GetTotalScore());
+			}
 		}
 
 		[Fact]

@@ -50,7 +50,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheLoginBonusListShowsTheDaysAndTomorrowsRewardAndGoesBackToTheTree()
+		public void TheLoginBonusListShowsTheDaysAndTomorrowsRewardAndTheCycleStartsAgainAfterItsLastDay()
 		{
 			// the cycle's last day (yesterday the 17th): its popup at the login, then the list, whose tomorrow is the first day again
 			Start(p => { p.LoginCons = p.LoginAccu = 17; p.LastLoginDay = p.CreatedAt / (24L * 3600 * 1000) - 1; });
@@ -64,6 +64,12 @@ namespace Game.Tests
 			UntilShown("menu_option_select(Clone)");
 			Assert.Equal((int)SUB_MENU.MENU_SELECT, Menu.MenuSubRoot.Tab);
 			Assert.Equal("玩家資訊", Text("menu_option_select(Clone)/title/title_txt"));
+
+			// the next day, the 19th in a row, starts the cycle again with its popup at the login
+			Servers.Game.AdvanceTime(System.TimeSpan.FromDays(1));
+			LaunchToLoginBonus();
+			Until(() => GameObject.Find("login_popup(Clone)") != null);
+			Assert.Equal("Day 1", Text("login_popup(Clone)/pos/item_txt"));
 		}
 
 		[Fact]
