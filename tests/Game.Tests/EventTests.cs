@@ -61,8 +61,8 @@ namespace Game.Tests
 			Settle("special_list_difficulty(Clone)");
 		}
 
-		/// <summary>From the briefing: the first helper, the party check's OK, the battle won and its result's answer in.</summary>
-		static void PlayFromBriefing()
+		/// <summary>From the briefing: the first helper and the party check's OK start the battle, up to its first input.</summary>
+		static BattleBoard StartFromBriefing()
 		{
 			Tap("friend_list_item(Clone)/base");
 			Settle("briefing_party_check(Clone)");
@@ -70,7 +70,13 @@ namespace Game.Tests
 			RunTo("MpStage");
 			BattleBoard board = new BattleBoard();
 			board.WaitInput();
-			board.PlayToWin();
+			return board;
+		}
+
+		/// <summary>From the briefing: the battle started, won and its result's answer in.</summary>
+		static void PlayFromBriefing()
+		{
+			StartFromBriefing().PlayToWin();
 			Tap("GameClear(Clone)");
 			RunTo("MpResult", 300);
 			// the result is sent as the scene changes; its answer comes in on a later frame
@@ -262,12 +268,7 @@ namespace Game.Tests
 			Settle("banner_area/ranking_stage_banner(Clone)");
 			Tap("banner_area/ranking_stage_banner(Clone)");
 			AtBriefing(StageType.Ranking, 1, 2);
-			Tap("friend_list_item(Clone)/base");
-			Settle("briefing_party_check(Clone)");
-			Tap("btn_ok");
-			RunTo("MpStage");
-			BattleBoard board = new BattleBoard();
-			board.WaitInput();
+			BattleBoard board = StartFromBriefing();
 
 			// the ranking of the stage's blue: a red link's attacks score nothing, a blue one's do
 			GameFieldPuzzleScoreManager score = SingletonMonoBehaviour<GameFieldPuzzleScoreManager>.Instance;
