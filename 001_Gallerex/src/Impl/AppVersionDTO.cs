@@ -46,9 +46,9 @@ namespace Gallerex.Impl
 				appVersion.marketURL = (string)version["market_url"];
 
 				// Zero or a negative value stores null, which IsReleased treats as released. A
-				// value outside the Int16 range makes this conversion throw, even though the value
+				// value outside the Int32 range makes this conversion throw, as the value
 				// itself is stored as Int32.
-				if(Convert.ToInt16(version["examination"]) > 0)
+				if(Convert.ToInt32(version["examination"]) > 0)
 				{
                     appVersion.examination = Convert.ToInt32(version["examination"]);
 				}
@@ -80,7 +80,7 @@ namespace Gallerex.Impl
 				appver.must = Convert.ToInt32(version["must"]);
 				appver.marketURL = (string)version["market_url"];
 
-                if (Convert.ToInt16(version["examination"]) > 0)
+                if (Convert.ToInt32(version["examination"]) > 0)
 				{
                     appver.examination = Convert.ToInt32(version["examination"]);
 				}
