@@ -72,7 +72,14 @@ namespace Gallerex.GALLANO
 			Bank.Request(URL, null, ErrorCode.CONNECTION_ERROR, delegate(string json) {
 				AuthPlatformUsers dto = new AuthPlatformUsers();
 				dto.Update(json);
-				success(dto.platformUsers);
+				if (dto.isOK())
+				{
+					success(dto.platformUsers);
+				}
+				else
+				{
+					failed(dto.error.InCode);
+				}
 			}, failed);
 		}
 

@@ -12,7 +12,7 @@ namespace Gallerex.Impl
 		internal AuthPlatformUsers()
 		{}
 		/// <summary>
-		/// Unlike the other DTOs, this never checks isOK, so an error reply fails when it reads
+		/// Like the other DTOs, this checks isOK, so an error reply returns before it reads
 		/// "cusers".
 		/// </summary>
 		internal void Update(string json)
@@ -20,6 +20,10 @@ namespace Gallerex.Impl
 			platformUsers.Clear();
 			
 			base.Update(json);
+			if(isOK() == false)
+			{
+				return;
+			}
 
 			IList cusers = (IList)deserializedData["cusers"];
 
