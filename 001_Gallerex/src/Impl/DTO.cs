@@ -101,7 +101,7 @@ namespace Gallerex.Impl
 						product.Free = (long)((IDictionary)((IList)market["currency_product_details"])[0])["currency_amount"];
 						product.Amount = (long)((IDictionary)((IList)market["currency_product_details"])[1])["currency_amount"];
 						// Products with no group_id get GroupID 0.
-						if(market.Contains("group_id") || (string)market["group_id"] == String.Empty)
+						if(market.Contains("group_id") && (market["group_id"] as string) != String.Empty)
 						{
 							product.GroupID = (long)market["group_id"];
 						}
