@@ -65,9 +65,8 @@ public class EnemyAttackBlockLock : EnemyAttack
 			num = Mathf.Min (num, list.Count);
 
 			for (; 0 < num; num--) {
-				// The range shrinks with num, not with list.Count, so once the count is capped
-				// only the front entries of the list can be picked.
-				int i = Random.Range (0, num);
+				// The range follows list.Count, so any remaining entry of the list can be picked.
+				int i = Random.Range (0, list.Count);
 
 				breakLock (list [i].GetX (), list [i].GetY ());
 
