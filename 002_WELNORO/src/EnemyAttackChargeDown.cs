@@ -135,8 +135,8 @@ public class EnemyAttackChargeDown : EnemyAttack
 		
 		// shuffle.
 		for (int i = (diver_num - 1); 0 < i; i--) {
-			// Range(0, i) excludes i, so an entry never stays in its own slot during a swap.
-			int j = Random.Range(0, i);
+			// Range(0, i + 1) includes i, so an entry may stay in its own slot during a swap.
+			int j = Random.Range(0, i + 1);
 			
 			int temp = list[i];
 			list[i] = list[j];
