@@ -254,11 +254,11 @@ public class EnemyAttackDiverStatusChange : EnemyAttack
 			list.Add( i );
 		}
 
-		// Random.Range(int,int) excludes its upper bound, so an element is never swapped with
-		// itself; for 3 divers, i=2 picks 0 or 1.
+		// Random.Range(int,int) excludes its upper bound, so i + 1 lets an element stay in
+		// place; for 3 divers, i=2 picks 0, 1 or 2.
 		for ( int i = diver_num - 1 ; 0 < i ; i-- )
 		{
-			int rnd = UnityEngine.Random.Range( 0 , i );
+			int rnd = UnityEngine.Random.Range( 0 , i + 1 );
 			int temp = list[i];
 			list[i] = list[rnd];
 			list[rnd] = temp;
