@@ -454,10 +454,12 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
         // countdown, with 0 when the list is empty so Max does not throw.
         count = Mathf.Min(this.meteoList.Count, count);
         turn = Mathf.Min(this.meteoList.Select(o => o.GetBlastCount()).DefaultIfEmpty(0).Max(), turn);
+        var targets = this.meteoList.Take(count == 0 ? this.meteoList.Count : count).ToList();
 
         // The first pass uses a turn of zero, so it only refreshes counts and shows the effect
         // without ticking.
         this.UpdateMeteoBlock(count, 0, showEffect);
+        this.isChangeField = true;
         var i = 0;
         // Each tick is scheduled 45 units after the previous one, e.g. a turn of 3 fires at 45, 90
         // and 135.
@@ -465,7 +467,8 @@ public class EnemyAttackMeteo : EnemyAttack, ITurnQuick
         {
             SingletonMonoBehaviour<GameSystem>.Instance.field.SetEvent((n) =>
             {
-                this.UpdateMeteoBlock(count, 1);
+                var remaining = targets.Count(o => this.meteoList.Contains(o));
+                if (remaining > 0) this.UpdateMeteoBlock(remaining, 1);
             }, 0, 45 * (i + 1));
         }
         // After the loop i equals turn, so this reset lands together with the last tick; with no
