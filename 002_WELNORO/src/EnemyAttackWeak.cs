@@ -351,6 +351,8 @@ public class EnemyAttackWeak : EnemyAttack
 				}
 				if (info.diver_id < 0)
 				{
+					if (diverInfo.Count == 0)
+						continue;
 					// ダイバー未設定なら1番目のIDを登録
 					info.diver_id = diverInfo[0].diver_id;
 				}
