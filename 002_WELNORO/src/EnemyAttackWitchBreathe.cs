@@ -473,6 +473,7 @@ public class EnemyAttackWitchBreathe : EnemyAttack , ITurnQuick
 		UpdateField( count, 0, showEffect );
 
 		// ターンを進める
+		isChangeField = true;
 		int i;
 		for ( i = 0; i < turn; i++ ) {
 			// Each turn step runs 45 frames after the previous one, e.g. turn 3 gives steps at 45,
