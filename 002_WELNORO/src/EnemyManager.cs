@@ -1069,9 +1069,9 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 
 					if( enemy.Hitpoint <= 0 )
 					{
-						// Releases the player's lock when the current target is the locked one, so
+						// Releases the player's lock when the defeated enemy is the locked one, so
 						// targeting can move on.
-						if (this.TargetIndex == this.TargetIndexForce) {
+						if (_target == this.TargetIndexForce) {
 							this.TargetIndexForce = -1;
 						}
 						SingletonMonoBehaviour<GameSystem>.Instance.playScore.EnemyBreakBonus(enemy.Category, enemy.MaxHitpoint);
@@ -1082,7 +1082,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 						StartCoroutine(this.EnemyDead(enemy, _target));
 
 						// 死亡したら次のモンスターに照準
-						for (int i = 0; i < this.enemy_list.Count; i++) {
+						for (int i = 0; this.TargetIndexForce < 0 && i < this.enemy_list.Count; i++) {
 							this.TargetIndex = (this.TargetIndex + 1) % this.enemy_list.Count;
 							if (0 < this.enemy_list[this.TargetIndex].Hitpoint) {
 								break;
