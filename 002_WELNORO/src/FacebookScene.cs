@@ -253,9 +253,10 @@ public class FacebookScene : MonoBehaviour {
 			if( FB.IsLoggedIn && GUILayout.Button("FaceBookログアウト",buttonStyle ) )
             {
 				FB.LogOut();
-                // Clears the cached textures, but fbTextureRequestFlgMap keeps its entries, so
-                // those pictures are not requested again later.
+                // Clears the cached textures and their request flags, so those pictures are
+                // requested again later.
                 fbTextureMap.Clear();
+                fbTextureRequestFlgMap.Clear();
 				myFriendListApiResult = null;
 				myInvitableFriendListApiResult = null;
 				state = State.LogoutResult;											// ログアウト結果シーンへ
@@ -317,9 +318,9 @@ public class FacebookScene : MonoBehaviour {
 					(IGraphResult getMyProfileResult) => 
 				{
 
-					// On error the state stays GetMyProfileWait, and this screen shows no button
-					// to leave it.
+					// On error the state moves to the Error screen, which has a button to leave it.
 					if(getMyProfileResult.Error != null) {
+						state = State.Error;		// エラーへ
 					} else {
 						myFBProfile = JsonMapper.ToObject<FBUserData>(getMyProfileResult.RawResult);
 						state = State.LoginResult;		// ログイン結果へ
