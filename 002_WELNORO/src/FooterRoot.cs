@@ -26,7 +26,10 @@ public class FooterRoot : MonoBehaviour {
 	void Start ()
 	{
 		//フレンドリクエストの通知確認
-		this.SetBadgeValue(FooterRoot.TAB_ID.TAB_FRIEND, SCAPI_SummaryInfomation.Data.FRIEND_REQUEST_COUNT);
+		if (SCAPI_SummaryInfomation.Data != null)
+		{
+			this.SetBadgeValue(FooterRoot.TAB_ID.TAB_FRIEND, SCAPI_SummaryInfomation.Data.FRIEND_REQUEST_COUNT);
+		}
 	}
 
 	void Update ()
