@@ -183,6 +183,7 @@ public class GachaWindow : MonoBehaviour
             }
             StartCoroutine(initSubPanel());
         } else {
+            initItems();
 			transform.FindChild("pos/scroll_offset/scroll").GetComponent<UIPanel>().alpha = 1f;
 			_noList.SetActive( true );
             //ガチャ数のチェック（ガチャ希少までなくなったてきな）-のこり０なのでArrow隠す
@@ -290,7 +291,7 @@ public class GachaWindow : MonoBehaviour
                 //プレビューIDが含まれるかどうか
                 if (tName.Contains(GlobalParamObject.Instance.gachaWebID))
                 {
-                    return tCount;
+                    return i;
                 }
                 tCount++;   //非表示でないもののカウント
             }
@@ -418,9 +419,9 @@ public class GachaWindow : MonoBehaviour
         }
         if (!breakOn) {
             PageReset(); //一度Page数以上スワイプすると、次コースを後ろに用意して、表示用の座標をもとに戻す
-            _curPage = pageTempCount;//表示ページのセット
-            _pageControl.setPage(_curPage);//Dotのページ処理
-            _arrows.setPage(_curPage);//Arrowページ処理
+            int curPage = pageTempCount;//表示ページのセット
+            _pageControl.setPage(curPage);//Dotのページ処理
+            _arrows.setPage(curPage);//Arrowページ処理
             ResetScrollPos(); //新データに対して表示移動処理
         }
         scrollMoveState = ScrollMoveState.ready;
