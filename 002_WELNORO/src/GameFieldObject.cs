@@ -795,14 +795,12 @@ public class GameFieldObject : SingletonMonoBehaviour<GameFieldObject> {
 			wave_turn_count = Resources.Load("INGame/turn_count") as GameObject;
 		}
 		{
-			// Without the record button the rest of Initialize, including score setup, is skipped.
+			// Without the record button only the button setup is skipped; score setup still runs.
+			LobiWrapper lobi = SingletonMonoBehaviour<GameSystem>.Instance.m_lobi;
 			if(m_lobiObject == null)
 			{
-				return;
 			}
-
-			LobiWrapper lobi = SingletonMonoBehaviour<GameSystem>.Instance.m_lobi;
-			if(lobi.IsRecordButtonDraw() == false)
+			else if(lobi.IsRecordButtonDraw() == false)
 			{
 				m_lobiObject.SetActive(false);
 			}else
