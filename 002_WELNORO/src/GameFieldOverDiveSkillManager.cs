@@ -76,8 +76,7 @@ public class GameFieldOverDiveSkillManager : GameFieldManager<GameFieldOverDiveS
     }
  
     /// <summary>
-    /// Each matching skill's result replaces the previous one, so the last match decides the return
-    /// value; 0 when nothing matches.
+    /// Returns the largest result among the matching skills; 0 when nothing matches.
     /// </summary>
     int InvokeMaxValue<T>(IEnumerable<T> skills, int param = 0) where T : OverDiveSkillData
     {
@@ -85,7 +84,7 @@ public class GameFieldOverDiveSkillManager : GameFieldManager<GameFieldOverDiveS
         foreach (var skill in skills)
         {
             skill.Invoke();
-            retVal = skill.Invoke(param);
+            retVal = Math.Max(retVal, skill.Invoke(param));
         }
 
         return retVal;
@@ -193,11 +192,11 @@ public class GameFieldOverDiveSkillManager : GameFieldManager<GameFieldOverDiveS
 
     public string GetPopupText()
     {
-        // Aggregate throws when the list is empty.
+        // Aggregate starts from an empty string, so an empty list gives empty text.
         var retVal = overDiveSkillList
             .OrderBy(s => s.id)
             .Select(s => "・" + s.ToString()+"\n")
-            .Aggregate((s1, s2) => s1 + s2);
+            .Aggregate("", (s1, s2) => s1 + s2);
         return retVal;
     }
 }
