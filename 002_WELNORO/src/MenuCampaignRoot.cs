@@ -450,7 +450,7 @@ public class MenuCampaignRoot : MonoBehaviour {
 					ChangeScreen("back_to_menu");
 					
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
-				} else if(param >= 10) { // コード送信 
+				} else if(param >= 10 && Seq == (int)C_SEQ.SELECT) { // コード送信 
 					selectEventIndex = param - 10;
 					
 					EventInfo info = eventList[selectEventIndex];
