@@ -180,9 +180,8 @@ public class MenuDataTransferRoot : MonoBehaviour {
 			case 1:{
 				if(!SingletonMonoBehaviour<ServerClient>.Instance.IsBusy()) {
 					if(SingletonMonoBehaviour<ServerClient>.Instance.IsError()) {
-						// A transport error still moves on to step 2 and opens the result popup,
-						// with no error message.
-						SubSeq++;
+						// A transport error shows the network error message and returns to input.
+						callErrorPopup(ERROR_ID.NETWORK_ERROR, 0, 1);
 						
 					} else {
 						switch(SCAPI_TransferCode.Data.RESULT) {
@@ -331,7 +330,7 @@ public class MenuDataTransferRoot : MonoBehaviour {
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
 
 				} else
-				if(param == 1) { // 決定ボタン 
+				if(param == 1 && Seq == (int)SEQ.SELECT) { // 決定ボタン 
 					
 					// コードチェック 
 					if(!string.IsNullOrEmpty(inputObj.InputString)) {
