@@ -523,7 +523,9 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			if (SingletonMonoBehaviour<ServerClient>.Instance.IsError())
 			{
-				SubSeq++;
+				se_coin = false;
+				Menu.Instance.DisableFooter(false);
+				SubSeq = 7;
 			}
 			else
 			{
@@ -596,8 +598,8 @@ public class MenuDiversViewRoot : MonoBehaviour
 			}
 			break;
 		case 5:
-			// Moves to step 6 when the request is finished, whether or not it failed. The shown
-			// code handles both results the same way.
+			// Moves to step 6 when the request succeeds. If it failed, nothing is removed locally
+			// and the sequence goes straight to step 7.
 			WaitServerClientUpdate();
 			break;
 		case 6:
