@@ -886,8 +886,8 @@ public class MenuEvolveRoot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Advances when the server is idle, whether or not it reports an error, or at once when
-	/// offline. Error and success are not separated here.
+	/// Advances when the server is idle without an error, or at once when offline. An error opens
+	/// the network error popup instead.
 	/// </summary>
 	private void waitServerClientEvolve()
 	{
@@ -897,7 +897,8 @@ public class MenuEvolveRoot : MonoBehaviour
 			{
 				if (SingletonMonoBehaviour<ServerClient>.Instance.IsError())
 				{
-					this.SubSeq++;
+					Menu.Instance.WaitButtonLock(false, -1);
+					this.callErrorPopup(1);
 				}
 				else
 				{
@@ -1516,6 +1517,8 @@ public class MenuEvolveRoot : MonoBehaviour
 					int num = param - 2;
 					SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[num]);
 					int inventoryDID = diverInfoIndex.InventoryDID;
+					List<int> visibleList = new List<int>();
+					this.copyDiversID(this.diversID, ref visibleList);
 					// The visible list may be sorted differently from the default list. The
 					// inventory id is captured first so the same diver can be found again after
 					// diversID is rebuilt in default order. baseIndex therefore indexes the
@@ -1528,6 +1531,10 @@ public class MenuEvolveRoot : MonoBehaviour
 						this.baseIndex = num;
 						this.ChangeScreen("base_check");
 						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Menu", 2, false, null);
+					}
+					else
+					{
+						this.copyDiversID(visibleList, ref this.diversID);
 					}
 				}
 			}
