@@ -464,12 +464,12 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 		case 2:
 			if (ServerClient.Instance.IsBusy() == false)
 			{
-				// A server error is not treated as failure here. Only RESULT 1 finishes the
-				// logout, so any other result leaves the request in step 2.
+				// A server error ends the logout as a success for now, as FB.LogOut has already run;
+				// otherwise RESULT 1 finishes it.
 				if (ServerClient.Instance.IsError() == true){ //いったん成功で終らせておく
 				}
 				
-				if(SCAPI_FacebookLogout.Data != null && SCAPI_FacebookLogout.Data.RESULT == 1)
+				if(ServerClient.Instance.IsError() == true || (SCAPI_FacebookLogout.Data != null && SCAPI_FacebookLogout.Data.RESULT == 1))
 				{
 					myFBProfile = null;
 					bGetFBProfile = false;
@@ -826,15 +826,22 @@ public class MenuFacebookAPI : SingletonMonoBehaviour<MenuFacebookAPI>
 			break;
 		case 4:
 			if(ServerClient.Instance.IsBusy() == false){
-				// Errors are ignored here and Data is read regardless; every RESULT value except 0
-				// ends the request with 1. RESULT 0 leaves the request in step 4.
-				if(ServerClient.Instance.IsError() == true){
+				// Errors and missing data end the request with -1, as does RESULT 0; every other
+				// RESULT value ends the request with 1.
+				if(ServerClient.Instance.IsError() == true || SCAPI_FriendSearch.Data == null){
+					ResultTable[Seq] = -1;
+					ErrorTable[Seq] = (int)ERROR_ID.NETWORK_ERROR;
+					Seq = (int)FB_SEQ.NONE;
+					break;
 				}
 				
 				LastAccessTable[Seq] = ServerClient.Instance.ServerTime;
 				
 				switch(SCAPI_FriendSearch.Data.RESULT){
 				case 0:
+					ResultTable[Seq] = -1;
+					ErrorTable[Seq] = (int)ERROR_ID.NETWORK_ERROR;
+					Seq = (int)FB_SEQ.NONE;
 					break;
 				case 1:
 					int j = 0;
