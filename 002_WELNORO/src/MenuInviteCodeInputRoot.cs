@@ -611,7 +611,7 @@ public class MenuInviteCodeInputRoot : MonoBehaviour
         } else if (param >= 1 && param < (int)SEQ.SEND ) {
             // Needs SubSeq 1, the idle step of SELECT. While SCCheck is still waiting (Seq 0) the
             // same SubSeq also matches, so the back button (param 1) works there as well.
-            if (this.SubSeq == 1) {
+            if (this.SubSeq == 1 && this.Seq != (int)SEQ.SEND) {
                 if (param == 1) {
                     ChangeScreen("back_to_menu");
                     SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
