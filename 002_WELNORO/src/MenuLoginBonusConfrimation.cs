@@ -61,7 +61,7 @@ public class MenuLoginBonusConfrimation : MonoBehaviour {
     private void SetLoginBonusImages() {
         // The count is capped at 18 and wrapped into 1..18, e.g. cons 5 gives index 5 and cons 25
         // gives index 18.
-        int _index = Mathf.Min(SCAPI_Login.Data.LOGIN_COUNT.cons - 1, 18);
+        int _index = Mathf.Min(SCAPI_Login.Data.LOGIN_COUNT.cons - 1, 17);
         _index = _index % 18 + 1;
 
         // 次回サプライズアイテムの設定
