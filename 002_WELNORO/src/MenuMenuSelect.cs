@@ -129,6 +129,7 @@ public class MenuMenuSelect : MonoBehaviour
 	/// </summary>
 	private static bool checkPackageAppIsPresent(string package)
 	{
+		if (Application.platform != RuntimePlatform.Android) return false;
 		// root activityを取得する
 		AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject ca = up.GetStatic<AndroidJavaObject>("currentActivity");
