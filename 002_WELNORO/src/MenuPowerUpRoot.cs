@@ -3724,14 +3724,13 @@ public class MenuPowerUpRoot : MonoBehaviour
 		{
 			if (!isParamMode)
 			{
-				// Position 0 is skipped as well as negative positions, so the first diver in the
-				// list is never checked for rarity.
-				if (index > 0)
+				// Negative positions are skipped.
+				if (index >= 0)
 				{
 					m.Add (diversID[index]);
 				}
 			}
-			else if (index > 0)
+			else if (index >= 0)
 			{
 				m.Add (diversParam[index]);
 			}
