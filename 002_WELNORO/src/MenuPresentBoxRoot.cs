@@ -984,8 +984,8 @@ public class MenuPresentBoxRoot : UnityEngine.MonoBehaviour {
 	}
 
 	private bool IsPresentListInItem() {
-		foreach( PresentInfo info in presents ) {
-			SaveData.PresentInfo present = SaveData.GetPresentInfo(info.id);
+		foreach( int id in presentsID ) {
+			SaveData.PresentInfo present = SaveData.GetPresentInfo(id);
 			switch ( present.Type ) {
 				case "gem" :
 				case "item" :
