@@ -160,6 +160,7 @@ public class MenuShopRoot : MonoBehaviour {
 	{
 		if( ServerClient.Instance.IsBusy() == false ){
 			if( ServerClient.Instance.IsError() == true ){
+				ErrorID = (int)ERROR_ID.NETWORK_ERROR;
 				ChangeScreen("error");
 			}
 			else if(Menu.Instance.bShopDCMode){
@@ -1275,10 +1276,10 @@ public class MenuShopRoot : MonoBehaviour {
 		yield return new WaitForSeconds(0.01f);
 		releaseShopItemList();
 		createShopItemList();
-		// After this assignment items and shopDataList are the same list, so the next
-		// releaseShopItemList clears both at once; the loop below also assumes the table children
+		// After this assignment items holds the same rows as shopDataList in its own list; the
+		// loop below also assumes the table children
 		// are still in the same order and count as shopDataList.
-		items = shopDataList;
+		items = new List<ItemInfo>(shopDataList);
 		GameObject obj = gameObject.transform.Find("../menu_shop_select(Clone)").gameObject;
 		Transform itemList = obj.transform.Find("scroll_offset/scroll/Table");
 		int cnt = 0;
