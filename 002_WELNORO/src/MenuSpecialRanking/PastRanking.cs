@@ -188,7 +188,9 @@ namespace MenuSpecialRanking {
 				}
 				// The cache is popped before ReturnProcess reads the top of the stack to choose
 				// where to go.
-				PopChache();
+				if (this.cachedData != null && this.cachedData.Count > 0) {
+					PopChache();
+				}
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Menu", 2);
 				ReturnProcess();
 			};
