@@ -113,6 +113,8 @@ namespace MenuSpecialRanking
 
 				private bool m_isOverall = true;
 
+				public bool IsOverall { get { return m_isOverall; } }
+
 				private void Start ()
 				{
 						// Banner and ranking panel must exist before ParseParameters, because

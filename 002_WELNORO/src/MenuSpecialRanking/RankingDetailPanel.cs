@@ -237,13 +237,17 @@ namespace MenuSpecialRanking
 		}
 
 		/// <summary>
-		/// isOverall is not read here; which list is shown depends only on the panel swap, so every
-		/// call toggles between the two panels.
+		/// RebuildList toggles the detail between its two lists, so nothing changes when the tab of
+		/// the list already shown is tapped.
 		/// </summary>
 		private void SwitchRanking(bool isOverall)
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 
+			if (m_detail.IsOverall == isOverall)
+			{
+				return;
+			}
 			SwitchPanel();
 			m_detail.RebuildList();
 		}
