@@ -2752,7 +2752,7 @@ public class MenuSpecialRoot : MonoBehaviour
 				long compare = now.Day * 10000 + now.Hour * 100 + now.Minute;
 				if(compare - sub >= 0){
 					data.active = false;
-					if(lists[i].icon_list.Count > 0 && lists[i].icon_list.ContainsKey(data.event_id)){
+					if(i < lists.Count && lists[i].icon_list.Count > 0 && lists[i].icon_list.ContainsKey(data.event_id)){
 						GameObject target = lists[i].icon_list[data.event_id];
 						if(data.event_id == (int)TIME_EVENT.GOBBLE_UP_AP_DOWN){
 							level.use_ap = level.use_ap_default;
