@@ -54,7 +54,10 @@ public class MenuSpecialTop : MonoBehaviour
     #region MonoBehaviours
     private void Start()
     {
-        // Without successful entrance data nothing is built, and m_special stays null.
+        // m_special is found first, so the quest routing methods have it even without entrance data.
+        m_special = m_transform.parent.GetComponentInChildren<MenuSpecialRoot>();
+
+        // Without successful entrance data nothing else is built.
         if(SCAPI_EventStageEntrance.Data == null || SCAPI_EventStageEntrance.Data.RESULT != 1)
         {
             m_isRunning = false;
@@ -110,10 +113,6 @@ public class MenuSpecialTop : MonoBehaviour
             Debug.LogError((int)QuestType.CHALLENGE);
             m_questEffects[QuestType.CHALLENGE].ExclamationPointActive();
         }
-
-        // This runs last, so the early return above leaves m_special unset and the quest routing
-        // methods need it.
-        m_special = m_transform.parent.GetComponentInChildren<MenuSpecialRoot>();
     }
 
     /// <summary>
@@ -128,6 +127,9 @@ public class MenuSpecialTop : MonoBehaviour
 
         SpecialQuestEffect questEffect = m_questEffects[QuestType.WEEK];
         SCAPI_EventStageEntrance._WEEK_STAGE_INFO weekStageInfo = SCAPI_EventStageEntrance.Data.WEEK_STAGE_INFO;
+        if(weekStageInfo == null) {
+            return;
+        }
 
         if(weekStageInfo.event_ap != null && weekStageInfo.event_ap.event_on) {
             // The AP amount is shown as what remains to pay, e.g. an amount of 30 shows 70; zero
@@ -216,7 +218,7 @@ public class MenuSpecialTop : MonoBehaviour
             }
         }
         else {
-            QuestToWeekForce();
+            QuestToWeek();
         }
     }
 
