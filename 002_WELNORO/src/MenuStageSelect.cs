@@ -214,7 +214,7 @@ public class MenuStageSelect : MonoBehaviour
 			if (_area.id != 1) {
                 // Each area after area 1 is pushed up by half a height plus half the new area's
                 // height. All areas are centred on 3500 + apos.
-                apos += (int)(maps[maps_count].height * 0.5f + height * 0.5f);
+                apos += (int)(maps[maps.Count - 1].height * 0.5f + height * 0.5f);
 			}
 			root.SetPosition(new Vector2(0, 3500 + apos));
             if (_area.id > 1)
