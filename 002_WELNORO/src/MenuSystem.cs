@@ -142,11 +142,11 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 				sv.ap_recovery_at = sv.playTimeNow;
 				sv.apTime = 0.0d;
 			}
-			// Only one point is added per frame, and the anchor moves to now, so any time beyond
-			// one interval is discarded rather than carried over.
+			// Only one point is added per frame, and the anchor moves forward by one interval, so
+			// any time beyond one interval is carried over to later frames.
 			if( sv.apTime >= sv.ap_recovery_interval ) {
 				sv.ap++;
-				sv.ap_recovery_at = sv.playTimeNow;
+				sv.ap_recovery_at += (long)sv.ap_recovery_interval;
 			}
 		}
 		else {
@@ -414,7 +414,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 			// instead takes the side the knob was left on.
 			if( time < 0.2f ) {
 				// 切り替えている方向では切り替えない
-				if( ( 0 < dir && flag == false ) || ( dir < 0 && flag ) ) {
+				if( ( 0 < dir && flag ) || ( dir < 0 && flag == false ) ) {
 					flag = flag ? false:true;
 				}
 			} else if ( optionFlickObj != null ){
@@ -422,9 +422,9 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 				if( sprite ) {
 					float pos = sprite.transform.localPosition.x;
 					if( pos < 0.0f ) {
-						flag = false;
-					} else if( 0.0f < pos ) {
 						flag = true;
+					} else if( 0.0f < pos ) {
+						flag = false;
 					}
 				}
 			}
@@ -465,7 +465,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 				bool flag = SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB);
 				// While dragging, the knob follows the finger from its resting side and is clamped
 				// to the track.
-				float posBase = flag ? c_halfDist : -c_halfDist;
+				float posBase = flag ? -c_halfDist : c_halfDist;
 				float pos = posBase + flickObj.GetDir();
 				pos = Mathf.Clamp( pos , -c_halfDist , c_halfDist );
 				sprite.transform.localPosition = new Vector3( pos , 0.0f , 0.0f );
