@@ -182,7 +182,10 @@ public class MenuUserNameChangeRoot : MonoBehaviour
 						break;
 
 						default:
-							// 処理なし
+							// 通信エラー
+							callErrorPopup ((int)ERROR_ID.NETWORK_ERROR, (int)SEQ.SELECT, 1);
+
+							SaveData.Data.UserName = string.Copy (oldUserName);
 						break;
 					}
 
@@ -306,7 +309,7 @@ public class MenuUserNameChangeRoot : MonoBehaviour
 				ChangeScreen ("back_to_menu");
 
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
-			} else if (param == 1) {
+			} else if (param == 1 && Seq == (int)SEQ.SELECT) {
 				if (checkName () == true) {
 					ChangeScreen ("send");
 				}
