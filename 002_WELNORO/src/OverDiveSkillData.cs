@@ -106,8 +106,14 @@ public class OverDiveSkillData
 	private string paramParse(out string key, out string value, string str)
 	{
 		int temp = str.IndexOf('[');
-		int temp2 = str.IndexOf(':');
-		int temp3 = str.IndexOf(']');
+		int temp2 = temp < 0 ? -1 : str.IndexOf(':', temp);
+		int temp3 = temp2 < 0 ? -1 : str.IndexOf(']', temp2);
+		if (temp3 < 0)
+		{
+			key = string.Empty;
+			value = string.Empty;
+			return string.Empty;
+		}
 		key = str.Substring(temp + 1, temp2 - temp - 1);
 		value = str.Substring(temp2 + 1, temp3 - temp2 - 1);
 		return str.Substring(temp3 + 1);
