@@ -54,8 +54,8 @@ public class PopupSortExchange : MonoBehaviour
 
     private void setFilter(int index)
     {
-        // Button index 0 is ALL, so filter enum values are offset by one from list indices.
-        _curFilter = (FILTER_EXCHANGE)(index + 1);
+        // Button index 0 is ALL, so filter enum values match list indices.
+        _curFilter = (FILTER_EXCHANGE)index;
 
         toggleAnimationFilter(_exchangeList[index], true);
         _curObject = _exchangeList[index];
@@ -71,8 +71,8 @@ public class PopupSortExchange : MonoBehaviour
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", (int)SoundManager.SE_Result.COMMON_OK);
                 toggleAnimationFilter(_curObject, false);
             }
-            // Button idx maps to _exchangeList[idx - 1], while the filter value is idx.
-            setFilter(idx - 1);
+            // Button idx maps to _exchangeList[idx], and the filter value is idx.
+            setFilter(idx);
         }
     }
 
