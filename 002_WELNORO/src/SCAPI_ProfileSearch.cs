@@ -27,6 +27,10 @@ public class SCAPI_ProfileSearch : SCAPI_Base
 		Data = LitJson.JsonMapper.ToObject<SCAPI_ProfileSearch.ProfileSearch>(res);
 		
 		UpdateTime(Data.CURRENT_TIME);
+		if (!string.IsNullOrEmpty(Data.ACCESS_TOKEN_REGEN))
+		{
+			sc.ACCESS_TOKEN = Data.ACCESS_TOKEN_REGEN;
+		}
 		ResultCode(Data.RESULT);
 		
 		// Success is RESULT equal to 1; the server time is applied even when the call fails.
