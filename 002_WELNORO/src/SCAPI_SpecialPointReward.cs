@@ -79,6 +79,11 @@ public class SCAPI_SpecialPointReward : SCAPI_Base
             Data.POINT_REWARD_LIST = Data.POINT_REWARD_LIST.OrderBy(x => x.complete_flag).ToList();
         }
         
+        if (!string.IsNullOrEmpty(Data.ACCESS_TOKEN_REGEN))
+        {
+            sc.ACCESS_TOKEN = Data.ACCESS_TOKEN_REGEN;
+        }
+
         UpdateTime(Data.CURRENT_TIME);
         ResultCode(Data.RESULT);
         return Data.RESULT == (int)SCAPI.RESULT.OK;
