@@ -27,6 +27,7 @@ public class SCAPI_SpecialRankingSearch : SCAPI_Base
 		Data = LitJson.JsonMapper.ToObject<SCAPI_SpecialRankingSearch.SpecialRankingSearch>(res);
 		
 		UpdateTime(Data.CURRENT_TIME);
+		if (!string.IsNullOrEmpty(Data.ACCESS_TOKEN_REGEN)) sc.ACCESS_TOKEN = Data.ACCESS_TOKEN_REGEN;
 		ResultCode(Data.RESULT);
 		
 		// Only RESULT 1 is success.
