@@ -34,6 +34,10 @@ public class SCAPI_SubstoryStageGradeList : SCAPI_Base
         // time or result code is recorded.
         Data = JsonMapper.ToObject<SubstoryStageGradeListResult>(res);
         this.UpdateTime(Data.CURRENT_TIME);
+        if (!string.IsNullOrEmpty(Data.ACCESS_TOKEN_REGEN))
+        {
+            this.sc.ACCESS_TOKEN = Data.ACCESS_TOKEN_REGEN;
+        }
         this.ResultCode(Data.RESULT);
         // Only RESULT 1 counts as success. Every other code, including the reset value 0, reports
         // failure.
