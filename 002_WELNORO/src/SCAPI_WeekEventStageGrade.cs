@@ -87,7 +87,11 @@ public class SCAPI_WeekEventStageGrade : SCAPI_Base
 		// old list.
 		Data = (WeekEventStageMasterListResult)JsonMapper.ToObject<WeekEventStageMasterListResult>( res );
 		UpdateTime( Data.CURRENT_TIME);
-		// The access token is not refreshed from this response, unlike the profile call.
+		// The access token is refreshed from this response when the server sends a new one.
+		if( !string.IsNullOrEmpty( Data.ACCESS_TOKEN_REGEN ) )
+		{
+			sc.ACCESS_TOKEN = Data.ACCESS_TOKEN_REGEN;
+		}
 		ResultCode( Data.RESULT );
 		// Reports success only when RESULT is 1.
 		return Data.RESULT == 1;
