@@ -434,7 +434,7 @@ public class SkillPanelObject : MonoBehaviour {
     	
 	// Update is called once per frame
 	void Update () {
-        // Buttons are polled every frame, and seq is not checked. A press during the closing
+        // Buttons are polled every frame, and seq is only checked for Yes. A press during the closing
         // countdown resets waitCount to waitCountMax and may overwrite b_Ok or b_Charge. When
         // several buttons report on in the same frame, the last branch wins.
         if (!bSkillActive) {
@@ -479,7 +479,7 @@ public class SkillPanelObject : MonoBehaviour {
             // Confirming a charge sends an ITEM_USE request for one unit of the selected item and
             // sets b_Charge, so the caller sees IsCharge() true once IsEnd() turns true. The
             // request is only sent here, and the result is not awaited before the panel closes.
-            if (skill_charge_yesButton != null && skill_charge_yesButton.IsOn()) {
+            if (seq == 0 && skill_charge_yesButton != null && skill_charge_yesButton.IsOn()) {
                 MapData.AreaStageInfo area = GlobalParamObject.Instance.stageInfo;
                 var info = area.info;
 
