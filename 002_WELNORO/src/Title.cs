@@ -1191,9 +1191,9 @@ public class Title : MonoBehaviour
 						MenuUtil.SetBool(popup, null, "switch", false);
 						MenuUtil.DestroyObject(popup, 10);
 						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
-						// seqNext holds the state saved when the URL-scheme request was sent
-						// (always MENU, see OnApplicationPause), and the OK button returns to it.
-						this.seq = this.seqNext;
+						// The OK button returns to MENU, the state the URL-scheme requests are
+						// sent from (see OnApplicationPause).
+						this.seq = SEQ.MENU;
 					};
 				}
 
