@@ -17,7 +17,8 @@ public class TweenValueLong : UITweener
 
 	protected override void OnUpdate (float factor, bool isFinished)
 	{
-		value = (long) Mathf.Lerp (from, to, factor);
+		float t = Mathf.Clamp01 (factor);
+		value = (t >= 1f) ? to : from + (long) ((double) (to - from) * t);
 	}
 
 	static public TweenValueLong Begin (GameObject go, float duration, long value, float delay = 0)
