@@ -36,7 +36,7 @@ public class UIViewOverDiveSkillList : MonoBehaviour
         prefab.gameObject.SetActive(false);
         // Runs after each table layout, so the face icon and separator follow the table's actual
         // height rather than a fixed offset.
-        table.onReposition = () =>
+        table.onReposition += () =>
         {
             //tableのサイズを使って位置補正
             var bounds = NGUIMath.CalculateRelativeWidgetBounds(table.transform, false);
