@@ -429,11 +429,12 @@ namespace WELNORO
             CreateHttpHeaders();
 
             // WWWForm - Headers
+            Dictionary<string, string> form_headers = form.headers;
             if (m_headers != null)
             {
                 foreach (KeyValuePair<string, string> entry in m_headers)
                 {
-                    form.headers.Add(entry.Key, entry.Value);
+                    form_headers.Add(entry.Key, entry.Value);
                 }
             }
 
@@ -444,7 +445,7 @@ namespace WELNORO
             }
 
             // Create WWW
-            m_www = new WWW(url, form);
+            m_www = new WWW(url, form.data, form_headers);
 
             if (m_www == null)
             {
@@ -511,12 +512,32 @@ namespace WELNORO
                     m_response_base_data.error_msg = m_rawERROR;
                     m_response_base_data.process_time = "0";
 
+                    if (OnError != null)
+                    {
+                        OnError(m_response_base_data.succ, m_response_base_data.error_msg);
+                    }
+
                     yield break;
                 }
 
                 // Cleanup the string
                 int str_start = m_rawJSON.IndexOf("{");
                 int str_end   = m_rawJSON.LastIndexOf("}");
+
+                if (str_start < 0 || str_end < str_start)
+                {
+                    m_eConnectStatus = eConnectStatus.kConnectError;
+                    m_response_base_data.succ = 0;
+                    m_response_base_data.error_msg = m_rawJSON;
+                    m_response_base_data.process_time = "0";
+
+                    if (OnError != null)
+                    {
+                        OnError(m_response_base_data.succ, m_response_base_data.error_msg);
+                    }
+
+                    yield break;
+                }
 
                 string newJSON = m_rawJSON.Substring(str_start, (str_end-str_start+1) );
                 
