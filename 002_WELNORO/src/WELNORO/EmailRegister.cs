@@ -93,9 +93,9 @@ namespace WELNORO
 			sb.Append(m_base_url);
 
 			sb.Append("?email=");
-			sb.Append(m_request_data.email);
+			sb.Append(System.Uri.EscapeDataString(m_request_data.email ?? ""));
 			sb.Append("&passwd=");
-			sb.Append(m_request_data.password);
+			sb.Append(System.Uri.EscapeDataString(m_request_data.password ?? ""));
 
 			sb.Append("&os_sys=");
 			sb.Append(m_request_base_data.os_sys);
