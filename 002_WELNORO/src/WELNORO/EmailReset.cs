@@ -91,13 +91,13 @@ namespace WELNORO
 			sb.Append(m_base_url);
 			
 			sb.Append("?email=");
-			sb.Append(m_request_data.email);
+			sb.Append(System.Uri.EscapeDataString(m_request_data.email));
 			
 			sb.Append("&new_passwd=");
-			sb.Append(m_request_data.new_password);
+			sb.Append(System.Uri.EscapeDataString(m_request_data.new_password));
 			
 			sb.Append("&reset_key=");
-			sb.Append(m_request_data.reset_key);
+			sb.Append(System.Uri.EscapeDataString(m_request_data.reset_key));
 						
 			sb.Append("&os_sys=");
 			sb.Append(m_request_base_data.os_sys);
