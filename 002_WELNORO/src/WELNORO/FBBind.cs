@@ -103,42 +103,42 @@ namespace WELNORO
 			sb.Append(m_base_url);
 
 			sb.Append("?fast_id=");
-			sb.Append(m_request_data.fast_id);
+			sb.Append(EscapeValue(m_request_data.fast_id));
 
 
 			sb.Append("&facebook_id=");
-			sb.Append(m_request_data.facebook_id);
+			sb.Append(EscapeValue(m_request_data.facebook_id));
 
 			sb.Append("&email=");
-			sb.Append(m_request_data.email);
+			sb.Append(EscapeValue(m_request_data.email));
 			sb.Append("&birthday=");
-			sb.Append(m_request_data.birthday);
+			sb.Append(EscapeValue(m_request_data.birthday));
 			sb.Append("&username=");
-			sb.Append(m_request_data.username);
+			sb.Append(EscapeValue(m_request_data.username));
 
 			sb.Append("&os_sys=");
-			sb.Append(m_request_base_data.os_sys);
+			sb.Append(EscapeValue(m_request_base_data.os_sys));
 
 			sb.Append("&game=");
-			sb.Append(m_request_base_data.game_name);
+			sb.Append(EscapeValue(m_request_base_data.game_name));
 
 			sb.Append("&system_number=");
-			sb.Append(m_request_base_data.system_number);
+			sb.Append(EscapeValue(m_request_base_data.system_number));
 
 			sb.Append("&device_id=");
-			sb.Append(m_request_base_data.device_id);
+			sb.Append(EscapeValue(m_request_base_data.device_id));
 
 			sb.Append("&game_version=");
-			sb.Append(m_request_base_data.game_version);
+			sb.Append(EscapeValue(m_request_base_data.game_version));
 
 			sb.Append("&timestamp=");
-			sb.Append(m_request_base_data.timestamp);
+			sb.Append(EscapeValue(m_request_base_data.timestamp));
 
 			sb.Append("&ip=");
-			sb.Append(m_request_base_data.ip);
+			sb.Append(EscapeValue(m_request_base_data.ip));
 
 			sb.Append("&sign=");
-			sb.Append(m_request_data.fast_sign);
+			sb.Append(EscapeValue(m_request_data.fast_sign));
 
 			m_conn_url = sb.ToString();
 		}
@@ -210,6 +210,11 @@ namespace WELNORO
 
 		public override void ProcessError (string ErrorMessage)
 		{
+		}
+
+		private static string EscapeValue(string value)
+		{
+			return value == null ? null : System.Uri.EscapeDataString(value);
 		}
 
 
