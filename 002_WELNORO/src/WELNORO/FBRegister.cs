@@ -73,11 +73,11 @@ namespace WELNORO {
             // The request field is facebook_id, but the reply returns fb_id. Keep both names as
             // they are.
             sb.Append("?" + "facebook_id" + "=" + m_request_data.facebook_id);
-            // email, username and birthday go into the query without URL encoding, so an '@', a
-            // space or an '&' in them can alter the query.
-            sb.Append("&" + "email" + "=" + m_request_data.email);
-            sb.Append("&" + "username" + "=" + m_request_data.username);
-            sb.Append("&" + "birthday" + "=" + m_request_data.birthday);
+            // email, username and birthday are URL encoded before they go into the
+            // query.
+            sb.Append("&" + "email" + "=" + Uri.EscapeDataString(m_request_data.email ?? ""));
+            sb.Append("&" + "username" + "=" + Uri.EscapeDataString(m_request_data.username ?? ""));
+            sb.Append("&" + "birthday" + "=" + Uri.EscapeDataString(m_request_data.birthday ?? ""));
             sb.Append("&" + "os_sys" + "=" + m_request_base_data.os_sys);
             sb.Append("&" + "game" + "=" + m_request_base_data.game_name);
             sb.Append("&" + "system_number" + "=" + m_request_base_data.system_number);
