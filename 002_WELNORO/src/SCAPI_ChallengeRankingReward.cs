@@ -34,6 +34,7 @@ public class SCAPI_ChallengeRankingReward : SCAPI_Base
 	{
 		Data = JsonMapper.ToObject<ChallengeRankingRewardResult>(res);
 		UpdateTime(Data.CURRENT_TIME);
+		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		ResultCode(Data.RESULT);
 
 		return Data.RESULT == 1;

@@ -83,6 +83,7 @@ public class SCAPI_ChallengeRankingSearch : SCAPI_Base
 	{
 		Data = JsonMapper.ToObject<ChallengeRankingSearch>(res);
 		UpdateTime(Data.CURRENT_TIME);
+		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		ResultCode(Data.RESULT);
 		
 		return Data.RESULT == 1;

@@ -28,6 +28,7 @@ public class SCAPI_DreamMasterSearch : SCAPI_Base
 		Data = LitJson.JsonMapper.ToObject<SCAPI_DreamMasterSearch.DreamMasterSearch>(res);
 		
 		UpdateTime(Data.CURRENT_TIME);
+		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		ResultCode(Data.RESULT);
 		
 		// Only RESULT 1 counts as success; any other code returns false after ResultCode has

@@ -42,6 +42,7 @@ public class SCAPI_ElementLeaderGet : SCAPI_Base
     {
         Data = JsonMapper.ToObject<ElementLeader>(res);
         UpdateTime(Data.CURRENT_TIME);
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         ResultCode(Data.RESULT);
 
         if (Data.RESULT == 1)

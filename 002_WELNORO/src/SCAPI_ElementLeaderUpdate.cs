@@ -29,6 +29,7 @@ public class SCAPI_ElementLeaderUpdate : SCAPI_Base
     {
         Data = JsonMapper.ToObject<Result>(res);
         UpdateTime(Data.CURRENT_TIME);
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         ResultCode(Data.RESULT);
 
         if (Data.RESULT == 1)

@@ -82,6 +82,7 @@ public class SCAPI_EventStageEntrance : SCAPI_Base
     {
         Data = JsonMapper.ToObject<EventStageEntranceResult>(res);
         UpdateTime(Data.CURRENT_TIME);
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         ResultCode(Data.RESULT);
         
         if (Data.RESULT == 1)

@@ -155,6 +155,7 @@ public abstract class SCAPI_EventStageLevelList_Base : SCAPI_Base
     {
         Data = JsonMapper.ToObject<EventStageLevelListResult>(res);
         UpdateTime(Data.CURRENT_TIME);
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         ResultCode(Data.RESULT);
 
         if (Data.RESULT == 1)

@@ -106,6 +106,7 @@ public abstract class SCAPI_SpecialRankingDetail_Base : SCAPI_Base
     {
         Data = LitJson.JsonMapper.ToObject<RankingDetail>(res);
         UpdateTime(Data.CURRENT_TIME);
+        UpdateToken(Data.ACCESS_TOKEN_REGEN);
         ResultCode(Data.RESULT);
         return Data.RESULT == (int)SCAPI.RESULT.OK;
     }

@@ -58,6 +58,7 @@ public class SCAPI_SpecialRankingReward : SCAPI_Base
 		// default values rather than keeping old ones.
 		SCAPI_SpecialRankingReward.Data = JsonMapper.ToObject<SpecialRankingRewardResult>(res);
 		UpdateTime(SCAPI_SpecialRankingReward.Data.CURRENT_TIME);
+		UpdateToken(SCAPI_SpecialRankingReward.Data.ACCESS_TOKEN_REGEN);
 		ResultCode(SCAPI_SpecialRankingReward.Data.RESULT);
 		
 		return SCAPI_SpecialRankingReward.Data.RESULT == 1;

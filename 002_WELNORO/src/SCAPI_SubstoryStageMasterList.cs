@@ -27,6 +27,7 @@ public class SCAPI_SubstoryStageMasterList : SCAPI_Base
     {
         Data = JsonMapper.ToObject<SubstoryStageMasterListResult>(res);
         this.UpdateTime(Data.CURRENT_TIME);
+        this.UpdateToken(Data.ACCESS_TOKEN_REGEN);
         this.ResultCode(Data.RESULT);
         // Success is RESULT 1 only.
         return ((Data.RESULT) == 1);

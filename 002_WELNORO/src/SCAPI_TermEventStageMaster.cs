@@ -28,6 +28,7 @@ public class SCAPI_TermEventStageMaster : SCAPI_Base
     {
         Data = JsonMapper.ToObject<TermEventStageMasterListResult>(res);
         this.UpdateTime(Data.CURRENT_TIME);
+        this.UpdateToken(Data.ACCESS_TOKEN_REGEN);
         this.ResultCode(Data.RESULT);
         // Success is RESULT 1 only.
         return ((Data.RESULT) == 1);
