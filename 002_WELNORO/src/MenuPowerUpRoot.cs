@@ -1631,14 +1631,16 @@ public class MenuPowerUpRoot : MonoBehaviour
 	/// </summary>
 	private void waitServerClientPowerUp()
 	{
-		// An error result and a success result both move on. The error itself is not handled here.
+		// A success result moves on; an error result, which the server client has shown, returns to
+		// the idle step 1 of the check screen.
 		if (SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive)
 		{
 			if (!SingletonMonoBehaviour<ServerClient>.Instance.IsBusy())
 			{
 				if (SingletonMonoBehaviour<ServerClient>.Instance.IsError())
 				{
-					++SubSeq;
+					Menu.Instance.WaitButtonLock(false);
+					SubSeq = 1;
 				}
 				else
 				{
