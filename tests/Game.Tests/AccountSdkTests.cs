@@ -56,17 +56,22 @@ namespace Game.Tests
 		public void EmailRegisterThenLoginGiveTheSameAccount()
 		{
 			EmailRegisterResponseData reg = null;
-			sdk.SendEmailRegisterEx("player@example.com", "secret1", d => reg = d, OnError, OnError);
+			sdk.SendEmailRegisterEx("player+1@example.com", "se&cret+1", d => reg = d, OnError, OnError);
 			Wait(() => reg != null);
 
 			EmailLoginResponseData login = null;
-			sdk.SendEmailLoginEx("player@example.com", "secret1", d => login = d, OnError, OnError);
+			sdk.SendEmailLoginEx("player+1@example.com", "se&cret+1", d => login = d, OnError, OnError);
 			Wait(() => login != null);
 
 			Assert.Equal(0, errorId);
 			Assert.Equal(reg.uid, login.uid);
 			Assert.Equal(reg.email_id, login.email_id);
 			Assert.Equal(reg.email_sign, login.email_sign);
+			// the address is kept as typed: the forgotten-password request finds it
+			EmailForgetResponseData forget = null;
+			sdk.SendEmailForgetEx("player+1@example.com", d => forget = d, OnError, OnError);
+			Wait(() => forget != null);
+			Assert.NotNull(account.ResetKeyOf("player+1@example.com"));
 		}
 
 		[Fact]

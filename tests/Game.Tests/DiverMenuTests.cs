@@ -210,6 +210,16 @@ namespace Game.Tests
 			Assert.Equal("0/50", Label("sell_info/select/exp_value"));
 			Tap("faceicon_for_list_v2(Clone)#5");
 			Assert.Equal("500", Label("sell_info/money/money_value"));
+			// a sale the server refuses keeps the diver here as well
+			int held = SaveData.Data.diverList.Count;
+			Servers.Game.FailNext("/user/diver/sell/");
+			Tap("sell_info/btn_ok");
+			Settle("common_popup_2btn(Clone)");
+			Tap("pos/btn_yes");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("prefabErrorPopup(Clone)") != null, 300));
+			Tap("prefabErrorPopup(Clone)/pos/btn_ok");
+			Engine.Run(60);
+			Assert.Equal(held, SaveData.Data.diverList.Count);
 			Tap("sell_info/btn_ok");
 			Settle("common_popup_2btn(Clone)");
 			Tap("pos/btn_yes");

@@ -242,6 +242,11 @@ namespace Game.Tests
 			Settle("ranking_detail_list_item(Clone)");
 			Assert.Equal(new[] { "Cyan", "Brio", "Aster" }, Object.FindObjectsOfType<MenuSpecialRanking.RankingDetailListItem>()
 				.Select(r => r.transform.Find("userName").GetComponent<UILabel>().text));
+			// its tab tapped again keeps the overall list
+			Assert.True(Scenes.Call("MenuSpecialRanking.RankingDetailPanel.OnClick_Overall"));
+			Settle("ranking_detail_list_item(Clone)");
+			Assert.Equal(new[] { "Cyan", "Brio", "Aster" }, Object.FindObjectsOfType<MenuSpecialRanking.RankingDetailListItem>()
+				.Select(r => r.transform.Find("userName").GetComponent<UILabel>().text));
 
 			Tap("buttonReward");
 			Settle("prefabListItem0(Clone)");

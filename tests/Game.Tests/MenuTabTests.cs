@@ -103,6 +103,15 @@ namespace Game.Tests
 			OpenMenu(Transfer);
 			UntilShown("option_transfer(Clone)");
 			Type("input_txt", "pass1234");
+			// a refused request shows no code, and the screen takes the input again
+			Servers.Game.FailNext("/user/transfer/update/password/", -9000);
+			Tap("option_transfer(Clone)/pos/btn_ok");
+			Until(() => GameObject.Find("prefabErrorPopup(Clone)") != null);
+			Tap("prefabErrorPopup(Clone)/pos/btn_ok");
+			UntilShown("common_popup_1btn(Clone)");
+			Assert.Null(GameObject.Find("option_transfer_popup(Clone)"));
+			Tap("common_popup_1btn(Clone)/pos/btn_ok");
+			Engine.Run(60);
 			Tap("option_transfer(Clone)/pos/btn_ok");
 			UntilShown("option_transfer_popup(Clone)");
 			Assert.Equal(Player.TransferCode, Text("option_transfer_popup(Clone)/pos/code/input_txt"));

@@ -95,5 +95,22 @@ namespace Game.Tests
 			Assert.StartsWith("/user/item/list/" + client.SESSION_ID + "@" + token, paths[paths.Length - 2]);
 			Assert.StartsWith("/user/presentbox/list/" + client.SESSION_ID + "@" + client.ACCESS_TOKEN, paths[paths.Length - 1]);
 		}
+
+		[Fact]
+		public void TheEventScreensRepliesHandOnARegeneratedToken()
+		{
+			Login();
+			foreach (ServerClient.SEQ seq in new[] { ServerClient.SEQ.SPECIAL_TOP_ENTRANCE, ServerClient.SEQ.SPECIAL_WEEK_LEVEL_GET })
+			{
+				string token = client.ACCESS_TOKEN;
+				server.RegenerateTokenOnNextReply = true;
+				client.Request(seq, 1);
+				Run();
+				Assert.NotEqual(token, client.ACCESS_TOKEN);
+				client.Request(ServerClient.SEQ.USER_ITEM_LIST);
+				Run();
+				Assert.False(client.IsError());
+			}
+		}
 	}
 }

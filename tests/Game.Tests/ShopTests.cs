@@ -152,11 +152,26 @@ namespace Game.Tests
 			Assert.Equal(player.ApMax, player.Ap);
 
 			TapShown("common_popup_1btn_small(Clone)/pos/btn_ok");
+			// the list the purchase refreshed is built again on the way back from the DC shop
+			TapShown("Table/shop_list_01(Clone)");
+			TapShown("dc_shop_select(Clone)/title/btn_back");
 			TapShown("Table/shop_item(Clone)");
 			TapShown("common_popup_2btn(Clone)/pos/btn_yes");
 			Assert.True(Shows("common_popup_1btn(Clone)/pos/title_txt", Message("sr_error_ap_full_title")));
 			Assert.Empty(Engine.Exceptions);
 			Assert.Equal(45, player.Gems);
+		}
+
+		[Fact]
+		public void AShopListTheServerRefusesEndsInTheShopsErrorPopup()
+		{
+			ToMenu();
+			Servers.Game.FailNext("/game/shop/list/get/");
+			Assert.True(Scenes.Call("FooterRoot.OnClickTabShop"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("prefabErrorPopup(Clone)") != null, 600));
+			Tap("prefabErrorPopup(Clone)/pos/btn_ok");
+			TapShown("common_popup_1btn(Clone)/pos/btn_ok");
+			Assert.Empty(Engine.Exceptions);
 		}
 
 		[Fact]

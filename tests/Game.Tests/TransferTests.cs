@@ -90,6 +90,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALinkThatAlsoCarriesAFailingTransferEndsAtTheTitlesMenuAfterItsTwoPopups()
+		{
+			Servers.ReturningPlayer();
+			LaunchToTitle();
+			OpenLink("mp=response_param:link-7f3a&tr=response_param:none");
+			Tap("btn_support");
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.True(Engine.RunUntil(() => GameObject.Find("errorPopupRc(Clone)") != null, 300));
+				Tap("errorPopupRc(Clone)/pos/btn_ok");
+				Engine.Run(30);
+			}
+			Engine.Run(60);
+			Assert.Null(GameObject.Find("errorPopupRc(Clone)"));
+		}
+
+		[Fact]
 		public void ASerialCodeFromAUrlSchemeIsRedeemedAtTheStart()
 		{
 			GameServer.Player player = Servers.ReturningPlayer();
