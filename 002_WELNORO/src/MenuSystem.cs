@@ -249,7 +249,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
                 Transform volumeSld = optionParts.transform.Find("volume_slider/Slider");
                 if (volumeSld != null) {
 				    slider[i] = volumeSld.GetComponent<UISlider>();
-				    if ( (UnityEngine.Object)slider[i] != (UnityEngine.Object)null ) {
+				    if ( slider[i] != null ) {
 					    // The slider's full range is twice the default volume, so a saved value
 					    // equal to the default sits at the midpoint.
 					    float volumeDefaultMaxBase = SingletonMonoBehaviour<SoundManager>.Instance.GetVolumeDefault( (SaveData.VOLUME_ID)(i) ) * 2.0f;
@@ -284,7 +284,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 	/// </summary>
 	public void SwitchOptionButton( bool flag , GameObject obj )
 	{
-		if( (UnityEngine.Object)obj != (UnityEngine.Object)null ) {
+		if( obj != null ) {
 			UILabel label;
 
 			label = obj.transform.Find("switch/on").GetComponent<UILabel>();
@@ -449,7 +449,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 		// スライダー
 		for( int i=0 ; i<(int)TYPE_SLIDER.COUNT ; ++i )
 		{
-			if( (UnityEngine.Object)sliderObj[i] != (UnityEngine.Object)null ) {
+			if( sliderObj[i] != null ) {
 				float volumeDefaultMaxBase = SingletonMonoBehaviour<SoundManager>.Instance.GetVolumeDefault( (SaveData.VOLUME_ID)(i) ) * 2.0f;
 				// Inverse of the mapping in InitOptionButton: slider 0..1 spans 0 to twice the
 				// default, saved as a percent integer.
@@ -459,7 +459,7 @@ public class MenuSystem : SingletonMonoBehaviour<MenuSystem>{
 		}
 
 		// フリックボタン
-		if( (UnityEngine.Object)flickObj != (UnityEngine.Object)null && flickObj.IsTap()) {
+		if( flickObj != null && flickObj.IsTap()) {
 			UISprite sprite = optionObj.transform.Find("switch/switch_move").GetComponent<UISprite>();
 			if( sprite != null ) {
 				bool flag = SaveData.TestFlag(SaveData.SYSTEM_FLAG.HIDE_ATB);

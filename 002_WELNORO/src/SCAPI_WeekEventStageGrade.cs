@@ -85,7 +85,7 @@ public class SCAPI_WeekEventStageGrade : SCAPI_Base
 	{
 		// Replaces the whole Data object, so any reference kept to the old object still holds the
 		// old list.
-		Data = (WeekEventStageMasterListResult)JsonMapper.ToObject<WeekEventStageMasterListResult>( res );
+		Data = JsonMapper.ToObject<WeekEventStageMasterListResult>( res );
 		UpdateTime( Data.CURRENT_TIME);
 		// The access token is refreshed from this response when the server sends a new one.
 		if( !string.IsNullOrEmpty( Data.ACCESS_TOKEN_REGEN ) )

@@ -70,7 +70,7 @@ public class SCAPI_WeekEventStageMaster : SCAPI_Base
 	public override bool Done( string res )
 	{
 		// Replaces Data entirely, so references kept to the old object still see the old list.
-		Data = (WeekEventStageMasterListResult)JsonMapper.ToObject<WeekEventStageMasterListResult>( res );
+		Data = JsonMapper.ToObject<WeekEventStageMasterListResult>( res );
 		UpdateTime( Data.CURRENT_TIME);
 		UpdateToken( Data.ACCESS_TOKEN_REGEN );
 		ResultCode( Data.RESULT );

@@ -19,7 +19,7 @@ public class SCAPI_UserProfile : SCAPI_Base
 	public override bool Done(string res) {
 		// The time, token and result code are applied before RESULT is checked, so they are taken
 		// even from a failed response.
-		Data = (UserProfile)JsonMapper.ToObject<UserProfile>(res);
+		Data = JsonMapper.ToObject<UserProfile>(res);
 		UpdateTime(Data.CURRENT_TIME);
 		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		ResultCode(Data.RESULT);

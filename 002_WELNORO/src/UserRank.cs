@@ -15,7 +15,7 @@ public class SCAPI_UserRank : SCAPI_Base
 		sc.createConnectPost_SID ("/user/profile/update/userRank/" + sc.SESSION_ID + "@" + sc.ACCESS_TOKEN + "/" + sc.currentStringParam);
 	}
 	public override bool Done( string res ){
-		Data = (UserRank)JsonMapper.ToObject<UserRank>(res);
+		Data = JsonMapper.ToObject<UserRank>(res);
 		UpdateTime(Data.CURRENT_TIME);
 		UpdateToken(Data.ACCESS_TOKEN_REGEN);
 		ResultCode(Data.RESULT);
