@@ -84,16 +84,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	{
 		// The grid is indexed [x, y] with y = 0 at the bottom. Gems fall toward lower y.
 		fieldBlocks = new BlockObject[7, 9];
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
 			bottomBlockStatus.Add(BlockObject.BLOCK_STATUS.ZERO);
 		}
-		for (int j = 0; j < 7; j++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int k = 0; k < 9; k++)
+			for (int y = 0; y < 9; y++)
 			{
-				fieldBlocks[j, k] = new BlockObject();
-				fieldBlocks[j, k].Init(new Vector2(j, k));
+				fieldBlocks[x, y] = new BlockObject();
+				fieldBlocks[x, y].Init(new Vector2(x, y));
 			}
 		}
 		deleteGemCount = new List<int>();
@@ -101,23 +101,23 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public void gemLoad()
 	{
-		GameObject gameObject;
+		GameObject gemEffectRoot;
 		if (SaveData.TestFlag(SaveData.SYSTEM_FLAG.LOW_SPEC))
 		{
-			gameObject = Object.Instantiate(Resources.Load("Gem2DEs") as GameObject);
+			gemEffectRoot = Object.Instantiate(Resources.Load("Gem2DEs") as GameObject);
 			SingletonMonoBehaviour<GameSystem>.Instance.field.bgBloom.maskColor.a = 0f;
 		}
 		else
 		{
-			gameObject = Object.Instantiate(Resources.Load("Gem2DE") as GameObject);
+			gemEffectRoot = Object.Instantiate(Resources.Load("Gem2DE") as GameObject);
 		}
-		gems_2de.Add(gameObject.transform.Find("white").GetComponent<gem_2d_eff>());
-		gems_2de.Add(gameObject.transform.Find("red").GetComponent<gem_2d_eff>());
-		gems_2de.Add(gameObject.transform.Find("blue").GetComponent<gem_2d_eff>());
-		gems_2de.Add(gameObject.transform.Find("green").GetComponent<gem_2d_eff>());
-		gems_2de.Add(gameObject.transform.Find("purple").GetComponent<gem_2d_eff>());
-		gems_2de.Add(gameObject.transform.Find("life").GetComponent<gem_2d_eff>());
-		gems_2de.Add(gameObject.transform.Find("multi").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("white").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("red").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("blue").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("green").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("purple").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("life").GetComponent<gem_2d_eff>());
+		gems_2de.Add(gemEffectRoot.transform.Find("multi").GetComponent<gem_2d_eff>());
 		if (SaveData.TestFlag(SaveData.SYSTEM_FLAG.LOW_SPEC))
 		{
 			pfBlocks[6] = Resources.Load("INGame/fx_gem_rainbow_eco") as GameObject;
@@ -136,31 +136,31 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	public void CreateField()
 	{
 		short[,] fieldData = SingletonMonoBehaviour<GameSystem>.Instance.mapData.Info.fieldData;
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int y = 0; y < 9; y++)
 			{
-				fieldBlocks[i, j].setStatus(BlockObject.BLOCK_STATUS.BLOCK_NONE);
-				fieldBlocks[i, j].setElement(ELEMENT.NONE);
+				fieldBlocks[x, y].setStatus(BlockObject.BLOCK_STATUS.BLOCK_NONE);
+				fieldBlocks[x, y].setElement(ELEMENT.NONE);
 			}
 		}
-		for (int k = 0; k < 7; k++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int l = 0; l < 9; l++)
+			for (int y = 0; y < 9; y++)
 			{
 				// The map data is stored [row, column] with row 0 at the top, so it is flipped on
 				// read. For example, map row 0 becomes grid y = 8.
-				if (fieldData[8 - l, k] == 1)
+				if (fieldData[8 - y, x] == 1)
 				{
-					fieldBlocks[k, l].setStatus(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK);
+					fieldBlocks[x, y].setStatus(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK);
 				}
 			}
 		}
 		int count = SingletonMonoBehaviour<GameSystem>.Instance.mapData.InitSets.Count;
-		for (int m = 0; m < count; m++)
+		for (int i = 0; i < count; i++)
 		{
-			int x = SingletonMonoBehaviour<GameSystem>.Instance.mapData.InitSets[m].x;
-			int y = SingletonMonoBehaviour<GameSystem>.Instance.mapData.InitSets[m].y;
+			int x = SingletonMonoBehaviour<GameSystem>.Instance.mapData.InitSets[i].x;
+			int y = SingletonMonoBehaviour<GameSystem>.Instance.mapData.InitSets[i].y;
 			int element = get_element();
 			fieldBlocks[x, y].SetOffset(new Vector2(0f, 0f));
 			fieldBlocks[x, y].setDir(0);
@@ -174,11 +174,11 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public BlockObject CreateBlockObject(int GridX, int GridY, int element, Vector2 distance, bool MultiGem2 = false)
 	{
-		int num = GridX;
-		int num2 = GridY;
+		int x = GridX;
+		int y = GridY;
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
 		GameFieldObject field = SingletonMonoBehaviour<GameSystem>.Instance.field;
-		BlockObject blockObject = fieldBlocks[num, num2];
+		BlockObject blockObject = fieldBlocks[x, y];
 		blockObject.ReleaseBindObject();
 		// A forceGem entry keyed by the next uid overrides the requested colour. Every path still
 		// uses and advances blockUID, so uids stay unique and in step with the saved counter.
@@ -201,54 +201,54 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 			blockObject.uid = blockUID++;
 			blockObject.element = (ELEMENT)element;
 		}
-		Vector2 vector = new Vector2(instance.offset_x + num * instance.bwidth + distance.x, instance.offset_y + num2 * instance.bheight + distance.y);
-		blockObject.position2D = vector + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
+		Vector2 cellOrigin = new Vector2(instance.offset_x + x * instance.bwidth + distance.x, instance.offset_y + y * instance.bheight + distance.y);
+		blockObject.position2D = cellOrigin + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
 		blockObject.position3D = SingletonMonoBehaviour<GameSystem>.Instance.field.CamNGUI.ScreenToWorldPoint(new Vector3(blockObject.position2D.x, blockObject.position2D.y, 0f));
-		GameObject gameObject = null;
+		GameObject prefab = null;
 		// A multi gem (element 6) with MultiGem2 uses the second rainbow prefab plus an extra
 		// effect. Every other case uses the per-element prefab, if one is loaded.
 		if (element == 6 && MultiGem2)
 		{
-			gameObject = pfBlocks[7];
+			prefab = pfBlocks[7];
 		}
-		if (gameObject != null)
+		if (prefab != null)
 		{
-			blockObject.gem_effect = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, gameObject);
-			blockObject.gem_effect.transform.localPosition = instance.getLocalPosition(num, num2);
-			GameObject obj = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, field.EffectManager.PfEffect[8]);
-			obj.transform.localPosition = instance.getLocalPosition(num, num2);
+			blockObject.gem_effect = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, prefab);
+			blockObject.gem_effect.transform.localPosition = instance.getLocalPosition(x, y);
+			GameObject extraEffect = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, field.EffectManager.PfEffect[8]);
+			extraEffect.transform.localPosition = instance.getLocalPosition(x, y);
 		}
 		else
 		{
 			if (pfBlocks[element] != null)
 			{
 				blockObject.gem_effect = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, pfBlocks[element]);
-				blockObject.gem_effect.transform.localPosition = instance.getLocalPosition(num, num2);
+				blockObject.gem_effect.transform.localPosition = instance.getLocalPosition(x, y);
 			}
 		}
-		CheckCreateEffectMulti(num, num2, blockObject, (ELEMENT)element);
+		CheckCreateEffectMulti(x, y, blockObject, (ELEMENT)element);
 		return blockObject;
 	}
 
 	public override void OnRestoreData(PlayData data)
 	{
-		PlayData._PUZZLE_INFO pUZZLE_INFO = data.RESUME_INFO.PUZZLE_INFO;
-		if (pUZZLE_INFO == null)
+		PlayData._PUZZLE_INFO puzzleInfo = data.RESUME_INFO.PUZZLE_INFO;
+		if (puzzleInfo == null)
 		{
 			return;
 		}
-		if (pUZZLE_INFO.colorDropUpRateData != null)
+		if (puzzleInfo.colorDropUpRateData != null)
 		{
-			colorDropUpSurplusTurn = pUZZLE_INFO.colorDropUpSurplusTurn;
-			colorDropUpSurplusMaxTurn = pUZZLE_INFO.colorDropUpSurplusMaxTurn;
-			ColorDropUpResultElementList = pUZZLE_INFO.colorDropUpResultElementList;
-			ColorDropUpTargetElementList = pUZZLE_INFO.colorDropUpTargetElementList;
+			colorDropUpSurplusTurn = puzzleInfo.colorDropUpSurplusTurn;
+			colorDropUpSurplusMaxTurn = puzzleInfo.colorDropUpSurplusMaxTurn;
+			ColorDropUpResultElementList = puzzleInfo.colorDropUpResultElementList;
+			ColorDropUpTargetElementList = puzzleInfo.colorDropUpTargetElementList;
 			colorDropUpRateData = new GameSystemData.GemElementRate();
-			for (int i = 0; i < pUZZLE_INFO.colorDropUpRateData.Count; i++)
+			for (int i = 0; i < puzzleInfo.colorDropUpRateData.Count; i++)
 			{
 				// This assumes the saved list is no longer than GemElementRate.rate. A longer
 				// saved list would go out of range.
-				colorDropUpRateData.rate[i] = (float)pUZZLE_INFO.colorDropUpRateData[i];
+				colorDropUpRateData.rate[i] = (float)puzzleInfo.colorDropUpRateData[i];
 			}
 		}
 		// blockUID is restored so new gems continue the saved uid sequence and forceGem keys keep
@@ -258,18 +258,18 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public override void OnWriteData(PlayData data)
 	{
-		PlayData._PUZZLE_INFO pUZZLE_INFO = data.RESUME_INFO.PUZZLE_INFO;
+		PlayData._PUZZLE_INFO puzzleInfo = data.RESUME_INFO.PUZZLE_INFO;
 		// Boost data is written only while a rate table exists. The uid counter is always written.
 		if (ColorDropUpRateData != null)
 		{
-			pUZZLE_INFO.colorDropUpSurplusTurn = colorDropUpSurplusTurn;
-			pUZZLE_INFO.colorDropUpSurplusMaxTurn = colorDropUpSurplusMaxTurn;
-			pUZZLE_INFO.colorDropUpResultElementList = ColorDropUpResultElementList;
-			pUZZLE_INFO.colorDropUpTargetElementList = ColorDropUpTargetElementList;
-			pUZZLE_INFO.colorDropUpRateData = new List<double>();
-			foreach (float num in ColorDropUpRateData.rate)
+			puzzleInfo.colorDropUpSurplusTurn = colorDropUpSurplusTurn;
+			puzzleInfo.colorDropUpSurplusMaxTurn = colorDropUpSurplusMaxTurn;
+			puzzleInfo.colorDropUpResultElementList = ColorDropUpResultElementList;
+			puzzleInfo.colorDropUpTargetElementList = ColorDropUpTargetElementList;
+			puzzleInfo.colorDropUpRateData = new List<double>();
+			foreach (float rate in ColorDropUpRateData.rate)
 			{
-				pUZZLE_INFO.colorDropUpRateData.Add(num);
+				puzzleInfo.colorDropUpRateData.Add(rate);
 			}
 		}
 		data.RESUME_INFO.blockUID = blockUID;
@@ -304,14 +304,14 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		{
 			// The rainbow-drop effect plays only when the gem is in the visible rows. A multi gem
 			// in spawn row 8 keeps its effect hidden.
-			bool flag = GridY < 8;
-			if (flag)
+			bool visible = GridY < 8;
+			if (visible)
 			{
 				Vector3 gridScreenToWorldPoint = SingletonMonoBehaviour<GameFieldParam>.Instance.getGridScreenToWorldPoint(GridX, GridY);
 				SingletonMonoBehaviour<GameFieldEffectManager>.Instance.CreateEffect(GameFieldEffectManager.EFFECT_ID.RAINBOW_DROP, gridScreenToWorldPoint, ELEMENT.WHITE);
 			}
 			block.specialPow = SingletonMonoBehaviour<GameSystem>.Instance.field.ComboCtx.ComboDefaultPow;
-			block.ActiveEffect(flag);
+			block.ActiveEffect(visible);
 		}
 	}
 
@@ -327,45 +327,45 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		{
 			Gems = SingletonMonoBehaviour<RootController>.Instance.mapData.Gems;
 		}
-		List<ELEMENT> list = Gems;
-		float[] array = GemAppearRates;
+		List<ELEMENT> elements = Gems;
+		float[] rates = GemAppearRates;
 		if (colorDropUpSurplusTurn > 0 && ColorDropUpRateData != null)
 		{
-			list = ColorDropUpResultElementList;
-			array = ColorDropUpRateData.rate;
+			elements = ColorDropUpResultElementList;
+			rates = ColorDropUpRateData.rate;
 		}
-		int count = list.Count;
+		int count = elements.Count;
 		// With an empty list, this falls back to a uniform pick among elements 0..4.
 		if (count <= 0)
 		{
 			return Random.Range(0, 5);
 		}
-		float num = 0f;
+		float total = 0f;
 		for (int i = 0; i < count; i++)
 		{
-			num += array[(int)list[i]];
+			total += rates[(int)elements[i]];
 		}
-		float num2 = Random.value * num;
-		num = 0f;
+		float roll = Random.value * total;
+		total = 0f;
 		for (int j = 0; j < count; j++)
 		{
-			num += array[(int)list[j]];
-			if (num2 < num)
+			total += rates[(int)elements[j]];
+			if (roll < total)
 			{
-				return (int)list[j];
+				return (int)elements[j];
 			}
 		}
 		// This fallback covers a float rounding case where the roll is not below the final running
 		// total.
-		return (int)list[count - 1];
+		return (int)elements[count - 1];
 	}
 
 	public void UpdateBlockPosition(int x, int y)
 	{
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
 		BlockObject blockObject = fieldBlocks[x, y];
-		Vector2 vector = new Vector2(instance.offset_x + x * instance.bwidth, instance.offset_y + y * instance.bheight);
-		blockObject.position2D = vector + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
+		Vector2 cellOrigin = new Vector2(instance.offset_x + x * instance.bwidth, instance.offset_y + y * instance.bheight);
+		blockObject.position2D = cellOrigin + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
 		blockObject.position3D = SingletonMonoBehaviour<GameSystem>.Instance.field.CamNGUI.ScreenToWorldPoint(new Vector3(blockObject.position2D.x, blockObject.position2D.y, 0f));
 	}
 
@@ -394,16 +394,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	private void UpdateBlockList()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int y = 0; y < 9; y++)
 			{
-				fieldBlocks[i, j].Clear(BlockObject.BLOCK_STATUS.BLOCK_SELECTED);
+				fieldBlocks[x, y].Clear(BlockObject.BLOCK_STATUS.BLOCK_SELECTED);
 			}
 		}
-		foreach (BlockObject item in SingletonMonoBehaviour<GameSystem>.Instance.field.selList)
+		foreach (BlockObject selected in SingletonMonoBehaviour<GameSystem>.Instance.field.selList)
 		{
-			item.Set(BlockObject.BLOCK_STATUS.BLOCK_SELECTED);
+			selected.Set(BlockObject.BLOCK_STATUS.BLOCK_SELECTED);
 		}
 	}
 
@@ -427,16 +427,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	public void SetPositionBlockObject(int x, int y, Vector2 distance, bool bSetField = false)
 	{
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
-		Vector2 vector = new Vector2(instance.offset_x + x * instance.bwidth + distance.x, instance.offset_y + y * instance.bheight + distance.y);
+		Vector2 cellOrigin = new Vector2(instance.offset_x + x * instance.bwidth + distance.x, instance.offset_y + y * instance.bheight + distance.y);
 		BlockObject blockObject = fieldBlocks[x, y];
-		blockObject.position2D = vector + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
+		blockObject.position2D = cellOrigin + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
 		blockObject.position3D = SingletonMonoBehaviour<GameSystem>.Instance.field.CamNGUI.ScreenToWorldPoint(new Vector3(blockObject.position2D.x, blockObject.position2D.y, 0f));
 		if (bSetField)
 		{
 			blockObject.SetOffset(distance);
 		}
-		Vector2 vector2 = instance.getLocalPosition(x, y) + distance / 2f;
-		blockObject.MoveEffect(vector2);
+		Vector2 effectPosition = instance.getLocalPosition(x, y) + distance / 2f;
+		blockObject.MoveEffect(effectPosition);
 		bool active = y < 8;
 		blockObject.ActiveEffect(active);
 	}
@@ -444,20 +444,20 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	private void MoveBlock(int dst_x, int dst_y, int src_x, int src_y)
 	{
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
-		int num = src_x - dst_x;
+		int dir = src_x - dst_x;
 		fieldBlocks[dst_x, dst_y].MoveBindObject(fieldBlocks[src_x, src_y]);
 		Vector2 offset = fieldBlocks[src_x, src_y].GetOffset();
-		offset.x += (float)num * instance.bwidth;
-		// The offset is the destination's distance from the source, one row up and num columns to
+		offset.x += (float)dir * instance.bwidth;
+		// The offset is the destination's distance from the source, one row up and dir columns to
 		// the side. UpdateMovingBlock shrinks it to zero to animate the fall.
 		offset.y += instance.bheight;
 		fieldBlocks[dst_x, dst_y].SetOffset(offset);
 		// Only the item flag carries over to the destination. All other status bits are reset to
 		// MOVE.
-		BlockObject.BLOCK_STATUS bLOCK_STATUS = fieldBlocks[src_x, src_y].getStatus() & BlockObject.BLOCK_STATUS.BLOCK_ITEM;
+		BlockObject.BLOCK_STATUS itemStatus = fieldBlocks[src_x, src_y].getStatus() & BlockObject.BLOCK_STATUS.BLOCK_ITEM;
 		fieldBlocks[dst_x, dst_y].setElement(fieldBlocks[src_x, src_y].getElement());
-		fieldBlocks[dst_x, dst_y].setStatus(BlockObject.BLOCK_STATUS.BLOCK_MOVE | bLOCK_STATUS);
-		fieldBlocks[dst_x, dst_y].setDir(num);
+		fieldBlocks[dst_x, dst_y].setStatus(BlockObject.BLOCK_STATUS.BLOCK_MOVE | itemStatus);
+		fieldBlocks[dst_x, dst_y].setDir(dir);
 		fieldBlocks[dst_x, dst_y].vel = fieldBlocks[src_x, src_y].vel;
 		fieldBlocks[dst_x, dst_y].setReserved(null);
 		fieldBlocks[dst_x, dst_y].uid = fieldBlocks[src_x, src_y].uid;
@@ -469,8 +469,8 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		fieldBlocks[src_x, src_y].InitParam();
 		fieldBlocks[src_x, src_y].setReserved(reserved);
 		BlockObject blockObject = fieldBlocks[dst_x, dst_y];
-		Vector2 vector = new Vector2(instance.offset_x + dst_x * instance.bwidth + blockObject.offset.x, instance.offset_y + dst_y * instance.bheight + blockObject.offset.y);
-		blockObject.position2D = vector + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
+		Vector2 cellOrigin = new Vector2(instance.offset_x + dst_x * instance.bwidth + blockObject.offset.x, instance.offset_y + dst_y * instance.bheight + blockObject.offset.y);
+		blockObject.position2D = cellOrigin + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
 		blockObject.position3D = SingletonMonoBehaviour<GameSystem>.Instance.field.CamNGUI.ScreenToWorldPoint(new Vector3(blockObject.position2D.x, blockObject.position2D.y, 0f));
 	}
 
@@ -541,32 +541,32 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	private bool isMVBlock_ReservedLine(int x, int sy)
 	{
-		for (int i = sy; i < 9; i++)
+		for (int y = sy; y < 9; y++)
 		{
-			if (fieldBlocks[x, i].getReserved() != null)
+			if (fieldBlocks[x, y].getReserved() != null)
 			{
 				return true;
 			}
-			if (isMvBlock_Move(x, i))
+			if (isMvBlock_Move(x, y))
 			{
 				return true;
 			}
-			if (isMvBlock_Lock(x, i))
+			if (isMvBlock_Lock(x, y))
 			{
 				break;
 			}
 		}
-		for (int num = sy - 1; num >= 0; num--)
+		for (int y = sy - 1; y >= 0; y--)
 		{
-			if (fieldBlocks[x, num].getReserved() != null)
+			if (fieldBlocks[x, y].getReserved() != null)
 			{
 				return true;
 			}
-			if (isMvBlock_Move(x, num))
+			if (isMvBlock_Move(x, y))
 			{
 				return true;
 			}
-			if (isMvBlock_Lock(x, num))
+			if (isMvBlock_Lock(x, y))
 			{
 				break;
 			}
@@ -581,170 +581,170 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public void CheckMoveBlock()
 	{
-		int num1 = 7;
-		int num2 = 9;
-		for (int l = 1; l < num2; l++)
+		int columnCount = 7;
+		int rowCount = 9;
+		for (int y = 1; y < rowCount; y++)
 		{
-			for (int m = 0; m < num1; m++)
+			for (int x = 0; x < columnCount; x++)
 			{
-				if (isMvBlock_Ready(m, l) && isMvBlock_Space(m, l - 1))
+				if (isMvBlock_Ready(x, y) && isMvBlock_Space(x, y - 1))
 				{
-					MvBlock_Move(m, l, m, l - 1);
+					MvBlock_Move(x, y, x, y - 1);
 				}
 			}
 		}
 		// The column scan direction flips on every call, so neither side is always favoured when
 		// slides compete.
 		BlockFallFlag = BlockFallFlag ^ 1;
-		List<int>[] array = new List<int>[num1];
-		for (int n = 0; n < num1; n++)
+		List<int>[] slideSources = new List<int>[columnCount];
+		for (int x = 0; x < columnCount; x++)
 		{
-			array[n] = new List<int>();
+			slideSources[x] = new List<int>();
 		}
-		for (int num3 = num2 - 1; num3 > 0; num3--)
+		for (int y = rowCount - 1; y > 0; y--)
 		{
-			for (int num4 = 0; num4 < num1; num4++)
+			for (int x = 0; x < columnCount; x++)
 			{
-				array[num4].Clear();
+				slideSources[x].Clear();
 			}
-			for (int num5 = 0; num5 < num1; num5++)
+			for (int step = 0; step < columnCount; step++)
 			{
 				// On odd calls the columns are scanned right to left.
-				int num6 = ((BlockFallFlag == 0) ? num5 : (num1 - 1 - num5));
-				if (!isMvBlock_Ready(num6, num3))
+				int x = ((BlockFallFlag == 0) ? step : (columnCount - 1 - step));
+				if (!isMvBlock_Ready(x, y))
 				{
 					continue;
 				}
-				bool flag = false;
-				bool flag2 = false;
-				bool flag3 = false;
-				bool flag4 = false;
-				if (num6 > 0 && !isMVBlock_ReservedLine(num6 - 1, num3))
+				bool moveLeft = false;
+				bool moveRight = false;
+				bool leftSettled = false;
+				bool rightSettled = false;
+				if (x > 0 && !isMVBlock_ReservedLine(x - 1, y))
 				{
-					flag3 = true;
+					leftSettled = true;
 				}
-				if (num6 < num1 - 1 && !isMVBlock_ReservedLine(num6 + 1, num3))
+				if (x < columnCount - 1 && !isMVBlock_ReservedLine(x + 1, y))
 				{
-					flag4 = true;
+					rightSettled = true;
 				}
 				// A gem in the top row never slides sideways unless the target below-side cell is
 				// free. The side rules below apply only under row 8.
-				if (num3 < num2 - 1)
+				if (y < rowCount - 1)
 				{
-					if (isMvBlock_Lock(num6, num3 + 1) || isMvBlock_Space(num6, num3 + 1))
+					if (isMvBlock_Lock(x, y + 1) || isMvBlock_Space(x, y + 1))
 					{
-						if (flag3)
+						if (leftSettled)
 						{
-							flag = true;
+							moveLeft = true;
 						}
-						if (flag4)
+						if (rightSettled)
 						{
-							flag2 = true;
-						}
-					}
-					if (num6 > 0 && isMvBlock_Lock(num6 - 1, num3))
-					{
-						flag = true;
-						if (flag4)
-						{
-							flag2 = true;
+							moveRight = true;
 						}
 					}
-					if (num6 < num1 - 1 && isMvBlock_Lock(num6 + 1, num3))
+					if (x > 0 && isMvBlock_Lock(x - 1, y))
 					{
-						flag2 = true;
-						if (flag3)
+						moveLeft = true;
+						if (rightSettled)
 						{
-							flag = true;
+							moveRight = true;
+						}
+					}
+					if (x < columnCount - 1 && isMvBlock_Lock(x + 1, y))
+					{
+						moveRight = true;
+						if (leftSettled)
+						{
+							moveLeft = true;
 						}
 					}
 					// Item blocks are allowed to slide to either side whenever the target is free.
-					if (isMvBlock_Item(num6, num3))
+					if (isMvBlock_Item(x, y))
 					{
-						if (num6 > 0)
+						if (x > 0)
 						{
-							flag = true;
+							moveLeft = true;
 						}
-						if (num6 < num1 - 1)
+						if (x < columnCount - 1)
 						{
-							flag2 = true;
+							moveRight = true;
 						}
 					}
 				}
 				// A slide is cancelled unless the diagonal target cell below is free.
-				if (num6 > 0 && !isMvBlock_Space(num6 - 1, num3 - 1))
+				if (x > 0 && !isMvBlock_Space(x - 1, y - 1))
 				{
-					flag = false;
+					moveLeft = false;
 				}
-				if (num6 < num1 - 1 && !isMvBlock_Space(num6 + 1, num3 - 1))
+				if (x < columnCount - 1 && !isMvBlock_Space(x + 1, y - 1))
 				{
-					flag2 = false;
+					moveRight = false;
 				}
 				// When both sides are possible, dirSwitch on the cell below alternates the choice
 				// between calls.
-				if (flag && flag2)
+				if (moveLeft && moveRight)
 				{
-					if (fieldBlocks[num6, num3 - 1].dirSwitch == 0)
+					if (fieldBlocks[x, y - 1].dirSwitch == 0)
 					{
-						array[num6 - 1].Add(num6);
+						slideSources[x - 1].Add(x);
 					}
 					else
 					{
-						array[num6 + 1].Add(num6);
+						slideSources[x + 1].Add(x);
 					}
-					fieldBlocks[num6, num3 - 1].dirSwitch ^= 1;
+					fieldBlocks[x, y - 1].dirSwitch ^= 1;
 				}
-				else if (flag)
+				else if (moveLeft)
 				{
-					array[num6 - 1].Add(num6);
+					slideSources[x - 1].Add(x);
 				}
-				else if (flag2)
+				else if (moveRight)
 				{
-					array[num6 + 1].Add(num6);
+					slideSources[x + 1].Add(x);
 				}
 			}
-			// array[target] lists the source columns that want to slide into that target. With two
+			// slideSources[target] lists the source columns that want to slide into that target. With two
 			// candidates, an item block takes the cell. Otherwise dirSwitch picks one, so one
 			// target never gets two gems.
-			int num7 = 0;
-			for (int num8 = 0; num8 < num1; num8++)
+			int chosen = 0;
+			for (int target = 0; target < columnCount; target++)
 			{
-				switch (array[num8].Count)
+				switch (slideSources[target].Count)
 				{
 				case 1:
-					MvBlock_Move(array[num8][0], num3, num8, num3 - 1);
-					fieldBlocks[num8, num3 - 1].dirSwitch ^= 1;
+					MvBlock_Move(slideSources[target][0], y, target, y - 1);
+					fieldBlocks[target, y - 1].dirSwitch ^= 1;
 					break;
 				case 2:
-					num7 = fieldBlocks[num8, num3 - 1].dirSwitch;
-					if (fieldBlocks[array[num8][0], num3].Test(BlockObject.BLOCK_STATUS.BLOCK_ITEM))
+					chosen = fieldBlocks[target, y - 1].dirSwitch;
+					if (fieldBlocks[slideSources[target][0], y].Test(BlockObject.BLOCK_STATUS.BLOCK_ITEM))
 					{
-						num7 = 0;
+						chosen = 0;
 					}
-					if (fieldBlocks[array[num8][1], num3].Test(BlockObject.BLOCK_STATUS.BLOCK_ITEM))
+					if (fieldBlocks[slideSources[target][1], y].Test(BlockObject.BLOCK_STATUS.BLOCK_ITEM))
 					{
-						num7 = 1;
+						chosen = 1;
 					}
-					MvBlock_Move(array[num8][num7], num3, num8, num3 - 1);
-					fieldBlocks[num8, num3 - 1].dirSwitch ^= 1;
+					MvBlock_Move(slideSources[target][chosen], y, target, y - 1);
+					fieldBlocks[target, y - 1].dirSwitch ^= 1;
 					break;
 				}
 			}
 		}
-		for (int num9 = 0; num9 < num1; num9++)
+		for (int x = 0; x < columnCount; x++)
 		{
-			for (int num10 = 0; num10 < num2; num10++)
+			for (int y = 0; y < rowCount; y++)
 			{
-				if (isMvBlock_Ready(num9, num10))
+				if (isMvBlock_Ready(x, y))
 				{
-					fieldBlocks[num9, num10].vel = 0f;
-					fieldBlocks[num9, num10].mov = 0f;
+					fieldBlocks[x, y].vel = 0f;
+					fieldBlocks[x, y].mov = 0f;
 					// The landing sound plays once per bounce that ends idle, and not for gems
 					// resting in the spawn row.
-					if (fieldBlocks[num9, num10].bound_se > 0)
+					if (fieldBlocks[x, y].bound_se > 0)
 					{
-						fieldBlocks[num9, num10].bound_se = 0;
-						if (num10 < num2 - 1)
+						fieldBlocks[x, y].bound_se = 0;
+						if (y < rowCount - 1)
 						{
 							SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Fall", 0);
 						}
@@ -756,20 +756,20 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public void CheckItemBlock()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
 			// Items are collected from the bottom row, or the bottom two rows when InGameGoddess
 			// is true. The scan skips no-block cells and stops at the first real cell in each
 			// column.
-			for (int j = (SingletonMonoBehaviour<GameSystem>.Instance.field.InGameGoddess() ? 2 : 1), k = 0; k < j; k++)
+			for (int checkRows = (SingletonMonoBehaviour<GameSystem>.Instance.field.InGameGoddess() ? 2 : 1), y = 0; y < checkRows; y++)
 			{
-				if (fieldBlocks[i, k].Equal(BlockObject.BLOCK_STATUS.BLOCK_IDLE | BlockObject.BLOCK_STATUS.BLOCK_ITEM))
+				if (fieldBlocks[x, y].Equal(BlockObject.BLOCK_STATUS.BLOCK_IDLE | BlockObject.BLOCK_STATUS.BLOCK_ITEM))
 				{
-					SingletonMonoBehaviour<GameSystem>.Instance.field.enemy_atk_manager.CheckFieldBottom(i, k);
-					ReleaseBlockObject(i, k);
+					SingletonMonoBehaviour<GameSystem>.Instance.field.enemy_atk_manager.CheckFieldBottom(x, y);
+					ReleaseBlockObject(x, y);
 					break;
 				}
-				else if (!fieldBlocks[i, k].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
+				else if (!fieldBlocks[x, y].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
 				{
 					break;
 				}
@@ -784,14 +784,14 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	public bool StartMoveBlock()
 	{
 		bool result = false;
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int y = 0; y < 9; y++)
 			{
-				BlockObject blockObject = fieldBlocks[i, j].getReserved();
-				if (blockObject != null)
+				BlockObject source = fieldBlocks[x, y].getReserved();
+				if (source != null)
 				{
-					MoveBlock(i, j, blockObject.GetX(), blockObject.GetY());
+					MoveBlock(x, y, source.GetX(), source.GetY());
 					result = true;
 				}
 			}
@@ -803,11 +803,11 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	{
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
 		bool result = false;
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int y = 0; y < 9; y++)
 			{
-				BlockObject blockObject = fieldBlocks[i, j];
+				BlockObject blockObject = fieldBlocks[x, y];
 				if (blockObject.Test(BlockObject.BLOCK_STATUS.BLOCK_MOVE))
 				{
 					Vector2 offset = blockObject.GetOffset();
@@ -827,7 +827,7 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 						offset.y = 0f;
 						blockObject.setDir(0);
 						blockObject.setStatus(BlockObject.BLOCK_STATUS.BLOCK_IDLE | (blockObject.getStatus() & BlockObject.BLOCK_STATUS.BLOCK_ITEM));
-						SetPositionBlockObject(i, j, offset, bSetField: true);
+						SetPositionBlockObject(x, y, offset, bSetField: true);
 						blockObject.mov = 0f;
 						blockObject.bound_l = 0f;
 						// On landing, a bounce starts with an upward speed of the fall speed times
@@ -838,7 +838,7 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 					}
 					else
 					{
-						SetPositionBlockObject(i, j, offset, bSetField: false);
+						SetPositionBlockObject(x, y, offset, bSetField: false);
 					}
 					result = true;
 				}
@@ -855,23 +855,23 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	{
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
 		bool result = false;
-		int num = 8;
-		for (int i = 0; i < 7; i++)
+		int spawnRow = 8;
+		for (int x = 0; x < 7; x++)
 		{
-			if (fieldBlocks[i, num].Equal(BlockObject.BLOCK_STATUS.BLOCK_NONE))
+			if (fieldBlocks[x, spawnRow].Equal(BlockObject.BLOCK_STATUS.BLOCK_NONE))
 			{
-				int num2 = get_element();
+				int element = get_element();
 				if (SaveData.TestDebugFlag(SaveData.DEBUG_FLAG.GEM_WL))
 				{
 					// With the debug flag on, only elements 0 and 5 are spawned.
-					num2 = (Random.Range(0, 2) == 0 ? 0 : 5);
+					element = (Random.Range(0, 2) == 0 ? 0 : 5);
 				}
-				CreateBlockObject(i, num, num2, new Vector2(0f, instance.bheight));
-				fieldBlocks[i, num].SetOffset(new Vector2(0f, instance.bheight));
-				fieldBlocks[i, num].setDir(0);
-				fieldBlocks[i, num].vel = BlockFallVelMax;
-				fieldBlocks[i, num].mov = 1f;
-				fieldBlocks[i, num].setStatus(BlockObject.BLOCK_STATUS.BLOCK_MOVE);
+				CreateBlockObject(x, spawnRow, element, new Vector2(0f, instance.bheight));
+				fieldBlocks[x, spawnRow].SetOffset(new Vector2(0f, instance.bheight));
+				fieldBlocks[x, spawnRow].setDir(0);
+				fieldBlocks[x, spawnRow].vel = BlockFallVelMax;
+				fieldBlocks[x, spawnRow].mov = 1f;
+				fieldBlocks[x, spawnRow].setStatus(BlockObject.BLOCK_STATUS.BLOCK_MOVE);
 				result = true;
 			}
 		}
@@ -994,11 +994,11 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public void ClearFindFlag()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int y = 0; y < 9; y++)
 			{
-				fieldBlocks[i, j].findFlag = -1;
+				fieldBlocks[x, y].findFlag = -1;
 			}
 		}
 	}
@@ -1079,14 +1079,14 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		ClearFindFlag();
 		bool result = false;
 		List<int> blockList = new List<int>();
-		for (int i = 0; i < 8; i++)
+		for (int y = 0; y < 8; y++)
 		{
-			for (int j = 0; j < 7; j++)
+			for (int x = 0; x < 7; x++)
 			{
-				if (fieldBlocks[j, i].findFlag == -1)
+				if (fieldBlocks[x, y].findFlag == -1)
 				{
 					blockList.Clear();
-					TraverseSameBlock(ref blockList, j, i, fieldBlocks[j, i].getElement());
+					TraverseSameBlock(ref blockList, x, y, fieldBlocks[x, y].getElement());
 					SetTraverseCount(ref blockList);
 					if (3 <= blockList.Count)
 					{
@@ -1167,26 +1167,26 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public bool ChangeBlockMulti(int GridX, int GridY, ELEMENT elem)
 	{
-		int num = GridX;
-		int num2 = GridY;
-		if (num < 0 || num > 6 || num2 < 0 || num2 >= 8)
+		int x = GridX;
+		int y = GridY;
+		if (x < 0 || x > 6 || y < 0 || y >= 8)
 		{
 			return false;
 		}
-		if (fieldBlocks[num, num2].getElement() == elem)
+		if (fieldBlocks[x, y].getElement() == elem)
 		{
 			return false;
 		}
-		if (!fieldBlocks[num, num2].Test(BlockObject.BLOCK_STATUS.BLOCK_IDLE))
+		if (!fieldBlocks[x, y].Test(BlockObject.BLOCK_STATUS.BLOCK_IDLE))
 		{
 			return false;
 		}
-		if (fieldBlocks[num, num2].Test(BlockObject.BLOCK_STATUS.BLOCK_ITEM | BlockObject.BLOCK_STATUS.BLOCK_LOCK) && !fieldBlocks[num, num2].Test(BlockObject.BLOCK_STATUS.BLOCK_ENEMY_MARKED))
+		if (fieldBlocks[x, y].Test(BlockObject.BLOCK_STATUS.BLOCK_ITEM | BlockObject.BLOCK_STATUS.BLOCK_LOCK) && !fieldBlocks[x, y].Test(BlockObject.BLOCK_STATUS.BLOCK_ENEMY_MARKED))
 		{
 			return false;
 		}
-		fieldBlocks[num, num2].setElement(elem);
-		CreateBlockObject(num, num2, (int)elem, new Vector2(0f, 0f));
+		fieldBlocks[x, y].setElement(elem);
+		CreateBlockObject(x, y, (int)elem, new Vector2(0f, 0f));
 		return true;
 	}
 
@@ -1199,43 +1199,43 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	{
 		// The random start column is 0..5, because Range's upper bound is exclusive. The scan then
 		// wraps over all 7 columns.
-		int num = Random.Range(0, 6);
-		for (int i = 0; i < 8; i++)
+		int startX = Random.Range(0, 6);
+		for (int y = 0; y < 8; y++)
 		{
-			for (int j = 0; j < 7; j++)
+			for (int step = 0; step < 7; step++)
 			{
-				int num2 = (num + j) % 7;
-				if (fieldBlocks[num2, i].findFlag == 2)
+				int x = (startX + step) % 7;
+				if (fieldBlocks[x, y].findFlag == 2)
 				{
-					if (ChangeBlock(num2 - 1, i, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x - 1, y, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2 + 1, i, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x + 1, y, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2 - 1, i - 1, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x - 1, y - 1, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2, i - 1, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x, y - 1, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2 + 1, i - 1, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x + 1, y - 1, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2 - 1, i + 1, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x - 1, y + 1, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2, i + 1, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x, y + 1, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
-					if (ChangeBlock(num2 + 1, i + 1, fieldBlocks[num2, i].getElement()))
+					if (ChangeBlock(x + 1, y + 1, fieldBlocks[x, y].getElement()))
 					{
 						return true;
 					}
@@ -1245,13 +1245,13 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		List<int> blockList = new List<int>();
 		if (FindBlock_Three(ref blockList) && 3 <= blockList.Count)
 		{
-			ELEMENT random = ElementUtil.GetRandom();
-			bool flag = true;
-			for (int k = 0; k < 3; k++)
+			ELEMENT element = ElementUtil.GetRandom();
+			bool ignoreElem = true;
+			for (int i = 0; i < 3; i++)
 			{
-				int num3 = BlockObject.UnPackedX(blockList[k]);
-				int num4 = BlockObject.UnPackedY(blockList[k]);
-				ChangeBlock(num3, num4, random, flag);
+				int x = BlockObject.UnPackedX(blockList[i]);
+				int y = BlockObject.UnPackedY(blockList[i]);
+				ChangeBlock(x, y, element, ignoreElem);
 			}
 			return true;
 		}
@@ -1263,13 +1263,13 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		GameFieldParam instance = SingletonMonoBehaviour<GameFieldParam>.Instance;
 		GameFieldObject field = SingletonMonoBehaviour<GameSystem>.Instance.field;
 		UpdateBlockList();
-		Vector3 position = SingletonMonoBehaviour<RootViewController>.Instance.AxisLight.transform.position;
-		BlockObject.BLOCK_STATUS bLOCK_STATUS = BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK;
-		for (int i = 0; i < 7; i++)
+		Vector3 lightPosition = SingletonMonoBehaviour<RootViewController>.Instance.AxisLight.transform.position;
+		BlockObject.BLOCK_STATUS noBlock = BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK;
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 8; j++)
+			for (int y = 0; y < 8; y++)
 			{
-				BlockObject blockObject = fieldBlocks[i, j];
+				BlockObject blockObject = fieldBlocks[x, y];
 				if (blockObject.Test(BlockObject.BLOCK_STATUS.BLOCK_IDLE))
 				{
 					if (Mathf.Abs(blockObject.bound_v) > 0f)
@@ -1283,15 +1283,15 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 						else
 						{
 							blockObject.bound_v += BlockBoundGravity;
-							float num = Mathf.Abs(blockObject.bound_v);
+							float bounceSpeed = Mathf.Abs(blockObject.bound_v);
 							if (blockObject.bound_l < 0f)
 							{
 								blockObject.bound_l = 0f;
-								blockObject.bound_v = num * BlockBoundE;
+								blockObject.bound_v = bounceSpeed * BlockBoundE;
 							}
 						}
-						Vector2 vector = new Vector2(0f, blockObject.bound_l);
-						SetPositionBlockObject(i, j, vector, bSetField: false);
+						Vector2 bounceOffset = new Vector2(0f, blockObject.bound_l);
+						SetPositionBlockObject(x, y, bounceOffset, bSetField: false);
 					}
 					// fixed_count counts frames spent idle, capped at 10. It resets as soon as the
 					// gem leaves idle.
@@ -1311,8 +1311,8 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 					}
 					// The label shows the damage multiplier. For example, a specialPow of 2 with a
 					// combo rate of 0.5 reads "2.0".
-					float num2 = 1 + blockObject.specialPow * SingletonMonoBehaviour<RootController>.Instance.gameSystemData.AttackData.dmgRateCombo;
-					MenuUtil.LabelText(blockObject.combo_number, "combo_num", num2.ToString("f1"), false);
+					float multiplier = 1 + blockObject.specialPow * SingletonMonoBehaviour<RootController>.Instance.gameSystemData.AttackData.dmgRateCombo;
+					MenuUtil.LabelText(blockObject.combo_number, "combo_num", multiplier.ToString("f1"), false);
 					blockObject.combo_number.transform.localPosition = instance.getLocalPosition(blockObject.GetX(), blockObject.GetY()) + blockObject.GetOffset();
 				}
 			}
@@ -1321,86 +1321,86 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		// that cannot join the current chain get MARKED.
 		if (field.selList.Count <= 0 || field.GameStatus != GameFieldObject.GAME_STATUS.INPUT)
 		{
-			for (int k = 0; k < 8; k++)
+			for (int y = 0; y < 8; y++)
 			{
-				for (int l = 0; l < 7; l++)
+				for (int x = 0; x < 7; x++)
 				{
-					fieldBlocks[l, k].Clear(BlockObject.FIELD_STATUS.MARKED);
+					fieldBlocks[x, y].Clear(BlockObject.FIELD_STATUS.MARKED);
 				}
 			}
 		}
 		else
 		{
-			BlockObject blockObject2 = field.selList[field.selList.Count - 1];
+			BlockObject lastSelected = field.selList[field.selList.Count - 1];
 			if (field.MultiTestOnly())
 			{
-				for (int m = 0; m < 8; m++)
+				for (int y = 0; y < 8; y++)
 				{
-					for (int n = 0; n < 7; n++)
+					for (int x = 0; x < 7; x++)
 					{
-						if (fieldBlocks[n, m].getElement() == ELEMENT.MULTI || fieldBlocks[n, m].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
+						if (fieldBlocks[x, y].getElement() == ELEMENT.MULTI || fieldBlocks[x, y].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
 						{
-							fieldBlocks[n, m].Clear(BlockObject.FIELD_STATUS.MARKED);
+							fieldBlocks[x, y].Clear(BlockObject.FIELD_STATUS.MARKED);
 						}
 						else
 						{
-							fieldBlocks[n, m].Set(BlockObject.FIELD_STATUS.MARKED);
+							fieldBlocks[x, y].Set(BlockObject.FIELD_STATUS.MARKED);
 						}
 					}
 				}
 			}
 			else
 			{
-				for (int num3 = 0; num3 < 8; num3++)
+				for (int y = 0; y < 8; y++)
 				{
-					for (int num4 = 0; num4 < 7; num4++)
+					for (int x = 0; x < 7; x++)
 					{
-						if (ElementUtil.Equal(blockObject2.getElement(), fieldBlocks[num4, num3].getElement()) || fieldBlocks[num4, num3].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
+						if (ElementUtil.Equal(lastSelected.getElement(), fieldBlocks[x, y].getElement()) || fieldBlocks[x, y].Test(BlockObject.BLOCK_STATUS.BLOCK_NOBLOCK))
 						{
-							fieldBlocks[num4, num3].Clear(BlockObject.FIELD_STATUS.MARKED);
+							fieldBlocks[x, y].Clear(BlockObject.FIELD_STATUS.MARKED);
 						}
 						else
 						{
-							fieldBlocks[num4, num3].Set(BlockObject.FIELD_STATUS.MARKED);
+							fieldBlocks[x, y].Set(BlockObject.FIELD_STATUS.MARKED);
 						}
 					}
 				}
 			}
-			for (int num5 = 0; num5 < field.selList.Count; num5++)
+			for (int i = 0; i < field.selList.Count; i++)
 			{
-				if (field.selList[num5].Test(BlockObject.BLOCK_STATUS.BLOCK_CONNECT))
+				if (field.selList[i].Test(BlockObject.BLOCK_STATUS.BLOCK_CONNECT))
 				{
-					field.selList[num5].Clear(BlockObject.FIELD_STATUS.MARKED);
+					field.selList[i].Clear(BlockObject.FIELD_STATUS.MARKED);
 				}
 			}
 		}
-		bool flag = fieldBlackMask;
+		bool maskAll = fieldBlackMask;
 		switch (field.GameStatus)
 		{
 		case GameFieldObject.GAME_STATUS.ENEMY_ATK_CHECK:
 			if (field.enemy_atk_manager != null && field.enemy_atk_manager.IsChangeField() == false)
 			{
-				flag = true;
+				maskAll = true;
 			}
 			break;
 		}
-		if (flag)
+		if (maskAll)
 		{
-			for (int num6 = 0; num6 < 8; num6++)
+			for (int y = 0; y < 8; y++)
 			{
-				for (int num7 = 0; num7 < 7; num7++)
+				for (int x = 0; x < 7; x++)
 				{
-					fieldBlocks[num7, num6].Set(BlockObject.FIELD_STATUS.MARKED);
+					fieldBlocks[x, y].Set(BlockObject.FIELD_STATUS.MARKED);
 				}
 			}
 		}
 		if (SingletonMonoBehaviour<GameSystem>.Instance.InGameEvent && field.GameStatus == GameFieldObject.GAME_STATUS.INPUT)
 		{
-			for (int num8 = 0; num8 < 8; num8++)
+			for (int y = 0; y < 8; y++)
 			{
-				for (int num9 = 0; num9 < 7; num9++)
+				for (int x = 0; x < 7; x++)
 				{
-					fieldBlocks[num9, num8].Set(BlockObject.FIELD_STATUS.MARKED);
+					fieldBlocks[x, y].Set(BlockObject.FIELD_STATUS.MARKED);
 				}
 			}
 			foreach (int hilightBlock in field.HilightBlocks)
@@ -1411,78 +1411,78 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		if (!RootViewController.LockAspect)
 		{
 			// Cached gem positions are recomputed only when the screen height ratio changes.
-			float num10 = (float)Screen.height / (float)RootViewController.screenHeight;
-			if (calc_aspect_gem != num10)
+			float aspect = (float)Screen.height / (float)RootViewController.screenHeight;
+			if (calc_aspect_gem != aspect)
 			{
-				calc_aspect_gem = num10;
-				for (int num11 = 0; num11 < 7; num11++)
+				calc_aspect_gem = aspect;
+				for (int x = 0; x < 7; x++)
 				{
-					for (int num12 = 0; num12 < 8; num12++)
+					for (int y = 0; y < 8; y++)
 					{
-						BlockObject blockObject3 = fieldBlocks[num11, num12];
-						if (blockObject3.element != ELEMENT.NONE)
+						BlockObject blockObject = fieldBlocks[x, y];
+						if (blockObject.element != ELEMENT.NONE)
 						{
-							Vector2 vector2 = new Vector2(instance.offset_x + num11 * instance.bwidth + blockObject3.offset.x, instance.offset_y + num12 * instance.bheight + blockObject3.offset.y);
-							blockObject3.position2D = vector2 + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
-							blockObject3.position3D = field.CamNGUI.ScreenToWorldPoint(new Vector3(blockObject3.position2D.x, blockObject3.position2D.y, 0f));
+							Vector2 cellOrigin = new Vector2(instance.offset_x + x * instance.bwidth + blockObject.offset.x, instance.offset_y + y * instance.bheight + blockObject.offset.y);
+							blockObject.position2D = cellOrigin + new Vector2(0.5f * instance.bwidth, 0.5f * instance.bheight);
+							blockObject.position3D = field.CamNGUI.ScreenToWorldPoint(new Vector3(blockObject.position2D.x, blockObject.position2D.y, 0f));
 						}
 					}
 				}
 			}
 		}
-		float num13 = instance.offset_x;
-		float num14 = instance.offset_y;
-		float num15 = instance.offset_x + 7f * instance.bwidth;
-		float num16 = instance.offset_y + 9f * instance.bheight;
+		float left = instance.offset_x;
+		float bottom = instance.offset_y;
+		float right = instance.offset_x + 7f * instance.bwidth;
+		float top = instance.offset_y + 9f * instance.bheight;
 		// The background layers are re-anchored only when the board rectangle in screen space
 		// moves.
-		if (ancLB_x != num13 || ancLB_y != num14 || ancRT_x != num15 || ancRT_y != num16)
+		if (ancLB_x != left || ancLB_y != bottom || ancRT_x != right || ancRT_y != top)
 		{
-			ancLB_x = num13;
-			ancLB_y = num14;
-			ancRT_x = num15;
-			ancRT_y = num16;
-			Vector2 vector3 = new Vector2(ancLB_x, ancLB_y);
-			Vector2 vector4 = new Vector2(ancRT_x, ancRT_y);
-			Vector2 vector5 = field.CamNGUI.ScreenToWorldPoint(new Vector3(vector3.x, vector3.y, 0f));
-			Vector2 vector6 = field.CamNGUI.ScreenToWorldPoint(new Vector3(vector4.x, vector4.y, 0f));
-			field.bgMask.SetAnchor(vector5, vector6);
-			field.bgGrid.SetAnchor(vector5, vector6);
-			field.bgBloom.SetAnchor(vector5, vector6);
-			field.bgRange.SetAnchor(vector5, vector6);
+			ancLB_x = left;
+			ancLB_y = bottom;
+			ancRT_x = right;
+			ancRT_y = top;
+			Vector2 screenLB = new Vector2(ancLB_x, ancLB_y);
+			Vector2 screenRT = new Vector2(ancRT_x, ancRT_y);
+			Vector2 worldLB = field.CamNGUI.ScreenToWorldPoint(new Vector3(screenLB.x, screenLB.y, 0f));
+			Vector2 worldRT = field.CamNGUI.ScreenToWorldPoint(new Vector3(screenRT.x, screenRT.y, 0f));
+			field.bgMask.SetAnchor(worldLB, worldRT);
+			field.bgGrid.SetAnchor(worldLB, worldRT);
+			field.bgBloom.SetAnchor(worldLB, worldRT);
+			field.bgRange.SetAnchor(worldLB, worldRT);
 		}
 		// Each colour's batch is rebuilt every frame: BeginPoint, one SetPoint per visible gem,
 		// then EndPoint. Elements with no batch index, and cells holding an item, are skipped.
-		foreach (gem_2d_eff item in gems_2de)
+		foreach (gem_2d_eff gemEffect in gems_2de)
 		{
-			if (item != null)
+			if (gemEffect != null)
 			{
-				item.LightDir = position;
-				item.BeginPoint();
+				gemEffect.LightDir = lightPosition;
+				gemEffect.BeginPoint();
 			}
 		}
-		for (int num17 = 0; num17 < 7; num17++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int num18 = 0; num18 < 8; num18++)
+			for (int y = 0; y < 8; y++)
 			{
-				BlockObject blockObject4 = fieldBlocks[num17, num18];
-				if (!blockObject4.Test(bLOCK_STATUS) && blockObject4.element != ELEMENT.NONE && (int)blockObject4.element < gems_2de.Count && !(blockObject4.item != null))
+				BlockObject blockObject = fieldBlocks[x, y];
+				if (!blockObject.Test(noBlock) && blockObject.element != ELEMENT.NONE && (int)blockObject.element < gems_2de.Count && !(blockObject.item != null))
 				{
-					if (blockObject4.select_count > 0)
+					if (blockObject.select_count > 0)
 					{
-						blockObject4.select_count--;
+						blockObject.select_count--;
 					}
 					// The glow strength is specialPow limited to the range 1..3.
-					float num19 = Mathf.Clamp(Mathf.Max(blockObject4.specialPow, 1), 0f, 3f);
-					gems_2de[(int)blockObject4.element].SetPoint(blockObject4.position3D, blockObject4.select_dx, blockObject4.select_dy, blockObject4.select_count, 0, blockObject4.Test(BlockObject.BLOCK_STATUS.BLOCK_SELECTED | BlockObject.BLOCK_STATUS.BLOCK_CONNECT) ? 1 : 0, num19);
+					float glow = Mathf.Clamp(Mathf.Max(blockObject.specialPow, 1), 0f, 3f);
+					gems_2de[(int)blockObject.element].SetPoint(blockObject.position3D, blockObject.select_dx, blockObject.select_dy, blockObject.select_count, 0, blockObject.Test(BlockObject.BLOCK_STATUS.BLOCK_SELECTED | BlockObject.BLOCK_STATUS.BLOCK_CONNECT) ? 1 : 0, glow);
 				}
 			}
 		}
-		foreach (gem_2d_eff item2 in gems_2de)
+		foreach (gem_2d_eff gemEffect in gems_2de)
 		{
-			if (item2 != null)
+			if (gemEffect != null)
 			{
-				item2.EndPoint();
+				gemEffect.EndPoint();
 			}
 		}
 	}
@@ -1490,19 +1490,19 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	private bool FindBlock_Three(ref List<int> blockList)
 	{
 		ClearFindFlag();
-		int num = 7;
-		int num2 = 9;
+		int columnCount = 7;
+		int rowCount = 9;
 		// The start column is 0..5, because Range's upper bound is exclusive.
-		int num3 = Random.Range(0, num - 1);
-		for (int i = 0; i < num2 - 1; i++)
+		int startX = Random.Range(0, columnCount - 1);
+		for (int y = 0; y < rowCount - 1; y++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int step = 0; step < columnCount; step++)
 			{
-				int x = (num3 + j) % num;
-				if (fieldBlocks[x, i].findFlag == -1)
+				int x = (startX + step) % columnCount;
+				if (fieldBlocks[x, y].findFlag == -1)
 				{
 					blockList.Clear();
-					TraverseEnableBlock(ref blockList, x, i);
+					TraverseEnableBlock(ref blockList, x, y);
 					SetTraverseCount(ref blockList);
 					if (3 <= blockList.Count)
 					{
@@ -1516,11 +1516,11 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public void AllDeleteFieldBlock()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int x = 0; x < 7; x++)
 		{
-			for (int j = 0; j < 9; j++)
+			for (int y = 0; y < 9; y++)
 			{
-				fieldBlocks[i, j].Release();
+				fieldBlocks[x, y].Release();
 			}
 		}
 	}
@@ -1532,16 +1532,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public bool RandomPosStatus(ref int px, ref int py, BlockObject.BLOCK_STATUS status)
 	{
-		int num = 7;
-		int num2 = 9;
-		int num3 = Random.Range(0, num - 1);
-		int num4 = Random.Range(0, num2 - 2);
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		int startX = Random.Range(0, columnCount - 1);
+		int startY = Random.Range(0, rowCount - 2);
+		for (int rowStep = 0; rowStep < rowCount - 1; rowStep++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int columnStep = 0; columnStep < columnCount; columnStep++)
 			{
-				px = (num3 + j) % num;
-				py = (num4 + i) % (num2 - 1);
+				px = (startX + columnStep) % columnCount;
+				py = (startY + rowStep) % (rowCount - 1);
 				if (fieldBlocks[px, py].Equal(status))
 				{
 					return true;
@@ -1557,16 +1557,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public bool RandomPosStatusNoOverlap(ref int px, ref int py, BlockObject.BLOCK_STATUS status)
 	{
-		int num = 7;
-		int num2 = 9;
-		int num3 = Random.Range(0, num - 1);
-		int num4 = Random.Range(0, num2 - 2);
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		int startX = Random.Range(0, columnCount - 1);
+		int startY = Random.Range(0, rowCount - 2);
+		for (int rowStep = 0; rowStep < rowCount - 1; rowStep++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int columnStep = 0; columnStep < columnCount; columnStep++)
 			{
-				px = (num3 + j) % num;
-				py = (num4 + i) % (num2 - 1);
+				px = (startX + columnStep) % columnCount;
+				py = (startY + rowStep) % (rowCount - 1);
 				if (fieldBlocks[px, py].Equal(status) && fieldBlocks[px, py].findFlag < 0)
 				{
 					fieldBlocks[px, py].findFlag = 0;
@@ -1579,16 +1579,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public bool RandomPosStatusElemNoOverlap(ref int px, ref int py, BlockObject.BLOCK_STATUS status, ELEMENT elem, bool is_ignore_multi = false)
 	{
-		int num = 7;
-		int num2 = 9;
-		int num3 = Random.Range(0, num - 1);
-		int num4 = Random.Range(0, num2 - 2);
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		int startX = Random.Range(0, columnCount - 1);
+		int startY = Random.Range(0, rowCount - 2);
+		for (int rowStep = 0; rowStep < rowCount - 1; rowStep++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int columnStep = 0; columnStep < columnCount; columnStep++)
 			{
-				px = (num3 + j) % num;
-				py = (num4 + i) % (num2 - 1);
+				px = (startX + columnStep) % columnCount;
+				py = (startY + rowStep) % (rowCount - 1);
 				if (!is_ignore_multi && fieldBlocks[px, py].getElement().IsMulti())
 				{
 					continue;
@@ -1605,16 +1605,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public bool RandomPosStatusElemNoOverlap(ref int px, ref int py, BlockObject.BLOCK_STATUS status, List<ELEMENT> elems)
 	{
-		int num = 7;
-		int num2 = 9;
-		int num3 = Random.Range(0, num - 1);
-		int num4 = Random.Range(0, num2 - 2);
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		int startX = Random.Range(0, columnCount - 1);
+		int startY = Random.Range(0, rowCount - 2);
+		for (int rowStep = 0; rowStep < rowCount - 1; rowStep++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int columnStep = 0; columnStep < columnCount; columnStep++)
 			{
-				px = (num3 + j) % num;
-				py = (num4 + i) % (num2 - 1);
+				px = (startX + columnStep) % columnCount;
+				py = (startY + rowStep) % (rowCount - 1);
 				if (fieldBlocks[px, py].Equal(status) && fieldBlocks[px, py].findFlag < 0 && elems.Contain(fieldBlocks[px, py].getElement()))
 				{
 					fieldBlocks[px, py].findFlag = 0;
@@ -1636,16 +1636,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public bool RandomPosStatusElem(ref int px, ref int py, BlockObject.BLOCK_STATUS status, ELEMENT elem, Func<BlockObject, bool> predicate = null)
 	{
-		int num = 7;
-		int num2 = 9;
-		int num3 = Random.Range(0, num - 1);
-		int num4 = Random.Range(0, num2 - 2);
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		int startX = Random.Range(0, columnCount - 1);
+		int startY = Random.Range(0, rowCount - 2);
+		for (int rowStep = 0; rowStep < rowCount - 1; rowStep++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int columnStep = 0; columnStep < columnCount; columnStep++)
 			{
-				px = (num3 + j) % num;
-				py = (num4 + i) % (num2 - 1);
+				px = (startX + columnStep) % columnCount;
+				py = (startY + rowStep) % (rowCount - 1);
 				if (elem == ELEMENT.ANY || (elem == ELEMENT.GEM && fieldBlocks[px, py].getElement().IsNormal()) || fieldBlocks[px, py].getElement() == elem)
 				{
 					if (fieldBlocks[px, py].Equal(status) && fieldBlocks[px, py].findFlag == -1)
@@ -1669,20 +1669,20 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 
 	public List<BlockObject> GetBlockList(BlockObject.BLOCK_STATUS status, ELEMENT elem)
 	{
-		int num = 7;
-		int num2 = 9;
-		List<BlockObject> list = new List<BlockObject>();
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		List<BlockObject> blocks = new List<BlockObject>();
+		for (int y = 0; y < rowCount - 1; y++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int x = 0; x < columnCount; x++)
 			{
-				if (fieldBlocks[j, i].Equal(status) && fieldBlocks[j, i].getElement() == elem)
+				if (fieldBlocks[x, y].Equal(status) && fieldBlocks[x, y].getElement() == elem)
 				{
-					list.Add(fieldBlocks[j, i]);
+					blocks.Add(fieldBlocks[x, y]);
 				}
 			}
 		}
-		return list;
+		return blocks;
 	}
 
 	/// <summary>
@@ -1690,16 +1690,16 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public bool FindBlock(ref int px, ref int py, int uid)
 	{
-		int num = 7;
-		int num2 = 9;
-		for (int i = 0; i < num2 - 1; i++)
+		int columnCount = 7;
+		int rowCount = 9;
+		for (int y = 0; y < rowCount - 1; y++)
 		{
-			for (int j = 0; j < num; j++)
+			for (int x = 0; x < columnCount; x++)
 			{
-				if (fieldBlocks[j, i].uid == uid)
+				if (fieldBlocks[x, y].uid == uid)
 				{
-					px = j;
-					py = i;
+					px = x;
+					py = y;
 					return true;
 				}
 			}
@@ -1726,17 +1726,17 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 		// left in place.
 		if (fieldBlocks[x, y].getElement().IsGem())
 		{
-			int num = (int)fieldBlocks[x, y].getElement();
+			int element = (int)fieldBlocks[x, y].getElement();
 			fieldBlocks[x, y].ReleaseBindObject();
 			if (field.GemManager.enableGemBreakSE)
 			{
-				int num2 = Random.Range(0, 3);
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Crush", num2);
+				int seIndex = Random.Range(0, 3);
+				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Crush", seIndex);
 			}
 			if (isPlayBreakEffect)
 			{
-				GameObject obj = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, field.EffectManager.EffectBreak[num]);
-				obj.transform.localPosition = instance.getLocalPosition(x, y);
+				GameObject breakEffect = NGUITools.AddChild(SingletonMonoBehaviour<GameSystem>.Instance.Panel_BottomLeft, field.EffectManager.EffectBreak[element]);
+				breakEffect.transform.localPosition = instance.getLocalPosition(x, y);
 			}
 		}
 	}
@@ -1762,8 +1762,8 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	{
 		float[] defaultWeights = SingletonMonoBehaviour<RootController>.Instance.gameSystemData.GemCreateRateData.rate;
 		List<ELEMENT> elements = SingletonMonoBehaviour<RootController>.Instance.mapData.Gems;
-		float avalableTotal = elements.Select(x => defaultWeights[(int)x]).Sum();
-		GemAppearRates = defaultWeights.Select((x, i) => elements.Contains((ELEMENT)i) ? x / avalableTotal : 0).ToArray();
+		float avalableTotal = elements.Select(element => defaultWeights[(int)element]).Sum();
+		GemAppearRates = defaultWeights.Select((weight, i) => elements.Contains((ELEMENT)i) ? weight / avalableTotal : 0).ToArray();
 	}
 
 	/// <summary>
@@ -1772,8 +1772,8 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public static float[] CalcSetRates(ELEMENT target, int rate, float[] rates, ref List<ELEMENT> elements)
 	{
-		float num = rates[(int)target];
-		float upRate = Mathf.Clamp((float)rate / 100f - num, 0f, 1f);
+		float current = rates[(int)target];
+		float upRate = Mathf.Clamp((float)rate / 100f - current, 0f, 1f);
 		return CalcAddRates(target, upRate, rates, ref elements);
 	}
 
@@ -1782,39 +1782,39 @@ public class GameFieldGemManager : GameFieldManager<GameFieldGemManager>
 	/// </summary>
 	public static float[] CalcAddRates(ELEMENT target, int rate, float[] rates, ref List<ELEMENT> elements)
 	{
-		float num = rates[(int)target];
-		float upRate = Mathf.Clamp(num + (float)rate / 100f, 0f, 1f) - num;
+		float current = rates[(int)target];
+		float upRate = Mathf.Clamp(current + (float)rate / 100f, 0f, 1f) - current;
 		return CalcAddRates(target, upRate, rates, ref elements);
 	}
 
 	private static float[] CalcAddRates(ELEMENT target, float upRate, float[] rates, ref List<ELEMENT> elements)
 	{
-		float[] array = rates.ToArray();
-		array[(int)target] += upRate;
+		float[] newRates = rates.ToArray();
+		newRates[(int)target] += upRate;
 		// The other colours shrink in proportion, so the total stays the same. For example, with
 		// the target at 0.2 raised by 0.2, each other colour is scaled by 1 - 0.2/0.8 = 0.75. A
 		// target already at 1 makes this a division by zero.
-		float num = upRate / (1f - rates[(int)target]);
+		float shrink = upRate / (1f - rates[(int)target]);
 		elements.Clear();
 		for (int i = 0; i < 7; i++)
 		{
-			ELEMENT eLEMENT = (ELEMENT)i;
-			if (target != eLEMENT)
+			ELEMENT element = (ELEMENT)i;
+			if (target != element)
 			{
-				array[i] -= num * array[i];
+				newRates[i] -= shrink * newRates[i];
 			}
 			// Colours at or below 0.001 are zeroed and dropped from the output list. The caller's
 			// list is cleared and refilled.
-			if (0.001f < array[i])
+			if (0.001f < newRates[i])
 			{
-				elements.Add(eLEMENT);
+				elements.Add(element);
 			}
 			else
 			{
-				array[i] = 0f;
+				newRates[i] = 0f;
 			}
 		}
-		return array;
+		return newRates;
 	}
 
 	[Conditional("DEBUG_LOG")]
