@@ -124,123 +124,123 @@ public class GachaRoot : MonoBehaviour
 			case 1:
 			{
 				Menu.MenuSubRoot.OpenPopup(2, null, false);
-				GameObject gameObject = base.gameObject.transform.Find("../normal_check_popup(Clone)").gameObject;
-				ButtonObject component = null;
-				component = gameObject.transform.Find("check_popup/btn_ok").gameObject.GetComponent<ButtonObject>();
-				if (component != null)
+				GameObject popup = base.gameObject.transform.Find("../normal_check_popup(Clone)").gameObject;
+				ButtonObject button = null;
+				button = popup.transform.Find("check_popup/btn_ok").gameObject.GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					component.callBackParam = 20000;
-					component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					button.callBackParam = 20000;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 				}
-				component = gameObject.transform.Find("check_popup/btn_no").gameObject.GetComponent<ButtonObject>();
-				if (component != null)
+				button = popup.transform.Find("check_popup/btn_no").gameObject.GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					component.callBackParam = 20001;
-					component.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					component.enableBack();
+					button.callBackParam = 20001;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					button.enableBack();
 				}
-				GachaRoot.ButtonInfo gachaRoot_ButtonInfo = this.curBInfo;
-				switch (gachaRoot_ButtonInfo.gacha_type)
+				GachaRoot.ButtonInfo buttonInfo = this.curBInfo;
+				switch (buttonInfo.gacha_type)
 				{
 					case 1:
 					{
-						int num = gachaRoot_ButtonInfo.gacha_count;
-						int num1 = gachaRoot_ButtonInfo.costMax;
+						int count = buttonInfo.gacha_count;
+						int cost = buttonInfo.costMax;
 						int gachaPoint = SaveData.Data.GachaPoint;
-						if (num <= 1)
+						if (count <= 1)
 						{
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_title"), false);
-							string str = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_txt"), num1, gachaPoint);
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str, false);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_title"), false);
+							string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_txt"), cost, gachaPoint);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 						}
 						else
 						{
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_multi_title"), num), false);
-							string str1 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_multi_txt"), num, num1, gachaPoint);
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str1, false);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_multi_title"), count), false);
+							string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_normal_multi_txt"), count, cost, gachaPoint);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 						}
 						break;
 					}
 					case 2:
 					{
-						int num2 = gachaRoot_ButtonInfo.gacha_count;
-						int num3 = gachaRoot_ButtonInfo.costMax;
-						int dCNum = SaveData.GetDCNum();
-						if (num2 <= 1)
+						int count = buttonInfo.gacha_count;
+						int cost = buttonInfo.costMax;
+						int balance = SaveData.GetDCNum();
+						if (count <= 1)
 						{
 							// Single ticket draws show the ticket count owned instead of the gem
 							// balance.
-							if (gachaRoot_ButtonInfo.usePointType == 3)
+							if (buttonInfo.usePointType == 3)
 							{
-								dCNum = (this.gachaTicketinfo == null ? 0 : this.gachaTicketinfo.ItemNum);
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_title"), false);
-								string str2 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_txt"), num3, dCNum);
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str2, false);
+								balance = (this.gachaTicketinfo == null ? 0 : this.gachaTicketinfo.ItemNum);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_title"), false);
+								string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_txt"), cost, balance);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 							}
 							else
 							{
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_title"), false);
-								string str3 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_drop_txt"), num3, dCNum);
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str3, false);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_title"), false);
+								string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_drop_txt"), cost, balance);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 							}
 						}
 						else
 						{
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_11_title"), num2), false);
-							string str4 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_11_drop_txt"), num2, num3, dCNum);
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str4, false);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_11_title"), count), false);
+							string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_rare_11_drop_txt"), count, cost, balance);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 						}
 						break;
 					}
 					case 4:
 					{
-						int num4 = gachaRoot_ButtonInfo.gacha_count;
-						int num5 = gachaRoot_ButtonInfo.costMax;
-						int dCNum1 = SaveData.GetDCNum();
-						if (num4 <= 1)
+						int count = buttonInfo.gacha_count;
+						int cost = buttonInfo.costMax;
+						int balance = SaveData.GetDCNum();
+						if (count <= 1)
 						{
-							if (gachaRoot_ButtonInfo.usePointType == 3)
+							if (buttonInfo.usePointType == 3)
 							{
-								dCNum1 = (this.gachaTicketinfo == null ? 0 : this.gachaTicketinfo.ItemNum);
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_title"), false);
-								string str5 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_txt"), num5, dCNum1);
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str5, false);
+								balance = (this.gachaTicketinfo == null ? 0 : this.gachaTicketinfo.ItemNum);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_title"), false);
+								string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_txt"), cost, balance);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 							}
 							else
 							{
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_title"), false);
-								string str6 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_drop_txt"), num5, dCNum1);
-								MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str6, false);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_title"), false);
+								string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_drop_txt"), cost, balance);
+								MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 							}
 						}
 						else
 						{
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_11_title"), num4), false);
-							string str7 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_11_drop_txt"), num4, num5, dCNum1);
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str7, false);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_11_title"), count), false);
+							string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_event_11_drop_txt"), count, cost, balance);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 						}
 						break;
 					}
 					case 5:
 					{
-						MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_beginner_title"), false);
-						string str8 = (gachaRoot_ButtonInfo.non_free_gem_flag != 1 ? string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_beginner_drop_txt"), gachaRoot_ButtonInfo.costMax, SaveData.GetDCNum()) : string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_beginner_txt"), gachaRoot_ButtonInfo.costMax, SaveData.Data.BuyPoint));
-						MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str8, false);
+						MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_beginner_title"), false);
+						string message = (buttonInfo.non_free_gem_flag != 1 ? string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_beginner_drop_txt"), buttonInfo.costMax, SaveData.GetDCNum()) : string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_beginner_txt"), buttonInfo.costMax, SaveData.Data.BuyPoint));
+						MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 						break;
 					}
 					case 6:
 					{
-						int num6 = gachaRoot_ButtonInfo.gacha_count;
-						int num7 = gachaRoot_ButtonInfo.costMax;
-						int num8 = gachaRoot_ButtonInfo.point;
-						string str9 = gachaRoot_ButtonInfo.ticket_name;
+						int count = buttonInfo.gacha_count;
+						int cost = buttonInfo.costMax;
+						int point = buttonInfo.point;
+						string ticketName = buttonInfo.ticket_name;
 						// Ticket draws only get body text for a single draw using tickets;
 						// otherwise only the popup frame is shown.
-						if (num6 <= 1 && gachaRoot_ButtonInfo.usePointType == 3)
+						if (count <= 1 && buttonInfo.usePointType == 3)
 						{
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_ticket_title"), false);
-							string str10 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_ticket_txt"), str9, num7, num8);
-							MenuUtil.LabelText(gameObject, "check_popup/gacha_info/txt", str10, false);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_ticket_title"), false);
+							string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_ticket_txt"), ticketName, cost, point);
+							MenuUtil.LabelText(popup, "check_popup/gacha_info/txt", message, false);
 						}
 						break;
 					}
@@ -250,99 +250,99 @@ public class GachaRoot : MonoBehaviour
 			case 2:
 			{
 				Menu.MenuSubRoot.OpenPopup(6, null, false);
-				GameObject gameObject1 = base.gameObject.transform.Find("../common_popup_3btn(Clone)").gameObject;
-				ButtonObject buttonObject = gameObject1.transform.Find("pos/btn_close").GetComponent<ButtonObject>();
-				if (buttonObject != null)
+				GameObject popup = base.gameObject.transform.Find("../common_popup_3btn(Clone)").gameObject;
+				ButtonObject button = popup.transform.Find("pos/btn_close").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					buttonObject.callBackParam = 20000;
-					buttonObject.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					buttonObject.enableBack();
+					button.callBackParam = 20000;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					button.enableBack();
 				}
-				buttonObject = gameObject1.transform.Find("pos/btn_01").GetComponent<ButtonObject>();
-				if (buttonObject != null)
+				button = popup.transform.Find("pos/btn_01").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					buttonObject.callBackParam = 20001;
-					buttonObject.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					MenuUtil.LabelText(gameObject1, "pos/btn_01/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_extend_btn"), false);
+					button.callBackParam = 20001;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					MenuUtil.LabelText(popup, "pos/btn_01/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_extend_btn"), false);
 				}
-				buttonObject = gameObject1.transform.Find("pos/btn_02").GetComponent<ButtonObject>();
-				if (buttonObject != null)
+				button = popup.transform.Find("pos/btn_02").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					buttonObject.callBackParam = 20002;
-					buttonObject.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					MenuUtil.LabelText(gameObject1, "pos/btn_02/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_intension_btn"), false);
+					button.callBackParam = 20002;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					MenuUtil.LabelText(popup, "pos/btn_02/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_intension_btn"), false);
 				}
-				buttonObject = gameObject1.transform.Find("pos/btn_03").GetComponent<ButtonObject>();
-				if (buttonObject != null)
+				button = popup.transform.Find("pos/btn_03").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					buttonObject.callBackParam = 20003;
-					buttonObject.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					MenuUtil.LabelText(gameObject1, "pos/btn_03/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_sell_btn"), false);
+					button.callBackParam = 20003;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					MenuUtil.LabelText(popup, "pos/btn_03/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_sell_btn"), false);
 				}
-				MenuUtil.LabelText(gameObject1, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_diver_count_over_title"), false);
+				MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_diver_count_over_title"), false);
 				// A different text is used when SaveData reports characters over the limit, and
 				// that excess count is shown.
 				if (SaveData.GetCardOverNum() <= 0)
 				{
-					string str11 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_diver_count_over_txt_1"), new object[0]);
-					MenuUtil.LabelText(gameObject1, "pos/txt", str11, false);
+					string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_diver_count_over_txt_1"), new object[0]);
+					MenuUtil.LabelText(popup, "pos/txt", message, false);
 					break;
 				}
 				else
 				{
-					string str12 = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_diver_count_over_txt_2"), SaveData.GetCardOverNum());
-					MenuUtil.LabelText(gameObject1, "pos/txt", str12, false);
+					string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_diver_count_over_txt_2"), SaveData.GetCardOverNum());
+					MenuUtil.LabelText(popup, "pos/txt", message, false);
 					break;
 				}
 			}
 			case 3:
 			{
 				Menu.MenuSubRoot.OpenPopup(4, null, false);
-				GameObject gameObject2 = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
-				ButtonObject component1 = gameObject2.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
-				if (component1 != null)
+				GameObject popup = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
+				ButtonObject button = popup.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					component1.callBackParam = 20000;
-					component1.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					button.callBackParam = 20000;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 				}
-				MenuUtil.LabelText(gameObject2, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_dp_title"), false);
-				MenuUtil.LabelText(gameObject2, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_dp_txt"), false);
+				MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_dp_title"), false);
+				MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_dp_txt"), false);
 				break;
 			}
 			case 4:
 			{
 				Menu.MenuSubRoot.OpenPopup(5, null, false);
-				GameObject gameObject3 = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
-				ButtonObject buttonObject1 = gameObject3.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-				if (buttonObject1 != null)
+				GameObject popup = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
+				ButtonObject button = popup.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					buttonObject1.callBackParam = 20000;
-					buttonObject1.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					buttonObject1.enableBack();
+					button.callBackParam = 20000;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					button.enableBack();
 				}
-				buttonObject1 = gameObject3.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-				if (buttonObject1 != null)
+				button = popup.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					buttonObject1.callBackParam = 20001;
-					buttonObject1.callBack = new ButtonObject.callbackButton(this.selectCallback);
-					MenuUtil.LabelText(gameObject3, "pos/btn_yes/ok_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_go_to_shop_btn"), false);
+					button.callBackParam = 20001;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					MenuUtil.LabelText(popup, "pos/btn_yes/ok_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_go_to_shop_btn"), false);
 				}
-				MenuUtil.LabelText(gameObject3, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_drop_title"), false);
-				MenuUtil.LabelText(gameObject3, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_drop_txt"), false);
+				MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_drop_title"), false);
+				MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_short_drop_txt"), false);
 				break;
 			}
 			case 5:
 			{
 				Menu.MenuSubRoot.OpenPopup(4, null, false);
-				GameObject gameObject4 = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
-				ButtonObject component2 = gameObject4.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
-				if (component2 != null)
+				GameObject popup = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
+				ButtonObject button = popup.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					component2.callBackParam = 20000;
-					component2.callBack = new ButtonObject.callbackButton(this.selectCallback);
+					button.callBackParam = 20000;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 				}
-				MenuUtil.LabelText(gameObject4, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_update_list_title"), false);
-				MenuUtil.LabelText(gameObject4, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_update_list_txt"), false);
+				MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_update_list_title"), false);
+				MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_update_list_txt"), false);
 				break;
 			}
 		}
@@ -439,15 +439,15 @@ public class GachaRoot : MonoBehaviour
 	/// </summary>
 	private void UpdateGachaPopup()
 	{
-		int num = this.SubSeq;
-		if (num == 0)
+		int subSeq = this.SubSeq;
+		if (subSeq == 0)
 		{
 			this.InitGachaPopup();
 			return;
 		}
-		else if (num != 1)
+		else if (subSeq != 1)
 		{
-			if (num != 2)
+			if (subSeq != 2)
 			{
 				return;
 			}
@@ -473,21 +473,21 @@ public class GachaRoot : MonoBehaviour
 		else
 		{
 			Menu.Instance.WaitButtonLock(true, -1);
-			GachaRoot.ButtonInfo gachaRoot_ButtonInfo = this.curBInfo;
+			GachaRoot.ButtonInfo buttonInfo = this.curBInfo;
 			this.getDiverList.Clear();
 			this.newDiverList.Clear();
-			int num = gachaRoot_ButtonInfo.master_id;
-			int num1 = gachaRoot_ButtonInfo.gacha_count;
+			int gachaId = buttonInfo.master_id;
+			int count = buttonInfo.gacha_count;
 			// In the tutorial, the tutorial draw is always played as a single draw, whatever count
 			// the button offers.
-			if (this.bTutorial && num == GachaRoot.TUTORIAL_GACHA_ID && num1 > 1)
+			if (this.bTutorial && gachaId == GachaRoot.TUTORIAL_GACHA_ID && count > 1)
 			{
-				num1 = 1;
+				count = 1;
 			}
 			// playGachaId must be set before Request so that the response handler can link the
 			// result to this draw.
-			SCAPI_Gacha.playGachaId = num;
-			SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.GACHA, num, num1);
+			SCAPI_Gacha.playGachaId = gachaId;
+			SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.GACHA, gachaId, count);
 			this.getDiverID = 0;
 			this.getIndex = 0;
 			SingletonMonoBehaviour<ServerClient>.Instance.PopupConnectShow(false);
@@ -498,13 +498,13 @@ public class GachaRoot : MonoBehaviour
 
 	private void UpdateGachaStandbyAction()
 	{
-		int num = this.SubSeq;
-		if (num == 0)
+		int subSeq = this.SubSeq;
+		if (subSeq == 0)
 		{
 			this.InitGachaStandbyAction();
 			return;
 		}
-		else if (num == 1)
+		else if (subSeq == 1)
 		{
 			if (SingletonMonoBehaviour<ServerClient>.Instance.ConnectActive)
 			{
@@ -521,47 +521,47 @@ public class GachaRoot : MonoBehaviour
 				{
 					// A RESULT of 1 is success; -4103 and -4101 are treated like an expired list
 					// and lead to popup 5 instead of the generic network error.
-					int rESULT = SCAPI_Gacha.Data.RESULT;
-					if (rESULT == 1)
+					int result = SCAPI_Gacha.Data.RESULT;
+					if (result == 1)
 					{
-						foreach (SCAPI_Gacha._GET_DIVER_INFOS data_GETDIVERINFOS in SCAPI_Gacha.Data.GET_DIVER_INFOS)
+						foreach (SCAPI_Gacha._GET_DIVER_INFOS received in SCAPI_Gacha.Data.GET_DIVER_INFOS)
 						{
 							// Each drawn character is added to SaveData before newDiverList is
 							// computed; CheckNewDiverID is expected to still report ids that have
 							// not yet been marked as seen.
-							SaveData.AddDiver(data_GETDIVERINFOS.diver_id);
-							GachaRoot.getDiverInfo _getDiverInfo = new GachaRoot.getDiverInfo()
+							SaveData.AddDiver(received.diver_id);
+							GachaRoot.getDiverInfo gotDiver = new GachaRoot.getDiverInfo()
 							{
-								diver_id = data_GETDIVERINFOS.diver_id,
-								diver_level = data_GETDIVERINFOS.diver_level,
-								diver_skill_level = data_GETDIVERINFOS.diver_skill_level,
-								diver_overlap_reinforce_count = data_GETDIVERINFOS.diver_overlap_reinforce_count
+								diver_id = received.diver_id,
+								diver_level = received.diver_level,
+								diver_skill_level = received.diver_skill_level,
+								diver_overlap_reinforce_count = received.diver_overlap_reinforce_count
 							};
-							if (!string.IsNullOrEmpty(data_GETDIVERINFOS.img_chb))
+							if (!string.IsNullOrEmpty(received.img_chb))
 							{
 								// A trailing "chB_ined.png" (12 characters) is cut off so that
 								// only the base path remains, and the actual image file name is
 								// appended below.
-								if (data_GETDIVERINFOS.img_chb.IndexOf("chB_ined.png") != -1)
+								if (received.img_chb.IndexOf("chB_ined.png") != -1)
 								{
-									data_GETDIVERINFOS.img_chb = data_GETDIVERINFOS.img_chb.Remove(data_GETDIVERINFOS.img_chb.Length - 12);
+									received.img_chb = received.img_chb.Remove(received.img_chb.Length - 12);
 								}
-								int image_id = RootController.Instance.diverData.DiverSets[data_GETDIVERINFOS.diver_id].image_id;
+								int image_id = RootController.Instance.diverData.DiverSets[received.diver_id].image_id;
 								// image_id is zero-padded to four digits. For example, 37 becomes
 								// "chB_0037.png".
-								string str = string.Concat(data_GETDIVERINFOS.img_chb, string.Format("chB_{0:D4}.png", image_id));
-								SingletonMonoBehaviour<WebFileManager>.Instance.Texture(null, null, str, WebFileManager.TYPE.DIVER);
-								_getDiverInfo.diverImageName = SingletonMonoBehaviour<WebFileManager>.Instance.UrlToName(str);
+								string imageUrl = string.Concat(received.img_chb, string.Format("chB_{0:D4}.png", image_id));
+								SingletonMonoBehaviour<WebFileManager>.Instance.Texture(null, null, imageUrl, WebFileManager.TYPE.DIVER);
+								gotDiver.diverImageName = SingletonMonoBehaviour<WebFileManager>.Instance.UrlToName(imageUrl);
 							}
-							this.getDiverList.Add(_getDiverInfo);
+							this.getDiverList.Add(gotDiver);
 						}
 						// Captured once, right after the response, so later SaveData updates
 						// during the reveal do not change which results count as new.
 						this.newDiverList = (
-							from o in this.getDiverList
-							where SaveData.CheckNewDiverID(o.diver_id)
-							select o).ToList<GachaRoot.getDiverInfo>();
-						GachaRoot.GachaInfo gachaInfo = this.gachaList.FirstOrDefault<GachaRoot.GachaInfo>((GachaRoot.GachaInfo item) => item.data.id == this.curBInfo.master_id);
+							from diver in this.getDiverList
+							where SaveData.CheckNewDiverID(diver.diver_id)
+							select diver).ToList<GachaRoot.getDiverInfo>();
+						GachaRoot.GachaInfo gachaInfo = this.gachaList.FirstOrDefault<GachaRoot.GachaInfo>((GachaRoot.GachaInfo gacha) => gacha.data.id == this.curBInfo.master_id);
 						if (gachaInfo != null)
 						{
 							SCAPI_GachaList._GACHA_DATA gachaData = gachaInfo.data;
@@ -573,7 +573,7 @@ public class GachaRoot : MonoBehaviour
 						// starting the animation.
 						this.SubSeq = 2;
 					}
-					else if (rESULT == -4103 || rESULT == -4101)
+					else if (result == -4103 || result == -4101)
 					{
 						Menu.Instance.WaitButtonLock(false, -1);
 						this.setGachaPopup(5);
@@ -598,9 +598,9 @@ public class GachaRoot : MonoBehaviour
 			SingletonMonoBehaviour<ServerClient>.Instance.PopupConnectHide();
 			return;
 		}
-		else if (num != 2)
+		else if (subSeq != 2)
 		{
-			if (num == 3)
+			if (subSeq == 3)
 			{
 				this.ChangeScreen("in_event");
 				return;
@@ -632,58 +632,58 @@ public class GachaRoot : MonoBehaviour
 			return;
 		}
 		Menu.Instance.WaitButtonLock(false, -1);
-		GameObject gameObject = base.gameObject.transform.Find("../gacha_in_root(Clone)").gameObject;
-		UISprite component = gameObject.transform.FindChild("bg_white").GetComponent<UISprite>();
-		component.width = Menu.Instance.MyPanel.root.manualWidth;
-		component.height = Menu.Instance.MyPanel.root.manualHeight;
-		component.gameObject.SetActive(true);
+		GameObject inRoot = base.gameObject.transform.Find("../gacha_in_root(Clone)").gameObject;
+		UISprite bgWhite = inRoot.transform.FindChild("bg_white").GetComponent<UISprite>();
+		bgWhite.width = Menu.Instance.MyPanel.root.manualWidth;
+		bgWhite.height = Menu.Instance.MyPanel.root.manualHeight;
+		bgWhite.gameObject.SetActive(true);
 		this.getDiverID = 0;
 		this.releaseObjects();
-		GameObject gameObject1 = NGUITools.AddChild(gameObject, Resources.Load("event/prd_gacha_01") as GameObject);
-		ButtonObject component1 = gameObject1.GetComponent<ButtonObject>();
-		if (component1 != null)
+		GameObject intro = NGUITools.AddChild(inRoot, Resources.Load("event/prd_gacha_01") as GameObject);
+		ButtonObject button = intro.GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component1.callBackParam = 30001;
-			component1.callBack = new ButtonObject.callbackButton(this.cbOnButtonSkip);
+			button.callBackParam = 30001;
+			button.callBack = new ButtonObject.callbackButton(this.cbOnButtonSkip);
 		}
-		int num = 0;
-		int num1 = 0;
-		int num2 = 0;
+		int maxRarity = 0;
+		int maxEvolvedRarity = 0;
+		int attribute = 0;
 		for (int i = 0; i < this.getDiverList.Count; i++)
 		{
 			if (RootController.Instance.diverData.DiverSets.ContainsKey(this.getDiverList[i].diver_id))
 			{
-				DiversData.DiverData item = RootController.Instance.diverData.DiverSets[this.getDiverList[i].diver_id];
-				// num tracks the highest base rarity; num1 tracks the highest rarity adjusted by
+				DiversData.DiverData diver = RootController.Instance.diverData.DiverSets[this.getDiverList[i].diver_id];
+				// maxRarity tracks the highest base rarity; maxEvolvedRarity tracks the highest rarity adjusted by
 				// evolve_num - evolve_num_status, and its attribute drives the intro colour.
-				if (num < item.rarity)
+				if (maxRarity < diver.rarity)
 				{
-					num = item.rarity;
+					maxRarity = diver.rarity;
 				}
 				// For example, rarity 3 with evolve_num 2 and evolve_num_status 1 gives 4.
-				int num3 = item.rarity + item.evolve_num - item.evolve_num_status;
-				if (num1 < num3)
+				int evolvedRarity = diver.rarity + diver.evolve_num - diver.evolve_num_status;
+				if (maxEvolvedRarity < evolvedRarity)
 				{
-					num1 = num3;
-					num2 = item.attribution;
+					maxEvolvedRarity = evolvedRarity;
+					attribute = diver.attribution;
 				}
 			}
 		}
-		MenuUtil.SetInteger(gameObject1, null, "atr", num2);
-		MenuUtil.SetInteger(gameObject1, null, "atr_r", num2);
-		bool flag = this.getEventPreSheep(num1);
-		MenuUtil.SetBool(gameObject1, null, "pre_sheep", flag);
-		int eventMoon = this.getEventMoon(num);
-		MenuUtil.SetInteger(gameObject1, null, "Moon", eventMoon);
-		int eventPre = this.getEventPre18(num1);
-		MenuUtil.SetInteger(gameObject1, null, "pre_18", eventPre);
-		MenuUtil.SetTrigger(gameObject1, null, "1ren_start");
-		this.objects.Add(gameObject1);
+		MenuUtil.SetInteger(intro, null, "atr", attribute);
+		MenuUtil.SetInteger(intro, null, "atr_r", attribute);
+		bool preSheep = this.getEventPreSheep(maxEvolvedRarity);
+		MenuUtil.SetBool(intro, null, "pre_sheep", preSheep);
+		int eventMoon = this.getEventMoon(maxRarity);
+		MenuUtil.SetInteger(intro, null, "Moon", eventMoon);
+		int eventPre = this.getEventPre18(maxEvolvedRarity);
+		MenuUtil.SetInteger(intro, null, "pre_18", eventPre);
+		MenuUtil.SetTrigger(intro, null, "1ren_start");
+		this.objects.Add(intro);
 		this.SubSeq = this.SubSeq + 1;
-		GachaRoot.ButtonInfo gachaRoot_ButtonInfo = this.curBInfo;
+		GachaRoot.ButtonInfo buttonInfo = this.curBInfo;
 		// Normal-point draws refresh the player info. Gem, event and beginner draws refresh the
 		// balance, or the item list when a single ticket draw was used.
-		switch (gachaRoot_ButtonInfo.gacha_type)
+		switch (buttonInfo.gacha_type)
 		{
 			case 1:
 			case 3:
@@ -699,14 +699,14 @@ public class GachaRoot : MonoBehaviour
 				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Menu", 7);
 				if (SCAPI_Analystycs.enable)
 				{
-					MetapsAnalyticsScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)gachaRoot_ButtonInfo.gacha_type).ToString(), this.getDiverList.Count);
-					AppsFlyerScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)gachaRoot_ButtonInfo.gacha_type).ToString(), this.getDiverList.Count);
+					MetapsAnalyticsScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)buttonInfo.gacha_type).ToString(), this.getDiverList.Count);
+					AppsFlyerScript.TrackEvent("GachaPlay", ((GachaRoot.GACHA_TYPE)buttonInfo.gacha_type).ToString(), this.getDiverList.Count);
 				}
-				if (gachaRoot_ButtonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID)
+				if (buttonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID)
 				{
 					SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.GALLEREX_BANK_INFO);
 				}
-				else if (gachaRoot_ButtonInfo.usePointType != 3 || gachaRoot_ButtonInfo.gacha_count != 1)
+				else if (buttonInfo.usePointType != 3 || buttonInfo.gacha_count != 1)
 				{
 					SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.GALLEREX_BANK_INFO);
 				}
@@ -719,11 +719,11 @@ public class GachaRoot : MonoBehaviour
 					SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.LOGIN);
 					SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.USER_PROFILE);
 				}
-				if (gachaRoot_ButtonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID)
+				if (buttonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID)
 				{
 					SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.GALLEREX_BANK_INFO);
 				}
-				else if (gachaRoot_ButtonInfo.usePointType != 3 || gachaRoot_ButtonInfo.gacha_count != 1)
+				else if (buttonInfo.usePointType != 3 || buttonInfo.gacha_count != 1)
 				{
 					SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.GALLEREX_BANK_INFO);
 				}
@@ -754,11 +754,11 @@ public class GachaRoot : MonoBehaviour
 			AppsFlyerScript.TrackEvent("Tutorial", "FirstGacha");
 			PartyTrackScript.TrackEvent(PartyTrackScript.EventID_TutorialGacha);
 		}
-		else if (gachaRoot_ButtonInfo.gacha_count == 1)
+		else if (buttonInfo.gacha_count == 1)
 		{
 			SCAPI_GachaList.SetFirstPlayOnce();
 		}
-		else if (10 <= gachaRoot_ButtonInfo.gacha_count)
+		else if (10 <= buttonInfo.gacha_count)
 		{
 			SCAPI_GachaList.SetFirstPlayMultiple();
 		}
@@ -766,80 +766,80 @@ public class GachaRoot : MonoBehaviour
 
 	private bool getEventPreSheep(int MaxRarity)
 	{
-		bool flag = false;
+		bool preSheep = false;
 		if (MaxRarity >= 5)
 		{
-			flag = true;
+			preSheep = true;
 		}
-		return flag;
+		return preSheep;
 	}
 
 	private int getEventMoon(int Rarity)
 	{
-		int num;
+		int moon;
 		switch (Rarity)
 		{
 			case 0:
 			case 1:
 			{
-				num = 0;
+				moon = 0;
 				break;
 			}
 			case 2:
 			{
-				num = 1;
+				moon = 1;
 				break;
 			}
 			case 3:
 			{
-				num = 2;
+				moon = 2;
 				break;
 			}
 			case 4:
 			case 5:
 			{
-				num = 3;
+				moon = 3;
 				break;
 			}
 			default:
 			{
-				num = 0;
+				moon = 0;
 				break;
 			}
 		}
-		return num;
+		return moon;
 	}
 
 	private int getEventPre18(int Rarity)
 	{
-		int num;
+		int pre18;
 		switch (Rarity)
 		{
 			case 0:
 			case 1:
 			case 2:
 			{
-				num = 0;
+				pre18 = 0;
 				break;
 			}
 			case 3:
 			{
-				num = 1;
+				pre18 = 1;
 				break;
 			}
 			case 4:
 			case 5:
 			{
-				num = 2;
+				pre18 = 2;
 				break;
 			}
 			default:
 			{
-				num = 0;
+				pre18 = 0;
 				break;
 			}
 		}
-		return num;
+		return pre18;
 	}
 
 	/// <summary>
@@ -847,80 +847,80 @@ public class GachaRoot : MonoBehaviour
 	/// </summary>
 	private void setResultDiver()
 	{
-		GameObject gameObject = base.gameObject.transform.Find("../gacha_in_root(Clone)").gameObject;
+		GameObject inRoot = base.gameObject.transform.Find("../gacha_in_root(Clone)").gameObject;
 		this.releaseObjects();
-		GameObject gameObject1 = null;
-		gameObject1 = NGUITools.AddChild(gameObject, Resources.Load("result/result_get_diver") as GameObject);
-		Transform transforms = gameObject1.transform.Find("quest_result/baloon");
-		if (null != transforms)
+		GameObject result = null;
+		result = NGUITools.AddChild(inRoot, Resources.Load("result/result_get_diver") as GameObject);
+		Transform balloon = result.transform.Find("quest_result/baloon");
+		if (null != balloon)
 		{
-			transforms.gameObject.SetActive(false);
+			balloon.gameObject.SetActive(false);
 		}
-		ButtonObject component = gameObject1.GetComponent<ButtonObject>();
-		if (component != null)
+		ButtonObject button = result.GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 30001;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = 30001;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
-		Transform transforms1 = gameObject1.transform.Find("btn_skip");
-		if (transforms1 != null)
+		Transform skip = result.transform.Find("btn_skip");
+		if (skip != null)
 		{
 			// The skip button only appears for multi-draws.
 			if (this.getDiverList.Count <= 1)
 			{
-				transforms1.gameObject.SetActive(false);
+				skip.gameObject.SetActive(false);
 			}
 			else
 			{
-				transforms1.gameObject.SetActive(true);
-				ButtonObject buttonObject = transforms1.GetComponent<ButtonObject>();
-				if (buttonObject != null)
+				skip.gameObject.SetActive(true);
+				ButtonObject skipButton = skip.GetComponent<ButtonObject>();
+				if (skipButton != null)
 				{
-					buttonObject.callBackParam = 30001;
-					buttonObject.callBack = new ButtonObject.callbackButton(this.cbOnButtonSkip);
+					skipButton.callBackParam = 30001;
+					skipButton.callBack = new ButtonObject.callbackButton(this.cbOnButtonSkip);
 				}
 			}
 		}
 		if (RootViewController.aspect5x8)
 		{
-			MenuUtil.WidgetSize(gameObject1, "black_top", RootViewController.fw, 640);
-			MenuUtil.WidgetSize(gameObject1, "black_bottom", RootViewController.fw, 640);
-			MenuUtil.WidgetSize(gameObject1, "get_diver_dummy", RootViewController.fw, RootViewController.fh);
-			MenuUtil.WidgetSize(gameObject1, "get_diver_dummy_tex", RootViewController.fw, RootViewController.fh);
+			MenuUtil.WidgetSize(result, "black_top", RootViewController.fw, 640);
+			MenuUtil.WidgetSize(result, "black_bottom", RootViewController.fw, 640);
+			MenuUtil.WidgetSize(result, "get_diver_dummy", RootViewController.fw, RootViewController.fh);
+			MenuUtil.WidgetSize(result, "get_diver_dummy_tex", RootViewController.fw, RootViewController.fh);
 		}
 		this.getDiverID = this.getDiverList[this.getIndex].diver_id;
 		this.getDiverLevel = this.getDiverList[this.getIndex].diver_level;
 		this.getDiverOverDive = this.getDiverList[this.getIndex].diver_overlap_reinforce_count;
-		DiversData.DiverData diverSets = RootController.Instance.diverData.DiverSets[this.getDiverID];
+		DiversData.DiverData diverData = RootController.Instance.diverData.DiverSets[this.getDiverID];
 		// Without a server image name, the bundled chB texture for the image_id is used.
 		if (string.IsNullOrEmpty(this.getDiverList[this.getIndex].diverImageName))
 		{
-			MenuUtil.TextureASync(gameObject1, "pos/diver", string.Concat("chB_", string.Format("{0:D4}", diverSets.image_id)), null, ".png");
+			MenuUtil.TextureASync(result, "pos/diver", string.Concat("chB_", string.Format("{0:D4}", diverData.image_id)), null, ".png");
 		}
 		else
 		{
-			Texture2D texture2D = SingletonMonoBehaviour<WebFileManager>.Instance.LoadTexture(this.getDiverList[this.getIndex].diverImageName, WebFileManager.TYPE.DIVER);
-			MenuUtil.Texture(gameObject1, "pos/diver", texture2D);
+			Texture2D texture = SingletonMonoBehaviour<WebFileManager>.Instance.LoadTexture(this.getDiverList[this.getIndex].diverImageName, WebFileManager.TYPE.DIVER);
+			MenuUtil.Texture(result, "pos/diver", texture);
 		}
-		MenuUtil.DiverOffset(gameObject1, "pos", diverSets, "diverget");
+		MenuUtil.DiverOffset(result, "pos", diverData, "diverget");
 		// The level label only appears above level 1.
 		if (this.getDiverList[this.getIndex].diver_level >= 2)
 		{
-			MenuUtil.LabelText(gameObject1, "pos/level/level_scale/level_value", string.Concat("Lv.", this.getDiverList[this.getIndex].diver_level), false);
-			MenuUtil.Active(gameObject1, "pos/level", true);
+			MenuUtil.LabelText(result, "pos/level/level_scale/level_value", string.Concat("Lv.", this.getDiverList[this.getIndex].diver_level), false);
+			MenuUtil.Active(result, "pos/level", true);
 		}
-		MenuUtil.SetInteger(gameObject1, null, "rarity", diverSets.rarity + 1);
-		MenuUtil.SetBool(gameObject1, null, "evolution", false);
-		MenuUtil.SetBool(gameObject1, null, "multiple", false);
-		MenuUtil.SetTrigger(gameObject1, null, "start");
-		bool flag = SaveData.CheckNewDiverID(this.getDiverID);
-		MenuUtil.SetBool(gameObject1, null, "new", flag);
-		int num = diverSets.rarity + 1;
-		if (num < 3)
+		MenuUtil.SetInteger(result, null, "rarity", diverData.rarity + 1);
+		MenuUtil.SetBool(result, null, "evolution", false);
+		MenuUtil.SetBool(result, null, "multiple", false);
+		MenuUtil.SetTrigger(result, null, "start");
+		bool isNew = SaveData.CheckNewDiverID(this.getDiverID);
+		MenuUtil.SetBool(result, null, "new", isNew);
+		int rarity = diverData.rarity + 1;
+		if (rarity < 3)
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("gacha_result_normal");
 		}
-		else if (num == 3)
+		else if (rarity == 3)
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("gacha_result_rare");
 		}
@@ -928,127 +928,127 @@ public class GachaRoot : MonoBehaviour
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("gacha_result_superrare");
 		}
-		this.objects.Add(gameObject1);
+		this.objects.Add(result);
 		this.SetWait(this.Seq, 60);
 	}
 
 	private void setResultDiverList()
 	{
-		GameObject gameObject = base.gameObject.transform.Find("../gacha_in_root(Clone)").gameObject;
+		GameObject inRoot = base.gameObject.transform.Find("../gacha_in_root(Clone)").gameObject;
 		this.releaseObjects();
-		GameObject gameObject1 = null;
-		gameObject1 = NGUITools.AddChild(gameObject, Resources.Load("result/result_get_diver") as GameObject);
-		Transform transforms = gameObject1.transform.Find("quest_result/baloon");
-		if (null != transforms)
+		GameObject result = null;
+		result = NGUITools.AddChild(inRoot, Resources.Load("result/result_get_diver") as GameObject);
+		Transform balloon = result.transform.Find("quest_result/baloon");
+		if (null != balloon)
 		{
-			transforms.gameObject.SetActive(false);
+			balloon.gameObject.SetActive(false);
 		}
-		ButtonObject component = gameObject1.GetComponent<ButtonObject>();
-		if (component != null)
+		ButtonObject button = result.GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 30001;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = 30001;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
-		Transform transforms1 = gameObject1.transform.Find("btn_skip");
-		if (transforms1 != null)
+		Transform skip = result.transform.Find("btn_skip");
+		if (skip != null)
 		{
-			transforms1.gameObject.SetActive(false);
+			skip.gameObject.SetActive(false);
 		}
 		if (RootViewController.aspect5x8)
 		{
-			MenuUtil.WidgetSize(gameObject1, "black_top", RootViewController.fw, 640);
-			MenuUtil.WidgetSize(gameObject1, "black_bottom", RootViewController.fw, 640);
-			MenuUtil.WidgetSize(gameObject1, "get_diver_dummy", RootViewController.fw, RootViewController.fh);
-			MenuUtil.WidgetSize(gameObject1, "get_diver_dummy_tex", RootViewController.fw, RootViewController.fh);
+			MenuUtil.WidgetSize(result, "black_top", RootViewController.fw, 640);
+			MenuUtil.WidgetSize(result, "black_bottom", RootViewController.fw, 640);
+			MenuUtil.WidgetSize(result, "get_diver_dummy", RootViewController.fw, RootViewController.fh);
+			MenuUtil.WidgetSize(result, "get_diver_dummy_tex", RootViewController.fw, RootViewController.fh);
 		}
-		Transform transforms2 = gameObject1.transform.Find("icons");
-		float single = 0f;
-		int num = 0;
-		int num1 = 0;
-		int num2 = 0;
-		int num3 = 0;
+		Transform icons = result.transform.Find("icons");
+		float rarityMean = 0f;
+		int diverId = 0;
+		int overlapCount = 0;
+		int row = 0;
+		int column = 0;
 		int count = 0;
-		float single1 = 0f;
-		float single2 = 0f;
-		GameObject gameObject2 = Resources.Load("menu/menu_common/faceicon_for_list_simple") as GameObject;
+		float x = 0f;
+		float y = 0f;
+		GameObject iconPrefab = Resources.Load("menu/menu_common/faceicon_for_list_simple") as GameObject;
 		for (int i = 0; i < this.getDiverList.Count; i++)
 		{
-			GameObject gameObject3 = NGUITools.AddChild(transforms2.gameObject, gameObject2);
-			MenuUtil.SetLayer(gameObject3, transforms2.gameObject.layer);
-			UnityEngine.Object.Destroy(gameObject3.GetComponent<BoxCollider>());
-			num = this.getDiverList[i].diver_id;
-			num1 = this.getDiverList[i].diver_overlap_reinforce_count;
-			DiversData.DiverData diverSets = RootController.Instance.diverData.DiverSets[num];
-			MenuUtil.TextureASync(gameObject3, "faceicon", string.Concat("chF_", string.Format("{0:D4}", diverSets.image_id)), null, ".png");
-			MenuUtil.SpriteName(gameObject3, "icon_mat", string.Concat("party_faceicon_frame_", ElementUtil.Suffix((ELEMENT)diverSets.attribution)));
-			MenuUtil.SpriteName(gameObject3, "atb_icon", string.Concat("atb_icon_48_", ElementUtil.Suffix((ELEMENT)diverSets.attribution)));
-			MenuUtil.SpriteName(gameObject3, "atb_frame", string.Concat("atb_frame_", ElementUtil.Suffix((ELEMENT)diverSets.attribution)));
-			MenuUtil.SpriteName(gameObject3, "rare_frame", string.Concat("party_faceicon_frame_", MenuFaceIcon.GetFaceIconRareSuffix(diverSets.rarity)));
-			if (num1 > 0)
+			GameObject icon = NGUITools.AddChild(icons.gameObject, iconPrefab);
+			MenuUtil.SetLayer(icon, icons.gameObject.layer);
+			UnityEngine.Object.Destroy(icon.GetComponent<BoxCollider>());
+			diverId = this.getDiverList[i].diver_id;
+			overlapCount = this.getDiverList[i].diver_overlap_reinforce_count;
+			DiversData.DiverData diverData = RootController.Instance.diverData.DiverSets[diverId];
+			MenuUtil.TextureASync(icon, "faceicon", string.Concat("chF_", string.Format("{0:D4}", diverData.image_id)), null, ".png");
+			MenuUtil.SpriteName(icon, "icon_mat", string.Concat("party_faceicon_frame_", ElementUtil.Suffix((ELEMENT)diverData.attribution)));
+			MenuUtil.SpriteName(icon, "atb_icon", string.Concat("atb_icon_48_", ElementUtil.Suffix((ELEMENT)diverData.attribution)));
+			MenuUtil.SpriteName(icon, "atb_frame", string.Concat("atb_frame_", ElementUtil.Suffix((ELEMENT)diverData.attribution)));
+			MenuUtil.SpriteName(icon, "rare_frame", string.Concat("party_faceicon_frame_", MenuFaceIcon.GetFaceIconRareSuffix(diverData.rarity)));
+			if (overlapCount > 0)
 			{
-				MenuUtil.LabelText(gameObject3, "overlap_count", string.Format("+{0}", num1.ToString()), false);
+				MenuUtil.LabelText(icon, "overlap_count", string.Format("+{0}", overlapCount.ToString()), false);
 			}
-			if (diverSets.attribution_sub != -1)
+			if (diverData.attribution_sub != -1)
 			{
-				MenuUtil.Active(gameObject3, "atb_icon_sub", true);
-				MenuUtil.SpriteName(gameObject3, "atb_icon_sub", string.Concat("atb_icon_48_", ElementUtil.Suffix((ELEMENT)diverSets.attribution_sub)));
+				MenuUtil.Active(icon, "atb_icon_sub", true);
+				MenuUtil.SpriteName(icon, "atb_icon_sub", string.Concat("atb_icon_48_", ElementUtil.Suffix((ELEMENT)diverData.attribution_sub)));
 			}
-			single = single + (float)(diverSets.rarity + 1);
+			rarityMean = rarityMean + (float)(diverData.rarity + 1);
 			if (!this.CheckNewDiver(this.getDiverList[i]))
 			{
-				MenuUtil.Active(gameObject3, "new_icon", false);
+				MenuUtil.Active(icon, "new_icon", false);
 			}
 			else
 			{
-				MenuUtil.Active(gameObject3, "new_icon", true);
-				SaveData.UpdateGetDiverList(num);
+				MenuUtil.Active(icon, "new_icon", true);
+				SaveData.UpdateGetDiverList(diverId);
 			}
-			num2 = i / 5;
-			num3 = i % 5;
+			row = i / 5;
+			column = i % 5;
 			// Icons are laid out five per row, and each row is centred on its own count. For
 			// example, with 7 results row 0 holds 5 icons at x = -256..256 and row 1 holds 2 at x
 			// = -64 and 64. When the count is a multiple of five, every row index is below
 			// Count/5, so every row gets 5.
-			count = (num2 >= this.getDiverList.Count / 5 ? this.getDiverList.Count % 5 : 5);
+			count = (row >= this.getDiverList.Count / 5 ? this.getDiverList.Count % 5 : 5);
 			// This offset centres a row of count icons spaced 128 apart: the first sits at
 			// -(count-1)*64.
-			single1 = (float)(-(count - 1) * 64);
-			single1 = single1 + (float)(128 * num3);
+			x = (float)(-(count - 1) * 64);
+			x = x + (float)(128 * column);
 			// Rows step down by 150 units.
-			single2 = (float)(-num2 * 150);
-			gameObject3.transform.localPosition = new Vector3(single1, single2, 0f);
+			y = (float)(-row * 150);
+			icon.transform.localPosition = new Vector3(x, y, 0f);
 		}
 		// The animator "rarity" value is the mean of (rarity+1), truncated by the int cast below.
 		// For example, values 3, 3 and 4 give 3.33, which becomes 3.
-		single = single / (float)this.getDiverList.Count;
-		MenuUtil.LabelText(gameObject1, "multiple_gacha_result/baloon/label", MenuUtil.ReplaceTagToBR(SCAPI_Gacha.Data.MESSAGE), false);
-		MenuUtil.SetBool(gameObject1, null, "get_multiple", false);
-		MenuUtil.SetBool(gameObject1, null, "evolution", false);
-		MenuUtil.SetBool(gameObject1, null, "multiple", true);
-		MenuUtil.SetTrigger(gameObject1, null, "start");
-		MenuUtil.SetInteger(gameObject1, null, "rarity", (int)single);
+		rarityMean = rarityMean / (float)this.getDiverList.Count;
+		MenuUtil.LabelText(result, "multiple_gacha_result/baloon/label", MenuUtil.ReplaceTagToBR(SCAPI_Gacha.Data.MESSAGE), false);
+		MenuUtil.SetBool(result, null, "get_multiple", false);
+		MenuUtil.SetBool(result, null, "evolution", false);
+		MenuUtil.SetBool(result, null, "multiple", true);
+		MenuUtil.SetTrigger(result, null, "start");
+		MenuUtil.SetInteger(result, null, "rarity", (int)rarityMean);
 		switch (SCAPI_Gacha.Data.MESSAGE_SPEAKER)
 		{
 			case 0:
 			{
-				MenuUtil.SpriteName(gameObject1, "multiple_gacha_result/commenter", "evB_0005");
+				MenuUtil.SpriteName(result, "multiple_gacha_result/commenter", "evB_0005");
 				break;
 			}
 			case 1:
 			{
-				GoddessesData.GoddessData goddessSets = RootController.Instance.goddessData.GoddessDataSets[SaveData.Data.setGoddess];
-				string str = string.Format("evB_{0:D4}", goddessSets.image_id);
-				MenuUtil.TextureASync(gameObject1, "multiple_gacha_result/commenter", str, "megami", ".png");
+				GoddessesData.GoddessData goddess = RootController.Instance.goddessData.GoddessDataSets[SaveData.Data.setGoddess];
+				string imageName = string.Format("evB_{0:D4}", goddess.image_id);
+				MenuUtil.TextureASync(result, "multiple_gacha_result/commenter", imageName, "megami", ".png");
 				break;
 			}
 		}
 		// Sound bands for the truncated mean: below 3 is normal, below 4 is rare, and 4 or more is
 		// super rare.
-		if ((double)single < 3)
+		if ((double)rarityMean < 3)
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("gacha_result_normal");
 		}
-		else if ((double)single < 4)
+		else if ((double)rarityMean < 4)
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("gacha_result_rare");
 		}
@@ -1056,8 +1056,8 @@ public class GachaRoot : MonoBehaviour
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("gacha_result_superrare");
 		}
-		this.objects.Add(gameObject1);
-		this.objects.Add(transforms2.gameObject);
+		this.objects.Add(result);
+		this.objects.Add(icons.gameObject);
 		this.SetWait(this.Seq, 60);
 	}
 
@@ -1096,19 +1096,19 @@ public class GachaRoot : MonoBehaviour
 
 	private bool CheckNewDiver(GachaRoot.getDiverInfo DiverInfo)
 	{
-		bool flag = false;
-		foreach (GachaRoot.getDiverInfo _getDiverInfo in this.newDiverList)
+		bool found = false;
+		foreach (GachaRoot.getDiverInfo newDiver in this.newDiverList)
 		{
 			// A result counts as new only when id, level and overlap count all match an entry in
 			// newDiverList, so duplicate ids with different stats are told apart.
-			if (_getDiverInfo.diver_id != DiverInfo.diver_id || _getDiverInfo.diver_level != DiverInfo.diver_level || _getDiverInfo.diver_overlap_reinforce_count != DiverInfo.diver_overlap_reinforce_count)
+			if (newDiver.diver_id != DiverInfo.diver_id || newDiver.diver_level != DiverInfo.diver_level || newDiver.diver_overlap_reinforce_count != DiverInfo.diver_overlap_reinforce_count)
 			{
 				continue;
 			}
-			flag = true;
+			found = true;
 			break;
 		}
-		return flag;
+		return found;
 	}
 
 	private void releaseResultDiver()
@@ -1168,10 +1168,10 @@ public class GachaRoot : MonoBehaviour
 					SingletonMonoBehaviour<EventManager>.Instance.Touch(0);
 					if (this.objects.Count > 0)
 					{
-						GameObject item = this.objects[0];
-						if (item != null)
+						GameObject result = this.objects[0];
+						if (result != null)
 						{
-							MenuUtil.SetTrigger(item, null, "end");
+							MenuUtil.SetTrigger(result, null, "end");
 						}
 					}
 					this.SetWait(this.Seq, 20);
@@ -1213,9 +1213,9 @@ public class GachaRoot : MonoBehaviour
 				// This re-checks SaveData, because UpdateGetDiverList, called in
 				// setResultDiverList or below, clears "new" for an id once its profile has been
 				// shown.
-				bool flag = SaveData.CheckNewDiverID(this.getDiverID);
+				bool isNew = SaveData.CheckNewDiverID(this.getDiverID);
 				this.releaseObjects();
-				if (!flag)
+				if (!isNew)
 				{
 					this.SubSeq = 9;
 					break;
@@ -1227,25 +1227,25 @@ public class GachaRoot : MonoBehaviour
 						this.diverDetail = NGUITools.AddChild(base.gameObject, this.detailRc);
 						MenuUtil.SetLayer(this.diverDetail, this.detailRc);
 					}
-					DiverProfileWindow component = this.diverDetail.GetComponent<DiverProfileWindow>();
+					DiverProfileWindow profileWindow = this.diverDetail.GetComponent<DiverProfileWindow>();
 					// Find returns the first entry with this id. For repeated ids, the level and
 					// skill shown come from the first occurrence, not necessarily the one at
 					// getIndex.
-					GachaRoot.getDiverInfo _getDiverInfo = this.getDiverList.Find((GachaRoot.getDiverInfo x) => x.diver_id == this.getDiverID);
+					GachaRoot.getDiverInfo gotDiver = this.getDiverList.Find((GachaRoot.getDiverInfo diver) => diver.diver_id == this.getDiverID);
 					SaveData.DiverInfo diverInfo = new SaveData.DiverInfo();
-					DiversData.DiverData diverSets = RootController.Instance.diverData.DiverSets[this.getDiverID];
-					diverInfo.DiverID = _getDiverInfo.diver_id;
-					diverInfo.Level = _getDiverInfo.diver_level;
+					DiversData.DiverData diverData = RootController.Instance.diverData.DiverSets[this.getDiverID];
+					diverInfo.DiverID = gotDiver.diver_id;
+					diverInfo.Level = gotDiver.diver_level;
 					SingletonMonoBehaviour<ServerClientDB>.Instance.GetDiverInfo(diverInfo);
 					diverInfo.bLock = false;
 					diverInfo.InventoryDID = 0;
-					diverInfo.SkillLevel = _getDiverInfo.diver_skill_level;
-					diverInfo.overlap_count = _getDiverInfo.diver_overlap_reinforce_count;
-					DiverProfile diverProfile = component.makeDiverProfileWithDiverInfoData(diverInfo, diverSets);
-					component.initWithDiverProfile(diverProfile);
-					component.hideLock();
-					component.showNew();
-					component.callBack = new DiverProfileWindow.callbackProfile(this.selectCallbackDetail);
+					diverInfo.SkillLevel = gotDiver.diver_skill_level;
+					diverInfo.overlap_count = gotDiver.diver_overlap_reinforce_count;
+					DiverProfile diverProfile = profileWindow.makeDiverProfileWithDiverInfoData(diverInfo, diverData);
+					profileWindow.initWithDiverProfile(diverProfile);
+					profileWindow.hideLock();
+					profileWindow.showNew();
+					profileWindow.callBack = new DiverProfileWindow.callbackProfile(this.selectCallbackDetail);
 					this.SetWait(this.Seq, 20);
 					// The id is marked as seen only after the profile is built, so the "new" badge
 					// is shown this one time.
@@ -1336,21 +1336,21 @@ public class GachaRoot : MonoBehaviour
 	private void InitErrorPopup()
 	{
 		Menu.MenuSubRoot.OpenPopup(4, null, false);
-		GameObject gameObject = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
-		ButtonObject component = gameObject.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
-		if (component != null)
+		GameObject popup = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
+		ButtonObject button = popup.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
+		if (button != null)
 		{
 			// Param -2 is the error-popup reply; selectCallback only accepts it while SubSeq is 1,
 			// so a double tap cannot advance twice.
-			component.callBackParam = -2;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = -2;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
 		switch (this.ErrorID)
 		{
 			case 1:
 			{
-				MenuUtil.LabelText(gameObject, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_title"), false);
-				MenuUtil.LabelText(gameObject, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_connect_net_txt"), false);
+				MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_title"), false);
+				MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "gr_error_connect_net_txt"), false);
 				break;
 			}
 		}
@@ -1404,9 +1404,9 @@ public class GachaRoot : MonoBehaviour
 		// stays set and the scan stops.
 		if (SingletonMonoBehaviour<ServerClient>.Instance.ServerTime - this.gacha_check_time > this.request_check_time)
 		{
-			foreach (GachaRoot.GachaInfo gachaList in this.gachaList)
+			foreach (GachaRoot.GachaInfo gacha in this.gachaList)
 			{
-				if (!SingletonMonoBehaviour<ServerClient>.Instance.IsTimeOver(gachaList.data.gacha_end_at))
+				if (!SingletonMonoBehaviour<ServerClient>.Instance.IsTimeOver(gacha.data.gacha_end_at))
 				{
 					continue;
 				}
@@ -1505,9 +1505,9 @@ public class GachaRoot : MonoBehaviour
 		{
 			this.objHeader = NGUITools.AddChild(base.gameObject, Resources.Load(GachaRoot.prefab_header) as GameObject);
 			this._gachaHeader = this.objHeader.GetComponent<GachaHeader>();
-			ButtonsObject component = this.objHeader.transform.Find("tabs").GetComponent<ButtonsObject>();
-			component.callBackParam = 0;
-			component.callBack = new ButtonsObject.callbackButton(this.callBackChangeTab);
+			ButtonsObject tabs = this.objHeader.transform.Find("tabs").GetComponent<ButtonsObject>();
+			tabs.callBackParam = 0;
+			tabs.callBack = new ButtonsObject.callbackButton(this.callBackChangeTab);
 		}
 		this.tabRare = NGUITools.AddChild(base.gameObject, Resources.Load(GachaRoot.prefab_window) as GameObject);
 		this.tabNormal = NGUITools.AddChild(base.gameObject, Resources.Load(GachaRoot.prefab_window) as GameObject);
@@ -1538,10 +1538,10 @@ public class GachaRoot : MonoBehaviour
 
 	private void SetWindowScroll(bool isEnavbled)
 	{
-		GachaWindow component = this.curTab.GetComponent<GachaWindow>();
-		UIScrollView uIScrollView = component.GetUIScrollView();
-		uIScrollView.enabled = isEnavbled;
-		component.SetActiveArrows(isEnavbled);
+		GachaWindow window = this.curTab.GetComponent<GachaWindow>();
+		UIScrollView scrollView = window.GetUIScrollView();
+		scrollView.enabled = isEnavbled;
+		window.SetActiveArrows(isEnavbled);
 	}
 
 	private void InitSCCheck()
@@ -1592,18 +1592,18 @@ public class GachaRoot : MonoBehaviour
 		if (SCAPI_GachaList.Data.GACHA_LIST != null)
 		{
 			this.gachaTicketinfo = SaveData.FindItem(1002);
-			foreach (SCAPI_GachaList._GACHA_DATA gACHALIST in SCAPI_GachaList.Data.GACHA_LIST)
+			foreach (SCAPI_GachaList._GACHA_DATA gachaData in SCAPI_GachaList.Data.GACHA_LIST)
 			{
 				// Null entries and non-positive ids from the server are skipped.
-				if (gACHALIST == null || gACHALIST.id <= 0)
+				if (gachaData == null || gachaData.id <= 0)
 				{
 					continue;
 				}
 				GachaRoot.GachaInfo gachaInfo = new GachaRoot.GachaInfo()
 				{
-					data = gACHALIST
+					data = gachaData
 				};
-				switch (gACHALIST.gacha_type)
+				switch (gachaData.gacha_type)
 				{
 					case 1:
 					{
@@ -1613,11 +1613,11 @@ public class GachaRoot : MonoBehaviour
 					case 2:
 					case 5:
 					{
-						bool flag = gachaInfo.data.id == GachaRoot.TUTORIAL_GACHA_ID;
+						bool isTutorialGacha = gachaInfo.data.id == GachaRoot.TUTORIAL_GACHA_ID;
 						// In the tutorial only the tutorial draw is kept among types 2 and 5;
 						// outside it, the tutorial draw is dropped. Types other than 1, 2 and 5
 						// are hidden during the tutorial.
-						if (!this.bTutorial != !flag)
+						if (!this.bTutorial != !isTutorialGacha)
 						{
 							break;
 						}
@@ -1655,34 +1655,34 @@ public class GachaRoot : MonoBehaviour
 		this.listGachaRare.Clear();
 		this.listGachaNormal.Clear();
 		this.listGachaTicket.Clear();
-		foreach (GachaRoot.GachaInfo gachaList in this.gachaList)
+		foreach (GachaRoot.GachaInfo gacha in this.gachaList)
 		{
-			if (gachaList.data.gacha_type == 1)
+			if (gacha.data.gacha_type == 1)
 			{
-				this.listGachaNormal.Add(gachaList);
+				this.listGachaNormal.Add(gacha);
 			}
-			else if (gachaList.data.gacha_type != 6)
+			else if (gacha.data.gacha_type != 6)
 			{
-				if (gachaList.data.gacha_play_limit_count != 0)
+				if (gacha.data.gacha_play_limit_count != 0)
 				{
 					// Remaining plays = limit - single plays - multiple plays * cost of a multiple
 					// play. For example, 10 - 3 - 1*5 = 2, so the draw stays listed. A limit of 0
 					// means no limit.
-					int num = gachaList.data.gacha_play_limit_count - gachaList.data.gachaPlayCountOnce - gachaList.data.gacha_play_count_multiple * gachaList.data.gachaPlayCountMultiple;
-					if (num <= 0)
+					int remaining = gacha.data.gacha_play_limit_count - gacha.data.gachaPlayCountOnce - gacha.data.gacha_play_count_multiple * gacha.data.gachaPlayCountMultiple;
+					if (remaining <= 0)
 					{
 						continue;
 					}
-					this.listGachaRare.Add(gachaList);
+					this.listGachaRare.Add(gacha);
 				}
 				else
 				{
-					this.listGachaRare.Add(gachaList);
+					this.listGachaRare.Add(gacha);
 				}
 			}
 			else
 			{
-				this.listGachaTicket.Add(gachaList);
+				this.listGachaTicket.Add(gacha);
 			}
 		}
 	}
@@ -1736,12 +1736,12 @@ public class GachaRoot : MonoBehaviour
 			}
 			if (param >= 4 && param < 10000)
 			{
-				GachaRoot.ButtonInfo gachaRoot_ButtonInfo = this.curBInfo;
+				GachaRoot.ButtonInfo buttonInfo = this.curBInfo;
 				// In the tutorial, only the single tutorial draw reacts; any other button is
 				// ignored.
 				if (this.bTutorial)
 				{
-					if (gachaRoot_ButtonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID && gachaRoot_ButtonInfo.gacha_count == 1)
+					if (buttonInfo.master_id == GachaRoot.TUTORIAL_GACHA_ID && buttonInfo.gacha_count == 1)
 					{
 						SingletonMonoBehaviour<EventManager>.Instance.Touch(idx);
 						this.ChangeScreen("standby_action");
@@ -1749,18 +1749,18 @@ public class GachaRoot : MonoBehaviour
 						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", 0);
 					}
 				}
-				else if (gachaRoot_ButtonInfo.bAccess)
+				else if (buttonInfo.bAccess)
 				{
 					this.setGachaPopup(1);
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Result", 0);
 				}
-				else if (gachaRoot_ButtonInfo.usePointType != 3)
+				else if (buttonInfo.usePointType != 3)
 				{
 					// When the draw is not affordable and no ticket is used, only types 2, 4, 5
 					// and 6 show the not-enough-currency popup; type 1 gives no feedback.
-					if (gachaRoot_ButtonInfo.point < gachaRoot_ButtonInfo.costMax)
+					if (buttonInfo.point < buttonInfo.costMax)
 					{
-						switch (gachaRoot_ButtonInfo.gacha_type)
+						switch (buttonInfo.gacha_type)
 						{
 							case 2:
 							case 4:
@@ -1777,11 +1777,11 @@ public class GachaRoot : MonoBehaviour
 			}
 			else if (param >= 10000 && param < 20000)
 			{
-				int num = param - 10000;
-				string item = this.banners[num];
-				if (item != "error")
+				int bannerIndex = param - 10000;
+				string banner = this.banners[bannerIndex];
+				if (banner != "error")
 				{
-					Menu.MenuSubRoot.OpenPopup(13, item, true);
+					Menu.MenuSubRoot.OpenPopup(13, banner, true);
 				}
 			}
 		}
@@ -1808,10 +1808,10 @@ public class GachaRoot : MonoBehaviour
 		else if (this.SubSeq == 1)
 		{
 			this.popupSelect = param - 20000;
-			int num1 = this.popupIndex;
+			int popup = this.popupIndex;
 			// Popup 4 has its buttons reversed: 20000 is "no", so it plays the NG sound, while
 			// other popups treat 20000 as OK.
-			if (num1 != 4)
+			if (popup != 4)
 			{
 				if (param == 20000)
 				{
@@ -1936,10 +1936,10 @@ public class GachaRoot : MonoBehaviour
 
 	private bool isScreen(string tag)
 	{
-		int num = 0;
+		int menuId = 0;
 		if (tag == "select")
 		{
-			num = 19;
+			menuId = 19;
 		}
 		else if (tag == "popup")
 		{
@@ -1947,17 +1947,17 @@ public class GachaRoot : MonoBehaviour
 		}
 		else if (tag == "standby_action")
 		{
-			num = 20;
+			menuId = 20;
 		}
 		else if (tag == "in_event")
 		{
-			num = 21;
+			menuId = 21;
 		}
 		else if (tag == "result_event")
 		{
-			num = 22;
+			menuId = 22;
 		}
-		return Menu.MenuSubRoot.IsMenuTask(num);
+		return Menu.MenuSubRoot.IsMenuTask(menuId);
 	}
 
 	private void releaseObjects()
@@ -1971,13 +1971,13 @@ public class GachaRoot : MonoBehaviour
 
 	private GachaRoot.GachaInfo GetGachaInfoID(int id)
 	{
-		foreach (GachaRoot.GachaInfo gachaList in this.gachaList)
+		foreach (GachaRoot.GachaInfo gacha in this.gachaList)
 		{
-			if (gachaList.data.id != id)
+			if (gacha.data.id != id)
 			{
 				continue;
 			}
-			return gachaList;
+			return gacha;
 		}
 		return null;
 	}
@@ -2006,9 +2006,9 @@ public class GachaRoot : MonoBehaviour
 
 	private void debug_print()
 	{
-		foreach (GachaRoot.GachaInfo gachaList in this.gachaList)
+		foreach (GachaRoot.GachaInfo gacha in this.gachaList)
 		{
-			SCAPI_GachaList._GACHA_DATA data = gachaList.data;
+			SCAPI_GachaList._GACHA_DATA data = gacha.data;
 		}
 	}
 
@@ -2098,8 +2098,8 @@ public class GachaRoot : MonoBehaviour
 	public void onGachaButton(GachaRoot.ButtonInfo info, int param)
 	{
 		// A tap that ends a scroll drag is ignored, so dragging the list does not start a draw.
-		UIScrollView uIScrollView = this.curTab.GetComponent<GachaWindow>().GetUIScrollView();
-		if (uIScrollView.isDragging)
+		UIScrollView scrollView = this.curTab.GetComponent<GachaWindow>().GetUIScrollView();
+		if (scrollView.isDragging)
 		{
 			return;
 		}
