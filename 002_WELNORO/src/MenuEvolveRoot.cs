@@ -244,7 +244,7 @@ public class MenuEvolveRoot : MonoBehaviour
 	/// </summary>
 	private void InitErrorPopup()
 	{
-		GameObject gameObject = null;
+		GameObject popup = null;
 		this.ErrorSelect = 0;
 		this.actionButton0 = null;
 		this.actionButton1 = null;
@@ -253,18 +253,18 @@ public class MenuEvolveRoot : MonoBehaviour
 		case 2:
 		case 3:
 			Menu.MenuSubRoot.OpenPopup(5, null, false);
-			gameObject = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
+			popup = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
 			break;
 		default:
 			Menu.MenuSubRoot.OpenPopup(4, null, false);
-			gameObject = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
+			popup = base.gameObject.transform.Find("../common_popup_1btn(Clone)").gameObject;
 			break;
 		}
 		switch (this.ErrorID)
 		{
 		case 2:
-			MenuUtil.LabelText(gameObject, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_party_cost_over_title"), false);
-			MenuUtil.LabelText(gameObject, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_party_cost_over_text"), false);
+			MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_party_cost_over_title"), false);
+			MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_party_cost_over_text"), false);
 			this.actionButton0 = delegate
 			{
 				this.Seq = 1000;
@@ -284,8 +284,8 @@ public class MenuEvolveRoot : MonoBehaviour
 			};
 			break;
 		case 3:
-			MenuUtil.LabelText(gameObject, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_lock_item_title"), false);
-			MenuUtil.LabelText(gameObject, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_lock_item_text"), false);
+			MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_lock_item_title"), false);
+			MenuUtil.LabelText(popup, "pos/txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ev_lock_item_text"), false);
 			this.actionButton0 = delegate
 			{
 				this.Seq = 1000;
@@ -299,9 +299,9 @@ public class MenuEvolveRoot : MonoBehaviour
 			break;
 		default:
 		{
-			MenuUtil.LabelText(gameObject, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_title"), false);
-			string text = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_txt"), new object[0]);
-			MenuUtil.LabelText(gameObject, "pos/txt", text, false);
+			MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_title"), false);
+			string message = string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "pr_error_net_txt"), new object[0]);
+			MenuUtil.LabelText(popup, "pos/txt", message, false);
 			this.actionButton0 = delegate
 			{
 				this.Seq = 1000;
@@ -319,43 +319,43 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 		case 2:
 		{
-			ButtonObject component = gameObject.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-			if (component != null)
+			ButtonObject button = popup.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = -10;
-				component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+				button.callBackParam = -10;
+				button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 			}
-			component = gameObject.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-			if (component != null)
+			button = popup.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = -9;
-				component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+				button.callBackParam = -9;
+				button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 			}
 			break;
 		}
 		case 3:
 		{
-			ButtonObject component = gameObject.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-			if (component != null)
+			ButtonObject button = popup.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = -10;
-				component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+				button.callBackParam = -10;
+				button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 			}
-			component = gameObject.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-			if (component != null)
+			button = popup.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = -9;
-				component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+				button.callBackParam = -9;
+				button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 			}
 			break;
 		}
 		default:
 		{
-			ButtonObject component2 = gameObject.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
-			if (component2 != null)
+			ButtonObject okButton = popup.transform.Find("pos/btn_ok").GetComponent<ButtonObject>();
+			if (okButton != null)
 			{
-				component2.callBackParam = -10;
-				component2.callBack = new ButtonObject.callbackButton(this.selectCallback);
+				okButton.callBackParam = -10;
+				okButton.callBack = new ButtonObject.callbackButton(this.selectCallback);
 			}
 			break;
 		}
@@ -405,14 +405,14 @@ public class MenuEvolveRoot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Grid slot for list position num, 5 per row. For example, num 7 gives column 2, row 1: x =
+	/// Grid slot for list position index, 5 per row. For example, index 7 gives column 2, row 1: x =
 	/// 2*120-256 = -16 and y = 1*-150-80 = -230.
 	/// </summary>
-	private Vector3 listPos(int num)
+	private Vector3 listPos(int index)
 	{
-		int num2 = num % this.grid_x;
-		int num3 = num / this.grid_x;
-		return new Vector3((float)num2 * this.grid_dx + this.grid_sx, (float)num3 * this.grid_dy + this.grid_sy, 0f);
+		int column = index % this.grid_x;
+		int row = index / this.grid_x;
+		return new Vector3((float)column * this.grid_dx + this.grid_sx, (float)row * this.grid_dy + this.grid_sy, 0f);
 	}
 
 	private GameObject callbackCreateDiverListBaseSelect(GameObject parent, int index)
@@ -445,50 +445,50 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject gameObject = NGUITools.AddChild(listView, this.faceIcon);
-		MenuFaceIcon component = gameObject.GetComponent<MenuFaceIcon>();
-		ButtonObject component2 = gameObject.GetComponent<ButtonObject>();
-		if (component2 != null)
+		GameObject icon = NGUITools.AddChild(listView, this.faceIcon);
+		MenuFaceIcon menuFaceIcon = icon.GetComponent<MenuFaceIcon>();
+		ButtonObject button = icon.GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component2.callBackParam = offsetIndex + index;
-			component2.callBack = new ButtonObject.callbackButton(this.selectCallback);
-			component2.callBackTap = new ButtonObject.callbackButton(this.selectCallbackTap);
+			button.callBackParam = offsetIndex + index;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackTap = new ButtonObject.callbackButton(this.selectCallbackTap);
 		}
-		component.Position(pos);
-		component.SetFaceIconUserID(diverIndex);
-		component.ChangeSubDispSortID((int)SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType);
-		bool flag = MenuUtil.CheckPartyAll(diverIndex) || MenuUtil.IsLeaderDiver(diverIndex);
-		component.SetActiveUse(flag);
-		component.SetActiveNew(SaveData.CheckNewDiverIndex(diverIndex));
+		menuFaceIcon.Position(pos);
+		menuFaceIcon.SetFaceIconUserID(diverIndex);
+		menuFaceIcon.ChangeSubDispSortID((int)SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType);
+		bool inUse = MenuUtil.CheckPartyAll(diverIndex) || MenuUtil.IsLeaderDiver(diverIndex);
+		menuFaceIcon.SetActiveUse(inUse);
+		menuFaceIcon.SetActiveNew(SaveData.CheckNewDiverIndex(diverIndex));
 		// Marked unusable when neither evolution kind applies. Gem evolution overrides a failed
 		// regular check.
-		bool flag2 = false;
+		bool unusable = false;
 		if (!this.isEvolve(diverIndex))
 		{
-			flag2 = true;
+			unusable = true;
 		}
 		if (this.isGemEvolve(diverIndex))
 		{
-			flag2 = false;
+			unusable = false;
 		}
-		if (flag2)
+		if (unusable)
 		{
-			component.SetActiveNotUse(true);
+			menuFaceIcon.SetActiveNotUse(true);
 		}
 		else
 		{
-			component.SetActiveNotUse(false);
+			menuFaceIcon.SetActiveNotUse(false);
 		}
-		component.SetActiveLock(diverInfoIndex.bLock);
-		component.DiverFindIndex = diverIndex;
-		this.divers.Add(gameObject);
+		menuFaceIcon.SetActiveLock(diverInfoIndex.bLock);
+		menuFaceIcon.DiverFindIndex = diverIndex;
+		this.divers.Add(icon);
 		// Grows the scroll content to fit the lowest icon plus one row. For an icon at y -230, the
 		// height is 230 + 150 = 380.
-		int num = (int)Mathf.Abs(pos.y);
-		int num2 = (int)Mathf.Abs(this.grid_dy);
-		this.widget.SetDimensions(600, num + num2);
+		int iconY = (int)Mathf.Abs(pos.y);
+		int rowHeight = (int)Mathf.Abs(this.grid_dy);
+		this.widget.SetDimensions(600, iconY + rowHeight);
 		this.scrollView.UpdateScrollbars(true);
-		return gameObject;
+		return icon;
 	}
 
 	private void InitEvolveBaseSelect()
@@ -497,32 +497,32 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = base.gameObject.transform.Find("../diver_select(Clone)").gameObject;
-		MenuDiverSelect component = gameObject.GetComponent<MenuDiverSelect>();
-		GameObject scrollViewObject = component.getScrollViewObject();
-		GameObject scrollGridObject = component.getScrollGridObject();
-		this.widget = component.getWidget();
-		this.scrollView = component.getScrollView();
-		component.setPageTitle(MenuDiverType.Evolve);
-		component.setSortButton(new ButtonObject.callbackButton(this.selectCallback), 1);
-		component.setBackButton(new ButtonObject.callbackButton(this.selectCallback), 0);
+		GameObject selectScreen = base.gameObject.transform.Find("../diver_select(Clone)").gameObject;
+		MenuDiverSelect diverSelect = selectScreen.GetComponent<MenuDiverSelect>();
+		GameObject scrollViewObject = diverSelect.getScrollViewObject();
+		GameObject scrollGridObject = diverSelect.getScrollGridObject();
+		this.widget = diverSelect.getWidget();
+		this.scrollView = diverSelect.getScrollView();
+		diverSelect.setPageTitle(MenuDiverType.Evolve);
+		diverSelect.setSortButton(new ButtonObject.callbackButton(this.selectCallback), 1);
+		diverSelect.setBackButton(new ButtonObject.callbackButton(this.selectCallback), 0);
 		this.baseIndex = -1;
 		this.diversID.Clear();
 		this.releaseDiverList();
 		SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortCategory = SORT_CATEGORY.EVOLVE;
 		SingletonMonoBehaviour<MenuDiverInventory>.Instance.updateDiverInventory(ref this.diversID);
-		ScrollViewController component2 = scrollViewObject.GetComponent<ScrollViewController>();
-		component2.firstSetNum = 20;
-		component2.CreateListStart(scrollGridObject, this.diversID.Count, new ScrollViewController.callbackCreateObject(this.callbackCreateDiverListBaseSelect), new Func<int, Vector3>(this.listPos));
-		GameObject gameObject2 = GameObject.Find("menu_sub_root/scroll_side");
-		if (gameObject2 != null)
+		ScrollViewController scrollController = scrollViewObject.GetComponent<ScrollViewController>();
+		scrollController.firstSetNum = 20;
+		scrollController.CreateListStart(scrollGridObject, this.diversID.Count, new ScrollViewController.callbackCreateObject(this.callbackCreateDiverListBaseSelect), new Func<int, Vector3>(this.listPos));
+		GameObject scrollSide = GameObject.Find("menu_sub_root/scroll_side");
+		if (scrollSide != null)
 		{
-			DiverProfileScroller component3 = gameObject2.GetComponent<DiverProfileScroller>();
-			component3.CreateList(this.diversID, null);
+			DiverProfileScroller profileScroller = scrollSide.GetComponent<DiverProfileScroller>();
+			profileScroller.CreateList(this.diversID, null);
 		}
 		this.materials.Clear();
-		component.setSortTitle();
-		component.showSortNoneMessage((0 < this.diversID.Count) ? false : true);
+		diverSelect.setSortTitle();
+		diverSelect.showSortNoneMessage((0 < this.diversID.Count) ? false : true);
 		this.SubSeq++;
 	}
 
@@ -546,31 +546,31 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = base.gameObject.transform.Find("../evolve_check(Clone)").gameObject;
-		ButtonObject component = gameObject.transform.Find("btn_back").GetComponent<ButtonObject>();
-		if (component != null)
+		GameObject checkScreen = base.gameObject.transform.Find("../evolve_check(Clone)").gameObject;
+		ButtonObject button = checkScreen.transform.Find("btn_back").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 1000;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
-			component.enableBack();
+			button.callBackParam = 1000;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.enableBack();
 		}
-		component = gameObject.transform.Find("btn_ok").GetComponent<ButtonObject>();
-		if (component != null)
+		button = checkScreen.transform.Find("btn_ok").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 1001;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = 1001;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
-		component = gameObject.transform.Find("btn_detail").GetComponent<ButtonObject>();
-		if (component != null)
+		button = checkScreen.transform.Find("btn_detail").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 1002;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = 1002;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
-		component = gameObject.transform.Find("btn_detail_before").GetComponent<ButtonObject>();
-		if (component != null)
+		button = checkScreen.transform.Find("btn_detail_before").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 1003;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = 1003;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
 		if (this.baseIndex == -1)
 		{
@@ -597,70 +597,70 @@ public class MenuEvolveRoot : MonoBehaviour
 			{
 				this.setEvolveMaterial(k, this.evolve_gem_card[k]);
 			}
-			MenuUtil.TextureASync(gameObject, "diver_images/before/diver_tex", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
-			this.setEvolveStatus(gameObject, diverInfoIndex.DiverID, false);
+			MenuUtil.TextureASync(checkScreen, "diver_images/before/diver_tex", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
+			this.setEvolveStatus(checkScreen, diverInfoIndex.DiverID, false);
 			if (diverData.param_promote_evolve_id > 0)
 			{
-				DiversData.DiverData diverData2 = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.param_promote_evolve_id];
-				MenuUtil.TextureASync(gameObject, "diver_images/after/diver_tex", "chB_" + string.Format("{0:D4}", diverData2.image_id), null, ".png");
-				MenuUtil.TextureASync(gameObject, "diver_images/after/after_mask/diver_tex_mask", "chB_" + string.Format("{0:D4}", diverData2.image_id), null, ".png");
-				MenuUtil.Active(gameObject, "diver_images/after/after_mask", (!SaveData.CheckNewDiverID(diverData.param_promote_evolve_id)) ? false : true);
-				this.setEvolveStatus(gameObject, diverData.param_promote_evolve_id, true);
+				DiversData.DiverData evolvedData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.param_promote_evolve_id];
+				MenuUtil.TextureASync(checkScreen, "diver_images/after/diver_tex", "chB_" + string.Format("{0:D4}", evolvedData.image_id), null, ".png");
+				MenuUtil.TextureASync(checkScreen, "diver_images/after/after_mask/diver_tex_mask", "chB_" + string.Format("{0:D4}", evolvedData.image_id), null, ".png");
+				MenuUtil.Active(checkScreen, "diver_images/after/after_mask", (!SaveData.CheckNewDiverID(diverData.param_promote_evolve_id)) ? false : true);
+				this.setEvolveStatus(checkScreen, diverData.param_promote_evolve_id, true);
 			}
 			this.baseInventory = SaveData.DiverIndexToInventoryID(this.diversID[this.baseIndex]);
 			for (i = 0; i < 5; i++)
 			{
 				if (i < this.materials.Count)
 				{
-					this.setMaterialIcon(gameObject, i, this.materials[i], true);
+					this.setMaterialIcon(checkScreen, i, this.materials[i], true);
 				}
 				else
 				{
-					this.setMaterialIcon(gameObject, i, null, false);
+					this.setMaterialIcon(checkScreen, i, null, false);
 				}
 			}
 			for (i = 0; i < 5; i++)
 			{
-				string text = string.Format("material_select/faceicon_tree/faceicon_connect_{0}", i + 1);
-				Transform transform = gameObject.transform.Find(text);
+				string slotPath = string.Format("material_select/faceicon_tree/faceicon_connect_{0}", i + 1);
+				Transform slot = checkScreen.transform.Find(slotPath);
 				// The gem screen layout may lack some connect slots, so this checks before
 				// binding. The regular branch below does not check.
-				if (transform)
+				if (slot)
 				{
-					component = gameObject.transform.Find(text).GetComponent<ButtonObject>();
-					if (component != null)
+					button = checkScreen.transform.Find(slotPath).GetComponent<ButtonObject>();
+					if (button != null)
 					{
 						// Slot params 1004..1008 map to materials[0..4] in selectCallbackTap.
-						component.callBackParam = 1004 + i;
-						component.callBack = new ButtonObject.callbackButton(this.selectCallbackTap);
-						component.callBackTap = new ButtonObject.callbackButton(this.selectCallbackTap);
+						button.callBackParam = 1004 + i;
+						button.callBack = new ButtonObject.callbackButton(this.selectCallbackTap);
+						button.callBackTap = new ButtonObject.callbackButton(this.selectCallbackTap);
 					}
 				}
 			}
-			MenuUtil.LabelText(gameObject, "money/money_value", SaveData.Data.Money.ToString(), false);
-			MenuUtil.LabelText(gameObject, "btn_ok/gousei_price", this.evolveCost.ToString(), false);
-			bool flag2 = false;
+			MenuUtil.LabelText(checkScreen, "money/money_value", SaveData.Data.Money.ToString(), false);
+			MenuUtil.LabelText(checkScreen, "btn_ok/gousei_price", this.evolveCost.ToString(), false);
+			bool materialsMissing = false;
 			if (!this.isEvolveGemCheckOk(this.diversID[this.baseIndex]))
 			{
-				flag2 = true;
+				materialsMissing = true;
 			}
-			if (flag2 || !this.isMoney())
+			if (materialsMissing || !this.isMoney())
 			{
-				MenuUtil.Active(gameObject, "btn_ok/btn_ok_mat_gray", true);
-				if (flag2)
+				MenuUtil.Active(checkScreen, "btn_ok/btn_ok_mat_gray", true);
+				if (materialsMissing)
 				{
-					MenuUtil.Active(gameObject, "material_select/info_txt", true);
-					MenuUtil.LabelText(gameObject, "material_select/info_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "er_title"), false);
+					MenuUtil.Active(checkScreen, "material_select/info_txt", true);
+					MenuUtil.LabelText(checkScreen, "material_select/info_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "er_title"), false);
 				}
 				// Overrides the lines above and leaves info_txt shown only when the money is
 				// enough.
-				MenuUtil.Active(gameObject, "material_select/info_txt", (!this.isMoney()) ? false : true);
+				MenuUtil.Active(checkScreen, "material_select/info_txt", (!this.isMoney()) ? false : true);
 			}
 			else
 			{
-				MenuUtil.Active(gameObject, "btn_ok/btn_ok_mat_gray", false);
-				MenuUtil.Active(gameObject, "material_select/info_txt", false);
-				MenuUtil.Active(gameObject, "material_select/use_diver", false);
+				MenuUtil.Active(checkScreen, "btn_ok/btn_ok_mat_gray", false);
+				MenuUtil.Active(checkScreen, "material_select/info_txt", false);
+				MenuUtil.Active(checkScreen, "material_select/use_diver", false);
 			}
 		}
 		else
@@ -672,63 +672,63 @@ public class MenuEvolveRoot : MonoBehaviour
 			{
 				this.setEvolveMaterial(l, diverData.evolve_card[l]);
 			}
-			MenuUtil.TextureASync(gameObject, "diver_images/before/diver_tex", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
-			this.setEvolveStatus(gameObject, diverInfoIndex.DiverID, false);
+			MenuUtil.TextureASync(checkScreen, "diver_images/before/diver_tex", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
+			this.setEvolveStatus(checkScreen, diverInfoIndex.DiverID, false);
 			if (diverData.evolve_id > 0)
 			{
-				DiversData.DiverData diverData3 = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.evolve_id];
-				MenuUtil.TextureASync(gameObject, "diver_images/after/diver_tex", "chB_" + string.Format("{0:D4}", diverData3.image_id), null, ".png");
-				MenuUtil.TextureASync(gameObject, "diver_images/after/after_mask/diver_tex_mask", "chB_" + string.Format("{0:D4}", diverData3.image_id), null, ".png");
-				MenuUtil.Active(gameObject, "diver_images/after/after_mask", (!SaveData.CheckNewDiverID(diverData.evolve_id)) ? false : true);
-				this.setEvolveStatus(gameObject, diverData.evolve_id, true);
+				DiversData.DiverData evolvedData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.evolve_id];
+				MenuUtil.TextureASync(checkScreen, "diver_images/after/diver_tex", "chB_" + string.Format("{0:D4}", evolvedData.image_id), null, ".png");
+				MenuUtil.TextureASync(checkScreen, "diver_images/after/after_mask/diver_tex_mask", "chB_" + string.Format("{0:D4}", evolvedData.image_id), null, ".png");
+				MenuUtil.Active(checkScreen, "diver_images/after/after_mask", (!SaveData.CheckNewDiverID(diverData.evolve_id)) ? false : true);
+				this.setEvolveStatus(checkScreen, diverData.evolve_id, true);
 			}
 			this.baseInventory = SaveData.DiverIndexToInventoryID(this.diversID[this.baseIndex]);
 			for (i = 0; i < 5; i++)
 			{
 				if (i < this.materials.Count)
 				{
-					this.setMaterialIcon(gameObject, i, this.materials[i], true);
+					this.setMaterialIcon(checkScreen, i, this.materials[i], true);
 				}
 				else
 				{
-					this.setMaterialIcon(gameObject, i, null, false);
+					this.setMaterialIcon(checkScreen, i, null, false);
 				}
 			}
 			for (i = 0; i < 5; i++)
 			{
-				string text2 = string.Format("material_select/faceicon_tree/faceicon_connect_{0}", i + 1);
-				component = gameObject.transform.Find(text2).GetComponent<ButtonObject>();
-				if (component != null)
+				string slotPath = string.Format("material_select/faceicon_tree/faceicon_connect_{0}", i + 1);
+				button = checkScreen.transform.Find(slotPath).GetComponent<ButtonObject>();
+				if (button != null)
 				{
-					component.callBackParam = 1004 + i;
-					component.callBack = new ButtonObject.callbackButton(this.selectCallbackTap);
-					component.callBackTap = new ButtonObject.callbackButton(this.selectCallbackTap);
+					button.callBackParam = 1004 + i;
+					button.callBack = new ButtonObject.callbackButton(this.selectCallbackTap);
+					button.callBackTap = new ButtonObject.callbackButton(this.selectCallbackTap);
 				}
 			}
-			MenuUtil.LabelText(gameObject, "money/money_value", SaveData.Data.Money.ToString(), false);
-			MenuUtil.LabelText(gameObject, "btn_ok/gousei_price", this.evolveCost.ToString(), false);
-			bool flag3 = false;
-			bool flag4 = false;
+			MenuUtil.LabelText(checkScreen, "money/money_value", SaveData.Data.Money.ToString(), false);
+			MenuUtil.LabelText(checkScreen, "btn_ok/gousei_price", this.evolveCost.ToString(), false);
+			bool materialsMissing = false;
+			bool materialInUse = false;
 			if (!this.isEvolveCheckOk(this.diversID[this.baseIndex]))
 			{
-				flag3 = true;
+				materialsMissing = true;
 			}
-			if (flag3 || flag4 || !this.isMoney())
+			if (materialsMissing || materialInUse || !this.isMoney())
 			{
-				MenuUtil.Active(gameObject, "btn_ok/btn_ok_mat_gray", true);
-				if (flag3)
+				MenuUtil.Active(checkScreen, "btn_ok/btn_ok_mat_gray", true);
+				if (materialsMissing)
 				{
-					MenuUtil.Active(gameObject, "material_select/info_txt", true);
-					MenuUtil.LabelText(gameObject, "material_select/info_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "er_title"), false);
+					MenuUtil.Active(checkScreen, "material_select/info_txt", true);
+					MenuUtil.LabelText(checkScreen, "material_select/info_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "er_title"), false);
 				}
-				MenuUtil.Active(gameObject, "material_select/use_diver", (!flag4) ? false : true);
-				MenuUtil.Active(gameObject, "material_select/info_txt", (!this.isMoney()) ? false : true);
+				MenuUtil.Active(checkScreen, "material_select/use_diver", (!materialInUse) ? false : true);
+				MenuUtil.Active(checkScreen, "material_select/info_txt", (!this.isMoney()) ? false : true);
 			}
 			else
 			{
-				MenuUtil.Active(gameObject, "btn_ok/btn_ok_mat_gray", false);
-				MenuUtil.Active(gameObject, "material_select/info_txt", false);
-				MenuUtil.Active(gameObject, "material_select/use_diver", false);
+				MenuUtil.Active(checkScreen, "btn_ok/btn_ok_mat_gray", false);
+				MenuUtil.Active(checkScreen, "material_select/info_txt", false);
+				MenuUtil.Active(checkScreen, "material_select/use_diver", false);
 			}
 		}
 		this.SubSeq++;
@@ -740,47 +740,47 @@ public class MenuEvolveRoot : MonoBehaviour
 	/// shows lv_06..08. The pip whose position equals evolve_num_status is lit; for example, status
 	/// 2 lights lv_07.
 	/// </summary>
-	private void setEvolveStatus(GameObject obj, int diverID, bool bAfter)
+	private void setEvolveStatus(GameObject screen, int diverID, bool bAfter)
 	{
 		DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverID];
-		string text;
+		string rowPath;
 		if (!bAfter)
 		{
-			text = string.Format("diver_images/evolve_lv_before", new object[0]);
+			rowPath = string.Format("diver_images/evolve_lv_before", new object[0]);
 		}
 		else
 		{
-			text = string.Format("diver_images/evolve_lv_after", new object[0]);
+			rowPath = string.Format("diver_images/evolve_lv_after", new object[0]);
 		}
 		if (diverData.evolve_num == 0)
 		{
-			MenuUtil.Active(obj, text, false);
+			MenuUtil.Active(screen, rowPath, false);
 		}
 		else
 		{
-			MenuUtil.Active(obj, text, true);
+			MenuUtil.Active(screen, rowPath, true);
 			if (!bAfter)
 			{
 				for (int i = 1; i < 9; i++)
 				{
-					string key = text + string.Format("/lv_{0:D2}", i);
+					string pipPath = rowPath + string.Format("/lv_{0:D2}", i);
 					if (i <= diverData.evolve_num)
 					{
-						MenuUtil.Active(obj, key, true);
+						MenuUtil.Active(screen, pipPath, true);
 						if (i == diverData.evolve_num_status)
 						{
-							MenuUtil.Active(obj, key + "/on", true);
-							MenuUtil.Active(obj, key + "/off", false);
+							MenuUtil.Active(screen, pipPath + "/on", true);
+							MenuUtil.Active(screen, pipPath + "/off", false);
 						}
 						else
 						{
-							MenuUtil.Active(obj, key + "/on", false);
-							MenuUtil.Active(obj, key + "/off", true);
+							MenuUtil.Active(screen, pipPath + "/on", false);
+							MenuUtil.Active(screen, pipPath + "/off", true);
 						}
 					}
 					else
 					{
-						MenuUtil.Active(obj, key, false);
+						MenuUtil.Active(screen, pipPath, false);
 					}
 				}
 			}
@@ -788,24 +788,24 @@ public class MenuEvolveRoot : MonoBehaviour
 			{
 				for (int j = 1; j < 9; j++)
 				{
-					string key2 = text + string.Format("/lv_{0:D2}", j);
+					string pipPath = rowPath + string.Format("/lv_{0:D2}", j);
 					if (j > 8 - diverData.evolve_num)
 					{
-						MenuUtil.Active(obj, key2, true);
+						MenuUtil.Active(screen, pipPath, true);
 						if (j - (8 - diverData.evolve_num) == diverData.evolve_num_status)
 						{
-							MenuUtil.Active(obj, key2 + "/on", true);
-							MenuUtil.Active(obj, key2 + "/off", false);
+							MenuUtil.Active(screen, pipPath + "/on", true);
+							MenuUtil.Active(screen, pipPath + "/off", false);
 						}
 						else
 						{
-							MenuUtil.Active(obj, key2 + "/on", false);
-							MenuUtil.Active(obj, key2 + "/off", true);
+							MenuUtil.Active(screen, pipPath + "/on", false);
+							MenuUtil.Active(screen, pipPath + "/off", true);
 						}
 					}
 					else
 					{
-						MenuUtil.Active(obj, key2, false);
+						MenuUtil.Active(screen, pipPath, false);
 					}
 				}
 			}
@@ -817,7 +817,7 @@ public class MenuEvolveRoot : MonoBehaviour
 	/// with diverIndex -1 is a required diver the player has no free copy of, and is shown greyed
 	/// as unusable.
 	/// </summary>
-	private void setMaterialIcon(GameObject obj, int index, MenuEvolveRoot.MaterialInfo minfo, bool active)
+	private void setMaterialIcon(GameObject screen, int index, MenuEvolveRoot.MaterialInfo minfo, bool active)
 	{
 		string path = string.Format("material_select/faceicon_tree/faceicon_connect_{0}", index + 1);
 		if (minfo == null || minfo.diverID == 0)
@@ -826,16 +826,16 @@ public class MenuEvolveRoot : MonoBehaviour
 		}
 		else if (minfo != null && active)
 		{
-			GameObject gameObject = NGUITools.AddChild(obj.transform.FindChild(path).gameObject, this._preFabFaceIcon);
+			GameObject icon = NGUITools.AddChild(screen.transform.FindChild(path).gameObject, this._preFabFaceIcon);
 			DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[minfo.diverID];
-			MenuFaceIcon component = gameObject.GetComponent<MenuFaceIcon>();
-			if (component)
+			MenuFaceIcon menuFaceIcon = icon.GetComponent<MenuFaceIcon>();
+			if (menuFaceIcon)
 			{
-				component.SetFaceIconDiverID(minfo.diverID);
-				component.DisableSubject();
+				menuFaceIcon.SetFaceIconDiverID(minfo.diverID);
+				menuFaceIcon.DisableSubject();
 				if (minfo.diverIndex == -1)
 				{
-					component.SetActiveNotUse(true);
+					menuFaceIcon.SetActiveNotUse(true);
 				}
 			}
 		}
@@ -853,32 +853,32 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 			this.materials_event.Clear();
 			this.baseInventory = SaveData.DiverIndexToInventoryID(this.diversID[this.baseIndex]);
-			List<int> list = new List<int>();
+			List<int> materialInventoryIDs = new List<int>();
 			for (int i = 0; i < this.materials.Count; i++)
 			{
 				if (this.materials[i].diverIndex != -1)
 				{
 					// materials[].diverIndex is a position in diversID, not a save index, so it is
 					// translated twice.
-					int item = SaveData.DiverIndexToInventoryID(this.diversID[this.materials[i].diverIndex]);
-					list.Add(item);
-					SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[this.materials[i].diverIndex]);
-					this.materials_event.Add(diverInfoIndex.DiverID);
+					int inventoryID = SaveData.DiverIndexToInventoryID(this.diversID[this.materials[i].diverIndex]);
+					materialInventoryIDs.Add(inventoryID);
+					SaveData.DiverInfo materialDiverInfo = SaveData.GetDiverInfoIndex(this.diversID[this.materials[i].diverIndex]);
+					this.materials_event.Add(materialDiverInfo.DiverID);
 				}
 			}
-			SaveData.DiverInfo diverInfoIndex2 = SaveData.GetDiverInfoIndex(this.diversID[this.baseIndex]);
-			this.prevBaseDiverOverlap = diverInfoIndex2.overlap_count;
-			this.prevBaseDiverParam1 = diverInfoIndex2.diver_life_promote;
-			this.prevBaseDiverParam2 = diverInfoIndex2.diver_attack_promote;
-			this.prevBaseDiverParam3 = diverInfoIndex2.diver_heal_promote;
-			DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverInfoIndex2.DiverID];
+			SaveData.DiverInfo baseDiverInfo = SaveData.GetDiverInfoIndex(this.diversID[this.baseIndex]);
+			this.prevBaseDiverOverlap = baseDiverInfo.overlap_count;
+			this.prevBaseDiverParam1 = baseDiverInfo.diver_life_promote;
+			this.prevBaseDiverParam2 = baseDiverInfo.diver_attack_promote;
+			this.prevBaseDiverParam3 = baseDiverInfo.diver_heal_promote;
+			DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[baseDiverInfo.DiverID];
 			if (diverData.param_promote_evolve_flag != 1)
 			{
-				SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.DIVER_EVOLVE, this.baseInventory, list);
+				SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.DIVER_EVOLVE, this.baseInventory, materialInventoryIDs);
 			}
 			else
 			{
-				SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.DIVER_EVOLVE_PARAMETER, this.baseInventory, list);
+				SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.DIVER_EVOLVE_PARAMETER, this.baseInventory, materialInventoryIDs);
 			}
 		}
 		Menu.Instance.WaitButtonLock(true, -1);
@@ -956,33 +956,33 @@ public class MenuEvolveRoot : MonoBehaviour
 	private void InitEvolveDetail()
 	{
 		GameObject parent = GameObject.Find("menu_sub_root");
-		GameObject original = Resources.Load("diver_profile_window") as GameObject;
-		GameObject gameObject = NGUITools.AddChild(parent, original);
-		MenuUtil.SetLayer(gameObject, original);
-		this.diverProfile = gameObject;
+		GameObject profilePrefab = Resources.Load("diver_profile_window") as GameObject;
+		GameObject profileObj = NGUITools.AddChild(parent, profilePrefab);
+		MenuUtil.SetLayer(profileObj, profilePrefab);
+		this.diverProfile = profileObj;
 		MenuUtil.SetBool(this.diverProfile, null, "switch", true);
-		DiverProfileWindow component = this.diverProfile.GetComponent<DiverProfileWindow>();
+		DiverProfileWindow profileWindow = this.diverProfile.GetComponent<DiverProfileWindow>();
 		SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[this.baseIndex]);
 		DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverInfoIndex.DiverID];
 		DiverProfile profile;
 		if (this.bBeforeProfile)
 		{
-			profile = component.makeDiverProfileWithDiverInfoData(diverInfoIndex, diverData);
+			profile = profileWindow.makeDiverProfileWithDiverInfoData(diverInfoIndex, diverData);
 		}
 		else
 		{
-			DiversData.DiverData diverData2;
+			DiversData.DiverData evolvedData;
 			if (diverData.category == "grow_param" && diverData.param_promote_evolve_id > 0)
 			{
-				diverData2 = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.param_promote_evolve_id];
+				evolvedData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.param_promote_evolve_id];
 			}
 			else if (diverData.evolve_id > 0)
 			{
-				diverData2 = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.evolve_id];
+				evolvedData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverData.evolve_id];
 			}
 			else
 			{
-				diverData2 = new DiversData.DiverData();
+				evolvedData = new DiversData.DiverData();
 			}
 			SaveData.DiverInfo diverInfo = new SaveData.DiverInfo();
 			diverInfo.Level = 1;
@@ -991,28 +991,28 @@ public class MenuEvolveRoot : MonoBehaviour
 			diverInfo.diver_attack_promote = diverInfoIndex.diver_attack_promote;
 			diverInfo.diver_heal_promote = diverInfoIndex.diver_heal_promote;
 			diverInfo.overlap_count = diverInfoIndex.overlap_count;
-			diverInfo.custom_od_skill_release_count = diverData2.custom_od_skill_release_count;
-			diverInfo.overDiveSkill = diverData2.overdiveSkill;
-			diverInfo.customOverDiveSkill = diverData2.customOverdiveSkill;
-			if (0 < diverData2.skill_id && diverData.skill_id == diverData2.skill_id)
+			diverInfo.custom_od_skill_release_count = evolvedData.custom_od_skill_release_count;
+			diverInfo.overDiveSkill = evolvedData.overdiveSkill;
+			diverInfo.customOverDiveSkill = evolvedData.customOverdiveSkill;
+			if (0 < evolvedData.skill_id && diverData.skill_id == evolvedData.skill_id)
 			{
 				diverInfo.SkillLevel = diverInfoIndex.SkillLevel;
-				component.showSkillInherit();
+				profileWindow.showSkillInherit();
 			}
-			profile = component.makeDiverProfileWithDiverInfoData(diverInfo, diverData2);
+			profile = profileWindow.makeDiverProfileWithDiverInfoData(diverInfo, evolvedData);
 			if (SaveData.CheckNewDiverID(diverData.evolve_id))
 			{
-				component.showDiverMask();
+				profileWindow.showDiverMask();
 			}
 		}
-		component.initWithDiverProfile(profile);
-		component.hideLock();
-		component.hideDiverComment();
-		component.hideSound();
-		component.callBack = new DiverProfileWindow.callbackProfile(this.callBackDetail);
+		profileWindow.initWithDiverProfile(profile);
+		profileWindow.hideLock();
+		profileWindow.hideDiverComment();
+		profileWindow.hideSound();
+		profileWindow.callBack = new DiverProfileWindow.callbackProfile(this.callBackDetail);
 		if (!this.bBeforeProfile && SaveData.CheckNewDiverID(diverData.evolve_id))
 		{
-			component.SetAfterEvolveProfile();
+			profileWindow.SetAfterEvolveProfile();
 		}
 		// Closing is accepted only at SubSeq 1, after this 30-frame pause. Closing then pauses
 		// again and moves to SubSeq 2, which returns to base check.
@@ -1073,8 +1073,8 @@ public class MenuEvolveRoot : MonoBehaviour
 			return;
 		}
 		Menu.Instance.ActiveFooter(false);
-		GameObject gameObject = base.gameObject.transform.Find("../evolve_event(Clone)").gameObject;
-		this.evolveEventObj = NGUITools.AddChild(gameObject, Resources.Load("event/prd_evolution") as GameObject);
+		GameObject eventScreen = base.gameObject.transform.Find("../evolve_event(Clone)").gameObject;
+		this.evolveEventObj = NGUITools.AddChild(eventScreen, Resources.Load("event/prd_evolution") as GameObject);
 		if (this.evolveEventObj != null)
 		{
 			if (RootViewController.aspect5x8)
@@ -1086,31 +1086,31 @@ public class MenuEvolveRoot : MonoBehaviour
 			MenuUtil.TextureASync(this.evolveEventObj, "prd_evolution/success_main/mat_main", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
 			for (int i = 0; i < this.materials_event.Count; i++)
 			{
-				DiversData.DiverData diverData2 = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.materials_event[i]];
-				GameObject gameObject2 = this.evolveEventObj.transform.Find("prd_evolution/success_mat/mat_" + string.Format("{0:D2}", i + 1)).gameObject;
-				GameObject gameObject3 = NGUITools.AddChild(gameObject2, this.faceIconS);
-				if (gameObject3 != null)
+				DiversData.DiverData materialData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.materials_event[i]];
+				GameObject matSlot = this.evolveEventObj.transform.Find("prd_evolution/success_mat/mat_" + string.Format("{0:D2}", i + 1)).gameObject;
+				GameObject matIcon = NGUITools.AddChild(matSlot, this.faceIconS);
+				if (matIcon != null)
 				{
-					MenuUtil.TextureASync(gameObject3, "faceicon", "chF_" + string.Format("{0:D4}", diverData2.image_id), null, ".png");
-					MenuUtil.SpriteName(gameObject3, "icon_mat", "party_faceicon_frame_" + ElementUtil.Suffix((ELEMENT)diverData2.attribution));
-					MenuUtil.SpriteName(gameObject3, "atb_icon", "atb_icon_48_" + ElementUtil.Suffix((ELEMENT)diverData2.attribution));
-					MenuUtil.SpriteName(gameObject3, "atb_frame", "atb_frame_" + ElementUtil.Suffix((ELEMENT)diverData2.attribution));
-					MenuUtil.SpriteName(gameObject3, "rare_frame", "party_faceicon_frame_" + MenuFaceIcon.GetFaceIconRareSuffix(diverData2.rarity));
-					if (diverData2.attribution_sub != -1)
+					MenuUtil.TextureASync(matIcon, "faceicon", "chF_" + string.Format("{0:D4}", materialData.image_id), null, ".png");
+					MenuUtil.SpriteName(matIcon, "icon_mat", "party_faceicon_frame_" + ElementUtil.Suffix((ELEMENT)materialData.attribution));
+					MenuUtil.SpriteName(matIcon, "atb_icon", "atb_icon_48_" + ElementUtil.Suffix((ELEMENT)materialData.attribution));
+					MenuUtil.SpriteName(matIcon, "atb_frame", "atb_frame_" + ElementUtil.Suffix((ELEMENT)materialData.attribution));
+					MenuUtil.SpriteName(matIcon, "rare_frame", "party_faceicon_frame_" + MenuFaceIcon.GetFaceIconRareSuffix(materialData.rarity));
+					if (materialData.attribution_sub != -1)
 					{
-						MenuUtil.Active(gameObject3, "atb_icon_sub", true);
-						MenuUtil.SpriteName(gameObject3, "atb_icon_sub", "atb_icon_48_" + ElementUtil.Suffix((ELEMENT)diverData2.attribution_sub));
+						MenuUtil.Active(matIcon, "atb_icon_sub", true);
+						MenuUtil.SpriteName(matIcon, "atb_icon_sub", "atb_icon_48_" + ElementUtil.Suffix((ELEMENT)materialData.attribution_sub));
 					}
-					if (diverData2.category == "grow_param")
+					if (materialData.category == "grow_param")
 					{
-						MenuUtil.Active(gameObject3, "atb_icon", false);
-						MenuUtil.SpriteName(gameObject3, "rare_frame", "atb_frame_x");
-						Transform transform = gameObject3.transform.Find("rare_frame");
-						transform.GetComponent<UIWidget>().depth = 12;
-						MenuUtil.SpriteName(gameObject3, "atb_frame", "party_whitemat");
-						transform = gameObject3.transform.Find("atb_frame");
-						transform.GetComponent<UIWidget>().depth = 10;
-						transform.gameObject.GetComponent<UISprite>().color = Color.gray;
+						MenuUtil.Active(matIcon, "atb_icon", false);
+						MenuUtil.SpriteName(matIcon, "rare_frame", "atb_frame_x");
+						Transform frame = matIcon.transform.Find("rare_frame");
+						frame.GetComponent<UIWidget>().depth = 12;
+						MenuUtil.SpriteName(matIcon, "atb_frame", "party_whitemat");
+						frame = matIcon.transform.Find("atb_frame");
+						frame.GetComponent<UIWidget>().depth = 10;
+						frame.gameObject.GetComponent<UISprite>().color = Color.gray;
 					}
 				}
 			}
@@ -1129,20 +1129,20 @@ public class MenuEvolveRoot : MonoBehaviour
 	{
 		if (this.evolveDiverID > 0)
 		{
-			GameObject gameObject = base.gameObject.transform.Find("../evolve_event(Clone)").gameObject;
+			GameObject eventScreen = base.gameObject.transform.Find("../evolve_event(Clone)").gameObject;
 			UnityEngine.Object.Destroy(this.evolveEventObj);
 			this.evolveEventObj = null;
-			this.evolveEventObj = NGUITools.AddChild(gameObject, Resources.Load("result/result_get_diver") as GameObject);
-			Transform transform = this.evolveEventObj.transform.Find("quest_result/baloon");
-			if (null != transform)
+			this.evolveEventObj = NGUITools.AddChild(eventScreen, Resources.Load("result/result_get_diver") as GameObject);
+			Transform balloon = this.evolveEventObj.transform.Find("quest_result/baloon");
+			if (null != balloon)
 			{
-				transform.gameObject.SetActive(false);
+				balloon.gameObject.SetActive(false);
 			}
-			ButtonObject component = this.evolveEventObj.GetComponent<ButtonObject>();
-			if (component != null)
+			ButtonObject button = this.evolveEventObj.GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = 3000;
-				component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+				button.callBackParam = 3000;
+				button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 			}
 			if (RootViewController.aspect5x8)
 			{
@@ -1179,12 +1179,12 @@ public class MenuEvolveRoot : MonoBehaviour
 		}
 		if (this.evolveDiverID > 0)
 		{
-			GameObject original = Resources.Load("diver_profile_window") as GameObject;
-			this.evolveEventObj = NGUITools.AddChild(base.gameObject, original);
-			MenuUtil.SetLayer(this.evolveEventObj, original);
-			DiverProfileWindow component = this.evolveEventObj.GetComponent<DiverProfileWindow>();
-			component.callBack = new DiverProfileWindow.callbackProfile(this.selectCallback);
-			component.callBackParam = 3001;
+			GameObject profilePrefab = Resources.Load("diver_profile_window") as GameObject;
+			this.evolveEventObj = NGUITools.AddChild(base.gameObject, profilePrefab);
+			MenuUtil.SetLayer(this.evolveEventObj, profilePrefab);
+			DiverProfileWindow profileWindow = this.evolveEventObj.GetComponent<DiverProfileWindow>();
+			profileWindow.callBack = new DiverProfileWindow.callbackProfile(this.selectCallback);
+			profileWindow.callBackParam = 3001;
 			DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.baseDiverID];
 			SaveData.DiverInfo diverInfo = new SaveData.DiverInfo();
 			if (diverData.param_promote_evolve_flag != 1)
@@ -1222,10 +1222,10 @@ public class MenuEvolveRoot : MonoBehaviour
 				diverInfo.overlap_count = this.prevBaseDiverOverlap;
 				diverInfo.SkillLevel = this.GetSkillLevel();
 			}
-			DiversData.DiverData diverData2 = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.evolveDiverID];
-			DiverProfile profile = component.makeDiverProfileWithDiverInfoData(diverInfo, diverData2);
-			component.initWithDiverProfile(profile);
-			component.hideLock();
+			DiversData.DiverData evolvedData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.evolveDiverID];
+			DiverProfile profile = profileWindow.makeDiverProfileWithDiverInfoData(diverInfo, evolvedData);
+			profileWindow.initWithDiverProfile(profile);
+			profileWindow.hideLock();
 			SaveData.UpdateGetDiverList(this.evolveDiverID);
 			SaveData.Save();
 		}
@@ -1241,10 +1241,10 @@ public class MenuEvolveRoot : MonoBehaviour
 	private int GetSkillLevel()
 	{
 		int result = 1;
-		int num = SaveData.DiverInventoryIDToIndex(this.baseInventory);
-		if (num > 0)
+		int diverIndex = SaveData.DiverInventoryIDToIndex(this.baseInventory);
+		if (diverIndex > 0)
 		{
-			SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(num);
+			SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(diverIndex);
 			if (diverInfoIndex != null)
 			{
 				result = diverInfoIndex.SkillLevel;
@@ -1346,42 +1346,42 @@ public class MenuEvolveRoot : MonoBehaviour
 			UnityEngine.Object.Destroy(this.evolveEventObj);
 			this.evolveEventObj = null;
 		}
-		GameObject gameObject = base.gameObject.transform.Find("../evolve_result(Clone)").gameObject;
-		ButtonObject component = gameObject.transform.Find("btn_ok").GetComponent<ButtonObject>();
-		if (component != null)
+		GameObject resultScreen = base.gameObject.transform.Find("../evolve_result(Clone)").gameObject;
+		ButtonObject button = resultScreen.transform.Find("btn_ok").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 4000;
-			component.callBack = new ButtonObject.callbackButton(this.selectCallback);
+			button.callBackParam = 4000;
+			button.callBack = new ButtonObject.callbackButton(this.selectCallback);
 		}
 		if (this.evolveDiverID <= 0)
 		{
 			return;
 		}
 		DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[this.evolveDiverID];
-		MenuUtil.TextureASync(gameObject, "get_diver/diver_img", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
-		MenuUtil.LabelText(gameObject, "get_diver_info/after_param/diver_name", diverData.name, false);
+		MenuUtil.TextureASync(resultScreen, "get_diver/diver_img", "chB_" + string.Format("{0:D4}", diverData.image_id), null, ".png");
+		MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/diver_name", diverData.name, false);
 		if (diverData.skill_id > 0)
 		{
 			SkillsData.SkillData skillData = SingletonMonoBehaviour<RootController>.Instance.skillData.SkillSets[diverData.skill_id];
-			MenuUtil.LabelText(gameObject, "get_diver_info/after_param/skill_name", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "cmn_skill"), skillData.name), false);
+			MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/skill_name", string.Format(SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "cmn_skill"), skillData.name), false);
 		}
 		else
 		{
-			MenuUtil.LabelText(gameObject, "get_diver_info/after_param/skill_name", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "cmn_not_skill"), false);
+			MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/skill_name", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "cmn_not_skill"), false);
 		}
 		if (diverData.skill_id_auto > 0)
 		{
 			SkillsData.LeaderSkillData leaderSkillData = SingletonMonoBehaviour<RootController>.Instance.skillData.LeaderSkillSets[diverData.skill_id_auto];
-			MenuUtil.LabelText(gameObject, "get_diver_info/after_param/leadskill_name", leaderSkillData.info_text, false);
+			MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/leadskill_name", leaderSkillData.info_text, false);
 		}
 		else
 		{
-			MenuUtil.LabelText(gameObject, "get_diver_info/after_param/leadskill_name", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "cmn_not_skill"), false);
+			MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/leadskill_name", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "cmn_not_skill"), false);
 		}
-		MenuUtil.LabelText(gameObject, "get_diver_info/after_param/level", string.Format("Lv.{0}", 1), false);
-		MenuUtil.LabelText(gameObject, "get_diver_info/after_param/hp_value", diverData.base_life.ToString(), false);
-		MenuUtil.LabelText(gameObject, "get_diver_info/after_param/atk_value", diverData.base_attack.ToString(), false);
-		MenuUtil.LabelText(gameObject, "get_diver_info/after_param/rec_value", diverData.base_heal.ToString(), false);
+		MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/level", string.Format("Lv.{0}", 1), false);
+		MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/hp_value", diverData.base_life.ToString(), false);
+		MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/atk_value", diverData.base_attack.ToString(), false);
+		MenuUtil.LabelText(resultScreen, "get_diver_info/after_param/rec_value", diverData.base_heal.ToString(), false);
 		this.scrollNowPosY = 0f;
 		this.SubSeq++;
 	}
@@ -1400,18 +1400,18 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = base.gameObject.transform.Find("../popup_diver_sort(Clone)").gameObject;
-		MenuDiverSort component = gameObject.GetComponent<MenuDiverSort>();
-		if (component != null)
+		GameObject sortPopup = base.gameObject.transform.Find("../popup_diver_sort(Clone)").gameObject;
+		MenuDiverSort diverSort = sortPopup.GetComponent<MenuDiverSort>();
+		if (diverSort != null)
 		{
-			component.callBackSortBack = new MenuDiverSort.callbackSort(this.sortCallBack);
-			component.callBackParam = 0;
-			component.callBackList = this.diversID;
+			diverSort.callBackSortBack = new MenuDiverSort.callbackSort(this.sortCallBack);
+			diverSort.callBackParam = 0;
+			diverSort.callBackList = this.diversID;
 		}
-		ButtonsObject component2 = gameObject.GetComponent<ButtonsObject>();
-		if (component2 != null)
+		ButtonsObject buttons = sortPopup.GetComponent<ButtonsObject>();
+		if (buttons != null)
 		{
-			component2.enableBack(1);
+			buttons.enableBack(1);
 		}
 	}
 
@@ -1440,17 +1440,17 @@ public class MenuEvolveRoot : MonoBehaviour
 	{
 		if (lists != null)
 		{
-			GameObject gameObject = base.gameObject.transform.Find("../diver_select(Clone)").gameObject;
-			MenuDiverSelect component = gameObject.GetComponent<MenuDiverSelect>();
-			GameObject scrollViewObject = component.getScrollViewObject();
-			GameObject scrollGridObject = component.getScrollGridObject();
-			component.setSortTitle();
+			GameObject selectScreen = base.gameObject.transform.Find("../diver_select(Clone)").gameObject;
+			MenuDiverSelect diverSelect = selectScreen.GetComponent<MenuDiverSelect>();
+			GameObject scrollViewObject = diverSelect.getScrollViewObject();
+			GameObject scrollGridObject = diverSelect.getScrollGridObject();
+			diverSelect.setSortTitle();
 			this.releaseDiverList();
-			ScrollViewController component2 = scrollViewObject.GetComponent<ScrollViewController>();
-			component2.firstSetNum = 20;
-			component2.CreateListStart(scrollGridObject, this.diversID.Count, new ScrollViewController.callbackCreateObject(this.callbackCreateDiverListBaseSelect), new Func<int, Vector3>(this.listPos));
+			ScrollViewController scrollController = scrollViewObject.GetComponent<ScrollViewController>();
+			scrollController.firstSetNum = 20;
+			scrollController.CreateListStart(scrollGridObject, this.diversID.Count, new ScrollViewController.callbackCreateObject(this.callbackCreateDiverListBaseSelect), new Func<int, Vector3>(this.listPos));
 			this.scrollView.ResetPosition();
-			component.showSortNoneMessage((0 < this.diversID.Count) ? false : true);
+			diverSelect.showSortNoneMessage((0 < this.diversID.Count) ? false : true);
 		}
 		this.Seq = 0;
 		this.SubSeq = 1;
@@ -1514,8 +1514,8 @@ public class MenuEvolveRoot : MonoBehaviour
 				{
 					// List entries are created with callBackParam = 2 + position, so subtracting 2
 					// recovers the position in diversID.
-					int num = param - 2;
-					SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[num]);
+					int listIndex = param - 2;
+					SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[listIndex]);
 					int inventoryDID = diverInfoIndex.InventoryDID;
 					List<int> visibleList = new List<int>();
 					this.copyDiversID(this.diversID, ref visibleList);
@@ -1524,11 +1524,11 @@ public class MenuEvolveRoot : MonoBehaviour
 					// diversID is rebuilt in default order. baseIndex therefore indexes the
 					// default list.
 					SingletonMonoBehaviour<MenuDiverInventory>.Instance.setDefaultDiverList(ref this.diversID);
-					num = this.getIndexFromInventoryID(inventoryDID);
-					if (this.isEvolve(this.diversID[num]) || this.isGemEvolve(this.diversID[num]))
+					listIndex = this.getIndexFromInventoryID(inventoryDID);
+					if (this.isEvolve(this.diversID[listIndex]) || this.isGemEvolve(this.diversID[listIndex]))
 					{
 						MenuEvolveRoot.BaseDiverIndex = -1;
-						this.baseIndex = num;
+						this.baseIndex = listIndex;
 						this.ChangeScreen("base_check");
 						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Menu", 2, false, null);
 					}
@@ -1564,22 +1564,22 @@ public class MenuEvolveRoot : MonoBehaviour
 						// Evolution needs all four checks to pass. A team-cost or lock failure
 						// opens a popup only when materials and money are already fine. Missing
 						// materials or money do nothing here; the button was already greyed out.
-						bool flag = this.isEvolvePartyCost(this.diversID[this.baseIndex]);
-						bool flag2 = this.isEvolveCheckOk(this.diversID[this.baseIndex]);
-						bool flag3 = this.isMoney();
-						bool flag4 = this.isUnLockCheckOk();
+						bool partyCostOk = this.isEvolvePartyCost(this.diversID[this.baseIndex]);
+						bool materialsOk = this.isEvolveCheckOk(this.diversID[this.baseIndex]);
+						bool moneyOk = this.isMoney();
+						bool unlockOk = this.isUnLockCheckOk();
 						// Advancing SubSeq from 1 to 2 makes UpdateEvolveBaseCheck send the server
 						// request on the next frame.
-						if (flag2 && flag3 && flag && flag4)
+						if (materialsOk && moneyOk && partyCostOk && unlockOk)
 						{
 							SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonFix();
 							this.SubSeq++;
 						}
-						else if (flag2 && flag3 && !flag)
+						else if (materialsOk && moneyOk && !partyCostOk)
 						{
 							this.callErrorPopup(2);
 						}
-						else if (flag2 && flag3 && !flag4)
+						else if (materialsOk && moneyOk && !unlockOk)
 						{
 							this.callErrorPopup(3);
 						}
@@ -1670,18 +1670,18 @@ public class MenuEvolveRoot : MonoBehaviour
 			{
 				return;
 			}
-			int num = param - 1004;
-			if (num < this.materials.Count && this.materials[num].diverID != 0)
+			int slot = param - 1004;
+			if (slot < this.materials.Count && this.materials[slot].diverID != 0)
 			{
 				bool isDuplicateCheck = false;
-				if (this.materials[num].diverIndex != -1)
+				if (this.materials[slot].diverIndex != -1)
 				{
-					if (Menu.MenuSubRoot.OpenProfileUserIndex(this.diversID[this.materials[num].diverIndex], false, false, new DiverProfileWindow.callbackProfile(this.callBackProfile)))
+					if (Menu.MenuSubRoot.OpenProfileUserIndex(this.diversID[this.materials[slot].diverIndex], false, false, new DiverProfileWindow.callbackProfile(this.callBackProfile)))
 					{
 						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 					}
 				}
-				else if (Menu.MenuSubRoot.OpenProfileDiverID(this.materials[num].diverID, isDuplicateCheck, null, false))
+				else if (Menu.MenuSubRoot.OpenProfileDiverID(this.materials[slot].diverID, isDuplicateCheck, null, false))
 				{
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 				}
@@ -1705,12 +1705,12 @@ public class MenuEvolveRoot : MonoBehaviour
 
 	private void checkDiverLockAll()
 	{
-		foreach (GameObject current in this.divers)
+		foreach (GameObject icon in this.divers)
 		{
-			MenuFaceIcon component = current.GetComponent<MenuFaceIcon>();
-			int diverFindIndex = component.DiverFindIndex;
+			MenuFaceIcon menuFaceIcon = icon.GetComponent<MenuFaceIcon>();
+			int diverFindIndex = menuFaceIcon.DiverFindIndex;
 			SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(diverFindIndex);
-			component.SetActiveLock(diverInfoIndex.bLock);
+			menuFaceIcon.SetActiveLock(diverInfoIndex.bLock);
 		}
 		SaveData.Save();
 	}
@@ -1867,8 +1867,8 @@ public class MenuEvolveRoot : MonoBehaviour
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			int num = diverData.evolve_card[i];
-			if (num != 0)
+			int cardID = diverData.evolve_card[i];
+			if (cardID != 0)
 			{
 				if (this.materials[i].diverIndex == -1)
 				{
@@ -1889,8 +1889,8 @@ public class MenuEvolveRoot : MonoBehaviour
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			int num = this.evolve_gem_card[i];
-			if (num != 0)
+			int cardID = this.evolve_gem_card[i];
+			if (cardID != 0)
 			{
 				if (this.materials[i].diverIndex == -1)
 				{
@@ -1910,14 +1910,14 @@ public class MenuEvolveRoot : MonoBehaviour
 		SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(diverIndex);
 		DiversData.DiverData diverData = SingletonMonoBehaviour<RootController>.Instance.diverData.DiverSets[diverInfoIndex.DiverID];
 		int partyIndex = SaveData.Data.partyIndex;
-		int num = MenuUtil.CheckPartyNomber(partyIndex, diverIndex);
-		return num == -1 || MenuUtil.CheckPartyJoinDiverID(partyIndex, num, diverData.evolve_id);
+		int partySlot = MenuUtil.CheckPartyNomber(partyIndex, diverIndex);
+		return partySlot == -1 || MenuUtil.CheckPartyJoinDiverID(partyIndex, partySlot, diverData.evolve_id);
 	}
 
 	private bool isMoney()
 	{
-		int num = SaveData.Data.Money - this.evolveCost;
-		return num >= 0;
+		int moneyLeft = SaveData.Data.Money - this.evolveCost;
+		return moneyLeft >= 0;
 	}
 
 	/// <summary>
@@ -1925,8 +1925,8 @@ public class MenuEvolveRoot : MonoBehaviour
 	/// </summary>
 	private bool isUnLockCheckOk()
 	{
-		SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[this.baseIndex]);
-		if (diverInfoIndex.bLock)
+		SaveData.DiverInfo baseDiverInfo = SaveData.GetDiverInfoIndex(this.diversID[this.baseIndex]);
+		if (baseDiverInfo.bLock)
 		{
 			return false;
 		}
@@ -1934,8 +1934,8 @@ public class MenuEvolveRoot : MonoBehaviour
 		{
 			if (this.materials[i].diverIndex != -1)
 			{
-				SaveData.DiverInfo diverInfoIndex2 = SaveData.GetDiverInfoIndex(this.diversID[this.materials[i].diverIndex]);
-				if (diverInfoIndex2.bLock)
+				SaveData.DiverInfo materialDiverInfo = SaveData.GetDiverInfoIndex(this.diversID[this.materials[i].diverIndex]);
+				if (materialDiverInfo.bLock)
 				{
 					return false;
 				}
@@ -1974,13 +1974,13 @@ public class MenuEvolveRoot : MonoBehaviour
 	/// </summary>
 	private int compareMaterialDiverID(int a, int b)
 	{
-		SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[a]);
-		SaveData.DiverInfo diverInfoIndex2 = SaveData.GetDiverInfoIndex(this.diversID[b]);
-		if (diverInfoIndex.Level - diverInfoIndex2.Level == 0)
+		SaveData.DiverInfo infoA = SaveData.GetDiverInfoIndex(this.diversID[a]);
+		SaveData.DiverInfo infoB = SaveData.GetDiverInfoIndex(this.diversID[b]);
+		if (infoA.Level - infoB.Level == 0)
 		{
-			return diverInfoIndex.SkillLevel - diverInfoIndex2.SkillLevel;
+			return infoA.SkillLevel - infoB.SkillLevel;
 		}
-		return diverInfoIndex.Level - diverInfoIndex2.Level;
+		return infoA.Level - infoB.Level;
 	}
 
 	/// <summary>
@@ -1989,20 +1989,20 @@ public class MenuEvolveRoot : MonoBehaviour
 	/// </summary>
 	private List<int> getMaterialDiverIDList(int diverID)
 	{
-		List<int> list = new List<int>();
+		List<int> positions = new List<int>();
 		for (int i = 0; i < this.diversID.Count; i++)
 		{
 			SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(this.diversID[i]);
 			if (diverID == diverInfoIndex.DiverID && !diverInfoIndex.bLock)
 			{
-				list.Add(i);
+				positions.Add(i);
 			}
 		}
-		if (list.Count > 0)
+		if (positions.Count > 0)
 		{
-			list.Sort(new Comparison<int>(this.compareMaterialDiverID));
+			positions.Sort(new Comparison<int>(this.compareMaterialDiverID));
 		}
-		return list;
+		return positions;
 	}
 
 	private void copyDiversID(List<int> from, ref List<int> to)
