@@ -113,13 +113,13 @@ public class MenuDiversViewRoot : MonoBehaviour
 		}
 	}
 
-	private Vector3 listPos(int num)
+	private Vector3 listPos(int index)
 	{
 		// Grid slot to local position, five per row. For index 7: column 2, row 1, giving x = 2 *
 		// 120 - 256 = -16 and y = 1 * -150 - 70 = -220.
-		int num2 = num % grid_x;
-		int num3 = num / grid_x;
-		return new Vector3((float)num2 * grid_dx + grid_sx, (float)num3 * grid_dy + grid_sy, 0f);
+		int column = index % grid_x;
+		int row = index / grid_x;
+		return new Vector3((float)column * grid_dx + grid_sx, (float)row * grid_dy + grid_sy, 0f);
 	}
 
 	private void releaseDiverList()
@@ -180,25 +180,25 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject gameObject = NGUITools.AddChild(listView, faceIcon);
-		MenuFaceIcon component = gameObject.GetComponent<MenuFaceIcon>();
-		ButtonObject component2 = gameObject.GetComponent<ButtonObject>();
-		if (component2 != null)
+		GameObject iconObject = NGUITools.AddChild(listView, faceIcon);
+		MenuFaceIcon icon = iconObject.GetComponent<MenuFaceIcon>();
+		ButtonObject button = iconObject.GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component2.callBackParam = index;
-			component2.callBack = selectCSItem;
-			component2.callBackTap = selectCSItem;
+			button.callBackParam = index;
+			button.callBack = selectCSItem;
+			button.callBackTap = selectCSItem;
 		}
-		component.Position(pos);
-		component.SetCSIcon(overDiveSkillDictionary[skill_id].skill_icon);
-		divers.Add(gameObject);
+		icon.Position(pos);
+		icon.SetCSIcon(overDiveSkillDictionary[skill_id].skill_icon);
+		divers.Add(iconObject);
 		// The container height is grown to the bottom of the newest row plus one more row. For
 		// index 10: row 2, y = 2 * -150 - 70 = -370, so the height is 370 + 150 = 520.
-		int num = Mathf.Abs((int)pos.y);
-		int num2 = Mathf.Abs((int)grid_dy);
-		widget.SetDimensions(600, num + num2);
+		int bottom = Mathf.Abs((int)pos.y);
+		int rowHeight = Mathf.Abs((int)grid_dy);
+		widget.SetDimensions(600, bottom + rowHeight);
 		scrollView.UpdateScrollbars(true);
-		return gameObject;
+		return iconObject;
 	}
 
 	private GameObject setDiver(GameObject listView, Vector3 pos, int diverIndex, int index, int offsetIndex)
@@ -208,94 +208,94 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject gameObject = NGUITools.AddChild(listView, faceIcon);
-		MenuFaceIcon component = gameObject.GetComponent<MenuFaceIcon>();
-		ButtonObject component2 = gameObject.GetComponent<ButtonObject>();
-		if (component2 != null)
+		GameObject iconObject = NGUITools.AddChild(listView, faceIcon);
+		MenuFaceIcon icon = iconObject.GetComponent<MenuFaceIcon>();
+		ButtonObject button = iconObject.GetComponent<ButtonObject>();
+		if (button != null)
 		{
 			// Grid entries are tagged with 105 + position so selectCallback can tell them from the
 			// fixed buttons, which use 100 to 104, and from popup answers, which use 1 to 4.
-			component2.callBackParam = offsetIndex + index;
-			component2.callBack = selectCallback;
-			component2.callBackTap = selectCallbackTap;
+			button.callBackParam = offsetIndex + index;
+			button.callBack = selectCallback;
+			button.callBackTap = selectCallbackTap;
 		}
-		component.Position(pos);
-		component.SetFaceIconUserID(diverIndex);
-		component.ChangeSubDispSortID((int)SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType);
-		component.SetActiveUse(MenuUtil.CheckPartyAll(diverIndex));
-		component.SetActiveNew(SaveData.CheckNewDiverIndex(diverIndex));
+		icon.Position(pos);
+		icon.SetFaceIconUserID(diverIndex);
+		icon.ChangeSubDispSortID((int)SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType);
+		icon.SetActiveUse(MenuUtil.CheckPartyAll(diverIndex));
+		icon.SetActiveNew(SaveData.CheckNewDiverIndex(diverIndex));
 		if (MenuUtil.IsLeaderDiver(diverIndex))
 		{
-			component.SetActiveUse(true);
+			icon.SetActiveUse(true);
 		}
-		component.SetActiveNotUse(isSetBlack(diverIndex));
-		SetSelectNum(gameObject, index);
-		component.SetActiveLock(diverInfoIndex.bLock);
-		component.DiverFindIndex = diverIndex;
-		divers.Add(gameObject);
-		int num = Mathf.Abs((int)pos.y);
-		int num2 = Mathf.Abs((int)grid_dy);
-		widget.SetDimensions(600, num + num2);
+		icon.SetActiveNotUse(isSetBlack(diverIndex));
+		SetSelectNum(iconObject, index);
+		icon.SetActiveLock(diverInfoIndex.bLock);
+		icon.DiverFindIndex = diverIndex;
+		divers.Add(iconObject);
+		int bottom = Mathf.Abs((int)pos.y);
+		int rowHeight = Mathf.Abs((int)grid_dy);
+		widget.SetDimensions(600, bottom + rowHeight);
 		scrollView.UpdateScrollbars(true);
-		return gameObject;
+		return iconObject;
 	}
 
 	private void InitDiversView()
 	{
 		if (isScreen("view"))
 		{
-			GameObject gameObject = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
-			GameObject gameObject2 = gameObject.transform.Find("scroll_offset/scroll").gameObject;
-			GameObject gameObject3 = gameObject2.transform.Find("container").gameObject;
+			GameObject diverList = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
+			GameObject scroll = diverList.transform.Find("scroll_offset/scroll").gameObject;
+			GameObject container = scroll.transform.Find("container").gameObject;
 			Menu.MenuSubRoot.showItemResources(-290f);
-			widget = gameObject3.GetComponent<UIWidget>();
-			scrollView = gameObject2.GetComponent<UIScrollView>();
-			ButtonObject component = gameObject.transform.Find("btn_back").GetComponent<ButtonObject>();
-			if (component != null)
+			widget = container.GetComponent<UIWidget>();
+			scrollView = scroll.GetComponent<UIScrollView>();
+			ButtonObject button = diverList.transform.Find("btn_back").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = 100;
-				component.callBack = selectCallback;
-				component.enableBack();
+				button.callBackParam = 100;
+				button.callBack = selectCallback;
+				button.enableBack();
 			}
-			component = gameObject.transform.Find("btn_sort").GetComponent<ButtonObject>();
-			if (component != null)
+			button = diverList.transform.Find("btn_sort").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = 101;
-				component.callBack = selectCallback;
+				button.callBackParam = 101;
+				button.callBack = selectCallback;
 			}
-			component = gameObject.transform.Find("sell/btn_sell").GetComponent<ButtonObject>();
-			if (component != null)
+			button = diverList.transform.Find("sell/btn_sell").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = 102;
-				component.callBack = selectCallback;
+				button.callBackParam = 102;
+				button.callBack = selectCallback;
 			}
-			component = gameObject.transform.Find("sell/sell_info/btn_ok").GetComponent<ButtonObject>();
-			if (component != null)
+			button = diverList.transform.Find("sell/sell_info/btn_ok").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = 103;
-				component.callBack = selectCallback;
+				button.callBackParam = 103;
+				button.callBack = selectCallback;
 			}
-			component = gameObject.transform.Find("sell/sell_info/btn_reset").GetComponent<ButtonObject>();
-			if (component != null)
+			button = diverList.transform.Find("sell/sell_info/btn_reset").GetComponent<ButtonObject>();
+			if (button != null)
 			{
-				component.callBackParam = 104;
-				component.callBack = selectCallback;
+				button.callBackParam = 104;
+				button.callBack = selectCallback;
 			}
 			diversID.Clear();
 			releaseDiverList();
 			SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortCategory = SORT_CATEGORY.ALL;
 			SingletonMonoBehaviour<MenuDiverInventory>.Instance.restoreDiverCategoryFilter();
 			SingletonMonoBehaviour<MenuDiverInventory>.Instance.updateDiverInventory(diversID);
-			ScrollViewController component2 = gameObject2.GetComponent<ScrollViewController>();
-			component2.firstSetNum = 20;
+			ScrollViewController scrollController = scroll.GetComponent<ScrollViewController>();
+			scrollController.firstSetNum = 20;
 			diverListCount = 0;
-			component2.CreateListStart(gameObject3, diversID.Count, callbackCreateDiverList, listPos);
-			GameObject gameObject4 = gameObject.transform.FindChild("title/info_none").gameObject;
+			scrollController.CreateListStart(container, diversID.Count, callbackCreateDiverList, listPos);
+			GameObject infoNone = diverList.transform.FindChild("title/info_none").gameObject;
 			// The "none" label shows only when the list is empty.
-			gameObject4.SetActive((diversID.Count <= 0) ? true : false);
+			infoNone.SetActive((diversID.Count <= 0) ? true : false);
 			selloutlist.Clear();
-			MenuUtil.LabelText(gameObject.transform.Find("btn_sort").gameObject, "sort_mat/sort_item", MenuDiverSort.SortName(SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType), false);
-			diversView = gameObject;
+			MenuUtil.LabelText(diverList.transform.Find("btn_sort").gameObject, "sort_mat/sort_item", MenuDiverSort.SortName(SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType), false);
+			diversView = diverList;
 			// The sell-mode flag on Menu is used once when the screen is entered, then cleared, so
 			// coming back later opens the normal view.
 			if (Menu.Instance.bDiversViewSellMode)
@@ -305,12 +305,12 @@ public class MenuDiversViewRoot : MonoBehaviour
 				MenuUtil.SetInteger(diversView, null, "switch", (!bSelloutMode) ? 0 : 1);
 				Menu.Instance.bDiversViewSellMode = false;
 			}
-			GameObject gameObject5 = GameObject.Find("menu_sub_root/scroll_side");
-			if (gameObject5 != null)
+			GameObject scrollSide = GameObject.Find("menu_sub_root/scroll_side");
+			if (scrollSide != null)
 			{
-				DiverProfileScroller component3 = gameObject5.GetComponent<DiverProfileScroller>();
+				DiverProfileScroller profileScroller = scrollSide.GetComponent<DiverProfileScroller>();
 				List<int> diverData = diversID;
-				component3.CreateList(diverData, null);
+				profileScroller.CreateList(diverData, null);
 			}
 			// Moves to SubSeq 1, which does nothing, so this setup runs only once for each screen
 			// entry. It waits until the view menu task is active.
@@ -336,8 +336,8 @@ public class MenuDiversViewRoot : MonoBehaviour
 			sell_money += overDiveSkillDictionary[skill_id].sell_get_coin;
 			sell_point += overDiveSkillDictionary[skill_id].sell_exchange_point;
 		}
-		string text = $"{selloutlist.Count}/{SELLMAX}";
-		MenuUtil.LabelText(diversView, "sell/sell_info/select/exp_value", text);
+		string countText = $"{selloutlist.Count}/{SELLMAX}";
+		MenuUtil.LabelText(diversView, "sell/sell_info/select/exp_value", countText);
 		MenuUtil.LabelText(diversView, "sell/sell_info/money/money_value", sell_money.ToString());
 		MenuUtil.LabelText(diversView, "sell/sell_info/expoint/pt_value", sell_point.ToString());
 		if (selloutlist.Count > 0)
@@ -364,8 +364,8 @@ public class MenuDiversViewRoot : MonoBehaviour
 			sell_money += SingletonMonoBehaviour<ServerClientDB>.Instance.GetPriceDiver(diversID[selloutlist[i]]);
 			sell_point += SingletonMonoBehaviour<ServerClientDB>.Instance.GetDiverPoint(diversID[selloutlist[i]]);
 		}
-		string text = $"{selloutlist.Count}/{SELLMAX}";
-		MenuUtil.LabelText(diversView, "sell/sell_info/select/exp_value", text);
+		string countText = $"{selloutlist.Count}/{SELLMAX}";
+		MenuUtil.LabelText(diversView, "sell/sell_info/select/exp_value", countText);
 		MenuUtil.LabelText(diversView, "sell/sell_info/money/money_value", sell_money.ToString());
 		MenuUtil.LabelText(diversView, "sell/sell_info/expoint/pt_value", sell_point.ToString());
 		if (selloutlist.Count > 0)
@@ -396,13 +396,13 @@ public class MenuDiversViewRoot : MonoBehaviour
 	{
 		if (isScreen("sort"))
 		{
-			GameObject gameObject = base.gameObject.transform.Find("../popup_diver_sort(Clone)").gameObject;
-			MenuDiverSort component = gameObject.GetComponent<MenuDiverSort>();
-			if (component != null)
+			GameObject sortPopup = base.gameObject.transform.Find("../popup_diver_sort(Clone)").gameObject;
+			MenuDiverSort diverSort = sortPopup.GetComponent<MenuDiverSort>();
+			if (diverSort != null)
 			{
-				component.callBackSortBack = sortCallBack;
-				component.callBackParam = 0;
-				component.callBackList = diversID;
+				diverSort.callBackSortBack = sortCallBack;
+				diverSort.callBackParam = 0;
+				diverSort.callBackList = diversID;
 			}
 			// Selections are stored as saved indices here, not grid positions, so they can be
 			// matched again after the sort reorders diversID.
@@ -412,10 +412,10 @@ public class MenuDiversViewRoot : MonoBehaviour
 			{
 				selloutlist_back.Add(diversID[selloutlist[i]]);
 			}
-			ButtonsObject component2 = gameObject.GetComponent<ButtonsObject>();
-			if (component2 != null)
+			ButtonsObject buttons = sortPopup.GetComponent<ButtonsObject>();
+			if (buttons != null)
 			{
-				component2.enableBack(1);
+				buttons.enableBack(1);
 			}
 		}
 	}
@@ -427,24 +427,24 @@ public class MenuDiversViewRoot : MonoBehaviour
 	private void InitSelloutPopup()
 	{
 		Menu.MenuSubRoot.OpenPopup(5, null, false);
-		GameObject gameObject = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
-		ButtonObject component = gameObject.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-		if (component != null)
+		GameObject popup = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
+		ButtonObject button = popup.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 1;
-			component.callBack = selectCallback;
+			button.callBackParam = 1;
+			button.callBack = selectCallback;
 		}
-		component = gameObject.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-		if (component != null)
+		button = popup.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 2;
-			component.callBack = selectCallback;
+			button.callBackParam = 2;
+			button.callBack = selectCallback;
 		}
-		MenuUtil.LabelText(gameObject, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell"));
-		GameObject gameObject2 = NGUITools.AddChild(gameObject.transform.Find("pos").gameObject, prefabSubExchange);
-		gameObject2.SendMessage("setText", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell_info"));
-		gameObject2.SendMessage("setCoin", sell_money);
-		gameObject2.SendMessage("setPoint", sell_point);
+		MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell"));
+		GameObject subExchange = NGUITools.AddChild(popup.transform.Find("pos").gameObject, prefabSubExchange);
+		subExchange.SendMessage("setText", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell_info"));
+		subExchange.SendMessage("setCoin", sell_money);
+		subExchange.SendMessage("setPoint", sell_point);
 		SubSeq++;
 		se_coin = false;
 		se_count = 0;
@@ -452,7 +452,7 @@ public class MenuDiversViewRoot : MonoBehaviour
 
 	private bool InitSelloutRareCheckPopup()
 	{
-		bool flag = false;
+		bool hasRare = false;
 		int count = selloutlist.Count;
 		for (int i = 0; i < count; i++)
 		{
@@ -462,59 +462,59 @@ public class MenuDiversViewRoot : MonoBehaviour
 			// selected entry has rarity 2 or more.
 			if (diverData.rarity + 1 >= 3)
 			{
-				flag = true;
+				hasRare = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!hasRare)
 		{
 			return false;
 		}
 		Menu.MenuSubRoot.OpenPopup(5, null, false);
 		GameObject popup = base.gameObject.transform.Find("../common_popup_2btn(Clone)").gameObject;
-		ButtonObject component = popup.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
-		if (component != null)
+		ButtonObject button = popup.transform.Find("pos/btn_yes").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 3;
-			component.callBack = selectCallback;
+			button.callBackParam = 3;
+			button.callBack = selectCallback;
 		}
-		component = popup.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
-		if (component != null)
+		button = popup.transform.Find("pos/btn_no").GetComponent<ButtonObject>();
+		if (button != null)
 		{
-			component.callBackParam = 4;
-			component.callBack = selectCallback;
+			button.callBackParam = 4;
+			button.callBack = selectCallback;
 		}
 		MenuUtil.LabelText(popup, "pos/title_txt", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell"));
-		GameObject gameObject = NGUITools.AddChild(popup.transform.Find("pos").gameObject, prefabSubExchange);
-		gameObject.SendMessage("setText", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell_info_lv"));
-		gameObject.SendMessage("setCoin", sell_money);
-		gameObject.SendMessage("setPoint", sell_point);
+		GameObject subExchange = NGUITools.AddChild(popup.transform.Find("pos").gameObject, prefabSubExchange);
+		subExchange.SendMessage("setText", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "dv_sell_info_lv"));
+		subExchange.SendMessage("setCoin", sell_money);
+		subExchange.SendMessage("setPoint", sell_point);
 		return true;
 	}
 
 	private void InitServerClientUpdate()
 	{
-		List<int> list = new List<int>();
+		List<int> inventoryIds = new List<int>();
 		if (!isTabCSItem)
 		{
 			int count = selloutlist.Count;
 			for (int i = 0; i < count; i++)
 			{
-				int item = SaveData.DiverIndexToInventoryID(diversID[selloutlist[i]]);
-				list.Add(item);
+				int inventoryId = SaveData.DiverIndexToInventoryID(diversID[selloutlist[i]]);
+				inventoryIds.Add(inventoryId);
 			}
 		}
-		List<int> list2 = new List<int>();
+		List<int> customSkillIds = new List<int>();
 		if (isTabCSItem)
 		{
-			int count2 = selloutlist.Count;
-			for (int j = 0; j < count2; j++)
+			int count = selloutlist.Count;
+			for (int j = 0; j < count; j++)
 			{
 				SCAPI_DiverList._USER_CUSTOM_SKILL customSkill = SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST[selloutlist[j]];
-				list2.Add(customSkill.id);
+				customSkillIds.Add(customSkill.id);
 			}
 		}
-		SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.DIVER_SELL, list, list2);
+		SingletonMonoBehaviour<ServerClient>.Instance.Request(ServerClient.SEQ.DIVER_SELL, inventoryIds, customSkillIds);
 	}
 
 	private void WaitServerClientUpdate()
@@ -605,15 +605,15 @@ public class MenuDiversViewRoot : MonoBehaviour
 		case 6:
 			if (isTabCSItem)
 			{
-				GameObject gameObject2 = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
-				GameObject gameObject3 = gameObject2.transform.Find("scroll_offset/scroll").gameObject;
-				GameObject gameObject4 = gameObject3.transform.Find("container").gameObject;
+				GameObject diverList = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
+				GameObject scroll = diverList.transform.Find("scroll_offset/scroll").gameObject;
+				GameObject container = scroll.transform.Find("container").gameObject;
 				List<SCAPI_DiverList._USER_CUSTOM_SKILL> customSkillList = SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST;
 				selloutlist_back.Clear();
-				int count2 = selloutlist.Count;
-				for (int k = 0; k < count2; k++)
+				int count = selloutlist.Count;
+				for (int i = 0; i < count; i++)
 				{
-					selloutlist_back.Add(selloutlist[k]);
+					selloutlist_back.Add(selloutlist[i]);
 				}
 				// Sorting is needed before the backward loop below. With indices 2 and 7 sorted, 7
 				// is removed first and 2 stays valid; unsorted, 2 could go first and 7 would then
@@ -622,19 +622,19 @@ public class MenuDiversViewRoot : MonoBehaviour
 				// The indices are removed from the highest down. Removing a lower index first
 				// would shift every later entry, so later positions would point at the wrong
 				// skill.
-				for (int num = selloutlist_back.Count - 1; num >= 0; num--)
+				for (int j = selloutlist_back.Count - 1; j >= 0; j--)
 				{
-					int index = selloutlist_back[num];
+					int index = selloutlist_back[j];
 					releaseSelloutList(index);
 					customSkillList.RemoveAt(index);
 				}
 				selloutlist_back.Clear();
 				selloutlist.Clear();
 				releaseDiverList();
-				ScrollViewController component2 = gameObject3.GetComponent<ScrollViewController>();
-				component2.firstSetNum = 20;
+				ScrollViewController scrollController = scroll.GetComponent<ScrollViewController>();
+				scrollController.firstSetNum = 20;
 				diverListCount = 0;
-				component2.CreateListStart(gameObject4, SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST.Count, callbackCreateCSItemList, listPos);
+				scrollController.CreateListStart(container, SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST.Count, callbackCreateCSItemList, listPos);
 				// The new list of icons starts with no badges. This redraws badges for whatever
 				// selloutlist still holds; it is empty at this point.
 				SetSelectNumAll();
@@ -642,25 +642,25 @@ public class MenuDiversViewRoot : MonoBehaviour
 			}
 			else
 			{
-				GameObject gameObject5 = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
-				GameObject gameObject6 = gameObject5.transform.Find("scroll_offset/scroll").gameObject;
-				GameObject gameObject7 = gameObject6.transform.Find("container").gameObject;
+				GameObject diverList = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
+				GameObject scroll = diverList.transform.Find("scroll_offset/scroll").gameObject;
+				GameObject container = scroll.transform.Find("container").gameObject;
 				selloutlist_back.Clear();
-				int count3 = selloutlist.Count;
-				for (int l = 0; l < count3; l++)
+				int count = selloutlist.Count;
+				for (int i = 0; i < count; i++)
 				{
 					// Here the saved index values themselves are collected, not grid positions,
 					// because deletion works on those values and diversID is rebuilt from scratch
 					// afterwards.
-					selloutlist_back.Add(diversID[selloutlist[l]]);
+					selloutlist_back.Add(diversID[selloutlist[i]]);
 				}
 				selloutlist_back.Sort();
 				// Deletion runs from the highest index down, so each DeleteDiverIndex call sees
 				// lower indices that have not moved yet.
 				for (int j = selloutlist_back.Count - 1; j >= 0; j--)
 				{
-					int num2 = selloutlist_back[j];
-					SaveData.DeleteDiverIndex(num2);
+					int diverIndex = selloutlist_back[j];
+					SaveData.DeleteDiverIndex(diverIndex);
 				}
 				selloutlist_back.Clear();
 				selloutlist.Clear();
@@ -669,10 +669,10 @@ public class MenuDiversViewRoot : MonoBehaviour
 				diversID.Clear();
 				releaseDiverList();
 				MenuDiverSort.SortDivers((int)SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType, diversID, false);
-				ScrollViewController component3 = gameObject6.GetComponent<ScrollViewController>();
-				component3.firstSetNum = 20;
+				ScrollViewController scrollController = scroll.GetComponent<ScrollViewController>();
+				scrollController.firstSetNum = 20;
 				diverListCount = 0;
-				component3.CreateListStart(gameObject7, diversID.Count, callbackCreateDiverList, listPos);
+				scrollController.CreateListStart(container, diversID.Count, callbackCreateDiverList, listPos);
 				SetSelectNumAll();
 				SetSelloutInfo();
 			}
@@ -719,9 +719,9 @@ public class MenuDiversViewRoot : MonoBehaviour
 		}
 		else
 		{
-			GameObject gameObject = NGUITools.AddChild(base.gameObject, prefabPopupCsItem);
-			CsSkillProfileWindow component = gameObject.GetComponent<CsSkillProfileWindow>();
-			component.setItem(SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST[param].skill_id);
+			GameObject windowObject = NGUITools.AddChild(base.gameObject, prefabPopupCsItem);
+			CsSkillProfileWindow profileWindow = windowObject.GetComponent<CsSkillProfileWindow>();
+			profileWindow.setItem(SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST[param].skill_id);
 		}
 	}
 
@@ -818,26 +818,26 @@ public class MenuDiversViewRoot : MonoBehaviour
 					{
 						// Takes away the offset added in setDiver to get back the position in
 						// diversID and in divers.
-						int num = param - 105;
+						int slot = param - 105;
 						if (bSelloutMode)
 						{
-							if (!MenuUtil.CheckPartyAll(diversID[num]) && !MenuUtil.IsLeaderDiver(diversID[num]) && IsSell(diversID[num]))
+							if (!MenuUtil.CheckPartyAll(diversID[slot]) && !MenuUtil.IsLeaderDiver(diversID[slot]) && IsSell(diversID[slot]))
 							{
 								SingletonMonoBehaviour<SoundManager>.Instance.PlaySE("Menu", 2);
-								if (!checkSelloutList(num))
+								if (!checkSelloutList(slot))
 								{
-									registSelloutList(num);
+									registSelloutList(slot);
 								}
 								else
 								{
-									releaseSelloutList(num);
+									releaseSelloutList(slot);
 								}
 								SetSelloutInfo();
 							}
 						}
 						else
 						{
-							Menu.MenuSubRoot.OpenProfileUserIndex_AddPowerup(diversID[num], 30, true, callBackProfile);
+							Menu.MenuSubRoot.OpenProfileUserIndex_AddPowerup(diversID[slot], 30, true, callBackProfile);
 							SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 						}
 					}
@@ -850,19 +850,19 @@ public class MenuDiversViewRoot : MonoBehaviour
 	{
 		if (!Menu.MenuSubRoot.IsMoveMenu() && !Menu.MenuSubRoot.IsPopupActive() && param >= 105 && Seq == 100)
 		{
-			int i = param - 105;
-			Menu.MenuSubRoot.OpenProfileUserIndex_AddPowerup(diversID[i], 30, true, callBackProfile);
+			int slot = param - 105;
+			Menu.MenuSubRoot.OpenProfileUserIndex_AddPowerup(diversID[slot], 30, true, callBackProfile);
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 		}
 	}
 
 	private void callBackProfile(int idx, int param)
 	{
-		bool flag = false;
-		foreach (GameObject current in divers)
+		bool released = false;
+		foreach (GameObject iconObject in divers)
 		{
-			MenuFaceIcon component = current.GetComponent<MenuFaceIcon>();
-			int diverFindIndex = component.DiverFindIndex;
+			MenuFaceIcon icon = iconObject.GetComponent<MenuFaceIcon>();
+			int diverFindIndex = icon.DiverFindIndex;
 			SaveData.DiverInfo diverInfoIndex = SaveData.GetDiverInfoIndex(diverFindIndex);
 			// A diver locked from the profile screen can no longer be sold, so it is taken out of
 			// the selection here. Badges are renumbered once, after the loop, not for each diver.
@@ -870,18 +870,18 @@ public class MenuDiversViewRoot : MonoBehaviour
 			{
 				if (releaseSelloutListDiversID(diverFindIndex, false))
 				{
-					flag = true;
+					released = true;
 				}
-				component.SetActiveNotUse(true);
-				component.SetActiveLock(true);
+				icon.SetActiveNotUse(true);
+				icon.SetActiveLock(true);
 			}
 			else
 			{
-				component.SetActiveNotUse(isSetBlack(diverFindIndex));
-				component.SetActiveLock(false);
+				icon.SetActiveNotUse(isSetBlack(diverFindIndex));
+				icon.SetActiveLock(false);
 			}
 		}
-		if (flag)
+		if (released)
 		{
 			SetSelloutInfo();
 		}
@@ -910,18 +910,18 @@ public class MenuDiversViewRoot : MonoBehaviour
 			// other result just closes the popup.
 			if (idx > 1 && param == 0)
 			{
-				GameObject gameObject = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
-				GameObject gameObject2 = gameObject.transform.Find("scroll_offset/scroll").gameObject;
-				GameObject gameObject3 = gameObject2.transform.Find("container").gameObject;
+				GameObject diverList = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
+				GameObject scroll = diverList.transform.Find("scroll_offset/scroll").gameObject;
+				GameObject container = scroll.transform.Find("container").gameObject;
 				// selloutlist held grid positions from the old order. It is rebuilt here by
 				// finding each saved index, kept in selloutlist_back by InitSort, at its new
 				// position in the sorted diversID. Any entry no longer present is dropped.
 				selloutlist.Clear();
 				int count = selloutlist_back.Count;
-				int count2 = diversID.Count;
+				int diverCount = diversID.Count;
 				for (int i = 0; i < count; i++)
 				{
-					for (int j = 0; j < count2; j++)
+					for (int j = 0; j < diverCount; j++)
 					{
 						if (diversID[j] == selloutlist_back[i])
 						{
@@ -931,16 +931,16 @@ public class MenuDiversViewRoot : MonoBehaviour
 					}
 				}
 				releaseDiverList();
-				ScrollViewController component = gameObject2.GetComponent<ScrollViewController>();
-				component.firstSetNum = 20;
+				ScrollViewController scrollController = scroll.GetComponent<ScrollViewController>();
+				scrollController.firstSetNum = 20;
 				diverListCount = 0;
-				component.CreateListStart(gameObject3, diversID.Count, callbackCreateDiverList, listPos);
+				scrollController.CreateListStart(container, diversID.Count, callbackCreateDiverList, listPos);
 				SetSelectNumAll();
 				Seq = 100;
-				MenuUtil.LabelText(gameObject.transform.Find("btn_sort").gameObject, "sort_mat/sort_item", MenuDiverSort.SortName(SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType), false);
+				MenuUtil.LabelText(diverList.transform.Find("btn_sort").gameObject, "sort_mat/sort_item", MenuDiverSort.SortName(SingletonMonoBehaviour<MenuDiverInventory>.Instance.SortType), false);
 				scrollView.ResetPosition();
-				GameObject gameObject4 = gameObject.transform.FindChild("title/info_none").gameObject;
-				gameObject4.SetActive((diversID.Count <= 0) ? true : false);
+				GameObject infoNone = diverList.transform.FindChild("title/info_none").gameObject;
+				infoNone.SetActive((diversID.Count <= 0) ? true : false);
 			}
 		}
 		else
@@ -960,19 +960,19 @@ public class MenuDiversViewRoot : MonoBehaviour
 			}
 			if (idx == 3 && param == 0)
 			{
-				GameObject gameObject5 = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
-				GameObject gameObject6 = gameObject5.transform.Find("scroll_offset/scroll").gameObject;
-				GameObject gameObject7 = gameObject6.transform.Find("container").gameObject;
+				GameObject diverList = base.gameObject.transform.Find("../diverlist(Clone)").gameObject;
+				GameObject scroll = diverList.transform.Find("scroll_offset/scroll").gameObject;
+				GameObject container = scroll.transform.Find("container").gameObject;
 				releaseDiverList();
-				ScrollViewController component2 = gameObject6.GetComponent<ScrollViewController>();
-				component2.firstSetNum = 20;
+				ScrollViewController scrollController = scroll.GetComponent<ScrollViewController>();
+				scrollController.firstSetNum = 20;
 				diverListCount = 0;
-				component2.CreateListStart(gameObject7, SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST.Count, callbackCreateCSItemList, listPos);
+				scrollController.CreateListStart(container, SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST.Count, callbackCreateCSItemList, listPos);
 				Seq = 100;
-				MenuUtil.LabelText(gameObject5.transform.Find("btn_sort").gameObject, "sort_mat/sort_item", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ms_sort_cskill"), false);
+				MenuUtil.LabelText(diverList.transform.Find("btn_sort").gameObject, "sort_mat/sort_item", SingletonMonoBehaviour<MessageData>.Instance.Get("menu", "ms_sort_cskill"), false);
 				scrollView.ResetPosition();
-				GameObject gameObject8 = gameObject5.transform.FindChild("title/info_none").gameObject;
-				gameObject8.SetActive((SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST.Count <= 0) ? true : false);
+				GameObject infoNone = diverList.transform.FindChild("title/info_none").gameObject;
+				infoNone.SetActive((SCAPI_DiverList.Data.USER_CUSTOM_SKILL_LIST.Count <= 0) ? true : false);
 			}
 		}
 		Menu.MenuSubRoot.ClosePopup();
@@ -1018,15 +1018,15 @@ public class MenuDiversViewRoot : MonoBehaviour
 
 	private bool isScreen(string tag)
 	{
-		int num = 0;
+		int tabID = 0;
 		// "sort" and "sellout_popup" are popups, not menu tasks, so they always return true.
 		if (tag == "view")
 		{
-			num = 31;
+			tabID = 31;
 		}
 		else if (tag == "back_to_party")
 		{
-			num = 1;
+			tabID = 1;
 		}
 		else
 		{
@@ -1039,7 +1039,7 @@ public class MenuDiversViewRoot : MonoBehaviour
 				return true;
 			}
 		}
-		return Menu.MenuSubRoot.IsMenuTask(num);
+		return Menu.MenuSubRoot.IsMenuTask(tabID);
 	}
 
 	private bool checkSelloutList(int index)
@@ -1061,10 +1061,10 @@ public class MenuDiversViewRoot : MonoBehaviour
 		if (selloutlist.Count < SELLMAX)
 		{
 			selloutlist.Add(index);
-			MenuFaceIcon component = divers[index].GetComponent<MenuFaceIcon>();
-			component.SetActiveSelectBadge(true);
-			component.SetSelectBadgeLabel($"{selloutlist.Count}");
-			component.SetActiveNotUse(true);
+			MenuFaceIcon icon = divers[index].GetComponent<MenuFaceIcon>();
+			icon.SetActiveSelectBadge(true);
+			icon.SetSelectBadgeLabel($"{selloutlist.Count}");
+			icon.SetActiveNotUse(true);
 		}
 	}
 
@@ -1075,12 +1075,12 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			if (index == selloutlist[i])
 			{
-				MenuFaceIcon component = divers[index].GetComponent<MenuFaceIcon>();
+				MenuFaceIcon icon = divers[index].GetComponent<MenuFaceIcon>();
 				// The slot index and the position in selloutlist differ, so the icon is found by
 				// the slot index while RemoveAt uses the list position; removing shifts later
 				// entries down one place, which is why the loop breaks at once.
-				component.SetActiveSelectBadge(false);
-				component.SetActiveNotUse(false);
+				icon.SetActiveSelectBadge(false);
+				icon.SetActiveNotUse(false);
 				selloutlist.RemoveAt(i);
 				if (b_bage_reset)
 				{
@@ -1098,9 +1098,9 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			if (diver_id == diversID[selloutlist[i]])
 			{
-				MenuFaceIcon component = divers[selloutlist[i]].GetComponent<MenuFaceIcon>();
-				component.SetActiveSelectBadge(false);
-				component.SetActiveNotUse(false);
+				MenuFaceIcon icon = divers[selloutlist[i]].GetComponent<MenuFaceIcon>();
+				icon.SetActiveSelectBadge(false);
+				icon.SetActiveNotUse(false);
 				selloutlist.RemoveAt(i);
 				if (b_bage_reset)
 				{
@@ -1118,9 +1118,9 @@ public class MenuDiversViewRoot : MonoBehaviour
 		for (int i = 0; i < count; i++)
 		{
 			int index = selloutlist[i];
-			MenuFaceIcon component = divers[index].GetComponent<MenuFaceIcon>();
-			component.SetActiveSelectBadge(false);
-			component.SetActiveNotUse(false);
+			MenuFaceIcon icon = divers[index].GetComponent<MenuFaceIcon>();
+			icon.SetActiveSelectBadge(false);
+			icon.SetActiveNotUse(false);
 		}
 		selloutlist.Clear();
 	}
@@ -1130,31 +1130,31 @@ public class MenuDiversViewRoot : MonoBehaviour
 		int count = selloutlist.Count;
 		for (int i = 0; i < count; i++)
 		{
-			int num = selloutlist[i];
+			int slot = selloutlist[i];
 			// Positions past the icons built so far are skipped. The scroll view may still be
 			// creating icons in the background, and those get their badge from SetSelectNum.
-			if (num < divers.Count)
+			if (slot < divers.Count)
 			{
-				MenuFaceIcon component = divers[num].GetComponent<MenuFaceIcon>();
-				component.SetActiveSelectBadge(true);
-				component.SetSelectBadgeLabel($"{i + 1}");
-				component.SetActiveNotUse(true);
+				MenuFaceIcon icon = divers[slot].GetComponent<MenuFaceIcon>();
+				icon.SetActiveSelectBadge(true);
+				icon.SetSelectBadgeLabel($"{i + 1}");
+				icon.SetActiveNotUse(true);
 			}
 		}
 	}
 
-	private void SetSelectNum(GameObject obj, int index)
+	private void SetSelectNum(GameObject iconObject, int index)
 	{
 		int count = selloutlist.Count;
 		for (int i = 0; i < count; i++)
 		{
-			int num = selloutlist[i];
-			if (num == index)
+			int slot = selloutlist[i];
+			if (slot == index)
 			{
-				MenuFaceIcon component = obj.GetComponent<MenuFaceIcon>();
-				component.SetActiveSelectBadge(true);
-				component.SetSelectBadgeLabel($"{i + 1}");
-				component.SetActiveNotUse(true);
+				MenuFaceIcon icon = iconObject.GetComponent<MenuFaceIcon>();
+				icon.SetActiveSelectBadge(true);
+				icon.SetSelectBadgeLabel($"{i + 1}");
+				icon.SetActiveNotUse(true);
 			}
 		}
 	}
