@@ -1876,7 +1876,7 @@ public class GachaRoot : MonoBehaviour
 		}
 		else if (tag == "select")
 		{
-			Menu.MenuSubRoot.ChangeMenu(19, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.GACHA_SELECT, false, 20, null);
 			Menu.Instance.ActiveFooter(true);
 			Menu.MenuSubRoot.ActiveFillBG(false);
 			this.Seq = 2;
@@ -1894,7 +1894,7 @@ public class GachaRoot : MonoBehaviour
 		}
 		else if (tag == "in_event")
 		{
-			Menu.MenuSubRoot.ChangeMenu(21, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.GACHA_IN_ROOT, false, 20, null);
 			Menu.Instance.ActiveFooter(false);
 			Menu.MenuSubRoot.ActiveFillBG(true);
 			this.Seq = 30001;
@@ -1902,7 +1902,7 @@ public class GachaRoot : MonoBehaviour
 		}
 		else if (tag == "go_to_shop")
 		{
-			Menu.MenuSubRoot.ChangeMenu(38, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_ROOT, false, 20, null);
 			Menu.Instance.bShopDCMode = true;
 			this.SubSeq = 0;
 			this.Seq = 99999;
@@ -1910,20 +1910,20 @@ public class GachaRoot : MonoBehaviour
 		}
 		else if (tag == "go_to_powerup")
 		{
-			Menu.MenuSubRoot.ChangeMenu(2, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_ROOT, false, 20, null);
 			this.Seq = 99999;
 			return;
 		}
 		else if (tag == "go_to_diverview")
 		{
-			Menu.MenuSubRoot.ChangeMenu(31, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.DIVERSVIEW_VIEW, false, 20, null);
 			Menu.Instance.bDiversViewSellMode = true;
 			this.Seq = 99999;
 			return;
 		}
 		else if (tag == "back_to_home")
 		{
-			Menu.MenuSubRoot.ChangeMenu(41, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, false, 20, null);
 			this.SubSeq = 0;
 			this.Seq = 99999;
 			return;

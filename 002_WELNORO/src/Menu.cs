@@ -214,35 +214,35 @@ public class Menu : MonoBehaviour
 		{
 			case MENU_ID.HOME:
 				openButtonName = "home";
-				MenuSubRoot.ChangeMenu(41, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, false, 20);
 				ActiveHeader(true);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_HOME);
 				break;
 
 			case MENU_ID.QUEST:
 				openButtonName = "map";
-				MenuSubRoot.ChangeMenu(0, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.MAP_SELECT, false, 20);
 				ActiveHeader(true);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_QUEST);
 				break;
 
 			case MENU_ID.DIVER:
 				openButtonName = "party";
-				MenuSubRoot.ChangeMenu(1, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.PARTY_SELECT, false, 20);
 				ActiveHeader(false);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_DIVER);
 				break;
 
 			case MENU_ID.GACHA:
 				openButtonName = "gacha";
-				MenuSubRoot.ChangeMenu(18, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.GACHA_ROOT, false, 20);
 				ActiveHeader(false);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_GACHA);
 				break;
 
 			case MENU_ID.FRIEND:
 				openButtonName = "friend";
-				MenuSubRoot.ChangeMenu(33, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.FRIEND_LIST, false, 20);
 				ActiveHeader(false);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_FRIEND);
 				break;
@@ -250,21 +250,21 @@ public class Menu : MonoBehaviour
 			// The friend-invite screen reuses the friend footer tab.
 			case MENU_ID.FRIEND_INVITE:
 				openButtonName = "friend_invite";
-				MenuSubRoot.ChangeMenu(35, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.FRIEND_INVITE, false, 20);
 				ActiveHeader(false);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_FRIEND);
 				break;
 
 			case MENU_ID.SHOP:
 				openButtonName = "shop";
-				MenuSubRoot.ChangeMenu(38, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_ROOT, false, 20);
 				ActiveHeader(false);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_SHOP);
 				break;
 
 			case MENU_ID.MENU:
 				openButtonName = "menu";
-				MenuSubRoot.ChangeMenu(43, false, 20);
+				MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 				ActiveHeader(false);
 				ActiveFooterTab(FooterRoot.TAB_ID.TAB_MENU);
 				break;

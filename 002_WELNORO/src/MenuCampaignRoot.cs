@@ -483,7 +483,7 @@ public class MenuCampaignRoot : MonoBehaviour {
 		if(Seq == (int)C_SEQ.WAITE) return;
 				
 		if(tag == "back_to_menu"){
-			Menu.MenuSubRoot.ChangeMenu(43, false, 20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 			Seq = (int)C_SEQ.END;
         	SubSeq	= 0;
 		} else

@@ -42,7 +42,7 @@ public class MenuChallengeRoot : MonoBehaviour {
       // The back button ignores both callback params and always goes to menu 53.
       m_backButton.callBack = delegate(int _, int __)
       {
-        Menu.MenuSubRoot.ChangeMenu(53, false, 20);
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT, false, 20);
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
       };
       m_backButton.enableBack();

@@ -1184,7 +1184,7 @@ public class MenuDCShopRoot : MonoBehaviour
 
 				bBusy = false;
 
-				Menu.MenuSubRoot.ChangeMenu(38, false, 20, null);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_ROOT, false, 20, null);
 
 				Seq = (int)DCSHOP_SEQ.END;
 				SubSeq = 0;

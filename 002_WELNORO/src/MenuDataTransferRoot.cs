@@ -373,7 +373,7 @@ public class MenuDataTransferRoot : MonoBehaviour {
 		if(Seq == (int)SEQ.WAITE) return;
 				
 		if(tag == "back_to_menu"){
-			Menu.MenuSubRoot.ChangeMenu(43, false, 20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 
 			Seq = (int)SEQ.END;
         	SubSeq	= 0;

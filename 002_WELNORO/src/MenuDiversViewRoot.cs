@@ -993,13 +993,13 @@ public class MenuDiversViewRoot : MonoBehaviour
 		{
 			if (tag == "veiw")
 			{
-				Menu.MenuSubRoot.ChangeMenu(31);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.DIVERSVIEW_VIEW);
 				SubSeq = 0;
 				Seq = 100;
 			}
 			else if (tag == "back_to_party")
 			{
-				Menu.MenuSubRoot.ChangeMenu(1);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.PARTY_SELECT);
 				SubSeq = 0;
 				Seq = 99999;
 			}

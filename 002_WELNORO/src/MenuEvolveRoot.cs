@@ -1727,13 +1727,13 @@ public class MenuEvolveRoot : MonoBehaviour
 		}
 		if (tag == "base_select")
 		{
-			Menu.MenuSubRoot.ChangeMenu(13, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EVOLVE_BASE_SELECT, false, 20, null);
 			this.SubSeq = 0;
 			this.Seq = 0;
 		}
 		else if (tag == "base_check")
 		{
-			Menu.MenuSubRoot.ChangeMenu(14, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EVOLVE_CHECK, false, 20, null);
 			this.SubSeq = 0;
 			this.Seq = 1000;
 		}
@@ -1751,20 +1751,20 @@ public class MenuEvolveRoot : MonoBehaviour
 		}
 		else if (tag == "event")
 		{
-			Menu.MenuSubRoot.ChangeMenu(16, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EVOLVE_EVENT, false, 20, null);
 			this.SubSeq = 0;
 			this.evolveEventSubSeq = MenuEvolveRoot.EvolveEvent_SubSeq.Init;
 			this.Seq = 3000;
 		}
 		else if (tag == "result")
 		{
-			Menu.MenuSubRoot.ChangeMenu(17, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.EVOLVE_RESULT, false, 20, null);
 			this.SubSeq = 0;
 			this.Seq = 4000;
 		}
 		else if (tag == "back_to_party")
 		{
-			Menu.MenuSubRoot.ChangeMenu(1, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.PARTY_SELECT, false, 20, null);
 			this.SubSeq = 0;
 			this.Seq = 99999;
 		}

@@ -478,9 +478,9 @@ public class MenuFacebookViewRoot : MonoBehaviour {
 		if(tag == "back_to_menu") {
 			// Returns to tab 41 only when it was the previous tab; otherwise goes to 43.
 			if(Menu.MenuSubRoot.BackTab == 41) {
-				Menu.MenuSubRoot.ChangeMenu(41, false, 20);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, false, 20);
 			} else {
-				Menu.MenuSubRoot.ChangeMenu(43, false, 20);
+				Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 			}
 			Seq = (int)FB_SEQ.END;
 			SubSeq = 0;

@@ -1371,7 +1371,7 @@ public class MenuFormationRoot : MonoBehaviour
 				else if(param == 1)
 				{
 					//リーダー選択
-					Menu.MenuSubRoot.ChangeMenu(23, false, 20, null);
+					Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.GODDESS_ROOT, false, 20, null);
 					Menu.Instance.m_SceneTransition = Menu.SceneTransition.TeamFormation;
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 				}
@@ -1628,7 +1628,7 @@ public class MenuFormationRoot : MonoBehaviour
 		if(tag == "back_to_party_select")
 		{	// パーティ選択へ帰る (FOEマルチ / ワールドマルチ)
 			ActivePartyOutHide(PartyIndex);
-			Menu.MenuSubRoot.ChangeMenu(1, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.PARTY_SELECT, false, 20, null);
 			SubSeq = 0;
 			// Seq END matches no case in Update, so this component stops driving the screen.
 			Seq = (int)FORMATION_SEQ.END;
@@ -1637,13 +1637,13 @@ public class MenuFormationRoot : MonoBehaviour
 		else if(tag == "diver_select")
 		{	// ダイバー選択一覧へ
 			ActivePartyOutHide(PartyIndex);
-			Menu.MenuSubRoot.ChangeMenu(11, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.FORMATION_DIVER_SELECT, false, 20, null);
 			SubSeq = 0;
 			Seq = (int)FORMATION_SEQ.DIVER_SELECT;
 		}
 		else if(tag == "formation_check")
 		{
-			Menu.MenuSubRoot.ChangeMenu(9, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.FORMATION_CHECK, false, 20, null);
 			SubSeq = 0;
 			Seq = (int)FORMATION_SEQ.CHECK;
 		}
@@ -1663,7 +1663,7 @@ public class MenuFormationRoot : MonoBehaviour
 		}
 		else if(tag == "leader_select")
 		{
-			Menu.MenuSubRoot.ChangeMenu(10, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.FORMATION_LEADER_SELECT, false, 20, null);
 			SubSeq = 0;
 			Seq = (int)FORMATION_SEQ.FORMATION_LEADER_SELECT;
 		}

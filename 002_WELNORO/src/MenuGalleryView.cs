@@ -332,7 +332,7 @@ public class MenuGalleryView : MonoBehaviour {
 		if(Seq == (int)G_SEQ.WAITE) return;
 
 		if(tag == "back_to_menu") {
-			Menu.MenuSubRoot.ChangeMenu(43, false, 20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 			Seq = (int)G_SEQ.END;
 			SubSeq = 0;
 		} 

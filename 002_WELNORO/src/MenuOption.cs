@@ -123,7 +123,7 @@ public class MenuOption : MonoBehaviour {
 		// -1 is the param given to btn_back in setup.
 		case -1:
 			// 決定
-			Menu.MenuSubRoot.ChangeMenu( 43, false, 20 );	// MENU_BACK_MAIN
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SELECT, false, 20 );	// MENU_BACK_MAIN
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysNG();
 			break;
 		}

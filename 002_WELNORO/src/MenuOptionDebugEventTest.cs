@@ -34,6 +34,6 @@ public class MenuOptionDebugEventTest : MonoBehaviour
 	public void OnBackButton()
 	{
 		// Returns to the same menu, with the same arguments, as the options back button.
-		Menu.MenuSubRoot.ChangeMenu( 43, false, 20 );
+		Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SELECT, false, 20 );
 	}
 }

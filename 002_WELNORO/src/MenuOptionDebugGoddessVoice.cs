@@ -80,7 +80,7 @@ public class MenuOptionDebugGoddessVoice : MonoBehaviour
 
 	public void OnClick_BuckButton()
 	{
-		Menu.MenuSubRoot.ChangeMenu( 43, false, 20 );
+		Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MENU_SELECT, false, 20 );
 	}
 
 	public void OnCurrentIndexChanged(int index)

@@ -943,19 +943,19 @@ public class MenuPresentBoxRoot : UnityEngine.MonoBehaviour {
 		}
 		if (tag == "back_to_home") {
 			// Menus that leave this screen set END, which stops all further Update handling here.
-			Menu.MenuSubRoot.ChangeMenu(41,false,20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT,false,20);
 			Seq = (int)PBOX_SEQ.END;
 		}
 		else if (tag == "go_to_shop") {
-			Menu.MenuSubRoot.ChangeMenu(38,false,20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_ROOT,false,20);
 			Seq = (int)PBOX_SEQ.END;
 		}
 		else if (tag == "go_to_powerup") {
-			Menu.MenuSubRoot.ChangeMenu(2,false,20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.POWERUP_ROOT,false,20);
 			Seq = (int)PBOX_SEQ.END;
 		}
 		else if (tag == "go_to_diverview") {
-			Menu.MenuSubRoot.ChangeMenu(31,false,20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.DIVERSVIEW_VIEW,false,20);
 			Menu.Instance.bDiversViewSellMode = true;
 			Seq = (int)PBOX_SEQ.END;
 		}

@@ -1937,50 +1937,50 @@ public class MenuScoreRankingRoot : MonoBehaviour {
 			return;
 		}
 		if(tag == "back_to_map_select") {
-			Menu.MenuSubRoot.ChangeMenu( 0, false, 20 ,null );
+			Menu.MenuSubRoot.ChangeMenu( (int)SUB_MENU.MAP_SELECT, false, 20 ,null );
 			SubSeq=0;
 			Seq=(int)SEQ.END;
 		}else if(tag == "back_to_home") {
-            Menu.MenuSubRoot.ChangeMenu(41, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, false, 20, null);
 			SubSeq=0;
 			Seq=(int)SEQ.END;
 		}else if(tag == "select_stage") {
-            Menu.MenuSubRoot.ChangeMenu(61, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_STAGE_SELECT, false, 20, null);
 			Seq=(int)SEQ.SELECT_STAGE;
 		}else if(tag == "go_to_select_stage") {
 			Seq=(int)SEQ.SELECT_STAGE;
 			SubSeq=0;
 		}else if(tag == "select_stage_old") {
-            Menu.MenuSubRoot.ChangeMenu(62, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_STAGE_SELECT_OLD, false, 20, null);
 			Seq=(int)SEQ.SELECT_STAGE_OLD;
 			SubSeq=0;
 		}else if(tag == "go_to_select_stage_old") {
 			Seq=(int)SEQ.SELECT_STAGE_OLD;
 			SubSeq=0;
 		}else if(tag == "header") {
-            Menu.MenuSubRoot.ChangeMenu(63, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_HEADER, false, 20, null);
 			Seq=(int)SEQ.HEADER;
 		}else if(tag == "header_old") {
-            Menu.MenuSubRoot.ChangeMenu(64, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_HEADER_OLD, false, 20, null);
 			Seq=(int)SEQ.HEADER;
 		}else if(tag == "back_to_ranking") {
-            Menu.MenuSubRoot.ChangeMenu(63, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_HEADER, false, 20, null);
 			Seq=(int)SEQ.HEADER;
 			SubSeq=0;
 		}else if(tag == "back_to_ranking_old") {
-            Menu.MenuSubRoot.ChangeMenu(64, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_HEADER_OLD, false, 20, null);
 			Seq=(int)SEQ.HEADER;
 			SubSeq=0;
 		}else if(tag == "ranking") {
-            Menu.MenuSubRoot.ChangeMenu(65, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_RANKINGLIST, false, 20, null);
 			Seq=(int)SEQ.LIST;
 			SubSeq=1;
 		}else if(tag == "ranking_old") {
-            Menu.MenuSubRoot.ChangeMenu(67, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_RANKINGLIST_OLD, false, 20, null);
 			Seq=(int)SEQ.LIST;
 			SubSeq=1;
 		}else if(tag == "reward") {
-            Menu.MenuSubRoot.ChangeMenu(68, false, 20, null);
+            Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SCORE_RANKING_REWARD, false, 20, null);
 			Seq=(int)SEQ.REWARDLIST;
 			SubSeq=0;
 		}else if(tag == "close_ranking") {

@@ -1188,7 +1188,7 @@ public class MenuShopRoot : MonoBehaviour {
 		if(Seq == (int)SHOP_SEQ.WAITE) return;
 		
 		if(tag == "shop_select"){
-			Menu.MenuSubRoot.ChangeMenu(39, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.SHOP_SELECT, false, 20, null);
 			Seq = (int)SHOP_SEQ.SELECT;
 			SubSeq = 0;
 		}
@@ -1212,17 +1212,17 @@ public class MenuShopRoot : MonoBehaviour {
 		}
 		else if(tag == "back_to_map"){
 			Menu.Instance.IsLock = false;
-			Menu.MenuSubRoot.ChangeMenu(41, true, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.HOME_ROOT, true, 20, null);
 			Seq = (int)SHOP_SEQ.END;
 			SubSeq = 0;
 		}
 		else if(tag == "go_to_dcshop"){
-			Menu.MenuSubRoot.ChangeMenu(40, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.DC_SHOP_ROOT, false, 20, null);
 			Seq = (int)SHOP_SEQ.DC_SELECT;
 			SubSeq = 0;
 		}
 		else if(tag == "go_to_inventory"){
-			Menu.MenuSubRoot.ChangeMenu(44, false, 20, null);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_ITEMSVIEW, false, 20, null);
 			// The inventory also uses the DC_SELECT state, so its DC_SELECT callback param brings
 			// the player back to the shop list.
 			Seq = (int)SHOP_SEQ.DC_SELECT;

@@ -281,7 +281,7 @@ public class MenuSpecialTop : MonoBehaviour
 
     private void QuestToNormal()
     {
-        Menu.MenuSubRoot.ChangeMenu(0,
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MAP_SELECT,
                         false,
                         20);
         SoundManager.Instance.PlaySE_ButtonSysOK();
@@ -371,7 +371,7 @@ public class MenuSpecialTop : MonoBehaviour
             return;
         }
 
-        Menu.MenuSubRoot.ChangeMenu(56,
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_RANKING_ROOT,
                         false,
                         20);
         SoundManager.Instance.PlaySE_ButtonSysOK();

@@ -351,7 +351,7 @@ public class MenuUserNameChangeRoot : MonoBehaviour
 
 		if (tag == "back_to_menu") {
 			// 戻る
-			Menu.MenuSubRoot.ChangeMenu(43, false, 20);
+			Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SELECT, false, 20);
 
 			// END has no case in Update, so this object stops processing after leaving.
 			Seq = (int)SEQ.END;

@@ -165,11 +165,11 @@ public class PointRankingDetail : MonoBehaviour
 					// challenge event.
 					if (SingletonMonoBehaviour<GlobalParamObject>.Instance.TermStageType == TermStageType.Challenge)
 					{
-						Menu.MenuSubRoot.ChangeMenu(89);
+						Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_CHALLENGE_LIST);
 					}
 					else
 					{
-						Menu.MenuSubRoot.ChangeMenu(53);
+						Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_SPECIAL_ROOT);
 					}
 
 					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
@@ -388,7 +388,7 @@ public class PointRankingDetail : MonoBehaviour
 
 	public void callBackPointReward()
 	{
-		Menu.MenuSubRoot.ChangeMenu(88);
+		Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_POINT_REWARD);
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE_ButtonSysOK();
 	}
 

@@ -29,7 +29,7 @@ public class SpecialListChallenge : MonoBehaviour
         SingletonMonoBehaviour<GlobalParamObject>.Instance.EventStageID = this.gradeData.stage_id;
         SingletonMonoBehaviour<GlobalParamObject>.Instance.RewardTab = 1; //1：獲得報酬の大タグ。「0」が獲得難易度
         //獲得難易度選択シーンへ
-        Menu.MenuSubRoot.ChangeMenu(87, false,  20);
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_POINT_RANKING, false,  20);
         SoundManager.Instance.PlaySE_ButtonSysOK();
     }
 
@@ -38,7 +38,7 @@ public class SpecialListChallenge : MonoBehaviour
         SingletonMonoBehaviour<GlobalParamObject>.Instance.EventStageID = gradeData.stage_id;
         SingletonMonoBehaviour<GlobalParamObject>.Instance.RewardTab = 1; //1：獲得報酬の大タグ。「0」が獲得難易度
         //獲得報酬報酬確認シーンへ
-        Menu.MenuSubRoot.ChangeMenu(88, false,  20);
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_POINT_REWARD, false,  20);
         SoundManager.Instance.PlaySE_ButtonSysOK();
     }
     public void OnClickListButton()
@@ -46,7 +46,7 @@ public class SpecialListChallenge : MonoBehaviour
         SingletonMonoBehaviour<GlobalParamObject>.Instance.EventStageID = this.gradeData.stage_id;
         SingletonMonoBehaviour<GlobalParamObject>.Instance.RewardTab = 1; //1：獲得報酬の大タグ。「0」が獲得難易度
         //獲得難易度選択シーンへ
-        Menu.MenuSubRoot.ChangeMenu(87, false,  20);
+        Menu.MenuSubRoot.ChangeMenu((int)SUB_MENU.MENU_POINT_RANKING, false,  20);
         SoundManager.Instance.PlaySE_ButtonSysOK();
     }
 }
