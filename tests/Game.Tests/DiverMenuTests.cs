@@ -70,6 +70,13 @@ namespace Game.Tests
 			Assert.Equal("200", Label("compose_info/money/money_value"));
 			Tap("powerup_material_select(Clone)/btn_ok");
 			Settle("powerup_check(Clone)");
+			// a power-up the server refuses plays nothing and stays on the check
+			Servers.Game.FailNext("/diver/reinforce/");
+			Tap("powerup_check(Clone)/btn_ok");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("prefabErrorPopup(Clone)") != null, 300));
+			Tap("prefabErrorPopup(Clone)/pos/btn_ok");
+			Engine.Run(120);
+			Assert.Null(GameObject.Find("prd_synthesis(Clone)"));
 			Tap("powerup_check(Clone)/btn_ok");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("prd_synthesis(Clone)") != null, 300));
 			Engine.Run(500);
