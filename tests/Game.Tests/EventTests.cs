@@ -61,6 +61,13 @@ namespace Game.Tests
 			Settle("special_list_difficulty(Clone)");
 		}
 
+		/// <summary>The player names of the ranking detail's list, in its order.</summary>
+		static string[] RankingNames()
+		{
+			return Object.FindObjectsOfType<MenuSpecialRanking.RankingDetailListItem>()
+				.Select(r => r.transform.Find("userName").GetComponent<UILabel>().text).ToArray();
+		}
+
 		/// <summary>From the briefing: the first helper and the party check's OK start the battle, up to its first input.</summary>
 		static BattleBoard StartFromBriefing()
 		{
@@ -186,8 +193,7 @@ namespace Game.Tests
 			Settle("special_list_difficulty(Clone)");
 			Tap("m_pointRankingButton");
 			Settle("ranking_detail_list_item(Clone)");
-			Assert.Equal(new[] { "Cyan", "Brio", "Diver", "Aster" }, Object.FindObjectsOfType<MenuSpecialRanking.RankingDetailListItem>()
-				.Select(r => r.transform.Find("userName").GetComponent<UILabel>().text));
+			Assert.Equal(new[] { "Cyan", "Brio", "Diver", "Aster" }, RankingNames());
 			Assert.Equal(Message("rank_rank", 3), Label("m_rankvalue"));
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -240,13 +246,11 @@ namespace Game.Tests
 			Assert.Equal(new[] { "AP 6", "AP 4" }, Object.FindObjectsOfType<Transform>().Where(t => t.name == "apCost").Select(t => t.GetComponent<UILabel>().text));
 			Tap("ranking_stage_banner(Clone)");
 			Settle("ranking_detail_list_item(Clone)");
-			Assert.Equal(new[] { "Cyan", "Brio", "Aster" }, Object.FindObjectsOfType<MenuSpecialRanking.RankingDetailListItem>()
-				.Select(r => r.transform.Find("userName").GetComponent<UILabel>().text));
+			Assert.Equal(new[] { "Cyan", "Brio", "Aster" }, RankingNames());
 			// its tab tapped again keeps the overall list
 			Assert.True(Scenes.Call("MenuSpecialRanking.RankingDetailPanel.OnClick_Overall"));
 			Settle("ranking_detail_list_item(Clone)");
-			Assert.Equal(new[] { "Cyan", "Brio", "Aster" }, Object.FindObjectsOfType<MenuSpecialRanking.RankingDetailListItem>()
-				.Select(r => r.transform.Find("userName").GetComponent<UILabel>().text));
+			Assert.Equal(new[] { "Cyan", "Brio", "Aster" }, RankingNames());
 
 			Tap("buttonReward");
 			Settle("prefabListItem0(Clone)");
