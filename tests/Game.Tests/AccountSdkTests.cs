@@ -67,6 +67,8 @@ namespace Game.Tests
 			Assert.Equal(reg.uid, login.uid);
 			Assert.Equal(reg.email_id, login.email_id);
 			Assert.Equal(reg.email_sign, login.email_sign);
+			// the password goes in the body, never in a URL
+			Assert.All(account.Requests, r => Assert.Null(r.Query["passwd"]));
 			// the address is kept as typed: the forgotten-password request finds it
 			EmailForgetResponseData forget = null;
 			sdk.SendEmailForgetEx("player+1@example.com", d => forget = d, OnError, OnError);

@@ -387,7 +387,7 @@ namespace WELNORO
 			m_EmailBind.m_request_data.fast_sign = in_sign;
 			m_EmailBind.m_request_data.email = in_mail;
 			m_EmailBind.m_request_data.password = in_pwd;
-			m_EmailBind.ConnectToSDK(eConnectType.kHttpGET);
+			m_EmailBind.ConnectToSDK(eConnectType.kHttpPOST);
 			
 			return true;
 		}
@@ -470,7 +470,7 @@ namespace WELNORO
 			
 			m_EmailLogin.m_request_data.email = in_mail;
 			m_EmailLogin.m_request_data.password = in_pwd;
-			m_EmailLogin.ConnectToSDK(eConnectType.kHttpGET);
+			m_EmailLogin.ConnectToSDK(eConnectType.kHttpPOST);
 			
 			return true;
 		}
@@ -512,7 +512,7 @@ namespace WELNORO
 			m_EmailPasswordUpdate.m_request_data.email = in_mail;
 			m_EmailPasswordUpdate.m_request_data.new_password = in_pwd_new;
 			m_EmailPasswordUpdate.m_request_data.old_password = in_pwd_old;
-			m_EmailPasswordUpdate.ConnectToSDK(eConnectType.kHttpGET);
+			m_EmailPasswordUpdate.ConnectToSDK(eConnectType.kHttpPOST);
 			
 			return true;
 		}
@@ -597,7 +597,7 @@ namespace WELNORO
 			
 			m_EmailRegister.m_request_data.email = in_mail;
 			m_EmailRegister.m_request_data.password = in_pwd;
-			m_EmailRegister.ConnectToSDK(eConnectType.kHttpGET);
+			m_EmailRegister.ConnectToSDK(eConnectType.kHttpPOST);
 			
 			return true;
 		}
@@ -640,7 +640,7 @@ namespace WELNORO
 			m_EmailReset.m_request_data.email = in_mail;
 			m_EmailReset.m_request_data.new_password = in_pwd;
 			m_EmailReset.m_request_data.reset_key = in_key;
-			m_EmailReset.ConnectToSDK(eConnectType.kHttpGET);
+			m_EmailReset.ConnectToSDK(eConnectType.kHttpPOST);
 			
 			return true;
 		}
