@@ -136,6 +136,6 @@ public class SCAPI_PartyListSearch : SCAPI_Base
 			}
 			return true;
 		}
-		return true;
+		return false;
 	}
 }
