@@ -128,7 +128,7 @@ public static class Scenes
 	public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 	{
 		// MenuSubRoot's screens
-		{ "menu/menu_map/StageSelectRoot", new[] { "MenuStageSelect", "scroll=m_scrollView", "m_scrollView.movement:Vertical" } },
+		{ "menu/menu_map/StageSelectRoot", new[] { "MenuStageSelect", "ButtonsObject", "buttons#1=btn_back", "scroll=m_scrollView", "m_scrollView.movement:Vertical" } },
 		{ "menu_diver_root", new[] { "MenuDiverRoot" } },
 		{ "menu_diver_item", new[] { "MenuDiverItem", "-saleObj", "-newObj" } },
 		{ "menu_powerup_root", new[] { "MenuPowerUpRoot" } },

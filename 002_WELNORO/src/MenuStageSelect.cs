@@ -1751,14 +1751,15 @@ public class MenuStageSelect : MonoBehaviour
 
 		// The back button does not count as an event touch.
 		if( param == (int)MAP_SEQ.BACK_MENU ) {
+			ChangeScreen("back_home");
 		} else {
 			SingletonMonoBehaviour<EventManager>.Instance.Touch( idx );
 		}
 
         // Button params are split into bands. 0 to 9999 is a stage number, 10000 to 19999 is a
-        // stage-info button, and 20000 to 49999 is a popup button. The negative sequence values
-        // and the 60000-range values fall outside all three bands, so they are handled only by the
-        // checks further down.
+        // stage-info button, and 20000 to 49999 is a popup button. The back button's negative value
+        // is handled above, and the 60000-range values fall outside all three bands, so they are
+        // handled only by the checks further down.
         if (param >= 0 && param < (int)MAP_SEQ.STAGE_INFO)
         {
             stageNo = param;

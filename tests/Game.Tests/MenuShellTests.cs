@@ -57,6 +57,11 @@ namespace Game.Tests
 			Assert.Equal(FooterRoot.TAB_ID.TAB_QUEST, Menu.Instance.currentTab);
 			Assert.NotNull(GameObject.Find("StageSelectRoot(Clone)"));
 			Assert.Null(GameObject.Find("home_root(Clone)"));
+
+			// the map's own back button goes home
+			Tap("btn_back");
+			Assert.True(Engine.RunUntil(() => Menu.MenuSubRoot.Tab == (int)SUB_MENU.HOME_ROOT && !Menu.MenuSubRoot.IsMoveMenu(), 300));
+			Assert.NotNull(GameObject.Find("home_root(Clone)"));
 		}
 
 		[Fact]
