@@ -78,25 +78,25 @@ public class AssetFileManager : SingletonMonoBehaviour<AssetFileManager> {
 	}
 
 	public static string GetStoragePath() {
-		return GetStoragePath(assetBundlePath);
+		return string.IsNullOrEmpty(_storagePath) ? GetStoragePath(assetBundlePath) : _storagePath;
 	}
 
 	public static string GetStoragePath(string dlPath) {
-		_storagePath = ApplicationPath.PersistentPathPreferInternal(dlPath);
+		string storagePath = ApplicationPath.PersistentPathPreferInternal(dlPath);
 		var externalFilesDir = ApplicationPath.externalFilesDir;
 		var externalAssetBundlePath = new DirectoryInfo(externalFilesDir + "/" + dlPath);
-		var internalAssetBundlePath = new DirectoryInfo(_storagePath);
+		var internalAssetBundlePath = new DirectoryInfo(storagePath);
 		if(externalAssetBundlePath.FullName != internalAssetBundlePath.FullName && externalAssetBundlePath.Exists) {
 			if(internalAssetBundlePath.GetFiles().Length < externalAssetBundlePath.GetFiles().Length
 				|| internalAssetBundlePath.LastWriteTime < externalAssetBundlePath.LastWriteTime) {
-				_storagePath = externalAssetBundlePath.FullName;
+				storagePath = externalAssetBundlePath.FullName;
 				Directory.Delete(internalAssetBundlePath.FullName, true);
 			}
 			else {
 				Directory.Delete(externalAssetBundlePath.FullName, true);
 			}
 		}
-		return _storagePath;
+		return storagePath;
 	}
 	
 	// インスタンスの生成
