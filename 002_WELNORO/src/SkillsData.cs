@@ -244,6 +244,7 @@ public class SkillsData : MonoBehaviour
               d.color5 = skill_data.colors[i++];
               d.color6 = skill_data.colors[i++];
           }
+          d.generic_param = skill_data.genericParamDic.Count > 0 ? LitJson.JsonMapper.ToJson( skill_data.genericParamDic ) : "";
           
           json_data.GAME_DATA.gameDataAutoSkill.Add( d );
       }
@@ -422,6 +423,7 @@ public class SkillsData : MonoBehaviour
           gds.rc_top        = skill_data.rc_top;
           gds.rc_right      = skill_data.rc_right;
           gds.rc_bottom     = skill_data.rc_bottom;
+          gds.generic_param = skill_data.genericParamDic.Count > 0 ? LitJson.JsonMapper.ToJson( skill_data.genericParamDic ) : "";
           json_data.GAME_DATA.gameDataSkill.Add( gds );
       }
       
